@@ -1,0 +1,437 @@
+using System;
+using System.Collections.Generic;
+
+namespace BribeRel.Net.PCL.BribeRelClient
+{
+    /// <summary>
+    /// Reads every result row into memory when constructed; later reads work on that in-memory
+    /// list, not the native statement.
+    /// </summary>
+    public class BribeRelDataReader
+    {
+        private BribeRelCommand command;
+
+        private List<object[]> rows;
+
+        private string[] columnNames;
+        private Dictionary<string, object> columnOrdinals;
+        private Dictionary<string, object> columnOrdinalsIgnoreCase;
+        private int currentRow;
+        private bool isClosed;
+        private bool isLoading;
+        private int recordsAffected;
+        private string[] columnTypes;
+        private HashSet<object[,]> resultBlocks = new HashSet<object[,]>();
+
+        internal BribeRelDataReader(BribeRelCommand cmd, NativeDatabase.Statement vm, int timeout)
+        {
+            command = cmd;
+            rows = new List<object[]>();
+
+            columnOrdinals = new Dictionary<string, object>();
+            columnOrdinalsIgnoreCase = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+            isClosed = false;
+            // -1 places the cursor before the first row, so the first Read moves it to row 0.
+            currentRow = -1;
+            isLoading = true;
+
+            // Rows load before the change count is read, so RecordsAffected reflects the fully
+            // stepped statement.
+            LoadRows(vm, timeout, cmd);
+            LoadRecordsAffected();
+        }
+
+        public int Depth
+        {
+            get { return 0; }
+        }
+
+        public int FieldCount
+        {
+            get { return columnNames.Length; }
+        }
+
+        public object this[string name]
+        {
+            get { return GetValue(GetOrdinal(name)); }
+        }
+
+        public object this[int i]
+        {
+            get { return GetValue(i); }
+        }
+
+        public bool IsClosed
+        {
+            get { return isClosed; }
+        }
+
+        public int RecordsAffected
+        {
+            get { return recordsAffected; }
+        }
+
+        const int BooleanColumn = 1;
+        const int DateTimeColumn = 2;
+
+        const int IntegerType = 1;
+        const int FloatType = 2;
+        const int TextType = 3;
+        const int BlobType = 4;
+        const int NullType = 5;
+
+        internal void LoadRows(NativeDatabase.Statement vm, int timeout, BribeRelCommand cmd)
+        {
+            bool cols_done = false;
+            int nColumns = 0;
+            int[] colscheck = null;
+
+            while (true)
+            {
+                IntPtr nError;
+                IntPtr sqlite3_stmt;
+
+                // A false result means no more rows, but column metadata is still read on that
+                // first pass so an empty result keeps its column names.
+                bool result =
+                    cmd.ExecuteStatement(vm, out nColumns, out nError, out sqlite3_stmt);
+
+                object[] row_objects;
+
+                if (!cols_done)
+                {
+                    cols_done = true;
+
+                    // Declared types are read once, from the first step; columns with no declared
+                    // type stay null and report as TEXT.
+                    columnTypes = new string[nColumns];
+
+                    colscheck = new int[nColumns];
+
+                    for (int i = 0; i < nColumns; i++)
+                    {
+                        string dtype = NativeDatabase.ColumnDeclType(vm, i);
+
+                        if (dtype != null)
+                        {
+                            columnTypes[i] = dtype.ToLower();
+
+                            if (columnTypes[i] == "boolean" || columnTypes[i] == "bool")
+                            {
+                                colscheck[i] = BooleanColumn; // Boolean
+                            }
+                            else if (columnTypes[i] == "datetime" || columnTypes[i] == "date")
+                            {
+                                colscheck[i] = DateTimeColumn; // DateTime
+                            }
+                        }
+                    }
+
+                    columnNames = new string[nColumns];
+                    for (int i = 0; i < nColumns; i++)
+                    {
+                        string colname = NativeDatabase.ColumnName(vm, i);
+                        columnNames[i] = colname;
+                        // A repeated column name overwrites the earlier entry, so lookup by name
+                        // returns the last such column.
+                        columnOrdinals[colname] = i;
+                        columnOrdinalsIgnoreCase[colname] = i;
+                    }
+                }
+
+                if (!result)
+                {
+                    break;
+                }
+
+                row_objects = new object[nColumns];
+
+                for (int i = 0; i < nColumns; i++)
+                {
+                    int type = NativeDatabase.ColumnType(vm, i);
+
+                    switch (type)
+                    {
+                        // Integer
+                        case IntegerType:
+                            Int64 val_int = NativeDatabase.ColumnInt64(vm, i);
+
+                            // Force type conversions if told (SQLite doesn't support!)
+                            if (colscheck[i] == BooleanColumn && val_int >= int.MinValue && val_int <= int.MaxValue)
+                            {
+                                row_objects[i] = (int)val_int;
+                            }
+                            else if (colscheck[i] == DateTimeColumn)
+                            {
+                                // Integer date columns are read as Windows file times, ticks of
+                                // 100 ns since 1601-01-01 UTC, converted to local time; an
+                                // out-of-range value throws.
+                                row_objects[i] = DateTime.FromFileTime(val_int);
+                            }
+                            else
+                            {
+                                row_objects[i] = val_int;
+                            }
+
+                            break;
+
+                        // Float
+                        case FloatType:
+                            row_objects[i] = NativeDatabase.ColumnDouble(vm, i);
+                            break;
+
+                        // Text, optionally parsed as a date and time
+                        case TextType:
+                            string val_text = NativeDatabase.ColumnText(vm, i);
+
+                            // Force type conversions if told (SQLite doesn't support!)
+                            if (colscheck[i] == DateTimeColumn)
+                            {
+                                if (!ReferenceEquals(val_text, null))
+                                {
+                                    DateTime tminit = new DateTime();
+
+                                    // Text that does not parse as a date under the current culture
+                                    // is kept as the original string.
+                                    if (DateTime.TryParse(val_text.ToString(), out tminit))
+                                    {
+                                        row_objects[i] = tminit;
+                                    }
+                                    else
+                                    {
+                                        row_objects[i] = val_text;
+                                    }
+                                }
+                                else
+                                {
+                                    row_objects[i] = null;
+                                }
+                            }
+                            else
+                            {
+                                row_objects[i] = val_text;
+                            }
+                            break;
+
+                        // Blob
+                        case BlobType:
+                            NativeDatabase.ColumnBytes(vm, i);
+
+                            byte[] val_blob = NativeDatabase.ColumnBlob(vm, i);
+
+                            row_objects[i] = val_blob;
+
+                            break;
+
+                        // Null
+                        case NullType:
+                            row_objects[i] = null;
+                            break;
+
+                        default:
+                            // An unknown native column type aborts loading of the whole result.
+                            throw new Exception("throw new");
+                    }
+                }
+
+                rows.Add(row_objects);
+            }
+        }
+
+        internal void LoadRecordsAffected()
+        {
+            recordsAffected = command.ReadChangeCount();
+            isLoading = false;
+        }
+
+        public void Close()
+        {
+            isClosed = true;
+        }
+
+        protected void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Close();
+            }
+        }
+
+        public bool NextResult()
+        {
+            // Each call advances one row; NextResult and Read are the same cursor, not separate
+            // result sets.
+            currentRow++;
+
+            return (currentRow < rows.Count);
+        }
+
+        public bool Read()
+        {
+            return NextResult();
+        }
+
+        public bool GetBoolean(int i)
+        {
+            return Convert.ToBoolean(rows[currentRow][i]);
+        }
+
+        public byte GetByte(int i)
+        {
+            return Convert.ToByte(rows[currentRow][i]);
+        }
+
+        public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
+        {
+            byte[] val = ((byte[])rows[currentRow][i]);
+
+            if (!ReferenceEquals(buffer, null))
+            {
+                // Copies length bytes starting at fieldOffset; a null buffer only queries the
+                // remaining length.
+                Array.Copy(val, (int)fieldOffset, buffer, bufferOffset, length);
+            }
+
+            // Returns the bytes left from fieldOffset, e.g. a 10 byte blob with offset 4 returns
+            // 6, regardless of how many were copied.
+            return val.Length - fieldOffset;
+        }
+
+        public char GetChar(int i)
+        {
+            return Convert.ToChar(rows[currentRow][i]);
+        }
+
+        public string GetDataTypeName(int i)
+        {
+            if (!ReferenceEquals(columnTypes, null) && !ReferenceEquals(columnTypes[i], null))
+            {
+                return columnTypes[i];
+            }
+            else
+            {
+                return "TEXT";
+            }
+        }
+
+        public DateTime GetDateTime(int i)
+        {
+            return Convert.ToDateTime(rows[currentRow][i]);
+        }
+
+        public decimal GetDecimal(int i)
+        {
+            return Convert.ToDecimal(rows[currentRow][i]);
+        }
+
+        public double GetDouble(int i)
+        {
+            return Convert.ToDouble(rows[currentRow][i]);
+        }
+
+        public Type GetFieldType(int i)
+        {
+            int rowIndex = currentRow;
+
+            // Before the first Read the type comes from row 0; with no rows, or a null value,
+            // string is reported.
+            if (rowIndex == -1 && rows.Count == 0)
+            {
+                return typeof(string);
+            }
+            else if (rowIndex == -1)
+            {
+                rowIndex = 0;
+            }
+
+            object value = rows[rowIndex][i];
+
+            if (!ReferenceEquals(value, null))
+            {
+                return value.GetType();
+            }
+            // If value is null type is actually an object, but lets say string
+            else
+            {
+                return typeof(string);
+            }
+        }
+
+        public float GetFloat(int i)
+        {
+            return Convert.ToSingle(rows[currentRow][i]);
+        }
+
+        public Int16 GetInt16(int i)
+        {
+            return Convert.ToInt16(rows[currentRow][i]);
+        }
+
+        public Int32 GetInt32(int i)
+        {
+            return Convert.ToInt32(rows[currentRow][i]);
+        }
+
+        public Int64 GetInt64(int i)
+        {
+            return Convert.ToInt64(rows[currentRow][i]);
+        }
+
+        public string GetName(int i)
+        {
+            return columnNames[i];
+        }
+
+        public int GetOrdinal(string name)
+        {
+            // Exact-case lookup is tried first, then a case-insensitive one, so a name differing
+            // only by case still resolves.
+            object index_obj = columnOrdinals.ContainsKey(name) ? columnOrdinals[name] : null;
+
+            if (index_obj == null)
+            {
+                index_obj = columnOrdinalsIgnoreCase.ContainsKey(name) ? columnOrdinalsIgnoreCase[name] : null;
+            }
+
+            if (index_obj == null)
+            {
+                throw new ArgumentException("Column name not found.");
+            }
+
+            return (int)index_obj;
+        }
+
+        public string GetString(int i)
+        {
+            if (!ReferenceEquals(rows[currentRow][i], null))
+            {
+                return rows[currentRow][i].ToString();
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        public Object GetValue(int i)
+        {
+            return rows[currentRow][i];
+        }
+
+        public bool IsDBNull(int i)
+        {
+            return ReferenceEquals(rows[currentRow][i], null);
+        }
+
+        public bool HasRows
+        {
+            get { return rows.Count > 0; }
+        }
+
+        public int VisibleFieldCount
+        {
+            get { return FieldCount; }
+        }
+    }
+}

@@ -1,0 +1,784 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using BribeRel.Net.PCL.BribeRelClient;
+
+internal partial class NativeDatabase
+{
+public struct MemoryStatEntry
+{
+public int Current;
+public MemoryStatistic Highwater;
+}
+public delegate int CursorFilterCallback(Cursor pCursor, int idmxNum, string idmxStr, int argc, Value argv);
+public delegate void AuthorizeCallback(object pAuthArg, int b, string c, string d, string e, string f);
+public delegate void TraceCallback(object pTraceArg, string msg);
+public delegate int OpenFileCallback(Vfs vfs, string zName, FileHandle db, int flags, out int pOutFlags);
+public delegate int BestIndexCallback(VirtualTable pVTab, ref IndexInfo pIndexInfo);
+public delegate object ColumnValueCallback(Statement pStmt, int i);
+public delegate void PageDestroyCallback(DbPage dbPage);
+public delegate void PageReinitCallback(DbPage dbPage);
+public delegate int ExpressionWalkCallback(WalkerContext pArg, ref Expr pExpr);
+public delegate int VfsReadCallback(Vfs vfs, int nByte, byte[] buffer);
+public delegate bool StatementPredicate(MutexHandle sm);
+public delegate void DestructorCallback(ref string pDelArg);
+public delegate void CleanupCallback(object pArg);
+public delegate int InitializeCallback();
+public delegate void CodecFreeCallback(ref CodecContext pCodec);
+public delegate int AccessCallback(Vfs vfs, string zName, int flags, out int pResOut);
+public delegate int VirtualTableDisconnectCallback(VirtualTable pVTab);
+public delegate int PageHeaderCallback(object obj, DbPage pPhHdr);
+public delegate int FileControlCallback(FileHandle File_ID, int op, ref long pArgs);
+public delegate int FileSizeCallback(FileHandle File_ID, ref long size);
+public delegate int FileReadCallback(FileHandle File_ID, byte[] buffer, int amount, long offset);
+public delegate byte[] CodecTransformCallback(CodecContext pCodec, byte[] D, uint pageNumber, int X);
+public delegate int VirtualTableSyncCallback(VirtualTable pVTab);
+public delegate int FileSyncCallback(FileHandle File_ID);
+public delegate void CacheDestroyCallback(ref ScratchCache pCache);
+public delegate int VfsDataCallback(Vfs vfs, IntPtr data);
+public delegate void ProfileCallback(object pProfileArg, string msg, long time);
+public delegate int NodeCompareCallback(SortContext W, SortKey S);
+public delegate void AuxDestructorCallback(object pAuxArg);
+public delegate int CursorNextCallback(Cursor pCursor);
+public delegate int CachePinCallback(ScratchCache pCache);
+public delegate int FileLockRangeCallback(FileHandle File_ID, int offset, int n, int flags);
+public delegate void RollbackCallback(object pRollbackArg);
+public delegate int ShutdownCallback(BackupContext p);
+public delegate MutexHandle PageLookupCallback(int iNumber);
+public delegate void LogCallback(object pLogArg, int i, string msg);
+public delegate void CacheSizeCallback(ScratchCache pCache, int nCachesize);
+public delegate int FinalizeCallback(object o);
+public delegate void FileCloseCallback(FileHandle File_ID);
+public delegate void ValueFreeCallback(ref Value pOld);
+public delegate void CollationNeededCallback(object pCollNeededArg, Database db, int eTextRep, string collationName);
+public delegate int CursorCloseCallback(Cursor pCursor);
+public delegate void FunctionResultCallback(FunctionContext ctx, int intValue, Value[] value);
+public delegate string ValueTextCallback(Value pVal);
+public delegate int CursorRowIdCallback(Cursor pCursor, out long pRowid);
+public delegate int VirtualTableCreateCallback(Database db, object pAux, int argc, string p4, object argv, VirtualTable ppVTab, char p7);
+public delegate int FileLockCallback(FileHandle File_ID, int locktype);
+public delegate int BusyHandlerCallback(object pBusyHandlerArg);
+public delegate void UpdateHookCallback(object pUpdateArg, byte a, int b, string c, string d, long e);
+public delegate int VirtualTableConnectCallback(VirtualTable pVTab);
+public delegate int[] IntArrayAllocator(int nSize);
+public delegate int VirtualTableUpdateCallback(VirtualTable pVTab, int i2, Value sv3, long v4);
+public delegate int VirtualTableFilterCallback(Cursor pCursor, int idxNum, string idxStr, int argc, Value[] argv);
+public delegate void CacheLimitCallback(ScratchCache pCache, uint iLimit);
+public delegate int SharedCacheCallback(object pBtShared, int iValue);
+}
+namespace BribeRel.Net.PCL.BribeRelClient
+{
+#region BribeRelResultSet CLASS
+public class BribeRelResultSet
+{
+/// <summary>
+/// Position counts from 1, in the order of statements in the command text.
+/// </summary>
+private int position;
+public int Position{get{return position;}
+set{position = value;}}
+private string sqlText = "";
+public string SQLText{get{return sqlText;}
+set{sqlText = value;}}
+private List<string> schemas = new List<string>();
+public List<string> Schemas{get{return schemas;}
+set{schemas = value;}}
+private List<string> tables = new List<string>();
+public List<string> Tables{get{return tables;}
+set{tables = value;}}
+private List<string> parameters = new List<string>();
+public List<string> Parameters{get{return parameters;}
+set{parameters = value;}}
+private long processingTime;
+/// <summary>
+/// Time in milliseconds. It is filled in only when extended result sets are on.
+/// </summary>
+public long ProcessingTime{get{return processingTime;}
+set{processingTime = value;}}
+private List<string> columns = new List<string>();
+public List<string> Columns{get{return columns;}
+set{columns = value;}}
+private List<string> dataTypes = new List<string>();
+public List<string> DataTypes{get{return dataTypes;}
+set{dataTypes = value;}}
+private List<object[]> rows = new List<object[]>();
+public List<object[]> Rows{get{return rows;}
+set{rows = value;}}
+private int rowCount;
+public int RowCount{get{return rowCount;}
+set{rowCount = value;}}
+private int columnCount;
+public int ColumnCount{get{return columnCount;}
+set{columnCount = value;}}
+private int rowsAffected;
+public int RowsAffected{get{return rowsAffected;}
+set{rowsAffected = value;}}
+private string errorMessage = string.Empty;
+public string ErrorMessage{get{return errorMessage;}
+set{errorMessage = value;}}
+public BribeRelResultSet() {}
+}
+#endregion
+#region BribeRelCommand CLASS
+public class BribeRelCommand : IDisposable
+{
+#region PROPERTIES
+private BribeRelConnection connection;
+private string commandText;
+public string CommandText{get{return commandText;}
+// Any change to the text clears the prepared flag.
+set{commandText = value;isPrepared = false;}}
+private int commandTimeout;
+public int CommandTimeout{get{return commandTimeout;}
+set{commandTimeout = value;}}
+private CommandType commandType;
+public CommandType CommandType{get{return commandType;}
+set{commandType = value;}}
+public BribeRelConnection Connection{get{return connection;}
+set{connection = value;}}
+#endregion
+#region CONSTRUCTOR & DECONSTRUCOR
+public BribeRelCommand()
+{
+commandText = "";
+}
+public BribeRelCommand(string text)
+{
+commandText = text;
+}
+public BribeRelCommand(string text, BribeRelConnection dbConnection)
+{
+commandText = text;
+connection = dbConnection;
+}
+public BribeRelCommand(BribeRelConnection dbConnection)
+{
+connection = dbConnection;
+}
+public void Dispose ()
+{
+Dispose (true);
+GC.SuppressFinalize (this);
+}
+private bool isPrepared = false;
+/*** DISPOSED INTERNALS ***/
+private bool disposed = false;
+/// <summary>
+/// This method only sets the disposed flag. It frees no native handles.
+/// </summary>
+protected virtual void Dispose (bool disposing)
+{
+if (disposed)
+return;
+disposed = true;
+}
+#endregion
+#region ORIGINAL FUNCTIONS
+/// <summary>
+/// Reads the change count of the most recent statement on this connection, not of this command
+/// alone.
+/// </summary>
+internal int ReadChangeCount()
+{
+return NativeDatabase.cft (connection.Handle2);
+}
+private void PrepareStatement (string sql, ref string remainingSql, ref NativeDatabase.Statement statement)
+{
+if (NativeDatabase.cyj (connection.Handle2, sql, sql.Length, ref statement, ref remainingSql) != 0)
+{
+throw new Exception (GetErrorMessage ());
+}
+}
+private void ExecuteStatement (NativeDatabase.Statement statement)
+{
+int columnCount;
+IntPtr firstHandle, secondHandle;
+ExecuteStatement (statement, out columnCount, out firstHandle, out secondHandle);
+}
+/// <summary>
+/// Steps the statement once. It returns true only when a row is ready (code 100). Codes 1, 5 and 21
+/// throw, and any other code returns false.
+/// </summary>
+internal bool ExecuteStatement (NativeDatabase.Statement statement, out int columnCount, out IntPtr firstHandle, out IntPtr secondHandle)
+{
+int stepResult = NativeDatabase.dht (statement);
+if (stepResult == 1)
+throw new Exception (GetErrorMessage () + Module.my<string>(2602351324u) + statement.foh);
+firstHandle = System.IntPtr.Zero;
+secondHandle = System.IntPtr.Zero;
+columnCount = NativeDatabase.did (statement);
+if (stepResult == 5)
+{
+throw new Exception (Module.mx<string>(2487209951u));
+}
+if (stepResult == 21)
+{
+throw new Exception (Module.mx<string>(3546142637u));
+}
+else
+{
+return stepResult == 100;
+}
+}
+#endregion
+#region PARAMETER HANDLING
+private BribeRelParameterCollection parameters;
+/// <summary>
+/// The parameter collection is created the first time it is read. BindParameters skips binding
+/// while it is null or empty.
+/// </summary>
+public BribeRelParameterCollection Parameters
+{
+get
+{
+if (parameters == null)
+{
+parameters = new BribeRelParameterCollection();
+}
+return parameters;
+}
+}
+#endregion
+#region UTILITIES
+private void PrepareCommand()
+{
+if (isPrepared)
+return;
+isPrepared = true;
+}
+#endregion
+#region COMMAND EXECUTION - ORIGINAL INLINE REPLACEMENTS
+public Int32 ExecuteNonQuery()
+{
+int changes;
+ExecuteCommand (false, out changes);
+return changes;
+}
+/// <summary>
+/// Returns the first column of the first row, or null when there are no rows. The reader is closed
+/// only when a row was read.
+/// </summary>
+public Object ExecuteScalar()
+{
+BribeRelDataReader reader = ExecuteReader ();
+if (reader == null || ! reader.Read ())
+{
+return null;
+}
+Object value = reader [0];
+reader.Close ();
+return value;
+}
+public BribeRelDataReader ExecuteReader()
+{
+int changes;
+return ExecuteCommand (true, out changes);
+}
+/// <summary>
+/// Runs each statement in the command text in turn. If a reader is asked for, the last statement is
+/// not stepped; it is handed to the reader. Otherwise changes holds the change count read after the
+/// last statement.
+/// </summary>
+private BribeRelDataReader ExecuteCommand (bool returnReader, out int changes)
+{
+if ( (connection == null) || (connection.State == ConnectionState.Broken) || (connection.State == ConnectionState.Closed) )
+{
+throw new System.Exception (Module.mx<string>(598965537u));
+}
+PrepareCommand ();
+string currentSql = commandText.Trim();
+string remainingSql = commandText.Trim();
+connection.SetExecutingState ();
+changes = 0;
+try
+{
+while (true)
+{
+NativeDatabase.Statement statement = null;
+currentSql = remainingSql;
+PrepareStatement (currentSql, ref remainingSql, ref statement);
+if (statement == null)
+throw new System.Exception (Module.mz<string>(3265881600u));
+bool isLast = (remainingSql.Length == 0);
+try
+{
+BindParameters (statement);
+// The reader takes ownership of this statement. It is still passed to the release call in the
+// finally block when this method returns.
+if ((isLast) && (returnReader))
+return new BribeRelDataReader (this, statement, 3);
+ExecuteStatement (statement);
+if (isLast)
+{
+changes = ReadChangeCount ();
+}
+}
+finally
+{
+NativeDatabase.dgs (statement);
+}
+if (isLast)
+break;
+}
+}
+finally
+{
+// The connection goes back to the open state even when a statement throws.
+connection.SetOpenState ();
+}
+return null;
+}
+/// <summary>
+/// Scalar mode keeps only the first value of each row.
+/// </summary>
+public BribeRelResultSet[] ExecuteScalar(bool ExtendedResultSets)
+{
+return ExecuteResultSets(ExtendedResultSets, true);
+}
+/// <summary>
+/// Non-query mode runs every statement but keeps no rows.
+/// </summary>
+public BribeRelResultSet[] ExecuteNonQuery(bool ExtendedResultSets)
+{
+return ExecuteResultSets(ExtendedResultSets, false, true);
+}
+public BribeRelResultSet[] ExecuteReader(bool ExtendedResultSets)
+{
+return ExecuteResultSets(ExtendedResultSets);
+}
+// Multiple ResultSets execution
+private BribeRelResultSet[] ExecuteResultSets(bool extendedResultSets, bool scalarOnly = false, bool nonQuery = false)
+{
+if ((connection == null) || (connection.State == ConnectionState.Broken) || (connection.State == ConnectionState.Closed))
+{
+throw new Exception(Module.na<string>(2327258362u));
+}
+if (!connection.MultipleActiveResultSets)
+{
+throw new Exception(Module.mx<string>(1335759812u));
+}
+List<BribeRelResultSet> resultSets = new List<BribeRelResultSet>();
+PrepareCommand();
+connection.SetExecutingState();
+string errorText = string.Empty;
+string currentSql = commandText.Trim();
+string remainingSql = commandText.Trim();
+SqliteResultCode resultCode = SqliteResultCode.OK;
+try
+{
+Stopwatch stopwatch = new Stopwatch();
+stopwatch.Start();
+while (true)
+{
+stopwatch.Restart();
+currentSql = remainingSql;
+if (string.IsNullOrWhiteSpace(currentSql))
+break;
+BribeRelResultSet resultSet = new BribeRelResultSet();
+resultSets.Add(resultSet);
+// Position counts from 1, in the order the statements appear in the command text.
+resultSet.Position = resultSets.Count;
+NativeDatabase.Statement statement = null;
+// This flag is static and shared by all commands. It is switched on here, and in the outer finally
+// it is cleared only when the connection itself does not ask for extended result sets.
+if (connection.ExtendedResultSets | extendedResultSets)
+NativeDatabase.ts = true;
+try
+{
+PrepareStatement(currentSql, ref remainingSql, ref statement);
+}
+catch (Exception prepareException)
+{
+resultSet.ErrorMessage = prepareException.Message;
+if (connection.ExtendedResultSets | extendedResultSets)
+resultSet.ProcessingTime = stopwatch.ElapsedMilliseconds;
+continue;
+}
+if (statement == null)
+throw new System.Exception(Module.my<string>(1721200888u));
+statement.fov = true;
+try
+{
+BindParameters(statement);
+}
+catch (Exception bindException)
+{
+resultSet.ErrorMessage = bindException.Message;
+if (connection.ExtendedResultSets | extendedResultSets)
+resultSet.ProcessingTime = stopwatch.ElapsedMilliseconds;
+continue;
+}
+int columnType;
+if (connection.ExtendedResultSets | extendedResultSets)
+{
+if (statement.fpl != null && !string.IsNullOrWhiteSpace(statement.fpl))
+resultSet.SQLText = statement.fpl.Trim();
+try
+{
+if (statement.fom != null)
+{
+foreach (var parameterName in statement.fom)
+{
+if (parameterName != null)
+{
+resultSet.Parameters.Add(parameterName);
+}
+}
+}
+}
+catch
+{
+resultSet.ErrorMessage += Module.mw<string>(2923078681u);
+}
+}
+try
+{
+// Each step result of 100 means a row is ready; any other code ends the loop and is judged below
+// as done or failed.
+while ((int)(resultCode = (SqliteResultCode)NativeDatabase.dht(statement)) == 100)
+{
+// A non-query statement still yields its first row here, but the row is never read; the code is
+// forced to DONE so the change count and the schema and table lists are still filled in.
+if (nonQuery)
+{
+resultCode = SqliteResultCode.DONE;
+break;
+}
+int columnCount = NativeDatabase.did(statement);
+var values = new object[columnCount];
+int[] columnKinds = null;
+string[] declaredTypes = new string[columnCount];
+columnKinds = new int[columnCount];
+for(int index = 0; index < columnCount; index++ )
+{
+var declaredType = NativeDatabase.dip(statement, index);
+if (declaredType != null)
+{
+declaredTypes[index] = declaredType.ToLower();
+if ((declaredTypes[index] == Module.my<string>(3684024462u)) || (declaredTypes[index] == Module.my<string>(3330754859u)))
+{
+columnKinds[index] = 1;
+}
+else if ((declaredTypes[index] == Module.mz<string>(3062369816u)) || (declaredTypes[index] == Module.mw<string>(255406455u)))
+{
+columnKinds[index] = 2;
+}
+}
+}
+// In scalar mode the row array has room for one value only. The inner loop stops after column 0,
+// so only that value is stored.
+if (scalarOnly)
+{
+values = new object[1];
+}
+for (var column = 0; column < columnCount; column++)
+{
+// Column names and declared types are added from the first row only. On later rows ColumnCount
+// already equals columnCount, so nothing is added twice.
+if (resultSet.ColumnCount < columnCount)
+{
+resultSet.Columns.Add(NativeDatabase.dio (statement, column));
+resultSet.DataTypes.Add(NativeDatabase.dip (statement, column));
+resultSet.ColumnCount++;
+}
+columnType = NativeDatabase.dim (statement, column);
+switch (columnType)
+{
+case 1:
+var integerValue = NativeDatabase.dij(statement, column);
+// An integer is narrowed to int only when its column kind is 1 and it fits. For example,
+// 5000000000 stays a long, because narrowing it would overflow.
+if (columnKinds[column] == 1 && integerValue >= Int32.MinValue && integerValue <= Int32.MaxValue)
+{
+values[column] = (int)integerValue;
+}
+else if (columnKinds[column] == 2)
+{
+// An integer stored in a kind-2 column is read as a Windows file time. The value 0 becomes
+// 1601-01-01 in local time.
+values[column] = DateTime.FromFileTime(integerValue);
+}
+else
+{
+values[column] = integerValue;
+}
+break;
+case 2:
+values[column] = NativeDatabase.dih(statement, column);
+break;
+case 3:
+values[column] = NativeDatabase.dik (statement, column);
+if (columnKinds[column] == 2)
+{
+if (values[column] == null)
+{
+values[column] = null;
+}
+else
+{
+DateTime parsedDate = new DateTime();
+// If kind-2 text does not parse as a date, the raw string stays in the row rather than failing the
+// result set.
+if (DateTime.TryParse(values[column].ToString(), out parsedDate))
+{
+values[column] = parsedDate;
+}
+}
+}
+break;
+case 4:
+// The return value of this call is ignored here. The blob bytes come from the next call.
+NativeDatabase.dif(statement, column);
+byte[] blob = NativeDatabase.die(statement, column);
+values[column] = blob;
+break;
+case 5:
+values[column] = null;
+break;
+default:
+values[column] = null;
+// An unknown storage class does not stop the row. The cell becomes null, and the error text
+// records the row index and the column.
+resultSet.ErrorMessage = Module.mz<string>(740627613u) + resultSet.RowCount + Module.mz<string>(4169627105u) + column;
+break;
+}
+if (scalarOnly)
+{
+resultCode = SqliteResultCode.DONE;
+break;
+}
+}
+resultSet.Rows.Add(values);
+resultSet.RowCount++;
+}
+if (resultCode == SqliteResultCode.DONE)
+{
+if (statement.fpl!=null && !string.IsNullOrWhiteSpace(statement.fpl))
+{
+if (statement.fpl.Trim().ToUpperInvariant().StartsWith(Module.mw<string>(1303262952u))
+|| (statement.fpl.Trim().ToUpperInvariant().StartsWith(Module.mx<string>(743394292u))
+|| (statement.fpl.Trim().ToUpperInvariant().StartsWith(Module.my<string>(475799257u)))))
+{
+resultSet.RowsAffected = ReadChangeCount();
+}
+}
+if (connection.ExtendedResultSets | extendedResultSets)
+{
+resultSet.Schemas = NativeDatabase.dds(resultSet.SQLText);
+resultSet.Tables = NativeDatabase.ddr(resultSet.SQLText);
+}
+}
+// Codes from 1 to 99 are errors. They are reported on this result set only, and the remaining
+// statements still run.
+if ( (int)resultCode > 0 && (int)resultCode < 100)
+{
+errorText = NativeDatabase.cgj(statement.fns);
+if (statement.foh != null)
+errorText += Module.na<string>(317091957u) + statement.foh;
+resultSet.ErrorMessage = errorText;
+}
+}
+catch (Exception ex)
+{
+errorText = NativeDatabase.cgj(statement.fns);
+if (statement.foh != null)
+errorText += Module.na<string>(317091957u) + statement.foh;
+errorText += Module.mx<string>(377131792u) + ex.Message;
+resultSet.ErrorMessage = errorText;
+}
+finally
+{
+if (connection.ExtendedResultSets | extendedResultSets)
+resultSet.ProcessingTime = stopwatch.ElapsedMilliseconds;
+// The statement is released in every case, including after an error, so each loop pass frees the
+// statement it prepared.
+NativeDatabase.dgs(statement);
+}
+// An empty remainder means the last statement has just run. When there is only whitespace after
+// it, the check at the top of the loop ends things instead.
+if (remainingSql.Length == 0)
+break;
+}
+}
+catch (Exception ex)
+{
+// Any escaping exception is re-thrown with only its message, so the original stack trace is lost.
+throw new System.Exception(ex.Message);
+}
+finally
+{
+connection.SetOpenState();
+if (connection.ExtendedResultSets == false)
+NativeDatabase.ts = false;
+}
+return resultSets.ToArray();
+}
+/// <summary>
+/// Binds parameters by name when the SQL slot has a name, and otherwise by position. Native indexes
+/// start at 1 and the collection starts at 0, so slot 3 takes collection item 2.
+/// </summary>
+private void BindParameters(NativeDatabase.Statement statement)
+{
+if ((parameters == null) || (parameters.Count() == 0))
+return;
+var parameterCount = NativeDatabase.diz(statement);
+for (var index = 1; index <= parameterCount; index++)
+{
+var parameterName = NativeDatabase.dja (statement, index);
+BribeRelParameter parameter = null;
+if (!string.IsNullOrEmpty (parameterName))
+{
+parameter = parameters.GetParameter (parameterName);
+}
+else
+{
+parameter = parameters.GetParameter (index - 1);
+}
+// A parameter whose value is null is bound as SQL NULL, and the result code of that call is not
+// checked.
+if (parameter.Value == null)
+{
+NativeDatabase.diw(statement, index);
+}
+else
+{
+Type valueType = parameter.Value.GetType ();
+SqliteResultCode result;
+// String values are tested before DbType. A string parameter marked DbType.Null is therefore still
+// bound as text.
+if (valueType.Equals (typeof (string)))
+{
+string text = (string)parameter.Value;
+// A length of -1 is passed, so the native side measures the text itself.
+result = (SqliteResultCode)NativeDatabase.dis(statement, index, text, -1, null);
+}
+else if (parameter.DbType == DbType.Null)
+{
+result = (SqliteResultCode)NativeDatabase.diw (statement, index);
+}
+else if (valueType.Equals (typeof (bool)))
+{
+var flag = (Boolean)parameter.Value;
+result = (SqliteResultCode)NativeDatabase.diu (statement, index, flag ? 1 : 0);
+}
+else if (valueType.Equals (typeof (byte)))
+{
+result = (SqliteResultCode)NativeDatabase.diu (statement, index, (byte)parameter.Value);
+}
+else if (valueType.Equals (typeof (Char)))
+{
+result = (SqliteResultCode)NativeDatabase.diu (statement, index, (Char)parameter.Value);
+}
+else if (valueType.Equals (typeof (Int16)))
+{
+result = (SqliteResultCode)NativeDatabase.diu (statement, index, (Int16)parameter.Value);
+}
+else if (valueType.Equals (typeof (Int32)))
+{
+result = (SqliteResultCode)NativeDatabase.diu (statement, index, (Int32)parameter.Value);
+}
+else if (valueType.Equals (typeof (SByte)))
+{
+result = (SqliteResultCode)NativeDatabase.diu (statement, index, (SByte)parameter.Value);
+}
+else if (valueType.Equals (typeof (UInt16)))
+{
+result = (SqliteResultCode)NativeDatabase.diu (statement, index, (UInt16)parameter.Value);
+}
+else if (valueType.Equals (typeof (DateTime)))
+{
+var date = (DateTime)parameter.Value;
+// Dates are bound as text in a fixed format, not as numbers.
+result = (SqliteResultCode)NativeDatabase.dis (statement, index, date.ToString (Module.my<string>(604645046u)), -1, null);
+}
+else if (valueType.Equals (typeof (Decimal)))
+{
+// Decimals are bound as text, in the current culture's format.
+var decimalText = ((Decimal)parameter.Value).ToString();
+result = (SqliteResultCode)NativeDatabase.dis (statement, index, decimalText, decimalText.Length, null);
+}
+else if (valueType.Equals (typeof (Double)))
+{
+result = (SqliteResultCode)NativeDatabase.dit (statement, index, (Double)parameter.Value);
+}
+else if (valueType.Equals (typeof (Single)))
+{
+result = (SqliteResultCode)NativeDatabase.dit (statement, index, (Single)parameter.Value);
+}
+else if (valueType.Equals (typeof (UInt32)))
+{
+// UInt32 and Int64 take the 64-bit bind call, because a uint can be larger than Int32.MaxValue.
+result = (SqliteResultCode)NativeDatabase.div (statement, index, (UInt32)parameter.Value);
+}
+else if (valueType.Equals (typeof (Int64)))
+{
+result = (SqliteResultCode)NativeDatabase.div (statement, index, (Int64)parameter.Value);
+}
+else if (valueType.Equals (typeof (Byte [])))
+{
+result = (SqliteResultCode)NativeDatabase.dir (statement, index, (Byte [])parameter.Value, ((Byte [])parameter.Value).Length, null);
+}
+else if (valueType.Equals (typeof (Guid)))
+{
+result = (SqliteResultCode)NativeDatabase.dis (statement, index, parameter.Value.ToString (), parameter.Value.ToString ().Length, null);
+}
+else
+{
+// A value of any type not listed above is rejected instead of being converted.
+throw new Exception (Module.mz<string>(4198686875u));
+}
+//if I get a failure, Throw
+if (result != 0)
+{
+throw new Exception (Module.mz<string>(3324001140u) + result.ToString ());
+}
+}
+}
+}
+#endregion
+#region UTILITIES
+/// <summary>
+/// Returns -1 when the table name is empty, when the connection is not open, or when the query
+/// fails or returns null. Single quotes in the name are doubled before the name is placed inside
+/// the SQL literal.
+/// </summary>
+public long LastSequenceNumber(string TableName)
+{
+var rv = -1L;
+if (string.IsNullOrEmpty(TableName))
+{
+return rv;
+}
+if (connection.State != ConnectionState.Open)
+{
+return rv;
+}
+try
+{
+// This overwrites CommandText, which also clears the prepared flag.
+CommandText = Module.my<string>(862659612u) + TableName.Replace("'", "''") + Module.mz<string>(2632391956u);
+return (long)ExecuteScalar();
+}
+catch (Exception)
+{
+rv = -1;
+}
+return rv;
+}
+#endregion
+public string GetLastError()
+{
+return NativeDatabase.cgj(connection.Handle2);
+}
+private string GetErrorMessage()
+{
+return NativeDatabase.cgj (connection.Handle2);
+}
+public int Changes()
+{
+return NativeDatabase.cft(connection.Handle2);
+}
+}
+#endregion
+}

@@ -1,0 +1,812 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.IO;
+using System.Text;
+using System.Runtime.Caching;
+using BribeRel.Net.Server;
+
+namespace BribeRel.Net.Server
+{
+    internal enum ResponseFormats
+    {
+        None,
+        Binary,
+        XML,
+        JSON,
+        BSON,
+        HTML,
+        CSV
+    }
+
+    internal enum ServerCommandTokens
+    {
+        None,
+        Authenticate,
+        Noop,
+        ServerName,
+        ServerVersion,
+        ExecuteReader,
+        ExecuteNonQuery,
+        ExecuteScalar,
+        ResponseFormat,
+        Time,
+        Date,
+        DateTime,
+        CacheGet,
+        CacheAdd,
+        CacheUpdate,
+        CacheAddOrUpdate,
+        CacheRemove,
+        CacheSearch,
+        CacheCollectionCacheIds,
+        CacheCollectionCount,
+        CacheCollectionList,
+        CacheDropCollection
+    }
+
+    internal enum ServerCommandType
+    {
+        Authentication,
+        DatabaseServer,
+        CacheServer
+    }
+}
+
+[Serializable]
+internal class CommandRequest
+{
+    private long _RequestId = 1;
+    public long RequestId
+    {
+        get
+        {
+            return _RequestId;
+        }
+        set
+        {
+            _RequestId = value;
+        }
+    }
+
+    private string _UserName = "";
+    public string UserName
+    {
+        get
+        {
+            return _UserName;
+        }
+        set
+        {
+            _UserName = value;
+        }
+    }
+
+    private string _Password = "";
+    public string Password
+    {
+        get
+        {
+            return _Password;
+        }
+        set
+        {
+            _Password = value;
+        }
+    }
+
+    private ResponseFormats _Format = ResponseFormats.Binary;
+    public ResponseFormats Format
+    {
+        get
+        {
+            return _Format;
+        }
+        set
+        {
+            _Format = value;
+        }
+    }
+
+    private ServerCommandTokens _Token;
+    public ServerCommandTokens Token
+    {
+        get
+        {
+            return _Token;
+        }
+        set
+        {
+            _Token = value;
+        }
+    }
+
+    private ServerCommandType _Type;
+    public ServerCommandType Type
+    {
+        get
+        {
+            return _Type;
+        }
+        set
+        {
+            _Type = value;
+        }
+    }
+
+    private Dictionary<string, string> _Arguments = new Dictionary<string,string>();
+    public Dictionary<string, string> Arguments
+    {
+        get
+        {
+            return _Arguments;
+        }
+        set
+        {
+            _Arguments = value;
+        }
+    }
+
+    private string _Database;
+    public string Database
+    {
+        get
+        {
+            return _Database;
+        }
+        set
+        {
+            _Database = value;
+        }
+    }
+
+    private String[] _Parameters;
+    public String[] Parameters
+    {
+        get
+        {
+            return _Parameters;
+        }
+        set
+        {
+            _Parameters = value;
+        }
+    }
+
+    private Int32 _Timeout = 0;
+    public Int32 Timeout
+    {
+        get
+        {
+            return _Timeout;
+        }
+        set
+        {
+            _Timeout = value;
+        }
+    }
+
+    private Object _Payload;
+    public Object Payload
+    {
+        get
+        {
+            return _Payload;
+        }
+        set
+        {
+            _Payload = value;
+        }
+    }
+
+    private string _Collection;
+    public string Collection
+    {
+        get
+        {
+            return _Collection;
+        }
+        set
+        {
+            _Collection = value;
+        }
+    }
+
+    private string _ClientInfo = string.Empty;
+    public string ClientInfo
+    {
+        get
+        {
+            return _ClientInfo;
+        }
+        set
+        {
+            _ClientInfo = value;
+        }
+    }
+}
+
+internal static class Settings
+{
+    private static string _ConnectionString = string.Empty;
+    private static int _ReceiveTimeout = 5000;
+    private static int _SendTimeout = 30000;
+    private static int _IdleTimeout = 30000;
+    private static string _CacheDirectory;
+    private static string _TempDirectory;
+    private static string _BackupDirectory;
+    private static string _CertificatePath;
+    private static bool _EnableEncryption;
+    private static int _MaxRequestSize = 10000;
+    private static int _MaxResponseSize = 10000;
+    private static bool _RequireSsl;
+    private static int _MaxConnections = 10000;
+    private static int _MaxRetries = 100;
+    private static bool _AllowAnonymous = false;
+    private static string _ServerHost;
+    private static string _ServerAddress;
+    private static List<string> _AllowedHosts = new List<string>();
+    private static List<string> _BlockedHosts = new List<string>();
+    private static string _FailureLogPath = string.Empty;
+    private static string _SuccessLogPath = string.Empty;
+    private static bool _Verbose = false;
+    private static string _InstanceName = string.Empty;
+
+    public static string ConnectionString
+    {
+        get
+        {
+            return _ConnectionString;
+        }
+        set
+        {
+            _ConnectionString = value;
+        }
+    }
+
+    public static int ReceiveTimeout
+    {
+        get
+        {
+            return _ReceiveTimeout;
+        }
+        set
+        {
+            _ReceiveTimeout = value;
+        }
+    }
+
+    public static int SendTimeout
+    {
+        get
+        {
+            return _SendTimeout;
+        }
+        set
+        {
+            _SendTimeout = value;
+        }
+    }
+
+    public static int IdleTimeout
+    {
+        get
+        {
+            return _IdleTimeout;
+        }
+        set
+        {
+            _IdleTimeout = value;
+        }
+    }
+
+    public static string CacheDirectory
+    {
+        get
+        {
+            return _CacheDirectory;
+        }
+        set
+        {
+            _CacheDirectory = value;
+        }
+    }
+
+    public static string TempDirectory
+    {
+        get
+        {
+            return _TempDirectory;
+        }
+        set
+        {
+            _TempDirectory = value;
+        }
+    }
+
+    public static string BackupDirectory
+    {
+        get
+        {
+            return _BackupDirectory;
+        }
+        set
+        {
+            _BackupDirectory = value;
+        }
+    }
+
+    public static string CertificatePath
+    {
+        get
+        {
+            return _CertificatePath;
+        }
+        set
+        {
+            _CertificatePath = value;
+        }
+    }
+
+    public static bool EnableEncryption
+    {
+        get
+        {
+            return _EnableEncryption;
+        }
+        set
+        {
+            _EnableEncryption = value;
+        }
+    }
+
+    public static int MaxRequestSize
+    {
+        get
+        {
+            return _MaxRequestSize;
+        }
+        set
+        {
+            _MaxRequestSize = value;
+        }
+    }
+
+    public static int MaxResponseSize
+    {
+        get
+        {
+            return _MaxResponseSize;
+        }
+        set
+        {
+            _MaxResponseSize = value;
+        }
+    }
+
+    public static bool RequireSsl
+    {
+        get
+        {
+            return _RequireSsl;
+        }
+        set
+        {
+            _RequireSsl = value;
+        }
+    }
+
+    public static int MaxConnections
+    {
+        get
+        {
+            return _MaxConnections;
+        }
+        set
+        {
+            _MaxConnections = value;
+        }
+    }
+
+    public static int MaxRetries
+    {
+        get
+        {
+            return _MaxRetries;
+        }
+        set
+        {
+            _MaxRetries = value;
+        }
+    }
+
+    public static bool AllowAnonymous
+    {
+        get
+        {
+            return _AllowAnonymous;
+        }
+        set
+        {
+            _AllowAnonymous = value;
+        }
+    }
+
+    public static string ServerHost
+    {
+        get
+        {
+            return _ServerHost;
+        }
+        set
+        {
+            _ServerHost = value;
+        }
+    }
+
+    public static string ServerAddress
+    {
+        get
+        {
+            return _ServerAddress;
+        }
+        set
+        {
+            _ServerAddress = value;
+        }
+    }
+
+    public static List<string> AllowedHosts
+    {
+        get
+        {
+            return _AllowedHosts;
+        }
+        set
+        {
+            _AllowedHosts = value;
+        }
+    }
+
+    public static List<string> BlockedHosts
+    {
+        get
+        {
+            return _BlockedHosts;
+        }
+        set
+        {
+            _BlockedHosts = value;
+        }
+    }
+
+    public static string FailureLogPath
+    {
+        get
+        {
+            return _FailureLogPath;
+        }
+        set
+        {
+            _FailureLogPath = value;
+        }
+    }
+
+    public static string SuccessLogPath
+    {
+        get
+        {
+            return _SuccessLogPath;
+        }
+        set
+        {
+            _SuccessLogPath = value;
+        }
+    }
+
+    public static bool Verbose
+    {
+        get
+        {
+            return _Verbose;
+        }
+        set
+        {
+            _Verbose = value;
+        }
+    }
+
+    public static string InstanceName
+    {
+        get
+        {
+            return _InstanceName;
+        }
+        set
+        {
+            _InstanceName = value;
+        }
+    }
+}
+
+internal class AccessService
+{
+    /// <summary>Processes the specified authentication server command</summary>
+    /// <returns>Returns a message</returns>
+    public string BuildResponse(ref CommandRequest _ServerCommand)
+    {
+        if (_ServerCommand.Token == ServerCommandTokens.Authenticate)
+        {
+            if (this.ValidateCredentials(_ServerCommand.UserName, _ServerCommand.Password, _ServerCommand.ClientInfo))
+            {
+                return "Authentication Success!";
+            }
+            else
+            {
+                return "Authentication Error!";
+            }
+        }
+        else
+        {
+            return "Authentication has not been set!";
+        }
+    }
+
+    public bool ValidateCredentials(string userId, string password, string ip = "")
+    {
+        bool isAuthenticated = true;
+
+        AuditEntry newLogEntry = new AuditEntry();
+
+        newLogEntry.Detail = ip;
+
+        newLogEntry.Target = userId;
+
+        if ((String.IsNullOrWhiteSpace(userId)) || (String.IsNullOrWhiteSpace(password)))
+        {
+            isAuthenticated = false;
+            newLogEntry.Succeeded = false;
+            newLogEntry.Reason = "User Id or Password is Empty";
+        }
+
+        if (ServerHost.ProviderRegistry.ContainsKey(userId))
+        {
+            if (ServerHost.ProviderRegistry[userId].UserStatus != 1)
+            {
+                isAuthenticated = false;
+                newLogEntry.Succeeded = false;
+                newLogEntry.Reason = "User Account is Inactive";
+            }
+
+            if (!ServerHost.ProviderRegistry[userId].LoginPassword.Equals(password, StringComparison.Ordinal))
+            {
+                isAuthenticated = false;
+                newLogEntry.Succeeded = false;
+                newLogEntry.Reason = "Incorrect Password";
+            }
+        }
+        else
+        {
+            isAuthenticated = false;
+            newLogEntry.Succeeded = false;
+            newLogEntry.Reason = "User Account Id Invalid";
+        }
+
+        try
+        {
+            if (newLogEntry.Succeeded)
+            {
+                newLogEntry.Reason = "";
+            }
+            
+            LogIt(ref newLogEntry);
+        }
+        catch
+        {
+        }
+
+        return isAuthenticated;
+    }
+
+    private static void LogIt(ref AuditEntry _LogEntry)
+    {
+        StringBuilder lErrorLog = new StringBuilder();
+
+        try
+        {
+            lErrorLog.Append(_LogEntry.Timestamp);
+            lErrorLog.Append(":: ");
+            lErrorLog.Append(_LogEntry.Target);
+            lErrorLog.Append(":: ");
+            lErrorLog.Append(_LogEntry.Detail);
+            lErrorLog.Append(" :: Authenticated=");
+            lErrorLog.Append(_LogEntry.Succeeded.ToString());
+            lErrorLog.Append("~");
+            lErrorLog.Append(_LogEntry.Reason);
+            lErrorLog.Append("~");
+        }
+        catch
+        {
+        }
+
+        lock (ServerHost.StateLock)
+        {
+            if ((!String.IsNullOrWhiteSpace(Settings.FailureLogPath)) && Uri.IsWellFormedUriString(Settings.FailureLogPath, UriKind.RelativeOrAbsolute))
+            {
+                if (_LogEntry.Succeeded == false)
+                {
+                    try
+                    {
+                        using (StreamWriter writer = new StreamWriter(Settings.FailureLogPath, true))
+                        {
+                            writer.WriteLine(lErrorLog.ToString());
+
+                            writer.Flush();
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+        }
+
+        lock (ServerHost.TimerLock)
+        {
+            if ((!String.IsNullOrWhiteSpace(Settings.SuccessLogPath)) && Uri.IsWellFormedUriString(Settings.SuccessLogPath, UriKind.RelativeOrAbsolute))
+            {
+                if (_LogEntry.Succeeded == true)
+                {
+                    try
+                    {
+                        using (StreamWriter writer = new StreamWriter(Settings.SuccessLogPath, true))
+                        {
+                            writer.WriteLine(lErrorLog.ToString());
+
+                            writer.Flush();
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+        }
+    }
+
+    public static bool IsSuperUser(string username)
+    {
+        if (ServerHost.ProviderRegistry.ContainsKey(username))
+        {
+            if (ServerHost.ProviderRegistry[username].AuthorizationLevel > 0)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        return false;
+    }
+
+    public static bool HasNamedGrant(string username, string collection)
+    {
+        if (!ServerHost.ProviderRegistry.ContainsKey(username))
+        {
+            return false;
+        }
+
+        if (IsSuperUser(username))
+        {
+            return true;
+        }
+
+        if (ServerHost.ProviderRegistry.ContainsKey(username) && ServerHost.ListenerRegistry.ContainsKey(username))
+        {
+            if (ServerHost.ListenerRegistry[username].AsParallel().Any(x => x.UserName.Equals(collection, StringComparison.OrdinalIgnoreCase)))
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        return false;
+    }
+
+    public static bool HasActiveGrant(string username, string collection)
+    {
+        if (!ServerHost.ProviderRegistry.ContainsKey(username))
+        {
+            return false;
+        }
+
+        if (IsSuperUser(username))
+        {
+            return true;
+        }
+
+        if (ServerHost.ProviderRegistry.ContainsKey(username) && ServerHost.ListenerRegistry.ContainsKey(username))
+        {
+            if (ServerHost.ListenerRegistry[username].AsParallel().Any(x => x.UserName.Equals(collection, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        return false;
+    }
+
+    public static bool IsOwnedBy(string name, string username, string commandType = "owner")
+    {
+        if (!ServerHost.ProviderRegistry.ContainsKey(username))
+        {
+            return false;
+        }
+
+        if (IsSuperUser(username))
+        {
+            return true;
+        }
+
+        if (ServerHost.ListenerRegistry.ContainsKey(username))
+        {
+            if (ServerHost.ListenerRegistry[username].AsParallel().Any(x => x.UserName.Equals(name, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        return false;
+    }
+
+    public static Account FindActiveGrant(string username, string databaseFilter)
+    {
+        if (ServerHost.ListenerRegistry.ContainsKey(databaseFilter))
+        {
+            if (ServerHost.ListenerRegistry[databaseFilter].AsParallel().Any(x => x.UserName.Equals(username, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
+            {
+                foreach (var acl in ServerHost.ListenerRegistry[databaseFilter].AsParallel().Where(x => x.UserName.Equals(username, StringComparison.OrdinalIgnoreCase)))
+                {
+                    return acl;
+                }
+                return null;
+            }
+            else
+            {
+                return null;
+            }
+        }
+        else
+        {
+            return null;
+        }
+    }
+
+}
+
+internal sealed class Fnv1aHasher
+{
+    internal static uint ComputeHash(string str)
+    {
+        unchecked
+        {
+            uint b = 0;
+            if (str != null)
+            {
+                b = 2166136261;
+                for (int i = 0; i < str.Length; i++)
+                {
+                    b = ((uint)str[i] ^ b) * 16777619;
+                }
+            }
+            return b;
+        }
+    }
+}
