@@ -260,16 +260,15 @@ namespace BribeRel.Net.PCL.BribeRelClient
 
         public bool NextResult()
         {
-            // Each call advances one row; NextResult and Read are the same cursor, not separate
-            // result sets.
-            currentRow++;
-
-            return (currentRow < rows.Count);
+            // A reader holds one result set, so there is never a next one.
+            return false;
         }
 
         public bool Read()
         {
-            return NextResult();
+            currentRow++;
+
+            return (currentRow < rows.Count);
         }
 
         public bool GetBoolean(int i)

@@ -4,69 +4,6 @@ using System.Diagnostics;
 using System.Globalization;
 using BribeRel.Net.PCL.BribeRelClient;
 
-internal partial class NativeDatabase
-{
-public struct MemoryStatEntry
-{
-public int Current;
-public MemoryStatistic Highwater;
-}
-public delegate int CursorFilterCallback(Cursor pCursor, int idmxNum, string idmxStr, int argc, Value argv);
-public delegate void AuthorizeCallback(object pAuthArg, int b, string c, string d, string e, string f);
-public delegate void TraceCallback(object pTraceArg, string msg);
-public delegate int OpenFileCallback(Vfs vfs, string zName, FileHandle db, int flags, out int pOutFlags);
-public delegate int BestIndexCallback(VirtualTable pVTab, ref IndexInfo pIndexInfo);
-public delegate object ColumnValueCallback(Statement pStmt, int i);
-public delegate void PageDestroyCallback(DbPage dbPage);
-public delegate void PageReinitCallback(DbPage dbPage);
-public delegate int ExpressionWalkCallback(WalkerContext pArg, ref Expr pExpr);
-public delegate int VfsReadCallback(Vfs vfs, int nByte, byte[] buffer);
-public delegate bool StatementPredicate(MutexHandle sm);
-public delegate void DestructorCallback(ref string pDelArg);
-public delegate void CleanupCallback(object pArg);
-public delegate int InitializeCallback();
-public delegate void CodecFreeCallback(ref CodecContext pCodec);
-public delegate int AccessCallback(Vfs vfs, string zName, int flags, out int pResOut);
-public delegate int VirtualTableDisconnectCallback(VirtualTable pVTab);
-public delegate int PageHeaderCallback(object obj, DbPage pPhHdr);
-public delegate int FileControlCallback(FileHandle File_ID, int op, ref long pArgs);
-public delegate int FileSizeCallback(FileHandle File_ID, ref long size);
-public delegate int FileReadCallback(FileHandle File_ID, byte[] buffer, int amount, long offset);
-public delegate byte[] CodecTransformCallback(CodecContext pCodec, byte[] D, uint pageNumber, int X);
-public delegate int VirtualTableSyncCallback(VirtualTable pVTab);
-public delegate int FileSyncCallback(FileHandle File_ID);
-public delegate void CacheDestroyCallback(ref ScratchCache pCache);
-public delegate int VfsDataCallback(Vfs vfs, IntPtr data);
-public delegate void ProfileCallback(object pProfileArg, string msg, long time);
-public delegate int NodeCompareCallback(SortContext W, SortKey S);
-public delegate void AuxDestructorCallback(object pAuxArg);
-public delegate int CursorNextCallback(Cursor pCursor);
-public delegate int CachePinCallback(ScratchCache pCache);
-public delegate int FileLockRangeCallback(FileHandle File_ID, int offset, int n, int flags);
-public delegate void RollbackCallback(object pRollbackArg);
-public delegate int ShutdownCallback(BackupContext p);
-public delegate MutexHandle PageLookupCallback(int iNumber);
-public delegate void LogCallback(object pLogArg, int i, string msg);
-public delegate void CacheSizeCallback(ScratchCache pCache, int nCachesize);
-public delegate int FinalizeCallback(object o);
-public delegate void FileCloseCallback(FileHandle File_ID);
-public delegate void ValueFreeCallback(ref Value pOld);
-public delegate void CollationNeededCallback(object pCollNeededArg, Database db, int eTextRep, string collationName);
-public delegate int CursorCloseCallback(Cursor pCursor);
-public delegate void FunctionResultCallback(FunctionContext ctx, int intValue, Value[] value);
-public delegate string ValueTextCallback(Value pVal);
-public delegate int CursorRowIdCallback(Cursor pCursor, out long pRowid);
-public delegate int VirtualTableCreateCallback(Database db, object pAux, int argc, string p4, object argv, VirtualTable ppVTab, char p7);
-public delegate int FileLockCallback(FileHandle File_ID, int locktype);
-public delegate int BusyHandlerCallback(object pBusyHandlerArg);
-public delegate void UpdateHookCallback(object pUpdateArg, byte a, int b, string c, string d, long e);
-public delegate int VirtualTableConnectCallback(VirtualTable pVTab);
-public delegate int[] IntArrayAllocator(int nSize);
-public delegate int VirtualTableUpdateCallback(VirtualTable pVTab, int i2, Value sv3, long v4);
-public delegate int VirtualTableFilterCallback(Cursor pCursor, int idxNum, string idxStr, int argc, Value[] argv);
-public delegate void CacheLimitCallback(ScratchCache pCache, uint iLimit);
-public delegate int SharedCacheCallback(object pBtShared, int iValue);
-}
 namespace BribeRel.Net.PCL.BribeRelClient
 {
 #region BribeRelResultSet CLASS
@@ -117,6 +54,12 @@ set{rowsAffected = value;}}
 private string errorMessage = string.Empty;
 public string ErrorMessage{get{return errorMessage;}
 set{errorMessage = value;}}
+private List<string> requiredTerms = new List<string>();
+public List<string> RequiredTerms{get{return requiredTerms;}
+set{requiredTerms = value;}}
+private List<string> forbiddenTerms = new List<string>();
+public List<string> ForbiddenTerms{get{return forbiddenTerms;}
+set{forbiddenTerms = value;}}
 public BribeRelResultSet() {}
 }
 #endregion
@@ -197,13 +140,13 @@ IntPtr firstHandle, secondHandle;
 ExecuteStatement (statement, out columnCount, out firstHandle, out secondHandle);
 }
 /// <summary>
-/// Steps the statement once. It returns true only when a row is ready (code 100). Codes 1, 5 and 21
-/// throw, and any other code returns false.
+/// Steps the statement once. It returns true only when a row is ready (code 100) and false when it
+/// is done (code 101); every error code throws.
 /// </summary>
 internal bool ExecuteStatement (NativeDatabase.Statement statement, out int columnCount, out IntPtr firstHandle, out IntPtr secondHandle)
 {
 int stepResult = NativeDatabase.dht (statement);
-if (stepResult == 1)
+if (stepResult != 100 && stepResult != 101 && stepResult != 5 && stepResult != 21)
 throw new Exception (GetErrorMessage () + Module.my<string>(2602351324u) + statement.foh);
 firstHandle = System.IntPtr.Zero;
 secondHandle = System.IntPtr.Zero;
@@ -452,7 +395,7 @@ string[] declaredTypes = new string[columnCount];
 columnKinds = new int[columnCount];
 for(int index = 0; index < columnCount; index++ )
 {
-var declaredType = NativeDatabase.dip(statement, index);
+var declaredType = NativeDatabase.ColumnDeclType(statement, index);
 if (declaredType != null)
 {
 declaredTypes[index] = declaredType.ToLower();
@@ -474,19 +417,19 @@ values = new object[1];
 }
 for (var column = 0; column < columnCount; column++)
 {
-// Column names and declared types are added from the first row only. On later rows ColumnCount
-// already equals columnCount, so nothing is added twice.
-if (resultSet.ColumnCount < columnCount)
+// Column names and declared types are added from the first row only, one for each value a row
+// holds (one in scalar mode). On later rows ColumnCount already equals that, so nothing is added twice.
+if (resultSet.ColumnCount < values.Length)
 {
-resultSet.Columns.Add(NativeDatabase.dio (statement, column));
-resultSet.DataTypes.Add(NativeDatabase.dip (statement, column));
+resultSet.Columns.Add(NativeDatabase.ColumnName(statement, column));
+resultSet.DataTypes.Add(NativeDatabase.ColumnDeclType(statement, column));
 resultSet.ColumnCount++;
 }
-columnType = NativeDatabase.dim (statement, column);
+columnType = NativeDatabase.ColumnType(statement, column);
 switch (columnType)
 {
 case 1:
-var integerValue = NativeDatabase.dij(statement, column);
+var integerValue = NativeDatabase.ColumnInt64(statement, column);
 // An integer is narrowed to int only when its column kind is 1 and it fits. For example,
 // 5000000000 stays a long, because narrowing it would overflow.
 if (columnKinds[column] == 1 && integerValue >= Int32.MinValue && integerValue <= Int32.MaxValue)
@@ -505,10 +448,10 @@ values[column] = integerValue;
 }
 break;
 case 2:
-values[column] = NativeDatabase.dih(statement, column);
+values[column] = NativeDatabase.ColumnDouble(statement, column);
 break;
 case 3:
-values[column] = NativeDatabase.dik (statement, column);
+values[column] = NativeDatabase.ColumnText(statement, column);
 if (columnKinds[column] == 2)
 {
 if (values[column] == null)
@@ -529,8 +472,8 @@ values[column] = parsedDate;
 break;
 case 4:
 // The return value of this call is ignored here. The blob bytes come from the next call.
-NativeDatabase.dif(statement, column);
-byte[] blob = NativeDatabase.die(statement, column);
+NativeDatabase.ColumnBytes(statement, column);
+byte[] blob = NativeDatabase.ColumnBlob(statement, column);
 values[column] = blob;
 break;
 case 5:
@@ -573,7 +516,7 @@ resultSet.Tables = NativeDatabase.ddr(resultSet.SQLText);
 // statements still run.
 if ( (int)resultCode > 0 && (int)resultCode < 100)
 {
-errorText = NativeDatabase.cgj(statement.fns);
+errorText = NativeDatabase.GetErrorMessage(statement.fns);
 if (statement.foh != null)
 errorText += Module.na<string>(317091957u) + statement.foh;
 resultSet.ErrorMessage = errorText;
@@ -581,7 +524,7 @@ resultSet.ErrorMessage = errorText;
 }
 catch (Exception ex)
 {
-errorText = NativeDatabase.cgj(statement.fns);
+errorText = NativeDatabase.GetErrorMessage(statement.fns);
 if (statement.foh != null)
 errorText += Module.na<string>(317091957u) + statement.foh;
 errorText += Module.mx<string>(377131792u) + ex.Message;
@@ -769,11 +712,11 @@ return rv;
 #endregion
 public string GetLastError()
 {
-return NativeDatabase.cgj(connection.Handle2);
+return NativeDatabase.GetErrorMessage(connection.Handle2);
 }
 private string GetErrorMessage()
 {
-return NativeDatabase.cgj (connection.Handle2);
+return NativeDatabase.GetErrorMessage(connection.Handle2);
 }
 public int Changes()
 {

@@ -230,9 +230,8 @@ class CacheHandler
             try
             {
                 var cannot_use = new List<string>();
-                // Tags is null when the request had no tags field; the resulting exception is
-                // caught, so the item is cached but missing from the index.
-                var split = nct.Tags.Split(new char[] { Convert.ToChar(',') });
+                // Tags is null when the request had no tags field; the item is still indexed.
+                var split = (nct.Tags ?? String.Empty).Split(new char[] { Convert.ToChar(',') });
                 if (split != null)
                 {
                     foreach (var item in split)
@@ -249,8 +248,8 @@ class CacheHandler
                 }
 
                 // The index key is the full prefixed cache key; DropCollection and SearchItems
-                // pass it back to the cache directly.
-                ServerHost.IdToTagIndex[CollectionID].TryAdd(rVal, cannot_use);
+                // pass it back to the cache directly. An update replaces the item's tags.
+                ServerHost.IdToTagIndex[CollectionID][rVal] = cannot_use;
             }
             catch
             {
@@ -289,10 +288,14 @@ class CacheHandler
         lookup = GetCacheDatabaseIDByCollectionName(nct.Collection).ToString() + ServerHost.cacheidentitystringseparator + nct.Key;
 
 
+        if (!ServerHost.Cache.Contains(lookup))
+        {
+            nct.ErrorMessage = ErrorMsg.CacheKeyNotFound + nct.Key;
+            return 1;
+        }
+
         try
         {
-            // A missing key yields null, which is added as a result and does not throw, so only a
-            // non-byte[] value reaches the catch.
             nct.Results.Add((byte[])ServerHost.Cache.Get(lookup));
         }
         catch (Exception e)
@@ -544,9 +547,9 @@ class CacheHandler
 
             var list = ServerHost.IdToTagIndex[CollectionID];
 
-            // "*" lists the whole collection; any other value must equal one stored tag exactly,
-            // since comparison is case-sensitive after the tags were trimmed.
-            if (!nct.Tags.Trim().Equals("*"))
+            // "*" lists the whole collection; any other value, or none, must equal one stored tag
+            // exactly, since comparison is case-sensitive after the tags were trimmed.
+            if (!"*".Equals(nct.Tags?.Trim()))
             {
                 var lookupval = nct.Tags;
 
@@ -640,7 +643,7 @@ class CacheHandler
 
     public static bool IsValidKey(string key)
     {
-        if (FormulaFunctions.IsValidName(key))
+        if (NativeDatabase.IsValidFolderName(key))
         {
             return true;
         }
@@ -719,7 +722,7 @@ class CacheHandler
             }
             // Timeout is used here as the count of supplied fields that gates access to the
             // optional slots.
-            if (request.Timeout >= 6)
+            if (request.Timeout > 6)
             {
                 rVal.Tags = request.Parameters[6];
             }

@@ -123,7 +123,7 @@ static class CacheRegistry
             return true;
         }
 
-        var hash = BuildKey(resultSet.ClientRequest);
+        var hash = BuildKey(resultSet.SQLText);
         var key = sql.Trim() + hash;
 
         if (ServerHost.RouteRegistry.ContainsKey(key))

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 using System.IO;
+using BribeRel.Net.Server;
 using EntityKeyValue = System.Collections.Generic.KeyValuePair<string, ArchiveEntry>;
-using Stmt = FormulaFunctions.ErrorInfo;
+using Stmt = NativeDatabase.Statement;
 
 internal class CommandProcessor
 {
@@ -18,26 +19,26 @@ internal class CommandProcessor
 
     public static string RunCommand(string Sql)
     {
-        FormulaFunctions.ArchiveHandle db = new FormulaFunctions.ArchiveHandle();
+        NativeDatabase.Database db = new NativeDatabase.Database();
         int Rc = 196614;
-        FormulaFunctions.ckd(Settings.CacheDirectory, out db, Rc, "", "", "main");
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "main");
         Stmt pStmt = null;
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
         string sql = string.Empty;
-        if (FormulaFunctions.dbm(db, Sql, -1, ref pStmt, ref pzErr) > 0) { sql = FormulaFunctions.cjy(db); ServerHost.WriteLog(sql); return sql; }
-        do { Rc = FormulaFunctions.dks(pStmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; } while (Rc == 100); // SQLITE_ROW
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { FormulaFunctions.djs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { sql = FormulaFunctions.cjy(db); if (pStmt.fqw != null) { sql += ":" + pStmt.fqw; } ServerHost.WriteLog(sql); return sql; }
-        FormulaFunctions.cjm(db);
+        if (NativeDatabase.cyj(db, Sql, -1, ref pStmt, ref pzErr) > 0) { sql = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(sql); return sql; }
+        do { Rc = NativeDatabase.dht(pStmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; } while (Rc == 100); // SQLITE_ROW
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { sql = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { sql += ":" + pStmt.foh; } ServerHost.WriteLog(sql); return sql; }
+        NativeDatabase.CloseDatabase(db);
         return null;
     }
 
     public static bool InitializeSchema()
     {
-        FormulaFunctions.ArchiveHandle sqlite3 = new FormulaFunctions.ArchiveHandle();
+        NativeDatabase.Database sqlite3 = new NativeDatabase.Database();
         int Rc = 196614;
-        FormulaFunctions.ckd(Settings.CacheDirectory, out sqlite3, Rc, "", "", "main");
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out sqlite3, Rc, "", "", "main");
         Stmt sqlite3_stmt = null;
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
@@ -49,16 +50,16 @@ internal class CommandProcessor
         RunCommand(ExtraTableSql);
         RunCommand(BuildAttachSql());
 
-        FormulaFunctions.bwo(sqlite3, EntitySeedSql, (FormulaFunctions.ProgressCallback)null, null, ref Err);
-        FormulaFunctions.cjy(sqlite3);
+        NativeDatabase.Exec(sqlite3, EntitySeedSql, (NativeDatabase.ProgressCallback)null, null, ref Err);
+        NativeDatabase.GetErrorMessage(sqlite3);
         int I = 0;
         sql = "select count(*) from main.entity;";
-        if (FormulaFunctions.dbm(sqlite3, sql, -1, ref sqlite3_stmt, ref pzErr) > 0) { Err = FormulaFunctions.cjy(sqlite3); ServerHost.WriteLog(Err); return false; }
-        do { Rc = FormulaFunctions.dks(sqlite3_stmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; if (Rc == 100) { I++; } } while (Rc == 100); // SQLITE_ROW
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { FormulaFunctions.djs(sqlite3_stmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = FormulaFunctions.cjy(sqlite3); if (sqlite3_stmt.fqw != null) { Err += ":" + sqlite3_stmt.fqw; } ServerHost.WriteLog(Err); return false; }
+        if (NativeDatabase.cyj(sqlite3, sql, -1, ref sqlite3_stmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(sqlite3); ServerHost.WriteLog(Err); return false; }
+        do { Rc = NativeDatabase.dht(sqlite3_stmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; if (Rc == 100) { I = (int)NativeDatabase.ColumnInt64(sqlite3_stmt, 0); } } while (Rc == 100); // SQLITE_ROW
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(sqlite3_stmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(sqlite3); if (sqlite3_stmt.foh != null) { Err += ":" + sqlite3_stmt.foh; } ServerHost.WriteLog(Err); return false; }
         if (I < 4) { ServerHost.WriteLog("cannot found the first 4 classes: core.entity, core.entityRight, core.flag, core.project!"); return false; }
-        FormulaFunctions.cjm(sqlite3);
+        NativeDatabase.CloseDatabase(sqlite3);
         return true;
     }
 
@@ -69,23 +70,23 @@ internal class CommandProcessor
     {
         ServerHost.ServiceRegistry.Clear();
 
-        FormulaFunctions.ArchiveHandle db = new FormulaFunctions.ArchiveHandle();
+        NativeDatabase.Database db = new NativeDatabase.Database();
         int Rc = 196614;
-        FormulaFunctions.ckd(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
         Stmt pStmt = null;
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
         string Err = string.Empty;
         string sql = string.Empty;
         sql = "Select * from entity where flags&0x1<>1 order by type asc, name asc limit 1000000;";
-        if (FormulaFunctions.dbm(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = FormulaFunctions.cjy(db); ServerHost.WriteLog(Err); return false; }
-        while ((Rc = FormulaFunctions.dks(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             ArchiveEntry cNd = new ArchiveEntry();
-            for (int I = 0; I < FormulaFunctions.dlc(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
             {
-                string Name = FormulaFunctions.dlm(pStmt, I);
-                object Value = FormulaFunctions.dli(pStmt, I);
+                string Name = NativeDatabase.ColumnName(pStmt, I);
+                object Value = NativeDatabase.ColumnText(pStmt, I);
                 switch (Fnv1aHasher.ComputeHash(Name))
                 {
                     case 1700157787U://{ "id", dr.intId },
@@ -134,9 +135,9 @@ internal class CommandProcessor
 
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { FormulaFunctions.djs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = FormulaFunctions.cjy(db); if (pStmt.fqw != null) { Err += ":" + pStmt.fqw; } ServerHost.WriteLog(Err); return false; }
-        FormulaFunctions.cjm(db); return true;
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        NativeDatabase.CloseDatabase(db); return true;
 
     }
 
@@ -144,9 +145,9 @@ internal class CommandProcessor
     {
         ServerHost.SubscriberRegistry.Clear();
 
-        FormulaFunctions.ArchiveHandle db = new FormulaFunctions.ArchiveHandle();
+        NativeDatabase.Database db = new NativeDatabase.Database();
         int Rc = 196614;
-        FormulaFunctions.ckd(Settings.CacheDirectory, out db, Rc, "", "main", "");
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "main", "");
         Stmt pStmt = null;
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
@@ -154,14 +155,14 @@ internal class CommandProcessor
         string sql = string.Empty;
         List<ExtractTarget> cneL = new List<ExtractTarget>();
         sql = "Select * from card where flags&0x1<>1 order by id limit 1000000;";
-        if (FormulaFunctions.dbm(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = FormulaFunctions.cjy(db); ServerHost.WriteLog(Err); return false; }
-        while ((Rc = FormulaFunctions.dks(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             ExtractTarget cNe = new ExtractTarget();
-            for (int I = 0; I < FormulaFunctions.dlc(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
             {
-                string Name = FormulaFunctions.dlm(pStmt, I);
-                object Value = FormulaFunctions.dli(pStmt, I);
+                string Name = NativeDatabase.ColumnName(pStmt, I);
+                object Value = NativeDatabase.ColumnText(pStmt, I);
                 switch (Name)
                 {
                     case "userKey":
@@ -199,33 +200,33 @@ internal class CommandProcessor
         {
             foreach (EntityKeyValue cEkv in ServerHost.ServiceRegistry)
             { ServerHost.SubscriberRegistry.TryAdd(cEkv.Key, cneL.Where(t => (t.Id.Equals(cEkv.Key))).ToList()); }
-            FormulaFunctions.djs(pStmt);
+            NativeDatabase.dgs(pStmt);
         }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = FormulaFunctions.cjy(db); if (pStmt.fqw != null) { Err += ":" + pStmt.fqw; } ServerHost.WriteLog(Err); return false; }
-        FormulaFunctions.cjm(db); return true;
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        NativeDatabase.CloseDatabase(db); return true;
     }
 
     public static bool LoadEntries()
     {
         ServerHost.ProviderRegistry.Clear();
 
-        FormulaFunctions.ArchiveHandle db = new FormulaFunctions.ArchiveHandle();
+        NativeDatabase.Database db = new NativeDatabase.Database();
         int Rc = 196614;
-        FormulaFunctions.ckd(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
         Stmt pStmt = null;
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
         string Err = string.Empty;
         string sql = string.Empty;
         sql = "Select * from task order by id;";
-        if (FormulaFunctions.dbm(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = FormulaFunctions.cjy(db); ServerHost.WriteLog(Err); return false; }
-        while ((Rc = FormulaFunctions.dks(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             RetryPolicy cNf = new RetryPolicy();
-            for (int I = 0; I < FormulaFunctions.dlc(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
             {
-                string Name = FormulaFunctions.dlm(pStmt, I);
-                object Value = FormulaFunctions.dli(pStmt, I);
+                string Name = NativeDatabase.ColumnName(pStmt, I);
+                object Value = NativeDatabase.ColumnText(pStmt, I);
                 switch (Name)
                 {
                     case "category":
@@ -266,9 +267,9 @@ internal class CommandProcessor
             ServerHost.ProviderRegistry.TryAdd(cNf.PrimaryKey, cNf);
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { FormulaFunctions.djs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = FormulaFunctions.cjy(db); if (pStmt.fqw != null) { Err += ":" + pStmt.fqw; } ServerHost.WriteLog(Err); return false; }
-        FormulaFunctions.cjm(db);
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        NativeDatabase.CloseDatabase(db);
         return true;
     }
 
@@ -279,9 +280,9 @@ internal class CommandProcessor
         // update Cache
         if (!string.IsNullOrWhiteSpace(xId)) { List<Account> cNgLarb; ServerHost.ListenerRegistry.TryRemove(xId, out cNgLarb); }
 
-        FormulaFunctions.ArchiveHandle db = new FormulaFunctions.ArchiveHandle();
+        NativeDatabase.Database db = new NativeDatabase.Database();
         int Rc = 196614;
-        FormulaFunctions.ckd(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
         Stmt pStmt = null;
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
@@ -295,14 +296,14 @@ internal class CommandProcessor
             sql += " where entityId=" + EntityId + "";
         }
         sql += " order by entityId,flags desc,name";
-        if (FormulaFunctions.dbm(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = FormulaFunctions.cjy(db); ServerHost.WriteLog(Err); return false; }
-        while ((Rc = FormulaFunctions.dks(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             Account Ng = new Account();
-            for (int I = 0; I < FormulaFunctions.dlc(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
             {
-                string Name = FormulaFunctions.dlm(pStmt, I);
-                object Value = FormulaFunctions.dli(pStmt, I);
+                string Name = NativeDatabase.ColumnName(pStmt, I);
+                object Value = NativeDatabase.ColumnText(pStmt, I);
                 Int32 B0 = -1;
                 switch (Fnv1aHasher.ComputeHash(Name))
                 {
@@ -367,9 +368,9 @@ internal class CommandProcessor
             if (ServerHost.ListenerRegistry.ContainsKey(Ng.DisplayName)) { ServerHost.ListenerRegistry[Ng.DisplayName].Add(Ng); }
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { FormulaFunctions.djs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = FormulaFunctions.cjy(db); if (pStmt.fqw != null) { Err += ":" + pStmt.fqw; } ServerHost.WriteLog(Err); return false; }
-        FormulaFunctions.cjm(db); return true;
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        NativeDatabase.CloseDatabase(db); return true;
     }
     #endregion
     #endregion
@@ -386,7 +387,7 @@ internal class CommandProcessor
             string Kind = Parts[1].Trim().ToLowerInvariant();
             if (Kind == Module.ov<string>(1048950986u))
             {
-                if (Parts[2].Trim().Length > 1 && Parts[2].Trim().Length < 41 && FormulaFunctions.cfm(Parts[2].Trim()))
+                if (Parts[2].Trim().Length > 1 && Parts[2].Trim().Length < 41 && NativeDatabase.IsValidFolderName(Parts[2].Trim()))
                 {
                     string Ret = CreateDatabase(Parts[2]);
                     if (Ret != null) { Request.Label = Ret; }
@@ -399,11 +400,11 @@ internal class CommandProcessor
             {
                 if (Parts.Length != 5 || string.IsNullOrWhiteSpace(Parts[3]) || Parts[3].Trim().ToLowerInvariant() != Module.ot<string>(4253765036u))
                 { Request.Label = Module.ou<string>(330534569u); return true; }
-                if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[4]) || Parts[2].Trim().Length < 2 || Parts[4].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[4].Trim().Length > 40 || !FormulaFunctions.cfm(Parts[2]))
+                if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[4]) || Parts[2].Trim().Length < 2 || Parts[4].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[4].Trim().Length > 40 || !NativeDatabase.IsValidFolderName(Parts[2]))
                 { Request.Label = Module.ow<string>(1739036593u); return true; }
                 if (!PatternExists(Parts[4].Trim()))
                 { Request.Label = string.Format(Module.ot<string>(150270474u), Parts[4]); return true; }
-                if (Parts[2].Trim().Length > 1 && Parts[2].Trim().Length < 41 && FormulaFunctions.cfm(Parts[2].Trim()))
+                if (Parts[2].Trim().Length > 1 && Parts[2].Trim().Length < 41 && NativeDatabase.IsValidFolderName(Parts[2].Trim()))
                 {
                     string Ret = CreateEntity(Parts[2].Trim(), Parts[4].Trim());
                     if (Ret != null) { Request.Label = Ret; }
@@ -416,7 +417,7 @@ internal class CommandProcessor
             {
                 if (Parts.Length != 6 || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || Parts[3].Trim().ToLowerInvariant() != Module.ot<string>(620740390u) || Parts[4].Trim().ToLowerInvariant() != Module.ov<string>(2027708741u))
                 { Request.Label = Module.ov<string>(3245722390u); return true; }
-                if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || string.IsNullOrWhiteSpace(Parts[5]) || Parts[2].Trim().Length < 2 || Parts[5].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[5].Trim().Length > 1024 || !FormulaFunctions.cfm(Parts[2]))
+                if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || string.IsNullOrWhiteSpace(Parts[5]) || Parts[2].Trim().Length < 2 || Parts[5].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(Parts[2]))
                 { Request.Label = Module.ou<string>(2056298698u); return true; }
                 string Ret = CreateEntityRecord(Parts[2].Trim(), Parts[5].Trim());
                 if (Ret != null) { Request.Label = Ret; }
@@ -428,7 +429,7 @@ internal class CommandProcessor
         {
             if (Parts.Length != 6 || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || Parts[3].Trim().ToLowerInvariant() != Module.ot<string>(620740390u) || Parts[4].Trim().ToLowerInvariant() != Module.ow<string>(1619333523u))
             { Request.Label = Module.ou<string>(1983166113u); return true; }
-            if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || string.IsNullOrWhiteSpace(Parts[5]) || Parts[2].Trim().Length < 2 || Parts[5].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[5].Trim().Length > 1024 || !FormulaFunctions.cfm(Parts[2]))
+            if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || string.IsNullOrWhiteSpace(Parts[5]) || Parts[2].Trim().Length < 2 || Parts[5].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(Parts[2]))
             { Request.Label = Module.ow<string>(1808725134u); return true; }
             string Ret = EditEntityComment(Parts[2].Trim(), Parts[5].Trim());
             if (Ret != null) { Request.Label = Ret; }

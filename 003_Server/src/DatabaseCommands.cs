@@ -1,24 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using BribeRel.Net.Server;
 using System.Linq;
 using System.Text;
 
 internal class DatabaseCommands
 {
-	private static int Prepare(ref FormulaFunctions.ArchiveHandle handle, string sql, ref string tail, ref FormulaFunctions.ErrorInfo statement)
+	private static int Prepare(ref NativeDatabase.Database handle, string sql, ref string tail, ref NativeDatabase.Statement statement)
 	{
 		new UTF8Encoding();
-		return FormulaFunctions.dbm(handle, sql, sql.Length, ref statement, ref tail);
+		return NativeDatabase.cyj(handle, sql, sql.Length, ref statement, ref tail);
 	}
 
 	public static string Execute(string sql)
 	{
-		FormulaFunctions.ArchiveHandle handle = new FormulaFunctions.ArchiveHandle();
+		NativeDatabase.Database handle = new NativeDatabase.Database();
 		try
 		{
 			int flags = 196614;
-			FormulaFunctions.ckd(Settings.CacheDirectory, out handle, flags, string.Empty, string.Empty, Module.os<string>(3720991196u));
+			NativeDatabase.OpenV2(Settings.CacheDirectory, out handle, flags, string.Empty, string.Empty, Module.os<string>(3720991196u));
 			string remaining = sql.Trim();
 			string current = sql.Trim();
 			DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
@@ -26,17 +27,17 @@ internal class DatabaseCommands
 			bool finished;
 			do
 			{
-				FormulaFunctions.ErrorInfo statement = null;
+				NativeDatabase.Statement statement = null;
 				current = remaining;
 				if (Prepare(ref handle, current, ref remaining, ref statement) > 0)
 				{
-					message = FormulaFunctions.cjy(handle);
+					message = NativeDatabase.GetErrorMessage(handle);
 					return message.ToString();
 				}
 				if (statement == null)
 				{
 					message = Module.ow<string>(3226135635u);
-					message += FormulaFunctions.cjy(handle);
+					message += NativeDatabase.GetErrorMessage(handle);
 					return message.ToString();
 				}
 				finished = remaining.Length == 0;
@@ -45,32 +46,32 @@ internal class DatabaseCommands
 					int step;
 					do
 					{
-						step = FormulaFunctions.dks(statement);
+						step = NativeDatabase.dht(statement);
 						resultCode = (DbDiagnostics.SqliteResultCode)step;
 					}
 					while (step == 100);
 					if (step > 0 && step < 100)
 					{
-						message = FormulaFunctions.cjy(handle);
-						if (statement.fqw != null)
+						message = NativeDatabase.GetErrorMessage(handle);
+						if (statement.foh != null)
 						{
-							message = message + Module.ow<string>(3047913727u) + statement.fqw;
+							message = message + Module.ow<string>(3047913727u) + statement.foh;
 						}
 						return message.ToString();
 					}
 				}
 				catch
 				{
-					message = FormulaFunctions.cjy(handle);
-					if (statement.fqw != null)
+					message = NativeDatabase.GetErrorMessage(handle);
+					if (statement.foh != null)
 					{
-						message = message + Module.os<string>(599322994u) + statement.fqw;
+						message = message + Module.os<string>(599322994u) + statement.foh;
 					}
 					return message.ToString();
 				}
 				finally
 				{
-					FormulaFunctions.djs(statement);
+					NativeDatabase.dgs(statement);
 				}
 			}
 			while (!finished);
@@ -82,18 +83,18 @@ internal class DatabaseCommands
 		}
 		finally
 		{
-			FormulaFunctions.cjm(handle);
+			NativeDatabase.CloseDatabase(handle);
 		}
 	}
 
 	public static string Execute(string sql, out int rowCount)
 	{
 		rowCount = 0;
-		FormulaFunctions.ArchiveHandle handle = new FormulaFunctions.ArchiveHandle();
+		NativeDatabase.Database handle = new NativeDatabase.Database();
 		try
 		{
 			int flags = 196614;
-			FormulaFunctions.ckd(Settings.CacheDirectory, out handle, flags, string.Empty, string.Empty, Module.ow<string>(897079661u));
+			NativeDatabase.OpenV2(Settings.CacheDirectory, out handle, flags, string.Empty, string.Empty, Module.ow<string>(897079661u));
 			string remaining = sql.Trim();
 			string current = sql.Trim();
 			DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
@@ -101,17 +102,17 @@ internal class DatabaseCommands
 			bool finished;
 			do
 			{
-				FormulaFunctions.ErrorInfo statement = null;
+				NativeDatabase.Statement statement = null;
 				current = remaining;
 				if (Prepare(ref handle, current, ref remaining, ref statement) > 0)
 				{
-					message = FormulaFunctions.cjy(handle);
+					message = NativeDatabase.GetErrorMessage(handle);
 					return message.ToString();
 				}
 				if (statement == null)
 				{
 					message = Module.ow<string>(3226135635u);
-					message += FormulaFunctions.cjy(handle);
+					message += NativeDatabase.GetErrorMessage(handle);
 					return message.ToString();
 				}
 				finished = remaining.Length == 0;
@@ -120,7 +121,7 @@ internal class DatabaseCommands
 					int step;
 					while (true)
 					{
-						step = FormulaFunctions.dks(statement);
+						step = NativeDatabase.dht(statement);
 						resultCode = (DbDiagnostics.SqliteResultCode)step;
 						if (step != 100)
 						{
@@ -130,26 +131,26 @@ internal class DatabaseCommands
 					}
 					if (step > 0 && step < 100)
 					{
-						message = FormulaFunctions.cjy(handle);
-						if (statement.fqw != null)
+						message = NativeDatabase.GetErrorMessage(handle);
+						if (statement.foh != null)
 						{
-							message = message + Module.ou<string>(49817840u) + statement.fqw;
+							message = message + Module.ou<string>(49817840u) + statement.foh;
 						}
 						return message.ToString();
 					}
 				}
 				catch
 				{
-					message = FormulaFunctions.cjy(handle);
-					if (statement.fqw != null)
+					message = NativeDatabase.GetErrorMessage(handle);
+					if (statement.foh != null)
 					{
-						message = message + Module.os<string>(599322994u) + statement.fqw;
+						message = message + Module.os<string>(599322994u) + statement.foh;
 					}
 					return message.ToString();
 				}
 				finally
 				{
-					FormulaFunctions.djs(statement);
+					NativeDatabase.dgs(statement);
 				}
 			}
 			while (!finished);
@@ -161,7 +162,7 @@ internal class DatabaseCommands
 		}
 		finally
 		{
-			FormulaFunctions.cjm(handle);
+			NativeDatabase.CloseDatabase(handle);
 		}
 	}
 
@@ -209,7 +210,7 @@ internal class DatabaseCommands
 			if (action == Module.ou<string>(3568739411u))
 			{
 				string keyHash = string.Empty;
-				if ((parts.Length == 3 || parts.Length == 6) && parts[2].Trim().Length > 1 && parts[2].Trim().Length < 256 && FormulaFunctions.cfm(parts[2].Trim()))
+				if ((parts.Length == 3 || parts.Length == 6) && parts[2].Trim().Length > 1 && parts[2].Trim().Length < 256 && NativeDatabase.IsValidFolderName(parts[2].Trim()))
 				{
 					if (!request.CommandName.Equals(Module.ot<string>(2810939603u), StringComparison.OrdinalIgnoreCase))
 					{
@@ -232,7 +233,7 @@ internal class DatabaseCommands
 			}
 			if (action == Module.ow<string>(1555842620u))
 			{
-				if (parts.Length != 3 || string.IsNullOrWhiteSpace(parts[2]) || parts[2].Trim().Length < 1 || parts[2].Trim().Length > 255 || !FormulaFunctions.cfm(parts[2]))
+				if (parts.Length != 3 || string.IsNullOrWhiteSpace(parts[2]) || parts[2].Trim().Length < 1 || parts[2].Trim().Length > 255 || !NativeDatabase.IsValidFolderName(parts[2]))
 				{
 					request.Label = Module.os<string>(1687806352u);
 					return true;
@@ -261,7 +262,7 @@ internal class DatabaseCommands
 					request.Label = Module.os<string>(285104751u);
 					return true;
 				}
-				if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 1 || parts[5].Trim().Length < 1 || parts[2].Trim().Length > 255 || parts[5].Trim().Length > 1024 || !FormulaFunctions.cfm(parts[2]))
+				if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 1 || parts[5].Trim().Length < 1 || parts[2].Trim().Length > 255 || parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(parts[2]))
 				{
 					request.Label = Module.os<string>(532284539u);
 					return true;
@@ -365,7 +366,7 @@ internal class DatabaseCommands
 				request.Label = Module.ot<string>(367206950u);
 				return true;
 			}
-			if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 2 || parts[5].Trim().Length < 2 || parts[2].Trim().Length > 40 || parts[5].Trim().Length > 1024 || !FormulaFunctions.cfm(parts[2]))
+			if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 2 || parts[5].Trim().Length < 2 || parts[2].Trim().Length > 40 || parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(parts[2]))
 			{
 				request.Label = Module.ow<string>(1808725134u);
 				return true;
@@ -837,11 +838,11 @@ internal class DatabaseCommands
 		{
 			return error;
 		}
-		FormulaFunctions.ArchiveHandle handle = new FormulaFunctions.ArchiveHandle();
+		NativeDatabase.Database handle = new NativeDatabase.Database();
 		try
 		{
 			int flags = 196614;
-			FormulaFunctions.ckd(Path.Combine(folder, name + Module.ot<string>(3195207725u)), out handle, flags, string.Empty, Module.ov<string>(3684545582u), string.Empty);
+			NativeDatabase.OpenV2(Path.Combine(folder, name + Module.ot<string>(3195207725u)), out handle, flags, string.Empty, Module.ov<string>(3684545582u), string.Empty);
 			ArchiveEntry entry = new ArchiveEntry();
 			entry.FileName = name;
 			entry.Archive = handle;
@@ -855,7 +856,7 @@ internal class DatabaseCommands
 			if (!string.IsNullOrWhiteSpace(keyHash))
 			{
 				string keySql = Module.ow<string>(249775355u) + keyHash + Module.ot<string>(498384285u);
-				FormulaFunctions.bwo(handle, keySql, 0, 0, 0);
+				NativeDatabase.Exec(handle, keySql, 0, 0, 0);
 			}
 		}
 		catch
@@ -979,7 +980,7 @@ internal class DatabaseCommands
 	{
 		if (ServerHost.ServiceRegistry.ContainsKey(name))
 		{
-			FormulaFunctions.cjm(ServerHost.ServiceRegistry[name].Archive);
+			NativeDatabase.CloseDatabase(ServerHost.ServiceRegistry[name].Archive);
 			string error = Execute(Module.ov<string>(838032115u) + Module.os<string>(1986432109u) + name + Module.ou<string>(3716774466u) + Module.ow<string>(2364504691u) + name + Module.ow<string>(1046978773u) + Module.ov<string>(3018703217u) + name + Module.os<string>(3055528388u) + Module.ov<string>(454997821u));
 			if (error != null)
 			{
@@ -1059,7 +1060,7 @@ internal class DatabaseCommands
 				if (item.Id.Equals(query.PageName, StringComparison.OrdinalIgnoreCase) && item.Name.Equals(entryName, StringComparison.OrdinalIgnoreCase))
 				{
 					string sql = Module.ot<string>(684123750u) + entryName + Module.ou<string>(3716774466u);
-					FormulaFunctions.bwo(ServerHost.ServiceRegistry[query.PageName].Archive, sql, 0, 0, 0);
+					NativeDatabase.Exec(ServerHost.ServiceRegistry[query.PageName].Archive, sql, 0, 0, 0);
 					sql = Module.ot<string>(2834528701u) + query.PageName + Module.ot<string>(827204971u);
 					string error = Execute(sql);
 					if (error != null)

@@ -33,9 +33,9 @@ internal class QueryHandler
 	private string mappingError;
 
 	///<Summary>Assign database connection and query information</Summary>
-	private int PrepareStatement(ref FormulaFunctions.ArchiveHandle connection, string sql, ref string remaining, ref FormulaFunctions.ErrorInfo statement)
+	private int PrepareStatement(ref NativeDatabase.Database connection, string sql, ref string remaining, ref NativeDatabase.Statement statement)
 	{
-		return FormulaFunctions.dbm(connection, sql, sql.Length, ref statement, ref remaining);
+		return NativeDatabase.cyj(connection, sql, sql.Length, ref statement, ref remaining);
 	}
 
 	///<Summary>Method to run ExecuteNonQuery queries on the database</Summary>
@@ -57,26 +57,26 @@ internal class QueryHandler
 		BribeRelResultSet ret = new BribeRelResultSet();
 		instructions = request.Payload;
 		results.Add(ret);
-		ret.gvi = results.Count;
-		ret.gvj = instructions;
+		ret.Position = results.Count;
+		ret.SQLText = instructions;
 		#endregion
 
 		#region  Retrieve requested connection string
-		FormulaFunctions.ArchiveHandle con;
+		NativeDatabase.Database con;
 		if (ServerHost.ServiceRegistry.ContainsKey(request.CommandName))
 		{
 			con = ServerHost.ServiceRegistry[request.CommandName].gzi;
 
 			if (con == null)
 			{
-				ret.gvu = Module.ou<string>(1106915361u) + request.CommandName;
+				ret.ErrorMessage = Module.ou<string>(1106915361u) + request.CommandName;
 				return 1;
 			}
 			con.egl = request.CommandName;
 		}
 		else
 		{
-			ret.gvu = Module.ot<string>(1508107430u) + request.CommandName;
+			ret.ErrorMessage = Module.ot<string>(1508107430u) + request.CommandName;
 			return 1;
 		}
 		#endregion
@@ -86,22 +86,22 @@ internal class QueryHandler
 		{
 			if (request.Label != null && !String.IsNullOrWhiteSpace(request.Label))
 			{
-				ret.gvs = 1;
-				ret.gvr = 1;
-				ret.gvo.Add(Module.ot<string>(2177215340u));
-				ret.gvp.Add(Module.ou<string>(39774114u));
-				ret.gvu = request.Label;
-				ret.gvq.Add(new object[]
+				ret.ColumnCount = 1;
+				ret.RowCount = 1;
+				ret.Columns.Add(Module.ot<string>(2177215340u));
+				ret.DataTypes.Add(Module.ou<string>(39774114u));
+				ret.ErrorMessage = request.Label;
+				ret.Rows.Add(new object[]
 				{
 					request.Label
 				});
 				return 1;
 			}
-			ret.gvs = 1;
-			ret.gvr = 1;
-			ret.gvo.Add(Module.ow<string>(3336253298u));
-			ret.gvp.Add(Module.os<string>(483460324u));
-			ret.gvq.Add(new object[]
+			ret.ColumnCount = 1;
+			ret.RowCount = 1;
+			ret.Columns.Add(Module.ow<string>(3336253298u));
+			ret.DataTypes.Add(Module.os<string>(483460324u));
+			ret.Rows.Add(new object[]
 			{
 				Module.ou<string>(3829222721u)
 			});
@@ -137,10 +137,10 @@ internal class QueryHandler
 				//// Initialize new result set for each loop operation
 				ret = new BribeRelResultSet();
 				results.Add(ret);
-				ret.gvi = results.Count;
+				ret.Position = results.Count;
 
 				//// Initalize new data structure for each loop operation
-				FormulaFunctions.ErrorInfo statement = new FormulaFunctions.ErrorInfo();
+				NativeDatabase.Statement statement = new NativeDatabase.Statement();
 				var account = AccessService.FindActiveGrant(request.CommandName, request.SessionId);
 				if (account != null)
 				{
@@ -154,27 +154,27 @@ internal class QueryHandler
 				if (this.PrepareStatement(ref con, current, ref remaining, ref statement) > 0)
 				{
 					//// Format the database error information
-					errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
-					ret.gvu = errorText.ToString();
+					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				if (statement == null)
 				{
 					errorText = Module.ou<string>(1234287380u);
-					errorText += FormulaFunctions.cjy(con);
-					ret.gvu = errorText.ToString();
+					errorText += NativeDatabase.GetErrorMessage(con);
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 
 				//// Find the number of parameters expected
-				parameterCount = FormulaFunctions.dlx(statement);
+				parameterCount = NativeDatabase.diz(statement);
 				statement.fsi = attachmentsDict;
 				statement.fsh = request.SessionId; //// Adding the session user into the data structure
-				if (statement.frz != null && !String.IsNullOrWhiteSpace(statement.frz))
+				if (statement.fpl != null && !String.IsNullOrWhiteSpace(statement.fpl))
 				{
-					ret.gvj = statement.frz;
+					ret.SQLText = statement.fpl;
 				}
-				CacheRegistry.CopyPending(request.CommandName, ret.gvj, ref ret);
+				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
 
 				#endregion
 
@@ -191,7 +191,7 @@ internal class QueryHandler
 						int parameterEnd = parameterOffset + parameterCount;
 						if (request.Parameters.Count < parameterEnd)
 						{
-							ret.gvu = Module.ov<string>(970339357u) + parameterCount + Module.ov<string>(3919614906u);
+							ret.ErrorMessage = Module.ov<string>(970339357u) + parameterCount + Module.ov<string>(3919614906u);
 							return 1;
 						}
 						for (int index = parameterOffset; index < parameterEnd; index++)
@@ -199,17 +199,17 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.gvm.Add(statement.frb[index - parameterOffset]);
+								ret.Parameters.Add(statement.fom[index - parameterOffset]);
 							}
 							catch
 							{
-								//// gvm may not exist, off-case it will throw an exception and should be bypassed.
+								//// Parameters may not exist, off-case it will throw an exception and should be bypassed.
 							}
 						}
 						this.BindParameters(boundValues.ToArray(), statement, out bindError);
 						if (!String.IsNullOrWhiteSpace(bindError))
 						{
-							ret.gvu = bindError.ToString();
+							ret.ErrorMessage = bindError.ToString();
 							return 1;
 						}
 						parameterOffset += parameterCount;
@@ -220,21 +220,21 @@ internal class QueryHandler
 					int stepResult;
 					do
 					{
-						stepResult = FormulaFunctions.dks(statement);
+						stepResult = NativeDatabase.dht(statement);
 						sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					} while (stepResult == 100); //// Loop through all rows
 
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.gvt = statement.fqh.eeo;
-						ret.gvs = 1;
+						ret.RowsAffected = statement.fns.eeo;
+						ret.ColumnCount = 1;
 
 						//// Prepare the table preparation arrays
-						ret.gvr = 1;
-						ret.gvo.Add(Module.ow<string>(3336253298u));
-						ret.gvp.Add(Module.ow<string>(1908609717u));
-						ret.gvq.Add(new object[]
+						ret.RowCount = 1;
+						ret.Columns.Add(Module.ow<string>(3336253298u));
+						ret.DataTypes.Add(Module.ow<string>(1908609717u));
+						ret.Rows.Add(new object[]
 						{
 							Module.ou<string>(3829222721u)
 						});
@@ -243,42 +243,42 @@ internal class QueryHandler
 					//// Report the database errors
 					if ((int)sqlReturnValue > 0 && (int)sqlReturnValue < 100)
 					{
-						errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
+						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
 
 						//// Append the database provided error information
-						if (statement.fqw != null)
+						if (statement.foh != null)
 						{
-							errorText = errorText + Module.ot<string>(554602385u) + statement.fqw;
+							errorText = errorText + Module.ot<string>(554602385u) + statement.foh;
 						}
-						ret.gvu = errorText.ToString();
+						ret.ErrorMessage = errorText.ToString();
 						return 1;
 					}
 				}
 				catch
 				{
-					errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
-					if (statement.fqw != null)
+					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					if (statement.foh != null)
 					{
-						errorText = errorText + Module.ou<string>(49817840u) + statement.fqw;
+						errorText = errorText + Module.ou<string>(49817840u) + statement.foh;
 					}
-					ret.gvu = errorText.ToString();
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				finally
 				{
 					//// Dispose the handles
 					attachmentsDict = statement.fsi; //// Ensure this is retrieved to prevent clearing structure.
-					FormulaFunctions.djs(statement);
+					NativeDatabase.dgs(statement);
 
 					//// Report the execution time in the output.
-					ret.gvn = execTimer.ElapsedMilliseconds;
+					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
 				}
 				#endregion
 			} while (!lastStatement); //// Continue if there is more TSQL Statements
 		}
 		catch (Exception ex)
 		{
-			ret.gvu = ex.Message.ToString();
+			ret.ErrorMessage = ex.Message.ToString();
 			return 1;
 		}
 		finally
@@ -309,25 +309,25 @@ internal class QueryHandler
 		BribeRelResultSet ret = new BribeRelResultSet();
 		instructions = request.Payload;
 		results.Add(ret);
-		ret.gvi = results.Count;
-		ret.gvj = instructions;
+		ret.Position = results.Count;
+		ret.SQLText = instructions;
 		#endregion
 		#region Retrieve requested connection string
-		FormulaFunctions.ArchiveHandle con;
+		NativeDatabase.Database con;
 		if (ServerHost.ServiceRegistry.ContainsKey(request.CommandName))
 		{
 			con = ServerHost.ServiceRegistry[request.CommandName].gzi;
 
 			if (con == null)
 			{
-				ret.gvu = Module.ov<string>(1427356136u) + request.CommandName;
+				ret.ErrorMessage = Module.ov<string>(1427356136u) + request.CommandName;
 				return 1;
 			}
 			con.egl = request.CommandName;
 		}
 		else
 		{
-			ret.gvu = Module.ow<string>(371496146u) + request.CommandName;
+			ret.ErrorMessage = Module.ow<string>(371496146u) + request.CommandName;
 			return 1;
 		}
 		#endregion
@@ -359,8 +359,8 @@ internal class QueryHandler
 				//// Initialize new result set for each loop operation
 				ret = new BribeRelResultSet();
 				results.Add(ret);
-				ret.gvi = results.Count;
-				FormulaFunctions.ErrorInfo statement = null;
+				ret.Position = results.Count;
+				NativeDatabase.Statement statement = null;
 
 				#endregion
 				#region Retrieve Database Connection(s), Send SQL Command(s) and Execute Query
@@ -370,27 +370,27 @@ internal class QueryHandler
 				if (prepareResult > 0)
 				{
 					//// Format the database error information
-					errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
-					ret.gvu = errorText.ToString();
+					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				if (statement == null)
 				{
 					errorText = Module.ov<string>(81664389u);
-					errorText += FormulaFunctions.cjy(con);
-					ret.gvu = errorText.ToString();
+					errorText += NativeDatabase.GetErrorMessage(con);
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 
 				//// Find the number of parameters expected
-				parameterCount = FormulaFunctions.dlx(statement);
+				parameterCount = NativeDatabase.diz(statement);
 				statement.fsi = attachmentsDict;
 				statement.fsh = request.SessionId; //// Adding the session user into the data structure
-				if (statement.frz != null && !String.IsNullOrWhiteSpace(statement.frz))
+				if (statement.fpl != null && !String.IsNullOrWhiteSpace(statement.fpl))
 				{
-					ret.gvj = statement.frz;
+					ret.SQLText = statement.fpl;
 				}
-				CacheRegistry.CopyPending(request.CommandName, ret.gvj, ref ret);
+				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
 				#endregion
 
 				#region Bind Parameters
@@ -407,7 +407,7 @@ internal class QueryHandler
 						int parameterEnd = parameterOffset + parameterCount;
 						if (request.Parameters.Count < parameterEnd)
 						{
-							ret.gvu = Module.ot<string>(874935157u) + parameterCount + Module.ou<string>(3486662851u);
+							ret.ErrorMessage = Module.ot<string>(874935157u) + parameterCount + Module.ou<string>(3486662851u);
 							return 1;
 						}
 						for (int index = parameterOffset; index < parameterEnd; index++)
@@ -415,17 +415,17 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.gvm.Add(statement.frb[index - parameterOffset]);
+								ret.Parameters.Add(statement.fom[index - parameterOffset]);
 							}
 							catch
 							{
-								//// gvm may not exist, off-case it will throw an exception and should be bypassed.
+								//// Parameters may not exist, off-case it will throw an exception and should be bypassed.
 							}
 						}
 						this.BindParameters(boundValues.ToArray(), statement, out bindError);
 						if (!String.IsNullOrWhiteSpace(bindError))
 						{
-							ret.gvu = bindError.ToString();
+							ret.ErrorMessage = bindError.ToString();
 							return 1;
 						}
 						parameterOffset += parameterCount;
@@ -433,17 +433,17 @@ internal class QueryHandler
 
 
 					//// Execute the query and read the first column of the first returned row
-					int stepResult = FormulaFunctions.dks(statement);
+					int stepResult = NativeDatabase.dht(statement);
 					sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					if (stepResult == 100)
 					{
-						int columnCount = FormulaFunctions.dlc(statement);
+						int columnCount = NativeDatabase.did(statement);
 						object[] row = new object[1];
 						int[] columnKinds = new int[columnCount];
 						if (columnCount > 0)
 						{
 							//// Check the data format associated with the column
-							string typeName = FormulaFunctions.dln(statement, 0);
+							string typeName = NativeDatabase.ColumnDeclType(statement, 0);
 							if (typeName != null)
 							{
 								string columnType = typeName.ToLower(CultureInfo.InvariantCulture);
@@ -459,18 +459,18 @@ internal class QueryHandler
 
 							long integerValue;
 							byte[] blobValue;
-							if (ret.gvs < columnCount)
+							if (ret.ColumnCount < columnCount)
 							{
-								ret.gvo.Add(FormulaFunctions.dlm(statement, 0));
-								ret.gvp.Add(FormulaFunctions.dln(statement, 0));
-								ret.gvs++;
+								ret.Columns.Add(NativeDatabase.ColumnName(statement, 0));
+								ret.DataTypes.Add(NativeDatabase.ColumnDeclType(statement, 0));
+								ret.ColumnCount++;
 							}
 
 							//// Reassociate the database provided value with its corresponding type
-							switch (FormulaFunctions.dlk(statement, 0))
+							switch (NativeDatabase.ColumnType(statement, 0))
 							{
 								case 1:
-									integerValue = FormulaFunctions.dlh(statement, 0);
+									integerValue = NativeDatabase.ColumnInt64(statement, 0);
 									if (columnKinds[0] == 1 && integerValue >= -2147483648L && integerValue <= 2147483647L)
 									{
 										row[0] = (int)integerValue;
@@ -484,10 +484,10 @@ internal class QueryHandler
 									row[0] = integerValue;
 									break;
 								case 2:
-									row[0] = FormulaFunctions.dlf(statement, 0);
+									row[0] = NativeDatabase.ColumnDouble(statement, 0);
 									break;
 								case 3:
-									row[0] = FormulaFunctions.dli(statement, 0);
+									row[0] = NativeDatabase.ColumnText(statement, 0);
 									if (columnKinds[0] == 2)
 									{
 										if (row[0] == null)
@@ -504,8 +504,8 @@ internal class QueryHandler
 									}
 									break;
 								case 4:
-									FormulaFunctions.dle(statement, 0);
-									blobValue = FormulaFunctions.dld(statement, 0);
+									NativeDatabase.ColumnBytes(statement, 0);
+									blobValue = NativeDatabase.ColumnBlob(statement, 0);
 									row[0] = blobValue;
 									break;
 								case 5:
@@ -513,60 +513,60 @@ internal class QueryHandler
 									break;
 								default:
 									row[0] = null;
-									ret.gvu = Module.ou<string>(2546893623u) + ret.gvr + Module.ov<string>(4241346010u) + 0;
+									ret.ErrorMessage = Module.ou<string>(2546893623u) + ret.RowCount + Module.ov<string>(4241346010u) + 0;
 									break;
 							}
 						}
 
-						ret.gvq.Add(row);
-						ret.gvr++;
+						ret.Rows.Add(row);
+						ret.RowCount++;
 					}
 
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.gvt = statement.fqh.eeo;
+						ret.RowsAffected = statement.fns.eeo;
 					}
 
 					//// Report the database errors
 					if ((int)sqlReturnValue > 0 && (int)sqlReturnValue < 100)
 					{
-						errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
+						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
 
 						//// Append the database provided error information
-						if (statement.fqw != null)
+						if (statement.foh != null)
 						{
-							errorText = errorText + Module.ou<string>(49817840u) + statement.fqw;
+							errorText = errorText + Module.ou<string>(49817840u) + statement.foh;
 						}
-						ret.gvu = errorText.ToString();
+						ret.ErrorMessage = errorText.ToString();
 						return 1;
 					}
 				}
 				catch
 				{
-					errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
-					if (statement.fqw != null)
+					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					if (statement.foh != null)
 					{
-						errorText = errorText + Module.ov<string>(3699880321u) + statement.fqw;
+						errorText = errorText + Module.ov<string>(3699880321u) + statement.foh;
 					}
-					ret.gvu = errorText.ToString();
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				finally
 				{
 					//// Dispose the handles
 					attachmentsDict = statement.fsi; //// Ensure this is retrieved to prevent clearing structure.
-					FormulaFunctions.djs(statement);
+					NativeDatabase.dgs(statement);
 
 					//// Report the execution time in the output.
-					ret.gvn = execTimer.ElapsedMilliseconds;
+					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
 				}
 				#endregion
 			} while (!lastStatement); //// Continue if there is more TSQL Statements
 		}
 		catch (Exception ex)
 		{
-			ret.gvu = ex.Message.ToString();
+			ret.ErrorMessage = ex.Message.ToString();
 			return 1;
 		}
 		return 0;
@@ -593,26 +593,26 @@ internal class QueryHandler
 		BribeRelResultSet ret = new BribeRelResultSet();
 		instructions = request.Payload;
 		results.Add(ret);
-		ret.gvi = results.Count;
-		ret.gvj = instructions;
+		ret.Position = results.Count;
+		ret.SQLText = instructions;
 
 		#endregion
 		#region Retrieve requested connection string
-		FormulaFunctions.ArchiveHandle con;
+		NativeDatabase.Database con;
 		if (ServerHost.ServiceRegistry.ContainsKey(request.CommandName))
 		{
 			con = (ServerHost.ServiceRegistry[request.CommandName]).gzi;
 
 			if (con == null)
 			{
-				ret.gvu = Module.ou<string>(1106915361u) + request.CommandName;
+				ret.ErrorMessage = Module.ou<string>(1106915361u) + request.CommandName;
 				return 1;
 			}
 			con.egl = request.CommandName;
 		}
 		else
 		{
-			ret.gvu = Module.ow<string>(371496146u) + request.CommandName;
+			ret.ErrorMessage = Module.ow<string>(371496146u) + request.CommandName;
 			return 1;
 		}
 		#endregion
@@ -653,10 +653,10 @@ internal class QueryHandler
 				//// Initialize new result set for each loop operation
 				ret = new BribeRelResultSet();
 				results.Add(ret);
-				ret.gvi = results.Count;
+				ret.Position = results.Count;
 
 				//// Initalize new data structure for each loop operation
-				FormulaFunctions.ErrorInfo statement = null;
+				NativeDatabase.Statement statement = null;
 				#endregion
 
 				#region Retrieve Database Connection(s), Send SQL Command(s) and Execute Query
@@ -664,27 +664,27 @@ internal class QueryHandler
 				if (this.PrepareStatement(ref con, current, ref remaining, ref statement) > 0)
 				{
 					//// Format the database error information
-					errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
-					ret.gvu = errorText.ToString();
+					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				if (statement == null)
 				{
 					errorText = Module.os<string>(3894716182u);
-					errorText += FormulaFunctions.cjy(con);
-					ret.gvu = errorText.ToString();
+					errorText += NativeDatabase.GetErrorMessage(con);
+					ret.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 
 				//// Find the number of parameters expected
-				parameterCount = FormulaFunctions.dlx(statement);
+				parameterCount = NativeDatabase.diz(statement);
 				statement.fsi = attachmentsDict;
 				statement.fsh = request.SessionId; //// Adding the session user into the data structure
-				if (statement.frz != null && !String.IsNullOrWhiteSpace(statement.frz))
+				if (statement.fpl != null && !String.IsNullOrWhiteSpace(statement.fpl))
 				{
-					ret.gvj = statement.frz;
+					ret.SQLText = statement.fpl;
 				}
-				CacheRegistry.CopyPending(request.CommandName, ret.gvj, ref ret);
+				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
 				#endregion
 
 				#region Bind Parameters
@@ -702,7 +702,7 @@ internal class QueryHandler
 						int parameterEnd = parameterOffset + parameterCount;
 						if (request.Parameters.Count < parameterEnd)
 						{
-							ret.gvu = Module.ou<string>(970264300u) + parameterCount + Module.ov<string>(3919614906u);
+							ret.ErrorMessage = Module.ou<string>(970264300u) + parameterCount + Module.ov<string>(3919614906u);
 							return 1;
 						}
 						for (int index = parameterOffset; index < parameterEnd; index++)
@@ -710,17 +710,17 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.gvm.Add(statement.frb[index - parameterOffset]);
+								ret.Parameters.Add(statement.fom[index - parameterOffset]);
 							}
 							catch
 							{
-								//// gvm may not exist, off-case it will throw an exception and should be bypassed.
+								//// Parameters may not exist, off-case it will throw an exception and should be bypassed.
 							}
 						}
 						this.BindParameters(boundValues.ToArray(), statement, out bindError);
 						if (!String.IsNullOrWhiteSpace(bindError))
 						{
-							ret.gvu = bindError.ToString();
+							ret.ErrorMessage = bindError.ToString();
 							return 1;
 						}
 						parameterOffset += parameterCount;
@@ -732,7 +732,7 @@ internal class QueryHandler
 						if (!request.IsReadOnly)
 						{
 							//// Locate the query cache for the SQL query
-							CacheRegistry.TryAcquire(request.CommandName, ret.gvj, boundValues);
+							CacheRegistry.TryAcquire(request.CommandName, ret.SQLText, boundValues);
 						}
 
 						//// Try read from object cache
@@ -740,24 +740,24 @@ internal class QueryHandler
 						{
 							//// Query object exists from query cache
 							BribeRelResultSet cached = new BribeRelResultSet();
-							cached = CacheRegistry.FindMatch(con.egl, ret.gvj, boundValues);
+							cached = CacheRegistry.FindMatch(con.egl, ret.SQLText, boundValues);
 							if (cached != null)
 							{
 								//// Set from cache and forward
 								results[results.Count - 1] = cached;
-								results[results.Count - 1].gvi = results.Count;
-								results[results.Count - 1].gvn = execTimer.ElapsedMilliseconds;
+								results[results.Count - 1].Position = results.Count;
+								results[results.Count - 1].ProcessingTime = execTimer.ElapsedMilliseconds;
 								continue;
 							}
 						}
 					}
 
 					//// Execute the query and read every returned row
-					int stepResult = FormulaFunctions.dks(statement);
+					int stepResult = NativeDatabase.dht(statement);
 					sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					while (stepResult == 100)
 					{
-						int columnCount = FormulaFunctions.dlc(statement);
+						int columnCount = NativeDatabase.did(statement);
 						object[] row = new object[columnCount];
 						int[] columnKinds = null;
 						string[] columnTypes = new string[columnCount];
@@ -766,7 +766,7 @@ internal class QueryHandler
 						//// Pre-fetch loop, Check the data format associated with the column
 						for (int j = 0; j < columnCount; j++)
 						{
-							string typeName = FormulaFunctions.dln(statement, j);
+							string typeName = NativeDatabase.ColumnDeclType(statement, j);
 							if (typeName != null)
 							{
 								columnTypes[j] = typeName.ToLower(CultureInfo.InvariantCulture);
@@ -786,18 +786,18 @@ internal class QueryHandler
 						{
 							long integerValue;
 							byte[] blobValue;
-							if (ret.gvs < columnCount)
+							if (ret.ColumnCount < columnCount)
 							{
-								ret.gvo.Add(FormulaFunctions.dlm(statement, i));
-								ret.gvp.Add(FormulaFunctions.dln(statement, i));
-								ret.gvs++;
+								ret.Columns.Add(NativeDatabase.ColumnName(statement, i));
+								ret.DataTypes.Add(NativeDatabase.ColumnDeclType(statement, i));
+								ret.ColumnCount++;
 							}
 
 							//// Copy each column type, data and index locally
-							switch (FormulaFunctions.dlk(statement, i))
+							switch (NativeDatabase.ColumnType(statement, i))
 							{
 								case 1:
-									integerValue = FormulaFunctions.dlh(statement, i);
+									integerValue = NativeDatabase.ColumnInt64(statement, i);
 									if (columnKinds[i] == 1 && integerValue >= -2147483648L && integerValue <= 2147483647L)
 									{
 										row[i] = (int)integerValue;
@@ -811,10 +811,10 @@ internal class QueryHandler
 									row[i] = integerValue;
 									break;
 								case 2:
-									row[i] = FormulaFunctions.dlf(statement, i);
+									row[i] = NativeDatabase.ColumnDouble(statement, i);
 									break;
 								case 3:
-									row[i] = FormulaFunctions.dli(statement, i);
+									row[i] = NativeDatabase.ColumnText(statement, i);
 									if (columnKinds[i] == 2)
 									{
 										if (row[i] == null)
@@ -831,8 +831,8 @@ internal class QueryHandler
 									}
 									break;
 								case 4:
-									FormulaFunctions.dle(statement, i);
-									blobValue = FormulaFunctions.dld(statement, i);
+									NativeDatabase.ColumnBytes(statement, i);
+									blobValue = NativeDatabase.ColumnBlob(statement, i);
 									row[i] = blobValue;
 									break;
 								case 5:
@@ -840,21 +840,21 @@ internal class QueryHandler
 									break;
 								default:
 									row[i] = null;
-									ret.gvu = Module.os<string>(353822023u) + ret.gvr + Module.ow<string>(1897151064u) + i;
+									ret.ErrorMessage = Module.os<string>(353822023u) + ret.RowCount + Module.ow<string>(1897151064u) + i;
 									break;
 							}
 						}
-						ret.gvq.Add(row);
-						ret.gvr++;
+						ret.Rows.Add(row);
+						ret.RowCount++;
 
-						stepResult = FormulaFunctions.dks(statement);
+						stepResult = NativeDatabase.dht(statement);
 						sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					} //// Loop through all rows before associating with a column
 
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.gvt = statement.fqh.eeo;
+						ret.RowsAffected = statement.fns.eeo;
 
 						//// Write to query and object cache
 						if (Settings.EnableEncryption && !request.IsReadOnly)
@@ -866,19 +866,19 @@ internal class QueryHandler
 					//// Report the database errors
 					if ((int)sqlReturnValue > 0 && (int)sqlReturnValue < 100)
 					{
-						errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
+						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
 
 						//// Append the database provided error information
-						if (statement.fqw != null)
+						if (statement.foh != null)
 						{
-							errorText = errorText + Module.ov<string>(3699880321u) + statement.fqw;
+							errorText = errorText + Module.ov<string>(3699880321u) + statement.foh;
 						}
-						ret.gvu = errorText.ToString();
+						ret.ErrorMessage = errorText.ToString();
 
 						//// Properly handle cache errors to prevent overwriting valid object/query cache data
 						try
 						{
-							CacheRegistry.RemoveEntry(con.egl, ret.gvj);
+							CacheRegistry.RemoveEntry(con.egl, ret.SQLText);
 						}
 						catch
 						{
@@ -890,17 +890,17 @@ internal class QueryHandler
 				}
 				catch
 				{
-					errorText = FormulaFunctions.cjy(con); //// Initial Connection Handle
-					if (statement.fqw != null)
+					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					if (statement.foh != null)
 					{
-						errorText = errorText + Module.ou<string>(49817840u) + statement.fqw;
+						errorText = errorText + Module.ou<string>(49817840u) + statement.foh;
 					}
-					ret.gvu = errorText.ToString();
+					ret.ErrorMessage = errorText.ToString();
 
 					//// Properly handle cache errors to prevent overwriting valid object/query cache data
 					try
 					{
-						CacheRegistry.RemoveEntry(con.egl, ret.gvj);
+						CacheRegistry.RemoveEntry(con.egl, ret.SQLText);
 					}
 					catch
 					{
@@ -913,10 +913,10 @@ internal class QueryHandler
 				{
 					//// Dispose the handles
 					attachmentsDict = statement.fsi; //// Ensure this is retrieved to prevent clearing structure.
-					FormulaFunctions.djs(statement);
+					NativeDatabase.dgs(statement);
 
 					//// Report the execution time in the output.
-					ret.gvn = execTimer.ElapsedMilliseconds;
+					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
 				}
 				#endregion
 			} while (!lastStatement); //// Continue if there is more TSQL Statements
@@ -924,7 +924,7 @@ internal class QueryHandler
 		}
 		catch (Exception ex)
 		{
-			ret.gvu = ex.Message.ToString();
+			ret.ErrorMessage = ex.Message.ToString();
 			return 1;
 		}
 		return 0;
@@ -1011,7 +1011,7 @@ internal class QueryHandler
 	}
 
 	///<Summary>Method to reassociate query parameters with its native database-provided value</Summary>
-	private void BindParameters(object[] values, FormulaFunctions.ErrorInfo statement, out string error)
+	private void BindParameters(object[] values, NativeDatabase.Statement statement, out string error)
 	{
 		#region Initialize return if null is retrieved
 
@@ -1032,7 +1032,7 @@ internal class QueryHandler
 		#endregion
 
 		//// Check for parameter count
-		int parameterCount = FormulaFunctions.dlx(statement);
+		int parameterCount = NativeDatabase.diz(statement);
 		if (parameterCount > values.Length)
 		{
 			error = Module.ot<string>(874935157u) + parameterCount + Module.os<string>(2349842507u);
@@ -1042,14 +1042,14 @@ internal class QueryHandler
 		//// Associate type for SQL Parameters
 		for (int i = 1; i <= parameterCount; i++)
 		{
-			FormulaFunctions.dly(statement, i);
+			NativeDatabase.dja(statement, i);
 
 			object obj = null;
 			obj = values[i - 1];
 
 			if (obj == null)
 			{
-				FormulaFunctions.dlu(statement, i);
+				NativeDatabase.diw(statement, i);
 			}
 			else
 			{
@@ -1063,74 +1063,74 @@ internal class QueryHandler
 				if (type.Equals(typeof(string)))
 				{
 					string text = (string)obj;
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlq(statement, i, text, -1, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, text, -1, null);
 				}
 				else if (type.Equals(typeof(DBNull)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlu(statement, i);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diw(statement, i);
 				}
 				else if (type.Equals(typeof(bool)))
 				{
 					bool flag = (bool)obj;
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dls(statement, i, (flag ? 1 : 0));
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (flag ? 1 : 0));
 				}
 				else if (type.Equals(typeof(byte)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dls(statement, i, (byte)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (byte)obj);
 				}
 				else if (type.Equals(typeof(char)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dls(statement, i, (char)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (char)obj);
 				}
 				else if (type.Equals(typeof(short)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dls(statement, i, (short)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (short)obj);
 				}
 				else if (type.Equals(typeof(int)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dls(statement, i, (int)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (int)obj);
 				}
 				else if (type.Equals(typeof(sbyte)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dls(statement, i, (sbyte)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (sbyte)obj);
 				}
 				else if (type.Equals(typeof(ushort)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dls(statement, i, (ushort)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (ushort)obj);
 				}
 				else if (type.Equals(typeof(DateTime)))
 				{
 					DateTime dateTime = (DateTime)obj;
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlq(statement, i, dateTime.ToString(Module.os<string>(1342541175u)), -1, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, dateTime.ToString(Module.os<string>(1342541175u)), -1, null);
 				}
 				else if (type.Equals(typeof(decimal)))
 				{
 					string text2 = ((decimal)obj).ToString(CultureInfo.InvariantCulture);
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlq(statement, i, text2, text2.Length, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, text2, text2.Length, null);
 				}
 				else if (type.Equals(typeof(double)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlr(statement, i, (double)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dit(statement, i, (double)obj);
 				}
 				else if (type.Equals(typeof(float)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlr(statement, i, (float)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dit(statement, i, (float)obj);
 				}
 				else if (type.Equals(typeof(uint)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlt(statement, i, (uint)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.div(statement, i, (uint)obj);
 				}
 				else if (type.Equals(typeof(long)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlt(statement, i, (long)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.div(statement, i, (long)obj);
 				}
 				else if (type.Equals(typeof(byte[])))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlp(statement, i, (byte[])obj, ((byte[])obj).Length, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dir(statement, i, (byte[])obj, ((byte[])obj).Length, null);
 				}
 				else if (type.Equals(typeof(Guid)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)FormulaFunctions.dlq(statement, i, obj.ToString(), obj.ToString().Length, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, obj.ToString(), obj.ToString().Length, null);
 				}
 				else
 				{
@@ -1174,10 +1174,10 @@ internal class QueryHandler
 			{
 				for (int i = 0; i < list.Count; i++)
 				{
-					list[i].gvj = "";
-					list[i].gvk.Clear();
-					list[i].gvl.Clear();
-					list[i].gvm.Clear();
+					list[i].SQLText = "";
+					list[i].Schemas.Clear();
+					list[i].Tables.Clear();
+					list[i].Parameters.Clear();
 				}
 			}
 		}
@@ -1357,15 +1357,12 @@ internal class QueryHandler
 			request.Payload = command.Parameters[5].Trim();
 
 			//// Parameters, indexes 6 and greater
-			if (!String.IsNullOrWhiteSpace(command.Parameters[6]))
+			if (command.Timeout > 6)
 			{
 				request.Parameters = new List<object>();
 				for (int i = 6; i < command.Timeout; i++)
 				{
-					if (command.Parameters[i].Length > 0)
-					{
-						request.Parameters.Add(command.Parameters[i]);
-					}
+					request.Parameters.Add(command.Parameters[i]);
 				}
 			}
 		}

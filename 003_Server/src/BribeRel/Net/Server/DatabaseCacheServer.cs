@@ -580,7 +580,7 @@ internal class AccessService
                 newLogEntry.Reason = "User Account is Inactive";
             }
 
-            if (!ServerHost.ProviderRegistry[userId].LoginPassword.Equals(password, StringComparison.Ordinal))
+            if (!ServerHost.ProviderRegistry[userId].LoginPassword.Equals(ServerHost.ComputeSha256Hex(password), StringComparison.Ordinal))
             {
                 isAuthenticated = false;
                 newLogEntry.Succeeded = false;

@@ -1,8 +1,10 @@
-using FormulaFunctions;
 using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
+using System.Security;
+using System.Text.Json;
+using System.Xml;
 
 namespace BribeRel.Net.Server
 {
@@ -99,8 +101,8 @@ namespace BribeRel.Net.Server
 	}
 
 	/// <summary>
-	/// Turns a list of result sets into text in one of three layouts. gvr is the row count and gvs
-	/// the column count, and every row in gvq must hold at least gvs cells. An empty list gives
+	/// Turns a list of result sets into text in one of three layouts. RowCount is the row count and ColumnCount
+	/// the column count, and every row in Rows must hold at least ColumnCount cells. An empty list gives
 	/// only the opening and closing wrapper text.
 	/// </summary>
 	class ResultSetExporter
@@ -114,54 +116,54 @@ namespace BribeRel.Net.Server
 			{
 				builder.AppendLine("  <mR>");
 				String message = String.Empty;
-				// The empty catch leaves message as an empty string when gvj is null.
-				try {message = resultSet.gvj.Replace("'","\"");} catch {}
-				builder.AppendLine("<ID>" + resultSet.gvu + "</ID>");
-				builder.AppendLine("<mID>" + resultSet.gvi + "</mID>");
-				builder.AppendLine("<TA>" + message + "</TA>");
-				builder.AppendLine("<mC>" + resultSet.gvn + "</mC>");
-				builder.AppendLine("  <ma"+ resultSet.gvt + "</ma");
-				builder.AppendLine("  <ma>" + resultSet.gvr + "</ma>");
-				builder.AppendLine("  <ma>" + resultSet.gvs + "</ma>");
+				// The empty catch leaves message as an empty string when SQLText is null.
+				try {message = resultSet.SQLText.Replace("'","\"");} catch {}
+				builder.AppendLine("<ID>" + Xml(resultSet.ErrorMessage) + "</ID>");
+				builder.AppendLine("<mID>" + resultSet.Position + "</mID>");
+				builder.AppendLine("<TA>" + Xml(message) + "</TA>");
+				builder.AppendLine("<mC>" + resultSet.ProcessingTime + "</mC>");
+				builder.AppendLine("  <ma>"+ resultSet.RowsAffected + "</ma>");
+				builder.AppendLine("  <ma>" + resultSet.RowCount + "</ma>");
+				builder.AppendLine("  <ma>" + resultSet.ColumnCount + "</ma>");
 				builder.AppendLine("    <S>");
-				for (int sourceIndex = 0; sourceIndex < resultSet.gvk.Count; sourceIndex++)
+				for (int sourceIndex = 0; sourceIndex < resultSet.Schemas.Count; sourceIndex++)
 				{
-					if (resultSet.gvk[sourceIndex] != null) {
-						builder.AppendLine("      <m>" + resultSet.gvk[sourceIndex].Trim() + "</m>");
+					if (resultSet.Schemas[sourceIndex] != null) {
+						builder.AppendLine("      <m>" + Xml(resultSet.Schemas[sourceIndex].Trim()) + "</m>");
 					} else {
                         builder.AppendLine("      <m />");
 					}
 				}
 				builder.AppendLine("    </S>");
 				builder.AppendLine("    <TI>");
-				for (int targetIndex = 0; targetIndex < resultSet.gvl.Count; targetIndex++)
+				for (int targetIndex = 0; targetIndex < resultSet.Tables.Count; targetIndex++)
 				{
-					if (resultSet.gvl[targetIndex] != null) {
-						builder.AppendLine("      <TI>" + resultSet.gvl[targetIndex].Trim() + "</TI>");
+					if (resultSet.Tables[targetIndex] != null) {
+						builder.AppendLine("      <TI>" + Xml(resultSet.Tables[targetIndex].Trim()) + "</TI>");
 					} else {
                         builder.AppendLine("      <TI />");
 					}
 				}
 				builder.AppendLine("    </TI>");
-				builder.AppendLine("    <r s>");
-				for (int dataSourceIndex = 0; dataSourceIndex < resultSet.gvm.Count; dataSourceIndex++)
+				builder.AppendLine("    <r>");
+				for (int dataSourceIndex = 0; dataSourceIndex < resultSet.Parameters.Count; dataSourceIndex++)
 				{
-					if (resultSet.gvm[dataSourceIndex] != null) {
-						builder.AppendLine("      <mT>" + resultSet.gvm[dataSourceIndex].Trim() + "</mT>");
+					if (resultSet.Parameters[dataSourceIndex] != null) {
+						builder.AppendLine("      <mT>" + Xml(resultSet.Parameters[dataSourceIndex].Trim()) + "</mT>");
 					} else {
                         builder.AppendLine("      <mT />");
 					}
 				}
 				builder.AppendLine("    </r>");
 				builder.AppendLine("    <l>");
-				// The column and cell loops are bounded by gvs, not by list counts. Both gvo and
-				// gvp must hold at least gvs entries, or indexing throws.
-				for (int columnIndex = 0; columnIndex < resultSet.gvs; columnIndex++)
+				// The column and cell loops are bounded by ColumnCount, not by list counts. Both Columns and
+				// DataTypes must hold at least ColumnCount entries, or indexing throws.
+				for (int columnIndex = 0; columnIndex < resultSet.ColumnCount; columnIndex++)
 				{
-					if (resultSet.gvp[columnIndex] != null) {
-						builder.AppendLine("      <RD>" + resultSet.gvp[columnIndex].Trim() + "</RD><mf>" + resultSet.gvo[columnIndex].Trim() + "</mf>");
-					} else if (resultSet.gvo[columnIndex] != null) {
-						builder.AppendLine("      <mf>" + resultSet.gvo[columnIndex].Trim() + "</mf>");
+					if (resultSet.DataTypes[columnIndex] != null) {
+						builder.AppendLine("      <RD>" + Xml(resultSet.DataTypes[columnIndex].Trim()) + "</RD><mf>" + Xml(resultSet.Columns[columnIndex].Trim()) + "</mf>");
+					} else if (resultSet.Columns[columnIndex] != null) {
+						builder.AppendLine("      <mf>" + Xml(resultSet.Columns[columnIndex].Trim()) + "</mf>");
 					} else {
 						builder.AppendLine("      <m />");
 					}
@@ -173,18 +175,20 @@ namespace BribeRel.Net.Server
 				// are still exported.
 				try
 				{
-					for (int rowIndex = 0; rowIndex < resultSet.gvr; rowIndex++)
+					for (int rowIndex = 0; rowIndex < resultSet.RowCount; rowIndex++)
 					{
 						builder.AppendLine("      <D>");
-						for (int cellIndex = 0; cellIndex < resultSet.gvs; cellIndex++)
+						for (int cellIndex = 0; cellIndex < resultSet.ColumnCount; cellIndex++)
 						{
-							if (resultSet.gvq[rowIndex][cellIndex] == null) {
-								builder.AppendLine("        <"+ resultSet.gvo[cellIndex].Trim()+" />");
-							} else if (resultSet.gvq[rowIndex][cellIndex].GetType().Name == "Byte[]") {
+							// Each cell is an element named by its column, encoded as an XML name.
+							string cellName = XmlConvert.EncodeLocalName(resultSet.Columns[cellIndex].Trim());
+							if (resultSet.Rows[rowIndex][cellIndex] == null) {
+								builder.AppendLine("        <"+ cellName +" />");
+							} else if (resultSet.Rows[rowIndex][cellIndex].GetType().Name == "Byte[]") {
 								// Binary cell values are written as Base64 text.
-								builder.AppendLine("        <"+ resultSet.gvo[cellIndex].Trim() + " ISNULL='False' TYPE='System.Byte[]'>" + Convert.ToBase64String((Byte[])resultSet.gvq[rowIndex][cellIndex]) + "/m>");
+								builder.AppendLine("        <"+ cellName + " ISNULL='False' TYPE='System.Byte[]'>" + Convert.ToBase64String((Byte[])resultSet.Rows[rowIndex][cellIndex]) + "</" + cellName + ">");
 							} else {
-								builder.AppendLine("        <"+ resultSet.gvo[cellIndex].Trim()+" ISNULL='False'>"+ resultSet.gvq[rowIndex][cellIndex] + "</m>");
+								builder.AppendLine("        <"+ cellName +" ISNULL='False'>"+ Xml(resultSet.Rows[rowIndex][cellIndex]) + "</" + cellName + ">");
 							}
 						}
 						builder.AppendLine("      </D>");
@@ -194,6 +198,7 @@ namespace BribeRel.Net.Server
 				builder.AppendLine("    </mD>");
 				builder.AppendLine("  </mR>");
 			}
+			builder.AppendLine("  </m>");
             builder.AppendLine("</briberelXml>");
 			return builder.ToString();
 		}
@@ -206,161 +211,162 @@ namespace BribeRel.Net.Server
 		public String ExportJson(List<BribeRelResultSet> resultSets)
 		{
 			StringBuilder builder = new StringBuilder();
-			builder.AppendLine("{");
+			builder.AppendLine("[");
 			foreach (BribeRelResultSet resultSet in resultSets)
 			{
-                builder.AppendLine("  m = {");
+                builder.AppendLine("  {");
                 String message = String.Empty;
-                // Double quotes in the message are backslash-escaped so they do not end the JSON
-                // string early.
-                try { message = resultSet.gvj.Replace("\"","\\\""); } catch{}
-                builder.AppendLine("    @:\"id\": \"" + resultSet.gvu + "\",");
-				builder.AppendLine("    @:\"index\": " + resultSet.gvi + ",");
-				builder.AppendLine("    @:\"message\": \"" + message + "\",");
-				builder.AppendLine("    @:\"exception\": \"" + resultSet.gvn + "\",");
-				builder.AppendLine("    @:\"stackTrace\": \"" + resultSet.gvt + "\",");
-				builder.AppendLine("    @:\"rowCount\": " + resultSet.gvr + ",");
-				builder.AppendLine("    @:\"columnCount\": " + resultSet.gvs + ",");
+                // The message is written as a JSON string with its quotes and control characters
+                // escaped.
+                try { message = resultSet.SQLText; } catch{}
+                builder.AppendLine("    \"id\": " + Json(resultSet.ErrorMessage) + ",");
+				builder.AppendLine("    \"index\": " + resultSet.Position + ",");
+				builder.AppendLine("    \"message\": " + Json(message) + ",");
+				builder.AppendLine("    \"exception\": \"" + resultSet.ProcessingTime + "\",");
+				builder.AppendLine("    \"stackTrace\": \"" + resultSet.RowsAffected + "\",");
+				builder.AppendLine("    \"rowCount\": " + resultSet.RowCount + ",");
+				builder.AppendLine("    \"columnCount\": " + resultSet.ColumnCount + ",");
 				String sources = String.Empty;
-				for (int sourceIndex = 0; sourceIndex < resultSet.gvk.Count; sourceIndex++)
+				for (int sourceIndex = 0; sourceIndex < resultSet.Schemas.Count; sourceIndex++)
 				{
-					if (resultSet.gvk[sourceIndex] != null) {
-						sources = sources + "\"" + resultSet.gvk[sourceIndex].Trim() + "\"";
-                    }
-					// The separator depends only on position, so a comma is added even when the
-					// entry itself was null and skipped.
-					if (sourceIndex + 1 < resultSet.gvk.Count) {
+					if (resultSet.Schemas[sourceIndex] != null) {
+						sources = sources + Json(resultSet.Schemas[sourceIndex].Trim());
+                    } else {
+						sources = sources + "\"\"";
+					}
+					// A null entry is written as an empty string, so each comma stands between
+					// two entries.
+					if (sourceIndex + 1 < resultSet.Schemas.Count) {
 						sources = sources + ",";
 					}
 				}
-				builder.AppendLine("    @:\"Source\":[" + sources +"],");
+				builder.AppendLine("    \"Source\":[" + sources +"],");
 				String targets = String.Empty;
-				for (int targetIndex = 0; targetIndex < resultSet.gvl.Count; targetIndex++)
+				for (int targetIndex = 0; targetIndex < resultSet.Tables.Count; targetIndex++)
 				{
-					if (resultSet.gvl[targetIndex] != null) {
-						targets = targets + "\"" + resultSet.gvl[targetIndex].Trim() + "\"";
+					if (resultSet.Tables[targetIndex] != null) {
+						targets = targets + Json(resultSet.Tables[targetIndex].Trim());
+					} else {
+						targets = targets + "\"\"";
 					}
-					if (targetIndex + 1 < resultSet.gvl.Count) {
+					if (targetIndex + 1 < resultSet.Tables.Count) {
 						targets = targets + ",";
 					}
 				}
-				builder.AppendLine("    @:\"Target\":[" + targets +"],");
+				builder.AppendLine("    \"Target\":[" + targets +"],");
 				String dataSources = String.Empty;
-				for (int dataSourceIndex = 0; dataSourceIndex < resultSet.gvm.Count; dataSourceIndex++)
+				for (int dataSourceIndex = 0; dataSourceIndex < resultSet.Parameters.Count; dataSourceIndex++)
 				{
-					if (resultSet.gvm[dataSourceIndex] != null) {
-						dataSources = dataSources + "\""+ resultSet.gvm[dataSourceIndex].Trim() +"\"";
-                    }
-					if (dataSourceIndex + 1 < resultSet.gvm.Count) {
+					if (resultSet.Parameters[dataSourceIndex] != null) {
+						dataSources = dataSources + Json(resultSet.Parameters[dataSourceIndex].Trim());
+                    } else {
+						dataSources = dataSources + "\"\"";
+					}
+					if (dataSourceIndex + 1 < resultSet.Parameters.Count) {
 						dataSources = dataSources + ",";
 					}
 				}
-				builder.AppendLine("    @:\"DataSource\":[" + dataSources +"],");
+				builder.AppendLine("    \"DataSource\":[" + dataSources +"],");
 				String columns = String.Empty;
-				for (int columnIndex = 0; columnIndex < resultSet.gvs; columnIndex++)
+				for (int columnIndex = 0; columnIndex < resultSet.ColumnCount; columnIndex++)
 				{
-					if (resultSet.gvo[columnIndex] != null) {
-						columns = columns + "\"" + resultSet.gvo[columnIndex].Trim() + "\"";
+					if (resultSet.Columns[columnIndex] != null) {
+						columns = columns + Json(resultSet.Columns[columnIndex].Trim());
                     }
                     else {
                         // The else branch keeps one entry per column, so positions in this array
                         // line up with the type array and the row cells.
                         columns = columns + "\"\""; //must have empty strings
                     }
-                    if (columnIndex + 1 < resultSet.gvs) {
+                    if (columnIndex + 1 < resultSet.ColumnCount) {
 						columns = columns + ",";
 					}
 				}
-				builder.AppendLine("    @:\"ResultSetColumn\":[" + columns +"],");
+				builder.AppendLine("    \"ResultSetColumn\":[" + columns +"],");
 				String columnTypes = String.Empty;
-				for (int typeIndex = 0; typeIndex < resultSet.gvs; typeIndex++)
+				for (int typeIndex = 0; typeIndex < resultSet.ColumnCount; typeIndex++)
 				{
-					// The catch covers a gvp list shorter than gvs. It writes an empty string so
+					// The catch covers a DataTypes list shorter than ColumnCount. It writes an empty string so
 					// the type array always has as many entries as the column array.
 					try {
-                        if (resultSet.gvp[typeIndex] != null) {
-                            columnTypes = columnTypes + "\""+ resultSet.gvp[typeIndex].Trim() + "\"";
+                        if (resultSet.DataTypes[typeIndex] != null) {
+                            columnTypes = columnTypes + Json(resultSet.DataTypes[typeIndex].Trim());
                     }
                         else {
                             columnTypes = columnTypes + "\"\"";
                         }
                     } catch {columnTypes = columnTypes + "\"\"";}
-					if (typeIndex + 1 < resultSet.gvs) {
+					if (typeIndex + 1 < resultSet.ColumnCount) {
 						columnTypes = columnTypes + ",";
                     }
 				}
-				builder.AppendLine("    @:\"ResultSetColumnType\":[" + columnTypes +"],");
+				builder.AppendLine("    \"ResultSetColumnType\":[" + columnTypes +"],");
 				String rows = String.Empty;
-				for (int rowIndex = 0; rowIndex < resultSet.gvr; rowIndex++)
+				for (int rowIndex = 0; rowIndex < resultSet.RowCount; rowIndex++)
 				{
 					rows = rows + "[";
-					for (int cellIndex = 0; cellIndex < resultSet.gvs; cellIndex++)
+					for (int cellIndex = 0; cellIndex < resultSet.ColumnCount; cellIndex++)
 					{
-						if (resultSet.gvq[rowIndex][cellIndex] == null) {
+						if (resultSet.Rows[rowIndex][cellIndex] == null) {
 							rows = rows + "null";
 						} else {
-							Type valueType = resultSet.gvq[rowIndex][cellIndex].GetType();
+							Type valueType = resultSet.Rows[rowIndex][cellIndex].GetType();
 							if (valueType.Equals(typeof(String))) {
-								rows = rows + "\"" + resultSet.gvq[rowIndex][cellIndex] + "\"";
+								rows = rows + Json(resultSet.Rows[rowIndex][cellIndex]);
 							} else if (valueType.Equals(typeof(DBNull))) {
 								rows = rows + "null";
 							} else if (valueType.Equals(typeof(Byte[]))) {
 								// Binary data is written as a quoted Base64 string.
-								rows = rows + "\"" + Convert.ToBase64String((Byte[])resultSet.gvq[rowIndex][cellIndex]) + "\"";
+								rows = rows + "\"" + Convert.ToBase64String((Byte[])resultSet.Rows[rowIndex][cellIndex]) + "\"";
 							} else if (valueType.Equals(typeof(Boolean))) {
-								rows = rows + resultSet.gvq[rowIndex][cellIndex];
+								rows = rows + resultSet.Rows[rowIndex][cellIndex].ToString().ToLowerInvariant();
 							} else if (valueType.Equals(typeof(Int32))) {
-								rows = rows + resultSet.gvq[rowIndex][cellIndex];
+								rows = rows + resultSet.Rows[rowIndex][cellIndex];
 							} else if (valueType.Equals(typeof(Int64))) {
-								rows = rows + resultSet.gvq[rowIndex][cellIndex];
+								rows = rows + resultSet.Rows[rowIndex][cellIndex];
 							} else if (valueType.Equals(typeof(Decimal))) {
 								Decimal decimalValue;
 								// The value is round-tripped through ToString and TryParse, both
 								// in the current culture. If parsing fails, decimalValue stays 0
-								// and a 0 is written.
-								Decimal.TryParse(resultSet.gvq[rowIndex][cellIndex].ToString(), out decimalValue);
-								rows = rows + decimalValue;
+								// and a 0 is written, in the invariant format JSON reads.
+								Decimal.TryParse(resultSet.Rows[rowIndex][cellIndex].ToString(), out decimalValue);
+								rows = rows + decimalValue.ToString(CultureInfo.InvariantCulture);
 							} else if (valueType.Equals(typeof(Double))) {
 								Double doubleValue;
 								// As with Decimal, a failed parse leaves 0. The output uses the
-								// current culture's number format, not the invariant one.
-								Double.TryParse(resultSet.gvq[rowIndex][cellIndex].ToString(), out doubleValue);
-								rows = rows + doubleValue;
+								// invariant number format JSON reads.
+								Double.TryParse(resultSet.Rows[rowIndex][cellIndex].ToString(), out doubleValue);
+								rows = rows + doubleValue.ToString("R", CultureInfo.InvariantCulture);
 							} else if (valueType.Equals(typeof(DateTime))) {
 								try {
                                     // The invariant culture keeps day and month abbreviations in
                                     // English whatever the server culture is. The pattern gives
                                     // short day name, two-digit day, short month name, four-digit
                                     // year and 24-hour time with seconds.
-                                    rows = rows + "\"" + Convert.ToDateTime(resultSet.gvq[rowIndex][cellIndex]).ToString("ddd, dd MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "\"";
+                                    rows = rows + "\"" + Convert.ToDateTime(resultSet.Rows[rowIndex][cellIndex]).ToString("ddd, dd MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "\"";
 								} catch {
-                                    rows = rows + "\"" + resultSet.gvq[rowIndex][cellIndex] + "\"";
+                                    rows = rows + "\"" + resultSet.Rows[rowIndex][cellIndex] + "\"";
 								}
-							} else if (valueType.Equals(typeof(Char))) {
-								// Char values are wrapped in single quotes, unlike strings, which
-								// get double quotes.
-								rows = rows + "'" + resultSet.gvq[rowIndex][cellIndex] + "'";
 							} else {
-								// Any type not matched above is written as its quoted ToString
-								// text.
-								rows = rows + "\"" + resultSet.gvq[rowIndex][cellIndex] + "\"";
+								// Any type not matched above, a Char among them, is written as its
+								// quoted ToString text.
+								rows = rows + Json(resultSet.Rows[rowIndex][cellIndex]);
 							}
 						}
-						if ((cellIndex + 1) < resultSet.gvs) {
+						if ((cellIndex + 1) < resultSet.ColumnCount) {
 							rows = rows + ",";
 						}
 					}
 					rows = rows + "]";
-					if ((rowIndex + 1) < resultSet.gvr) {
+					if ((rowIndex + 1) < resultSet.RowCount) {
 						rows = rows + ",";
 					}
 				}
-				builder.AppendLine("    @:\"ResultSets\":[" + rows +"]");
-				builder.AppendLine("  }");
+				builder.AppendLine("    \"ResultSets\":[" + rows +"]");
+				builder.AppendLine("  },");
 			}
             // Scans back from the end and deletes only the last comma found in the whole buffer,
-            // then stops. Position 0 is never checked. With two result sets, the comma removed is
-            // the last one in the second set's text, wherever it falls.
+            // then stops: the one after the last result set.
             for (int position = builder.Length - 1; position > 0; position--)
 			{
                 if (builder[position].ToString().Equals(",") == true)
@@ -371,6 +377,16 @@ namespace BribeRel.Net.Server
 			}
 			builder.AppendLine("]");
 			return builder.ToString();
+		}
+
+		private static string Xml(object value)
+		{
+			return SecurityElement.Escape(value.ToString());
+		}
+
+		private static string Json(object value)
+		{
+			return JsonSerializer.Serialize(value == null ? null : value.ToString());
 		}
 
 		/// <summary>
@@ -394,43 +410,43 @@ namespace BribeRel.Net.Server
                 String message = String.Empty;
 				// Replaces a quote with the same quote, so the message text passes through
 				// unchanged.
-				try {message = resultSet.gvj.Replace("\"","\"");} catch {}
-                builder.AppendLine("chr(10)&\"    \"&\"\"\"id\"\": \"\"" + resultSet.gvu + "\"\",\"");
-				builder.AppendLine("chr(10)&\"    \"&\"\"\"index\"\": " + resultSet.gvi + ",\"");
+				try {message = resultSet.SQLText.Replace("\"","\"");} catch {}
+                builder.AppendLine("chr(10)&\"    \"&\"\"\"id\"\": \"\"" + resultSet.ErrorMessage + "\"\",\"");
+				builder.AppendLine("chr(10)&\"    \"&\"\"\"index\"\": " + resultSet.Position + ",\"");
                 builder.AppendLine("chr(10)&\"    \"&\"\"\"message\"\": \"\"" + message + "\"\",\"");
-				builder.AppendLine("chr(10)&\"    \"&\"\"\"exception\"\": \"\"" + resultSet.gvn + "\"\",\"");
-				builder.AppendLine("chr(10)&\"    \"&\"\"\"stackTrace\"\": \"\"" + resultSet.gvt + "\"\",\"");
-				builder.AppendLine("chr(10)&\"    \"&\"\"\"rowCount\"\": " + resultSet.gvr + ",\"");
-				builder.AppendLine("chr(10)&\"    \"&\"\"\"columnCount\"\": " + resultSet.gvs + ",\"");
+				builder.AppendLine("chr(10)&\"    \"&\"\"\"exception\"\": \"\"" + resultSet.ProcessingTime + "\"\",\"");
+				builder.AppendLine("chr(10)&\"    \"&\"\"\"stackTrace\"\": \"\"" + resultSet.RowsAffected + "\"\",\"");
+				builder.AppendLine("chr(10)&\"    \"&\"\"\"rowCount\"\": " + resultSet.RowCount + ",\"");
+				builder.AppendLine("chr(10)&\"    \"&\"\"\"columnCount\"\": " + resultSet.ColumnCount + ",\"");
 				String sources = String.Empty;
-				for (int sourceIndex = 0; sourceIndex < resultSet.gvk.Count; sourceIndex++)
+				for (int sourceIndex = 0; sourceIndex < resultSet.Schemas.Count; sourceIndex++)
 				{
-					if (resultSet.gvk[sourceIndex] != null) {
-                        sources = sources + "\"\"" + resultSet.gvk[sourceIndex].Trim() + "\"\"";
+					if (resultSet.Schemas[sourceIndex] != null) {
+                        sources = sources + "\"\"" + resultSet.Schemas[sourceIndex].Trim() + "\"\"";
 					}
-					if (sourceIndex + 1 < resultSet.gvk.Count) {
+					if (sourceIndex + 1 < resultSet.Schemas.Count) {
 						sources = sources + ", ";
 					}
 				}
                 builder.AppendLine("chr(10)&\"    \"&\"\"\"Source\"\":[\"" + sources + "],\"");
 				String targets = String.Empty;
-				for (int targetIndex = 0; targetIndex < resultSet.gvl.Count; targetIndex++)
+				for (int targetIndex = 0; targetIndex < resultSet.Tables.Count; targetIndex++)
 				{
-					if (resultSet.gvl[targetIndex] != null) {
-						targets = targets + "\"\"" + resultSet.gvl[targetIndex].Trim() + "\"\"";
+					if (resultSet.Tables[targetIndex] != null) {
+						targets = targets + "\"\"" + resultSet.Tables[targetIndex].Trim() + "\"\"";
 					}
-					if (targetIndex + 1 < resultSet.gvl.Count) {
+					if (targetIndex + 1 < resultSet.Tables.Count) {
 						targets = targets + ", ";
 					}
 				}
 				builder.AppendLine("chr(10)&\"    \"&\"\"\"Target\"\":[\"" + targets + "],\"");
 				String dataSources = String.Empty;
-				for (int dataSourceIndex = 0; dataSourceIndex < resultSet.gvm.Count; dataSourceIndex++)
+				for (int dataSourceIndex = 0; dataSourceIndex < resultSet.Parameters.Count; dataSourceIndex++)
 				{
-					if (resultSet.gvm[dataSourceIndex] != null) {
-						dataSources = dataSources + "\"" + resultSet.gvm[dataSourceIndex].Trim() + "\"";
+					if (resultSet.Parameters[dataSourceIndex] != null) {
+						dataSources = dataSources + "\"" + resultSet.Parameters[dataSourceIndex].Trim() + "\"";
 					}
-					if (dataSourceIndex + 1 < resultSet.gvm.Count) {
+					if (dataSourceIndex + 1 < resultSet.Parameters.Count) {
 						dataSources = dataSources + ", ";
 					}
 				}
@@ -438,23 +454,23 @@ namespace BribeRel.Net.Server
 				builder.AppendLine("chr(10)&\"    \"&\"\"\"ResultSetColumn\"\":\"");
 				builder.AppendLine("chr(10)&\"    \"&\"[\"");
 				builder.AppendLine("chr(10)");
-				for (int columnIndex = 0; columnIndex < resultSet.gvs; columnIndex++)
+				for (int columnIndex = 0; columnIndex < resultSet.ColumnCount; columnIndex++)
 				{
 					builder.AppendLine("chr(10)&\"      \"&\"{\"");
-					if (resultSet.gvo[columnIndex] != null) {
-						builder.AppendLine("chr(10)&\"        \"&\"\"\"name\"\": \"\"" + resultSet.gvo[columnIndex].Trim() + "\"\",\"");
+					if (resultSet.Columns[columnIndex] != null) {
+						builder.AppendLine("chr(10)&\"        \"&\"\"\"name\"\": \"\"" + resultSet.Columns[columnIndex].Trim() + "\"\",\"");
 					} else {
 						builder.AppendLine("chr(10)&\"        \"&\"\"\"name\"\": \"\"\"\",\"");
 					}
-					if (resultSet.gvp[columnIndex] != null) {
-						builder.AppendLine("chr(10)&\"        \"&\"\"\"type\"\": \"\"" + resultSet.gvp[columnIndex].Trim() + "\"\"\"");
+					if (resultSet.DataTypes[columnIndex] != null) {
+						builder.AppendLine("chr(10)&\"        \"&\"\"\"type\"\": \"\"" + resultSet.DataTypes[columnIndex].Trim() + "\"\"\"");
 					} else {
 						builder.AppendLine("chr(10)&\"        \"&\"\"\"type\"\": \"\"\"\"\"");
 					}
 					// Append rather than AppendLine, so the separating comma written below lands
 					// on the same line as the closing brace.
 					builder.Append("chr(10)&\"      \"&\"}\"");
-					if (columnIndex + 1 < resultSet.gvs) {
+					if (columnIndex + 1 < resultSet.ColumnCount) {
 						builder.AppendLine(",");
 					} else {
 						builder.AppendLine("");
@@ -464,51 +480,51 @@ namespace BribeRel.Net.Server
 				builder.AppendLine("chr(10)");
 				builder.AppendLine("chr(10)&\"    \"&\"\"\"ResultSets\"\":\"");
 				builder.AppendLine("chr(10)&\"    \"&\"[\"");
-				for (int rowIndex = 0; rowIndex < resultSet.gvr; rowIndex++)
+				for (int rowIndex = 0; rowIndex < resultSet.RowCount; rowIndex++)
 				{
 					builder.AppendLine("chr(10)&\"      \"&\"{\"");
-					for (int cellIndex = 0; cellIndex < resultSet.gvs; cellIndex++)
+					for (int cellIndex = 0; cellIndex < resultSet.ColumnCount; cellIndex++)
 					{
-						if (resultSet.gvq[rowIndex][cellIndex] == null) {
+						if (resultSet.Rows[rowIndex][cellIndex] == null) {
 							// A null cell, like a DBNull cell, is written as the bare word null
 							// after the column name.
-							builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": null\"");
+							builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": null\"");
 						} else {
-							Type valueType = resultSet.gvq[rowIndex][cellIndex].GetType();
+							Type valueType = resultSet.Rows[rowIndex][cellIndex].GetType();
 							if (valueType.Equals(typeof(String))) {
-								builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"\"" + resultSet.gvq[rowIndex][cellIndex] + "\"\"\"");
+								builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"\"" + resultSet.Rows[rowIndex][cellIndex] + "\"\"\"");
                             }
 							else if (valueType.Equals(typeof(DBNull))) {
-								builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": null\"");
+								builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": null\"");
 							} else if (valueType.Equals(typeof(Byte[]))) {
                                 // For binary, boolean and numeric cells the literal is closed
                                 // before the value, so the value is joined with & as bare text
                                 // rather than quoted.
-                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"&" + Convert.ToBase64String((Byte[])resultSet.gvq[rowIndex][cellIndex]));
+                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"&" + Convert.ToBase64String((Byte[])resultSet.Rows[rowIndex][cellIndex]));
 							} else if (valueType.Equals(typeof(Boolean))) {
-                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"&" + resultSet.gvq[rowIndex][cellIndex]);
+                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"&" + resultSet.Rows[rowIndex][cellIndex]);
 							} else if (valueType.Equals(typeof(Int32))) {
-                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"&" + resultSet.gvq[rowIndex][cellIndex]);
+                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"&" + resultSet.Rows[rowIndex][cellIndex]);
 							} else if (valueType.Equals(typeof(Int64))) {
-                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"&" + resultSet.gvq[rowIndex][cellIndex]);
+                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"&" + resultSet.Rows[rowIndex][cellIndex]);
 							} else if (valueType.Equals(typeof(Decimal))) {
-                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"&" + resultSet.gvq[rowIndex][cellIndex]);
+                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"&" + resultSet.Rows[rowIndex][cellIndex]);
 							} else if (valueType.Equals(typeof(Double))) {
-                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"&" + resultSet.gvq[rowIndex][cellIndex]);
+                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"&" + resultSet.Rows[rowIndex][cellIndex]);
 							} else if (valueType.Equals(typeof(DateTime))) {
 								try {
 									// Dates use the same invariant pattern as the JSON export. If
 									// conversion throws, the value's ToString text is written
 									// instead.
-									builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"\"" + Convert.ToDateTime(resultSet.gvq[rowIndex][cellIndex]).ToString("ddd, dd MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "\"\"\"");
+									builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"\"" + Convert.ToDateTime(resultSet.Rows[rowIndex][cellIndex]).ToString("ddd, dd MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "\"\"\"");
 								} catch {
-                                    builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"\"" + resultSet.gvq[rowIndex][cellIndex] + "\"\"\"");
+                                    builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"\"" + resultSet.Rows[rowIndex][cellIndex] + "\"\"\"");
 								}
 							} else {
-                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.gvo[cellIndex].Trim() + "\"\": \"\"" + resultSet.gvq[rowIndex][cellIndex] + "\"\"\"");
+                                builder.Append("chr(10)&\"        \"&\"\"\"" + resultSet.Columns[cellIndex].Trim() + "\"\": \"\"" + resultSet.Rows[rowIndex][cellIndex] + "\"\"\"");
 							}
 						}
-                        if ((cellIndex + 1) < resultSet.gvs) {
+                        if ((cellIndex + 1) < resultSet.ColumnCount) {
 							builder.AppendLine(",");
                         } else {
                             builder.AppendLine("");
@@ -517,7 +533,7 @@ namespace BribeRel.Net.Server
                     // Append keeps the row separator on the same line as the row's closing brace.
                     // The last row gets a bare line break instead.
                     builder.Append("chr(10)&\"      \"&\"}\"");
-                    if ((rowIndex + 1) < resultSet.gvr) {
+                    if ((rowIndex + 1) < resultSet.RowCount) {
                         builder.AppendLine(",");
                     } else {
                         builder.AppendLine("");
@@ -638,8 +654,8 @@ namespace BribeRel.Net.Server
             set { isSecure = value; }
         }
 
-        private ArchiveHandle transport;
-        public ArchiveHandle Transport
+        private NativeDatabase.Database transport;
+        public NativeDatabase.Database Transport
         {
             get { return transport; }
             set { transport = value; }
