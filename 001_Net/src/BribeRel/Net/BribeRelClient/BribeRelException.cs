@@ -1,4 +1,32 @@
+using System.Data.Common;
+
 namespace BribeRel.Net.BribeRelClient;
+
+/// <summary>
+/// The base of the BribeRel exceptions: an engine failure with its error code.
+/// </summary>
+public class BribeRelException : DbException
+{
+	private readonly int errorCode;
+
+	public BribeRelException(int errorCode)
+	{
+		this.errorCode = errorCode;
+	}
+
+	public BribeRelException(int errorCode, string message)
+		: base(message)
+	{
+		this.errorCode = errorCode;
+	}
+
+	public BribeRelException(string message)
+		: base(message)
+	{
+	}
+
+	public override int ErrorCode => errorCode;
+}
 
 /// <summary>
 /// Raised for statements the engine could not parse, as distinct from failures while running them.
