@@ -133,9 +133,10 @@ internal partial class NativeDatabase
     /// </summary>
     public static int cyj(Database db, string sql, int length, ref Statement statement, ref string tail)
     {
+        bool record = ts;
         List<string> schemas = new List<string>();
         List<string> tables = new List<string>();
-        if (ts)
+        if (record)
         {
             raw.sqlite3_set_authorizer(db.handle, (strdelegate_authorizer)((userData, action, table, column, schema, trigger) =>
             {
@@ -165,12 +166,12 @@ internal partial class NativeDatabase
         }
         finally
         {
-            if (ts)
+            if (record)
             {
                 raw.sqlite3_set_authorizer(db.handle, (strdelegate_authorizer)null, null);
             }
         }
-        if (ts)
+        if (record)
         {
             readSchemas[statement.fpl.Trim()] = schemas;
             readTables[statement.fpl.Trim()] = tables;

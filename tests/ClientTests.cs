@@ -30,7 +30,8 @@ public class ClientTests
 
         first.Close();
         Assert.Equal(ConnectionState.Closed, first.State);
-        second.Close();
+        second.Dispose();
+        Assert.Equal(ConnectionState.Closed, second.State);
         other.Close();
     }
 
