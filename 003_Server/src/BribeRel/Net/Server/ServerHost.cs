@@ -134,10 +134,10 @@ namespace BribeRel.Net.Server
                     while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         request.Write(buffer, 0, read);
-                        byte[] received = request.ToArray();
-                        if (received.Length >= end.Length && received.AsSpan(received.Length - end.Length).SequenceEqual(end))
+                        int length = (int)request.Length - end.Length;
+                        if (length >= 0 && request.GetBuffer().AsSpan(length, end.Length).SequenceEqual(end))
                         {
-                            byte[] answer = Answer(received.AsSpan(0, received.Length - end.Length).ToArray(), clientInfo);
+                            byte[] answer = Answer(request.GetBuffer().AsSpan(0, length).ToArray(), clientInfo);
                             stream.Write(answer, 0, answer.Length);
                             request.SetLength(0);
                         }
