@@ -10,10 +10,10 @@ using System.Text;
 using System.Threading;
 
 /// <summary>
-/// Starts the server program on a free loopback port with a core database that holds the user
-/// alice (key s3cret), and stops it at the end.
+/// Starts the server program with Verbose=True on a free loopback port with a core database that
+/// holds the user alice (key s3cret), and stops it at the end.
 /// </summary>
-public sealed class ServerFixture : IDisposable
+public class ServerFixture : IDisposable
 {
     public const string User = "alice";
     public const string Key = "s3cret";
@@ -24,7 +24,11 @@ public sealed class ServerFixture : IDisposable
 
     public int Port { get; }
 
-    public ServerFixture()
+    public ServerFixture() : this("Verbose=True")
+    {
+    }
+
+    protected ServerFixture(string setting)
     {
         folder = Path.Combine(Path.GetTempPath(), "briberel-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(folder, "data"));
@@ -38,6 +42,7 @@ public sealed class ServerFixture : IDisposable
             "CacheDirectory=data/core.db",
             "TempDirectory=data/temp",
             "BackupDirectory=data/backup",
+            setting,
         });
         AddUser(Path.Combine(folder, "data", "core.db"));
 
@@ -79,6 +84,14 @@ public sealed class ServerFixture : IDisposable
         process.Kill();
         process.WaitForExit();
         Directory.Delete(folder, true);
+    }
+}
+
+/// <summary>Starts the server with AllowAnonymous=True and without Verbose.</summary>
+public sealed class AnonymousServerFixture : ServerFixture
+{
+    public AnonymousServerFixture() : base("AllowAnonymous=True")
+    {
     }
 }
 

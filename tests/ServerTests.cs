@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
+using System.Threading;
 using System.Xml.Linq;
 using BribeRel.Net.PCL.BribeRelClient;
 using Xunit;
@@ -88,6 +89,7 @@ public class ServerTests : IClassFixture<ServerFixture>
         Assert.Equal(new[] { "name", "price" }, sets[0].Columns);
         Assert.Equal(new[] { "[\"\",1.5]", "[\"pear\",2]" }, sets[0].Rows.Select(row => JsonSerializer.Serialize(row)));
         Assert.Equal("2", sets[1].Rows.Single()[0].ToString());
+        Assert.True(SpinWait.SpinUntil(() => server.Log.Contains("1672568896" + Core), 5000));
     }
 
     [Fact]
@@ -180,5 +182,26 @@ public class ServerTests : IClassFixture<ServerFixture>
         Assert.Equal(1, set.ColumnCount);
         Assert.Equal("235143651", set.ErrorMessage);
         Assert.Equal("235143651", set.Rows.Single().Single().ToString());
+    }
+}
+
+public class AnonymousServerTests : IClassFixture<AnonymousServerFixture>
+{
+    private readonly AnonymousServerFixture server;
+
+    public AnonymousServerTests(AnonymousServerFixture server)
+    {
+        this.server = server;
+    }
+
+    [Fact]
+    public void QueriesWithoutAUserRunWhenAnonymousIsAllowed()
+    {
+        using ServerClient client = new ServerClient(server.Port);
+
+        (string[] header, byte[] body) = client.SendAs("", "", "ExecuteNonQuery", "Binary", null, "803657955=core", "CREATE TABLE t(a)");
+        Assert.Equal("\u001A", header[1]);
+        Assert.Empty(JsonSerializer.Deserialize<BribeRelResultSet[]>(body).Single().ErrorMessage);
+        Assert.DoesNotContain("803657955=core", server.Log);
     }
 }

@@ -36,8 +36,8 @@ namespace BribeRel.Net.Server
 
         public static MemoryCache Cache;
         public static bool IsInitialized;
-        /// <summary>While above 0, the handlers log each request.</summary>
-        public static int FaultCount;
+        /// <summary>While above 0 (Settings.Verbose), the handlers log each request.</summary>
+        public static int FaultCount => Settings.Verbose ? 1 : 0;
 
         public static object BatchLock = new object();
         /// <summary>The next cache key handed out for an item added without one.</summary>

@@ -33,7 +33,7 @@ namespace BribeRel.Net.Server
             set { commandName = value; }
         }
 
-        private string sessionId;
+        private string sessionId = "";
         public string SessionId
         {
             get { return sessionId; }
