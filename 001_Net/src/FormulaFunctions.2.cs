@@ -324,6 +324,7 @@ internal partial class FormulaFunctions
             Snapshot item = new Snapshot();
             item.Id = this.Id;
             item.Data = civ(this.Data.Length);
+            this.Data.CopyTo(item.Data, 0);
             item.Node = this.Node;
             if (this.Primary != null)
             {
@@ -1353,7 +1354,11 @@ internal partial class FormulaFunctions
                 return null;
             }
             Choices item = (Choices)base.MemberwiseClone();
-            this.Items.CopyTo(item.Items, 0);
+            if (this.Items != null)
+            {
+                item.Items = new Alias[this.Items.Length];
+                this.Items.CopyTo(item.Items, 0);
+            }
             return item;
         }
     }
@@ -1384,7 +1389,11 @@ internal partial class FormulaFunctions
                 return null;
             }
             Arguments item = (Arguments)base.MemberwiseClone();
-            this.Items.CopyTo(item.Items, 0);
+            if (this.Items != null)
+            {
+                item.Items = new Option[this.Items.Length];
+                this.Items.CopyTo(item.Items, 0);
+            }
             return item;
         }
     }
@@ -1423,6 +1432,7 @@ internal partial class FormulaFunctions
             Sequence item = (Sequence)base.MemberwiseClone();
             if (this.Routines != null)
             {
+                item.Routines = new Routine[this.Routines.Length];
                 this.Routines.CopyTo(item.Routines, 0);
             }
             return item;
@@ -1545,8 +1555,8 @@ internal partial class FormulaFunctions
         public double Weight;
 
         /// <summary>
-        /// Options, Sequence, the symbols, the choice lists and the Left, Right and Parent patterns
-        /// are cloned. Marker and the Offsets array stay shared.
+        /// Options, Sequence, the symbols, the choice lists and the Left and Right patterns are
+        /// cloned. Parent, Marker and the Offsets array stay shared.
         /// </summary>
         public Pattern Clone()
         {
@@ -1586,10 +1596,6 @@ internal partial class FormulaFunctions
             if (item.Right != null)
             {
                 item.Right = this.Right.Clone();
-            }
-            if (item.Parent != null)
-            {
-                item.Parent = this.Parent.Clone();
             }
             if (item.Opening != null)
             {

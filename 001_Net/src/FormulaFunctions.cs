@@ -53,14 +53,14 @@ internal partial class FormulaFunctions
 						// The start index is used only when it is an integer and not negative;
 						// otherwise the search starts at 0.
 						if (get_type_from(args[2]) == 1 && get_int(args[2]) > -1) { Index = get_int(args[2]); }
-						Found = source.IndexOf(search, Index, GetStringComparisonFromString(RegEx));
+						Found = Index > source.Length ? -1 : source.IndexOf(search, Index, GetStringComparisonFromString(RegEx));
 						ret_int(writer, Found);
 					}
 					if (count > 3 && count <= 4)
 					{
 						if (get_type_from(args[2]) == 1 && get_int(args[2]) > -1) { Index = get_int(args[2]); }
 						if (get_type_from(args[3]) == 3) { RegEx = get_string(args[3]); }
-						Found = source.IndexOf(search, Index, GetStringComparisonFromString(RegEx));
+						Found = Index > source.Length ? -1 : source.IndexOf(search, Index, GetStringComparisonFromString(RegEx));
 						ret_int(writer, Found);
 						return;
 					}
@@ -86,14 +86,14 @@ internal partial class FormulaFunctions
 					if (count > 2 && count <= 3)
 					{
 						if (get_type_from(args[2]) == 1 && get_int(args[2]) > -1) { Index = get_int(args[2]); }
-						Found = newsource2.IndexOf(search2, Index, GetStringComparisonFromString(RegEx));
+						Found = Index > newsource2.Length ? -1 : newsource2.IndexOf(search2, Index, GetStringComparisonFromString(RegEx));
 						ret_int(writer, Found);
 					}
 					if (count > 3 && count <= 4)
 					{
 						if (get_type_from(args[2]) == 1 && get_int(args[2]) > -1) { Index = get_int(args[2]); }
 						if (get_type_from(args[3]) == 3) { RegEx = get_string(args[3]); }
-						Found = newsource2.IndexOf(search2, Index, GetStringComparisonFromString(RegEx));
+						Found = Index > newsource2.Length ? -1 : newsource2.IndexOf(search2, Index, GetStringComparisonFromString(RegEx));
 						ret_int(writer, Found);
 						return;
 					}
@@ -429,7 +429,7 @@ internal partial class FormulaFunctions
 			}
 			catch (Exception)
 			{
-				returnInt(writer, -1);
+				returnInt(writer, -1); return;
 			}
 
 			returnInt(writer, result);
@@ -689,9 +689,6 @@ internal partial class FormulaFunctions
 			set_bool(get_frame(writer), true);
 
 
-			ret_string(writer, newStr, -1, TextFormat);
-			ret_string(writer, newStr, -1, TextFormat);
-			ret_string(writer, newStr, -1, TextFormat);
 			ret_string(writer, newStr, -1, TextFormat);
 			
 		}
@@ -1034,14 +1031,14 @@ internal partial class FormulaFunctions
 
         private static string RegexReplaceCount(string source, string pattern, string replacement, int replaceCount, int startAt, RegexOptions options)
         {
-            string result = string.Empty;
+            string result = source;
 
             try
             {
                 Regex regex = new Regex(pattern, options);
 
                 // The replace runs only when at least one match exists at or after startAt;
-                // otherwise the result is the empty string, not the source unchanged.
+                // otherwise the source is returned unchanged.
                 if (regex.Match(source, startAt).Success)
                 {
                     // replaceCount limits how many matches are replaced, scanning from startAt;
@@ -1309,8 +1306,8 @@ internal partial class FormulaFunctions
             
             try
             {
-                // Math.Floor rounds toward negative infinity, e.g. -2.5 gives -3.
-                outVal = Math.Floor(Num);
+                // Math.Ceiling rounds toward positive infinity, e.g. -2.5 gives -2.
+                outVal = Math.Ceiling(Num);
 			}
 			catch (Exception)
 			{

@@ -385,6 +385,9 @@ internal partial class FormulaFunctions {
             CurrentTime = currentTime;
             GetLastError = getLastError;
             CurrentTimeInt64 = currentTimeInt64;
+            SetSystemCall = setSystemCall;
+            GetSystemCall = getSystemCall;
+            NextSystemCall = nextSystemCall;
         }
 
         /// <summary>
@@ -791,7 +794,7 @@ internal partial class FormulaFunctions {
             Id = id;
             RefCount = refCount;
             OwnerThread = ownerThread;
-            Trace = 0;
+            Trace = trace;
         }
     }
 

@@ -295,6 +295,9 @@ internal sealed partial class SQLEngine {
 			axm = km;
 			axn = en;
 			axo = lb;
+			axp = kn;
+			axq = dr;
+			axr = hg;
 		}
 		/// <summary>
 		/// Copies fields into dx only up to axo. dx keeps its own values for axp, axq and axr.
@@ -679,7 +682,10 @@ internal sealed partial class SQLEngine {
 				return null;
 			}
 			fb copy = (fb)MemberwiseClone();
-			bcz.CopyTo(copy.bcz, 0);
+			if (bcz != null) {
+				copy.bcz = new fe[bcz.Length];
+				bcz.CopyTo(copy.bcz, 0);
+			}
 			return copy;
 		}
 	}

@@ -137,7 +137,7 @@ namespace BribeRel.Net
                             double seconds = dateTime.bek;
                             // Clamped so that rounding to three decimals never shows 60.000.
                             if (seconds > 59.999) seconds = 59.999;
-                            zc(7, up, "%6.3f",
+                            zc(7, up, "%06.3f",
                             new object[] { seconds });
                             buffer.Append(up);
                             j = zc(buffer);
@@ -426,7 +426,7 @@ namespace BribeRel.Net
 
                     case "microsecond":
                     case "microseconds":
-                        result = (start - end).ToString();
+                        result = (start - end).TotalMicroseconds.ToString();
                         break;
 
                     case "nanosecond":
@@ -576,9 +576,7 @@ namespace BribeRel.Net
                         break;
                     case "microsecond":
                     case "microseconds":
-                        TimeSpan now = new TimeSpan(System.DateTime.Now.Ticks);
-                        TimeSpan offset = new TimeSpan(now.Ticks);
-                        result = date.Add(offset).ToString();
+                        result = date.AddMicroseconds(amount).ToString();
                         break;
 
                     case "nanosecond":
@@ -739,7 +737,7 @@ namespace BribeRel.Net
                             start = ze(argv[2]);
                         }
 
-                        position = source.IndexOf(search, start, cex(comparison));
+                        position = start > source.Length ? -1 : source.IndexOf(search, start, cex(comparison));
                         zb(context, position);
                     }
                     if ((argc > 3) && (argc <= 4))
@@ -759,7 +757,7 @@ namespace BribeRel.Net
                         }
 
 
-                        position = source.IndexOf(search, start, cex(comparison));
+                        position = start > source.Length ? -1 : source.IndexOf(search, start, cex(comparison));
                         zb(context, position);
                     }
                     return;
@@ -785,7 +783,7 @@ namespace BribeRel.Net
                             start = ze(argv[2]);
                         }
 
-                        position = text.IndexOf(blobSearch, start, cex(comparison));
+                        position = start > text.Length ? -1 : text.IndexOf(blobSearch, start, cex(comparison));
                         zb(context, position);
                     }
                     if ((argc > 3) && (argc <= 4))
@@ -804,7 +802,7 @@ namespace BribeRel.Net
                         }
 
 
-                        position = text.IndexOf(blobSearch, start, cex(comparison));
+                        position = start > text.Length ? -1 : text.IndexOf(blobSearch, start, cex(comparison));
                         zb(context, position);
                     }
                     return;

@@ -92,7 +92,7 @@ namespace BribeRel.Net {
 
                     case 5:
                         zi(context);
-                        break;
+                        return;
 
                     case 4:
                         result = Convert.ToBase64String(cna(args[0]));
@@ -386,7 +386,7 @@ namespace BribeRel.Net {
 
                 case 5:
                     zi(context);
-                    break;
+                    return;
             }
 
             digits = 0;
@@ -406,7 +406,7 @@ namespace BribeRel.Net {
 
                 case 5:
                     zi(context);
-                    break;
+                    return;
             }
 
             // digits must lie in 0..15, the range Math.Round accepts for double. A value outside
@@ -721,11 +721,11 @@ namespace BribeRel.Net {
             zc(context, result, -1, vr);
         }
         static string RegexReplaceRange(string input, string pattern, string replacement, int maxCount, int startAt, RegexOptions options) {
-            string result = string.Empty;
+            string result = input;
             try {
                 Regex regex = new Regex(pattern, options);
                 // The replace runs only when a match exists at or after startAt. With no match the
-                // result is an empty string, not the unchanged input.
+                // input is returned unchanged.
                 Match match = regex.Match(input, startAt);
                 if (match.Success)
                     result = regex.Replace(input, replacement, maxCount, startAt);

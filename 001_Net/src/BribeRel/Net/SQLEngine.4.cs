@@ -368,7 +368,7 @@ static int zb (string defaultVfs, string uri, ref int flags, ref dx vfs, ref str
 			string option = stringBuilder.ToString ().Substring (zc (stringBuilder) + 1);
 			while (option.Length > 0) {
 				int optionLength = zh (option);
-				string value = option.Substring (optionLength);
+				string value = option.Substring (optionLength + 1);
 				int valueLength = zh (value);
 				if (optionLength == 3 && zb ("vfs", option, 3) == 0) {
 					vfsName = value;
@@ -515,9 +515,9 @@ static int zb (string fileName, out dm connection, int flags, string vfsName, st
 			} else {
 				newConnection.asv [0].beu = zb (newConnection, newConnection.asv [0].ber);
 				newConnection.asv [1].beu = zb (newConnection, (bd)null);
-				if (ze (mainName))
-					ux = mainName;
 				newConnection.asv [0].beq = ux;
+				if (ze (mainName))
+					newConnection.asv [0].beq = mainName;
 				newConnection.asv [0].bet = 3;
 				newConnection.asv [1].beq = "temp";
 				newConnection.asv [1].bet = 1;

@@ -1047,9 +1047,11 @@ namespace BribeRel.Net
                     return null;
                 }
                 SQLEngine.mi e = (SQLEngine.mi)this.MemberwiseClone();
-                // MemberwiseClone makes e.cah the same array reference as this.cah, so this call
-                // copies the array onto itself.
-                this.cah.CopyTo(e.cah, 0);
+                if (this.cah != null)
+                {
+                    e.cah = new SQLEngine.mj[this.cah.Length];
+                    this.cah.CopyTo(e.cah, 0);
+                }
                 return e;
             }
         }

@@ -56,7 +56,7 @@ object curRow, object prevRow
   {
     zb(p, zStr.ToString(),
             "Could not interpret pgno={0}: Code {1}",
-            new object[] { rc });
+            new object[] { iPage, rc });
     return 0;
   }
   pPage.bij = 0;
@@ -64,7 +64,7 @@ object curRow, object prevRow
   {
     zb(p, zStr.ToString(),
             "Could not init pgno={0}: Code {1}",
-            new object[] { rc });
+            new object[] { iPage, rc });
     chh(pPage);
     return 0;
   }
@@ -529,7 +529,10 @@ private static int zb(
         mem = zb(db, TypeCoerceEnc[TypeCoerceEncCnt], str, (byte)0);
         if (mem.aqo != null)
         {
-            ctx = mem.aqq();
+            ctx.aql = mem.aql;
+            ctx.aqn = mem.aqn;
+            ctx.aqm = mem.aqm;
+            ctx.aqo = mem.aqo;
             ctx.aqp = null;
 
             return 0;
@@ -1278,7 +1281,7 @@ public static int cih(
       btActual.afr = (cgb(afZero, 52) != 0);
       btActual.afs = (cgb(afZero, 64) != 0);
       zb(btActual.afi, ref btActual.afz, (int)oldNreserve);
-      btActual.aga = (ushort)(btActual.afz - oldNreserve);
+      btActual.aga = (uint)(btActual.afz - oldNreserve);
     }
 
     return 0;
@@ -1338,6 +1341,7 @@ private static int zc(
         zh(pDb.ber);
       }
       pCodec.asl = 0;
+      return war;
     }
     return 0;
   }
