@@ -24,11 +24,11 @@ public class ServerFixture : IDisposable
 
     public int Port { get; }
 
-    public ServerFixture() : this("Verbose=True")
+    public ServerFixture() : this("Verbose=True", "FailureLogPath=data/failed logins.txt")
     {
     }
 
-    protected ServerFixture(string setting)
+    protected ServerFixture(params string[] settings)
     {
         folder = Path.Combine(Path.GetTempPath(), "briberel-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(folder, "data"));
@@ -42,8 +42,7 @@ public class ServerFixture : IDisposable
             "CacheDirectory=data/core.db",
             "TempDirectory=data/temp",
             "BackupDirectory=data/backup",
-            setting,
-        });
+        }.Concat(settings));
         AddUser(Path.Combine(folder, "data", "core.db"));
 
         string server = typeof(Account).Assembly.Location;
@@ -59,6 +58,9 @@ public class ServerFixture : IDisposable
             Thread.Sleep(100);
         }
     }
+
+    /// <summary>The folder holding the settings file and the data folder.</summary>
+    public string Folder => folder;
 
     public string Log
     {
@@ -138,7 +140,12 @@ public sealed class ServerClient : IDisposable
         }
         byte[] bytes = answer.ToArray();
         int start = Array.IndexOf(bytes, (byte)0x02);
-        string[] header = Encoding.UTF8.GetString(bytes, 0, start).TrimEnd('\0').Split('\u001D', '\u001F');
+        string text = Encoding.UTF8.GetString(bytes, 0, start).TrimEnd('\0');
+        string[] header = text.Split('\u001D', '\u001F');
+        if (text[header[0].Length] != '\u001D')
+        {
+            throw new IOException("The command name is not followed by U+001D.");
+        }
         return (header, bytes.AsSpan(start + 1, bytes.Length - start - 3).ToArray());
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -67,6 +68,7 @@ public class ServerTests : IClassFixture<ServerFixture>
 
         Assert.Equal("Authentication Success!", client.Send("Authenticate", "Binary").Header[1]);
         Assert.Equal("Authentication Error!", client.SendAs(ServerFixture.User, "wrong", "Authenticate", "Binary", null).Header[1]);
+        Assert.Contains("Incorrect Password", File.ReadAllText(Path.Combine(server.Folder, "data", "failed logins.txt")));
         Assert.Equal("Authentication Error!", client.SendAs("bob", ServerFixture.Key, "Authenticate", "Binary", null).Header[1]);
         Assert.Equal("Authentication Error!", client.SendAs("", "", "ServerVersion", "Binary", null).Header[1]);
         Assert.Equal("Authentication Error!", client.SendAs(ServerFixture.User, ServerFixture.Key.ToUpperInvariant(), "ExecuteScalar", "Binary", null, Core, "SELECT 1").Header[1]);
@@ -150,6 +152,7 @@ public class ServerTests : IClassFixture<ServerFixture>
         Assert.Contains("fruits_", Text(client.Send("CacheCollectionList", "Binary", "", "").Body));
 
         Assert.Equal("1", Text(client.Send("CacheRemove", "Binary", "fruits", "1").Body));
+        Assert.Equal("2", Text(client.Send("CacheCollectionCount", "Binary", "fruits", "").Body));
         Assert.Equal("Cache key not found: 1", client.Send("CacheGet", "Binary", "fruits", "1").Header[1]);
         Assert.Equal("OK", Text(client.Send("CacheDropCollection", "Binary", "fruits", "").Body));
         Assert.Equal("Cache key not found: a1", client.Send("CacheGet", "Binary", "fruits", "a1").Header[1]);

@@ -424,9 +424,11 @@ class CacheHandler
             ServerHost.WriteLog("Seeking remove cache item with key: " + nct.Key + " for collection with name: " + nct.Collection);
         }
 
-        var lookup = GetCacheDatabaseIDByCollectionName(nct.Collection).ToString() + ServerHost.cacheidentitystringseparator + nct.Key;
+        var CollectionID = GetCacheDatabaseIDByCollectionName(nct.Collection);
+        var lookup = CollectionID.ToString() + ServerHost.cacheidentitystringseparator + nct.Key;
         if (ServerHost.Cache.Remove(lookup) != null)
         {
+            if (ServerHost.IdToTagIndex.TryGetValue(CollectionID, out var index)) { index.TryRemove(lookup, out _); }
             return true; 
         }
         else
@@ -437,8 +439,8 @@ class CacheHandler
     }
 
     /// <summary>
-    /// Implemented as remove then add, so the item briefly disappears and gets a fresh expiry; if
-    /// the add fails, the old value is already gone.
+    /// Implemented as remove then add, so the item briefly disappears and gets a fresh expiry; an
+    /// update without a value is refused before the old item is removed.
     /// </summary>
     public int UpdateItem(ref CacheRequest nct)
     {
@@ -458,6 +460,11 @@ class CacheHandler
         if (!ServerHost.Cache.Contains(lookup))
         {
             nct.ErrorMessage = ErrorMsg.CacheKeyNotFound + nct.Key;
+            return 1;
+        }
+        else if (nct.Value == null)
+        {
+            nct.ErrorMessage = ErrorMsg.CacheGenericNothingErrorMessage;
             return 1;
         }
         else if (RemoveItem(ref nct))

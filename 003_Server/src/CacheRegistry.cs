@@ -64,8 +64,9 @@ static class CacheRegistry
             // The pending rule is consumed here, so a second call with the same key can no longer
             // register from it.
             PendingRegistrations.TryRemove(key, out pending);
-            // A pending rule with zero priority is dropped without registering.
-            if (pending.Priority == 0)
+            // A pending rule with zero priority, or one another caller took first, is dropped
+            // without registering.
+            if (pending == null || pending.Priority == 0)
             {
                 return false;
             }
@@ -169,8 +170,8 @@ static class CacheRegistry
     /// <returns></returns>
     public static BribeRelResultSet FindMatch(string sql, string CR, List<object> Parameters)
     {
-        // All checks must pass: every Excluded term is found in CR, every Tags term is found in CR
-        // or is null, and every parameter is equal by position.
+        // All checks must pass: every Excluded term is found in CR, every Tags term is absent from
+        // CR or is null, and every parameter is equal by position.
         if (sql.Equals("", StringComparison.OrdinalIgnoreCase))
         {
             return null;
@@ -198,13 +199,14 @@ static class CacheRegistry
                 numMatches = 0;
                 foreach (var donot in ServerHost.RouteRegistry[key].Tags)
                 {
-                    // A null tag counts as matched, while an empty or whitespace tag never
-                    // matches, so such an entry can never be returned.
+                    // A null tag counts as matched, and so does a tag that CR does not contain;
+                    // an empty or whitespace tag never matches, so such an entry can never be
+                    // returned.
                     if (donot == null)
                     {
                         numMatches++;
                     }
-                    else if (!String.IsNullOrWhiteSpace(donot) && CR.IndexOf(donot) > -1)
+                    else if (!String.IsNullOrWhiteSpace(donot) && CR.IndexOf(donot) < 0)
                     {
                         numMatches += 1;
                     }
@@ -221,9 +223,8 @@ static class CacheRegistry
                     {
                         while (i < Parameters.Count)
                         {
-                            // Equals on the stored item means a null stored parameter throws here
-                            // rather than failing the match.
-                            if (ServerHost.RouteRegistry[key].Items[i].Equals(Parameters[i]))
+                            // A null parameter matches only a null one.
+                            if (Equals(ServerHost.RouteRegistry[key].Items[i], Parameters[i]))
                             {
                                 numMatches += 1;
                             }

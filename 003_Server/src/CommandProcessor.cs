@@ -26,10 +26,10 @@ internal class CommandProcessor
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
         string sql = string.Empty;
-        if (NativeDatabase.cyj(db, Sql, -1, ref pStmt, ref pzErr) > 0) { sql = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(sql); return sql; }
+        if (NativeDatabase.cyj(db, Sql, -1, ref pStmt, ref pzErr) > 0) { sql = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(sql); NativeDatabase.CloseDatabase(db); return sql; }
         do { Rc = NativeDatabase.dht(pStmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; } while (Rc == 100); // SQLITE_ROW
         if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { sql = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { sql += ":" + pStmt.foh; } ServerHost.WriteLog(sql); return sql; }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { sql = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { sql += ":" + pStmt.foh; } ServerHost.WriteLog(sql); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return sql; }
         NativeDatabase.CloseDatabase(db);
         return null;
     }
@@ -54,10 +54,10 @@ internal class CommandProcessor
         NativeDatabase.GetErrorMessage(sqlite3);
         int I = 0;
         sql = "select count(*) from main.entity;";
-        if (NativeDatabase.cyj(sqlite3, sql, -1, ref sqlite3_stmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(sqlite3); ServerHost.WriteLog(Err); return false; }
+        if (NativeDatabase.cyj(sqlite3, sql, -1, ref sqlite3_stmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(sqlite3); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(sqlite3); return false; }
         do { Rc = NativeDatabase.dht(sqlite3_stmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; if (Rc == 100) { I = (int)NativeDatabase.ColumnInt64(sqlite3_stmt, 0); } } while (Rc == 100); // SQLITE_ROW
         if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(sqlite3_stmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(sqlite3); if (sqlite3_stmt.foh != null) { Err += ":" + sqlite3_stmt.foh; } ServerHost.WriteLog(Err); return false; }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(sqlite3); if (sqlite3_stmt.foh != null) { Err += ":" + sqlite3_stmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(sqlite3_stmt); NativeDatabase.CloseDatabase(sqlite3); return false; }
         if (I < 4) { ServerHost.WriteLog("cannot found the first 4 classes: core.entity, core.entityRight, core.flag, core.project!"); return false; }
         NativeDatabase.CloseDatabase(sqlite3);
         return true;
@@ -79,7 +79,7 @@ internal class CommandProcessor
         string Err = string.Empty;
         string sql = string.Empty;
         sql = "Select * from entity where flags&0x1<>1 order by type asc, name asc limit 1000000;";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
         while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             ArchiveEntry cNd = new ArchiveEntry();
@@ -136,7 +136,7 @@ internal class CommandProcessor
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
         if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
 
     }
@@ -155,7 +155,7 @@ internal class CommandProcessor
         string sql = string.Empty;
         List<ExtractTarget> cneL = new List<ExtractTarget>();
         sql = "Select * from card where flags&0x1<>1 order by id limit 1000000;";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
         while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             ExtractTarget cNe = new ExtractTarget();
@@ -202,7 +202,7 @@ internal class CommandProcessor
             { ServerHost.SubscriberRegistry.TryAdd(cEkv.Key, cneL.Where(t => (t.Id.Equals(cEkv.Key))).ToList()); }
             NativeDatabase.dgs(pStmt);
         }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
     }
 
@@ -219,7 +219,7 @@ internal class CommandProcessor
         string Err = string.Empty;
         string sql = string.Empty;
         sql = "Select * from task order by id;";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
         while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             RetryPolicy cNf = new RetryPolicy();
@@ -268,7 +268,7 @@ internal class CommandProcessor
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
         if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db);
         return true;
     }
@@ -296,7 +296,7 @@ internal class CommandProcessor
             sql += " where entityId=" + EntityId + "";
         }
         sql += " order by entityId,flags desc,name";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); return false; }
+        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
         while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
         {
             Account Ng = new Account();
@@ -369,7 +369,7 @@ internal class CommandProcessor
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
         if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); return false; }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
     }
     #endregion

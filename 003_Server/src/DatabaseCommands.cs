@@ -77,9 +77,9 @@ internal class DatabaseCommands
 			while (!finished);
 			return null;
 		}
-		catch
+		catch (Exception ex)
 		{
-			return null;
+			return ex.Message;
 		}
 		finally
 		{
@@ -156,9 +156,9 @@ internal class DatabaseCommands
 			while (!finished);
 			return null;
 		}
-		catch
+		catch (Exception ex)
 		{
-			return null;
+			return ex.Message;
 		}
 		finally
 		{
@@ -919,7 +919,7 @@ internal class DatabaseCommands
 			target.Path = filePath;
 			target.Argument = string.Empty;
 			target.Weight = 1;
-			ServerHost.SubscriberRegistry[serviceName].Add(target);
+			ServerHost.SubscriberRegistry.GetOrAdd(serviceName, new List<ExtractTarget>()).Add(target);
 		}
 		catch
 		{

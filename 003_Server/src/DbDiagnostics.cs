@@ -48,6 +48,7 @@ internal class DbDiagnostics
                             Module.os<string>(3072868710u), Module.ot<string>(2205767043u), Module.ot<string>(1310573416u), /* 30, 31, 32 */
                             Module.ov<string>(1654937468u) };  /* 33 */
         Err &= 0xff;
+        if (Err == (int)SqliteResultCode.ROW || Err == (int)SqliteResultCode.DONE) { return ((SqliteResultCode)Err).ToString(); }
         if (Err >= 0 && Err < Errors.Length && Errors[Err] != "")
         { return Errors[Err]; }
         return "UNKNOWN";

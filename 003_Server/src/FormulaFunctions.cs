@@ -30,7 +30,7 @@ public partial class FormulaFunctions
 			{
 				case (int)SVars.DATATYPES.INTEGER_TYPE:
 				case (int)SVars.DATATYPES.DOUBLE_TYPE:
-					arg = SF_arg_getstring(argv[1]);
+					arg = SF_arg_getstring(argv[i]);
 					break;
 				case (int)SVars.DATATYPES.STRING_TYPE:
 					arg = SF_arg_getstring(argv[i]).Trim();
@@ -121,7 +121,7 @@ public partial class FormulaFunctions
 		{
 			case (int)SVars.DATATYPES.INTEGER_TYPE:
 			case (int)SVars.DATATYPES.DOUBLE_TYPE:
-				arg = SF_arg_getstring(argv[1]);
+				arg = SF_arg_getstring(argv[0]);
 				break;
 			case (int)SVars.DATATYPES.STRING_TYPE:
 				arg = SF_arg_getstring(argv[0]).Trim();
@@ -199,7 +199,7 @@ public partial class FormulaFunctions
 		{
 			case (int)SVars.DATATYPES.INTEGER_TYPE:
 			case (int)SVars.DATATYPES.DOUBLE_TYPE:
-				arg = SF_arg_getstring(argv[1]);
+				arg = SF_arg_getstring(argv[0]);
 				break;
 			case (int)SVars.DATATYPES.STRING_TYPE:
 				arg = SF_arg_getstring(argv[0]).Trim();
@@ -215,6 +215,11 @@ public partial class FormulaFunctions
 
 		value = new object();
 
+		if (arg == null)
+		{
+			SASETERROR(w, "undeclare: arg1 - should be proper name", -1);
+			return;
+		}
 		if (arg.ToString().Trim().StartsWith("%") || arg.ToString().Trim().StartsWith("(") || arg.ToString().Trim().StartsWith("@"))
 		{
 			if (w.svars.vars.loc_vars.ContainsKey(arg.ToString().Trim()))
@@ -251,7 +256,7 @@ public partial class FormulaFunctions
 		{
 			case (int)SVars.DATATYPES.INTEGER_TYPE:
 			case (int)SVars.DATATYPES.DOUBLE_TYPE:
-				arg = SF_arg_getstring(argv[1]);
+				arg = SF_arg_getstring(argv[0]);
 				break;
 			case (int)SVars.DATATYPES.STRING_TYPE:
 				arg = SF_arg_getstring(argv[0]).Trim();
@@ -266,6 +271,11 @@ public partial class FormulaFunctions
 		}
 
 		object var_value = new object();
+		if (arg == null)
+		{
+			SASETERROR(w, "dumpvar: arg1 - should be proper name", -1);
+			return;
+		}
 		if (arg.ToString().Trim().StartsWith("%") || arg.ToString().Trim().StartsWith("@") || arg.ToString().Trim().StartsWith("("))
 		{
 			if (w.svars.vars.loc_vars.ContainsKey(arg.ToString().Trim()))
@@ -1021,7 +1031,7 @@ public partial class FormulaFunctions
 					break;
 				case (int)SVars.DATATYPES.NULL_TYPE:
 					SASETNULL(w);
-					break;
+					return;
 				case (int)SVars.DATATYPES.BINARY_TYPE:
 					retval = Convert.ToBase64String(SF_arg_getblob(argv[0]));
 					break;
@@ -1300,7 +1310,7 @@ public partial class FormulaFunctions
 				break;
 			case (int)SVars.DATATYPES.NULL_TYPE:
 				SASETNULL(w);
-				break;
+				return;
 		}
 
 		int position = 0;
@@ -1317,7 +1327,7 @@ public partial class FormulaFunctions
 				break;
 			case (int)SVars.DATATYPES.NULL_TYPE:
 				SASETNULL(w);
-				break;
+				return;
 		}
 		// Math.Round accepts only 0 to 15 digits for a double. Any other position returns without
 		// setting a result.
@@ -1341,11 +1351,11 @@ public partial class FormulaFunctions
 		{
 			if (mode.Equals(SFuncsEnums.RoundNum.roundodd, StringComparison.OrdinalIgnoreCase))
 			{
-				retval = Math.Round(num, position, MidpointRounding.ToEven);
+				retval = Math.Round(num, position, MidpointRounding.AwayFromZero);
 			}
 			if (mode.Equals(SFuncsEnums.RoundNum.roundeven, StringComparison.OrdinalIgnoreCase))
 			{
-				retval = Math.Round(num, position, MidpointRounding.AwayFromZero);
+				retval = Math.Round(num, position, MidpointRounding.ToEven);
 			}
 		}
 		catch (Exception)

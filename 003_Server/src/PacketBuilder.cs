@@ -78,7 +78,7 @@ internal class PacketBuilder
             _Result = NameValuePair.GetNameValuePair(1,"OK");
         }
         _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Token.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
         foreach (byte _Byte in Encoding.UTF8.GetBytes(_Result))
         {
             if (_BytesTransport.Count < 110)

@@ -945,6 +945,8 @@ internal class QueryHandler
 			lastConnectionString = connectionString;
 			connectionName = null;
 			mappingError = null;
+			objectCacheOption = queryCacheOption = statementOption = resultSetOption = null;
+			maxRows = 0;
 
 			string[] parts = connectionString.Split(';');
 			for (int i = 0; i < parts.Length; i++)

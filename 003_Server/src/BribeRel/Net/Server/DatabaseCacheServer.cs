@@ -571,7 +571,7 @@ internal class AccessService
             newLogEntry.Reason = "User Id or Password is Empty";
         }
 
-        if (ServerHost.ProviderRegistry.ContainsKey(userId))
+        if (ServerHost.ProviderRegistry.ContainsKey(userId ?? String.Empty))
         {
             if (ServerHost.ProviderRegistry[userId].UserStatus != 1)
             {
@@ -633,7 +633,7 @@ internal class AccessService
 
         lock (ServerHost.StateLock)
         {
-            if ((!String.IsNullOrWhiteSpace(Settings.FailureLogPath)) && Uri.IsWellFormedUriString(Settings.FailureLogPath, UriKind.RelativeOrAbsolute))
+            if ((!String.IsNullOrWhiteSpace(Settings.FailureLogPath)) && Settings.FailureLogPath.IndexOfAny(Path.GetInvalidPathChars()) < 0)
             {
                 if (_LogEntry.Succeeded == false)
                 {
@@ -655,7 +655,7 @@ internal class AccessService
 
         lock (ServerHost.TimerLock)
         {
-            if ((!String.IsNullOrWhiteSpace(Settings.SuccessLogPath)) && Uri.IsWellFormedUriString(Settings.SuccessLogPath, UriKind.RelativeOrAbsolute))
+            if ((!String.IsNullOrWhiteSpace(Settings.SuccessLogPath)) && Settings.SuccessLogPath.IndexOfAny(Path.GetInvalidPathChars()) < 0)
             {
                 if (_LogEntry.Succeeded == true)
                 {

@@ -408,9 +408,8 @@ namespace BribeRel.Net.Server
 				builder.AppendLine("{");
 				builder.AppendLine("chr(10)");
                 String message = String.Empty;
-				// Replaces a quote with the same quote, so the message text passes through
-				// unchanged.
-				try {message = resultSet.SQLText.Replace("\"","\"");} catch {}
+				// Each quote is doubled, so it stays inside the literal.
+				try {message = resultSet.SQLText.Replace("\"","\"\"");} catch {}
                 builder.AppendLine("chr(10)&\"    \"&\"\"\"id\"\": \"\"" + resultSet.ErrorMessage + "\"\",\"");
 				builder.AppendLine("chr(10)&\"    \"&\"\"\"index\"\": " + resultSet.Position + ",\"");
                 builder.AppendLine("chr(10)&\"    \"&\"\"\"message\"\": \"\"" + message + "\"\",\"");
@@ -444,7 +443,7 @@ namespace BribeRel.Net.Server
 				for (int dataSourceIndex = 0; dataSourceIndex < resultSet.Parameters.Count; dataSourceIndex++)
 				{
 					if (resultSet.Parameters[dataSourceIndex] != null) {
-						dataSources = dataSources + "\"" + resultSet.Parameters[dataSourceIndex].Trim() + "\"";
+						dataSources = dataSources + "\"\"" + resultSet.Parameters[dataSourceIndex].Trim() + "\"\"";
 					}
 					if (dataSourceIndex + 1 < resultSet.Parameters.Count) {
 						dataSources = dataSources + ", ";
