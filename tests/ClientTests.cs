@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using BribeRel.Net.PCL.BribeRelClient;
 using Xunit;
@@ -63,6 +65,42 @@ public class ClientTests
         Assert.Equal(new byte[] { 1, 2, 3 }, reader.GetValue(5));
         Assert.Equal(1L, reader.GetValue(6));
         Assert.IsType<string>(reader.GetValue(7));
+        byte[] chunk = new byte[2];
+        Assert.Equal(2, reader.GetBytes(5, 0, chunk, 0, 2));
+        Assert.Equal(1, reader.GetBytes(5, 2, chunk, 0, 2));
+        Assert.Equal(3, chunk[0]);
+
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            BribeRelCommand sum = new BribeRelCommand("SELECT @d + 1", connection);
+            sum.Parameters.Add("@d", 1.5m);
+            Assert.Equal(2.5, sum.ExecuteScalar());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void FileDatabasesOpenAgainAfterClose()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "briberel-" + Guid.NewGuid().ToString("N") + ".db");
+        File.WriteAllBytes(file, Array.Empty<byte>());
+        BribeRelConnection connection = new BribeRelConnection("Data Source=" + file + ";Cache Root=files");
+        connection.Open();
+        NonQuery(connection, "CREATE TABLE t(a)");
+        connection.Close();
+        connection.Open();
+        Assert.Equal(0L, new BribeRelCommand("SELECT count(*) FROM t", connection).ExecuteScalar());
+        connection.Close();
+        File.Delete(file);
+
+        Assert.Throws<Exception>(() => new BribeRelConnection("Data Source=" + file + ";Cache Root=files").Open());
     }
 
     [Fact]

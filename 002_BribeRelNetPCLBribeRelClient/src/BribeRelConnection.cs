@@ -201,9 +201,6 @@ namespace BribeRel.Net.PCL.BribeRelClient
         {
             if (connectionState == BribeRel.Net.PCL.BribeRelClient.ConnectionState.Open)
             {
-                // Clearing databaseNameSet means Open fails after Close until a connection string
-                // that sets it is parsed again.
-                databaseNameSet = false;
                 pooled = false;
 
                 // Close the database handle
@@ -294,16 +291,14 @@ namespace BribeRel.Net.PCL.BribeRelClient
                                         databaseName = sVal_AsIsValue.Substring(1).Trim().Substring(0, sVal.Length - 2);
                                     else if (sVal.Trim().Equals("memory", StringComparison.OrdinalIgnoreCase))
                                     {
-                                        // Only an in-memory value sets databaseNameSet; any other
-                                        // name is taken only if the flag is already set from an
-                                        // earlier parse.
                                         databaseNameSet = true;
                                         databaseName = sVal_AsIsValue;
                                     }
                                     else
                                     {
-                                        if (databaseNameSet)
-                                            databaseName = sVal_AsIsValue;
+                                        // Any other value names a database file.
+                                        databaseNameSet = true;
+                                        databaseName = sVal_AsIsValue;
                                     }
 
                                     break;
@@ -406,7 +401,7 @@ namespace BribeRel.Net.PCL.BribeRelClient
                     nOpenMode = (nOpenMode | OpenReadWrite);
 
                 // Open the database connection
-                if (NativeDatabase.OpenV2(databaseName, out databaseHandle, nOpenMode, null, cacheRoot) == (int)SqliteResultCode.ERROR)
+                if (NativeDatabase.OpenV2(databaseName, out databaseHandle, nOpenMode, null, cacheRoot) != (int)SqliteResultCode.OK)
                 {
                     throw new Exception(NativeDatabase.GetErrorMessage(databaseHandle));
                 }

@@ -287,13 +287,15 @@ namespace BribeRel.Net.PCL.BribeRelClient
 
             if (!ReferenceEquals(buffer, null))
             {
-                // Copies length bytes starting at fieldOffset; a null buffer only queries the
-                // remaining length.
-                Array.Copy(val, (int)fieldOffset, buffer, bufferOffset, length);
+                // Copies up to length bytes starting at fieldOffset and returns how many were
+                // copied; a null buffer only queries the remaining length.
+                int count = (int)Math.Min(length, val.Length - fieldOffset);
+                Array.Copy(val, (int)fieldOffset, buffer, bufferOffset, count);
+                return count;
             }
 
             // Returns the bytes left from fieldOffset, e.g. a 10 byte blob with offset 4 returns
-            // 6, regardless of how many were copied.
+            // 6.
             return val.Length - fieldOffset;
         }
 

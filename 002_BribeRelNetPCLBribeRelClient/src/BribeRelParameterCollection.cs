@@ -149,9 +149,7 @@ namespace BribeRel.Net.PCL.BribeRelClient
 
         public BribeRelParameter GetParameter(int index)
         {
-            // Index equal to Count passes this check and the list indexer throws
-            // ArgumentOutOfRangeException instead; a negative index does the same.
-            if (index > parameters.Count)
+            if (index < 0 || index >= parameters.Count)
             {
                 throw new Exception("Index was outside the bounds of the parameter collection.");
             }

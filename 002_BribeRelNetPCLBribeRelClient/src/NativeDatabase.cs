@@ -637,8 +637,8 @@ result = (SqliteResultCode)NativeDatabase.dis (statement, index, date.ToString (
 }
 else if (valueType.Equals (typeof (Decimal)))
 {
-// Decimals are bound as text, in the current culture's format.
-var decimalText = ((Decimal)parameter.Value).ToString();
+// Decimals are bound as text in the invariant format, which the engine reads back as a number.
+var decimalText = ((Decimal)parameter.Value).ToString(CultureInfo.InvariantCulture);
 result = (SqliteResultCode)NativeDatabase.dis (statement, index, decimalText, decimalText.Length, null);
 }
 else if (valueType.Equals (typeof (Double)))
