@@ -289,14 +289,10 @@ namespace BribeRel.Net.PCL.BribeRelClient
                                         databaseName = sVal_AsIsValue;
                                     else if (sVal.StartsWith("Database=") && sVal.EndsWith(";new=True"))
                                         databaseName = sVal_AsIsValue.Substring(1).Trim().Substring(0, sVal.Length - 2);
-                                    else if (sVal.Trim().Equals("memory", StringComparison.OrdinalIgnoreCase))
-                                    {
-                                        databaseNameSet = true;
-                                        databaseName = sVal_AsIsValue;
-                                    }
                                     else
                                     {
-                                        // Any other value names a database file.
+                                        // memory names the shared in-memory database; any other
+                                        // value names a database file.
                                         databaseNameSet = true;
                                         databaseName = sVal_AsIsValue;
                                     }
