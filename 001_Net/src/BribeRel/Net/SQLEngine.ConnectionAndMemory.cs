@@ -11,7 +11,7 @@ static mo vp;
 /// Detaches every attached b-tree and zeroes its bes, then runs cmt. When bit 512 of asw is set it
 /// also runs zm and cmm with -1. The aud callback fires if cgj held for any tree, or when ata is 0.
 /// </summary>
-static void zi (dm connection)
+static void zi (Connection connection)
 {
 	int index;
 	bool flag = false;
@@ -84,7 +84,7 @@ static int zb (object arg, int count)
 	byte[] delays = new byte[] {1, 2, 5, 10, 15, 20, 25, 25, 25, 50, 50, 100};
 	byte[] totals = new byte[] {0, 1, 3, 8, 18, 33, 53, 78, 103, 128, 178, 228};
 	int delayCount = zg (delays);
-	dm connection = (dm)arg;
+	Connection connection = (Connection)arg;
 	int timeout = connection.auz;
 	int delay;
 	int prior;
@@ -110,7 +110,7 @@ static int zb (object arg, int count)
 }
 
 /// <summary>
-/// agu counts retries. A handler answer of 0 sets it to -1, which blocks further calls until zb(dm,
+/// agu counts retries. A handler answer of 0 sets it to -1, which blocks further calls until zb(Connection,
 /// iv, object) resets it to 0.
 /// </summary>
 static int zb (bk handler)
@@ -125,7 +125,7 @@ static int zb (bk handler)
 	return result;
 }
 
-static int zb (dm connection, iv callback, object arg)
+static int zb (Connection connection, iv callback, object arg)
 {
 	zc (connection.atn);
 	connection.auy.ags = callback;
@@ -138,7 +138,7 @@ static int zb (dm connection, iv callback, object arg)
 /// <summary>
 /// A timeout of zero or less removes the busy handler instead of installing the default one.
 /// </summary>
-public static int zd (dm connection, int timeout)
+public static int zd (Connection connection, int timeout)
 {
 	if (timeout > 0) {
 		connection.auz = timeout;
@@ -148,7 +148,7 @@ public static int zd (dm connection, int timeout)
 	return 0;
 }
 
-static int zb (dm connection, string name, int argCount, byte encoding, object userData, ee scalar, li step, bw final, ew destructor)
+static int zb (Connection connection, string name, int argCount, byte encoding, object userData, ScalarFunction scalar, StepFunction step, FinalFunction final, FunctionDestructor destructor)
 {
 	int nameLength;
 	// Rejected: a scalar given together with step or final, and step without final or final
@@ -157,7 +157,7 @@ static int zb (dm connection, string name, int argCount, byte encoding, object u
 		return cjo ();
 	// The requested encoding is ignored, so every function is registered under encoding 1.
 	encoding = 1;
-	er function = zb (connection, name, nameLength, argCount, encoding, (byte)0);
+	FunctionDefinition function = zb (connection, name, nameLength, argCount, encoding, (byte)0);
 	if (function != null && function.bbg == encoding && function.bbf == argCount) {
 		// A definition with the same encoding and argument count cannot be replaced while att is
 		// non-zero. That case reports code 5.
@@ -182,19 +182,19 @@ static int zb (dm connection, string name, int argCount, byte encoding, object u
 	return 0;
 }
 
-static int zd (dm connection, string name, int argCount)
+static int zd (Connection connection, string name, int argCount)
 {
 	int nameLength = zh (name);
 	zc (connection.atn);
 	// A placeholder is registered only when no function with this name and argument count exists.
 	if (zb (connection, name, nameLength, argCount, (byte)1, (byte)0) == null)
-		zb (connection, name, argCount, (byte)1, (object)0, new ee (acm), (li)null, (bw)null, (ew)null);
+		zb (connection, name, argCount, (byte)1, (object)0, new ScalarFunction (acm), (StepFunction)null, (FinalFunction)null, (FunctionDestructor)null);
 	int result = ze (connection, 0);
 	zd (connection.atn);
 	return result;
 }
 
-static object zb (dm connection, lo callback, object arg)
+static object zb (Connection connection, lo callback, object arg)
 {
 	zc (connection.atn);
 	object previous = connection.aue;
@@ -204,14 +204,14 @@ static object zb (dm connection, lo callback, object arg)
 	return previous;
 }
 
-static int zb (dm connection, string name, int option, out int current, out int highwater)
+static int zb (Connection connection, string name, int option, out int current, out int highwater)
 {
 	current = 0;
 	highwater = 0;
 	return 0;
 }
 
-static bool ckx (dm connection)
+static bool ckx (Connection connection)
 {
 	if (vl == 1)
 		return connection.atb == 2;
@@ -222,7 +222,7 @@ static bool ckx (dm connection)
 	return false;
 }
 
-public static string cfu (dm connection)
+public static string cfu (Connection connection)
 {
 	if (connection == null)
 		return cln (7);
@@ -239,7 +239,7 @@ public static string cfu (dm connection)
 /// <summary>
 /// asz masks the code. At 255 only the primary code survives; at -1 the full extended code is kept.
 /// </summary>
-public static int cme (dm connection)
+public static int cme (Connection connection)
 {
 	if (connection != null && !cmf (connection))
 		return cjo ();
@@ -248,7 +248,7 @@ public static int cme (dm connection)
 	return connection.asy & connection.asz;
 }
 
-static int zb (dm connection, string name, byte encoding, byte flags, object arg, kj compare, ld destroy)
+static int zb (Connection connection, string name, byte encoding, byte flags, object arg, kj compare, ld destroy)
 {
 	int nameLength = zh (name);
 	int enc = encoding;
@@ -290,7 +290,7 @@ static int zb (dm connection, string name, byte encoding, byte flags, object arg
 	return 0;
 }
 
-static int zb (string defaultVfs, string uri, ref int flags, ref dx vfs, ref string fileName, ref string errorMessage)
+static int zb (string defaultVfs, string uri, ref int flags, ref Vfs vfs, ref string fileName, ref string errorMessage)
 {
 	int rc = 0;
 	int openFlags = flags;
@@ -373,12 +373,12 @@ static int zb (string defaultVfs, string uri, ref int flags, ref dx vfs, ref str
 				if (optionLength == 3 && zb ("vfs", option, 3) == 0) {
 					vfsName = value;
 				} else {
-					hn[] modes = null;
+					OpenMode[] modes = null;
 					string modeType = string.Empty;
 					int mask = 0;
 					int limit = 0;
 					if (optionLength == 5 && zb ("cache", option, 5) == 0) {
-						hn[] cacheModes = new hn[]{new hn ("shared", 131072), new hn ("private", 262144), new hn (null, 0)};
+						OpenMode[] cacheModes = new OpenMode[]{new OpenMode ("shared", 131072), new OpenMode ("private", 262144), new OpenMode (null, 0)};
 						mask = 393216;
 						modes = cacheModes;
 						// Both cache modes, 131072 and 262144, always lie within the limit.
@@ -386,7 +386,7 @@ static int zb (string defaultVfs, string uri, ref int flags, ref dx vfs, ref str
 						modeType = "cache";
 					}
 					if (optionLength == 4 && zb ("mode", option, 4) == 0) {
-						hn[] openModes = new hn[]{new hn ("ro", 1), new hn ("rw", 2), new hn ("rwc", 6), new hn (null, 0)};
+						OpenMode[] openModes = new OpenMode[]{new OpenMode ("ro", 1), new OpenMode ("rw", 2), new OpenMode ("rwc", 6), new OpenMode (null, 0)};
 						mask = 7;
 						modes = openModes;
 						// mode cannot exceed the access bits the caller passed. With flags & 7 =
@@ -440,9 +440,9 @@ static int zb (string defaultVfs, string uri, ref int flags, ref dx vfs, ref str
 	return rc;
 }
 
-static int zb (string fileName, out dm connection, int flags, string vfsName, string mainName)
+static int zb (string fileName, out Connection connection, int flags, string vfsName, string mainName)
 {
-	dm newConnection;
+	Connection newConnection;
 	int rc;
 	int useMutex;
 	string path = string.Empty;
@@ -469,7 +469,7 @@ static int zb (string fileName, out dm connection, int flags, string vfsName, st
 	else if (vp.cbq)
 		flags |= 131072;
 	flags &= -655129;
-	newConnection = new dm ();
+	newConnection = new Connection ();
 	if (vp.caw && useMutex != 0)
 		newConnection.atn = clp (1);
 	// Setup continues only if no mutex is needed or the allocation succeeded.
@@ -514,7 +514,7 @@ static int zb (string fileName, out dm connection, int flags, string vfsName, st
 				zb (newConnection, rc, 0);
 			} else {
 				newConnection.asv [0].beu = zb (newConnection, newConnection.asv [0].ber);
-				newConnection.asv [1].beu = zb (newConnection, (bd)null);
+				newConnection.asv [1].beu = zb (newConnection, (Btree)null);
 				newConnection.asv [0].beq = ux;
 				if (ze (mainName))
 					newConnection.asv [0].beq = mainName;
@@ -546,17 +546,17 @@ static int zb (string fileName, out dm connection, int flags, string vfsName, st
 	return zb (0, rc);
 }
 
-public static int zb (string fileName, out dm connection)
+public static int zb (string fileName, out Connection connection)
 {
 	return zb (fileName, out connection, 6, (string)null, string.Empty);
 }
 
-public static int zc (string fileName, out dm connection, int flags, string vfsName, string mainName)
+public static int zc (string fileName, out Connection connection, int flags, string vfsName, string mainName)
 {
 	return zb (fileName, out connection, flags, vfsName, mainName);
 }
 
-static int zb (dm connection, bool enabled)
+static int zb (Connection connection, bool enabled)
 {
 	zc (connection.atn);
 	connection.asz = enabled ? -1 : 255;
@@ -564,7 +564,7 @@ static int zb (dm connection, bool enabled)
 	return 0;
 }
 
-static int zb (dm connection, string name, int operation, ref long argument)
+static int zb (Connection connection, string name, int operation, ref long argument)
 {
 	int result = 1;
 	zc (connection.atn);
@@ -580,9 +580,9 @@ static int zb (dm connection, string name, int operation, ref long argument)
 		}
 	}
 	if (index < connection.asu) {
-		bd tree = connection.asv [index].ber;
+		Btree tree = connection.asv [index].ber;
 		if (tree != null) {
-			gj pager = cpk (cgh (tree));
+			OsFile pager = cpk (cgh (tree));
 			// Operation 7 returns the handle of bji, or leaves argument unchanged when there is
 			// none. Pagers without bjc give 12.
 			if (operation == 7) {
@@ -767,7 +767,7 @@ static int zb (int size, ref byte[] buffer)
 	return fullSize;
 }
 
-static bz zb (bz item)
+static SqlValue zb (SqlValue item)
 {
 	return vp.cbb.bhz (item);
 }
@@ -892,7 +892,7 @@ static void zb (byte[][] chunks)
 		wa = 0;
 }
 
-static bool zb (dm connection, object buffer)
+static bool zb (Connection connection, object buffer)
 {
 	return false;
 }
@@ -913,7 +913,7 @@ static int zc (byte[] buffer)
 	return vp.cbb.bie (buffer);
 }
 
-static int zb (dm connection, byte[] buffer)
+static int zb (Connection connection, byte[] buffer)
 {
 	if (connection != null && zb (connection, (object)buffer))
 		return connection.aun.bdf;
@@ -935,7 +935,7 @@ static void zb (ref byte[] buffer)
 	buffer = null;
 }
 
-static void zb (ref bz item)
+static void zb (ref SqlValue item)
 {
 	if (item == null)
 		return;
@@ -948,7 +948,7 @@ static void zb (ref bz item)
 	item = null;
 }
 
-static void zb (dm connection, ref byte[] buffer)
+static void zb (Connection connection, ref byte[] buffer)
 {
 	if (connection != null)
 		connection.avg += zb (connection, buffer);
@@ -1007,12 +1007,12 @@ static byte[] clw (int size)
 	return numArray;
 }
 
-static bz zb (dm connection, bz item)
+static SqlValue zb (Connection connection, SqlValue item)
 {
-	return new bz ();
+	return new SqlValue ();
 }
 
-static byte[] cem (dm connection, int size)
+static byte[] cem (Connection connection, int size)
 {
 	byte[] numArray = cml (connection, size);
 	if (numArray != null)
@@ -1020,12 +1020,12 @@ static byte[] cem (dm connection, int size)
 	return numArray;
 }
 
-static byte[] cml (dm connection, int size)
+static byte[] cml (Connection connection, int size)
 {
 	return cfh (size);
 }
 
-static byte[] zb (dm connection, byte[] old, int size)
+static byte[] zb (Connection connection, byte[] old, int size)
 {
 	if (old == null)
 		return cml (connection, size);
@@ -1033,7 +1033,7 @@ static byte[] zb (dm connection, byte[] old, int size)
 	return cgd (old, size);
 }
 
-static byte[] zc (dm connection, byte[] old, int size)
+static byte[] zc (Connection connection, byte[] old, int size)
 {
 	byte[] numArray = zb (connection, old, size);
 	if (numArray == null)
@@ -1041,7 +1041,7 @@ static byte[] zc (dm connection, byte[] old, int size)
 	return numArray;
 }
 
-static void zb (ref string message, dm connection, string format, string[] args)
+static void zb (ref string message, Connection connection, string format, string[] args)
 {
 	lock (uf) {
 		zb ((object[])args, format);
@@ -1054,10 +1054,10 @@ static void zb (ref string message, dm connection, string format, string[] args)
 
 static int zb (int offset, int rc)
 {
-	return ze ((dm)null, rc);
+	return ze ((Connection)null, rc);
 }
 
-static int ze (dm connection, int rc)
+static int ze (Connection connection, int rc)
 {
 	// 3082 is turned into 7 with an empty message. The result is then masked by asz, or by 255
 	// without a connection.
@@ -1078,7 +1078,7 @@ static int zb (int a, uint b)
 	return Math.Min (a, (int)b);
 }
 
-static int zb (gj journal, byte[] buffer, int amount, long offset)
+static int zb (OsFile journal, byte[] buffer, int amount, long offset)
 {
 	int remaining = amount;
 	cn chunk;

@@ -11,7 +11,7 @@ namespace BribeRel.Net
     /// </summary>
     internal sealed partial class SQLEngine
     {
-        private static eu globalFunctions;
+        private static FunctionTable globalFunctions;
         private static lc dynamicDestructor;
         public static lc StaticDestructor;
         public static lc TransientDestructor;
@@ -19,14 +19,14 @@ namespace BribeRel.Net
         // Datetime Format physical routine
         // Input: P0 = format
         //        P1.. = date and modifiers
-        private static void StrftimeFunc(bp context, int argc,
-          bz[] argv)
+        private static void StrftimeFunc(FunctionContext context, int argc,
+          SqlValue[] argv)
         {
             int i, count = 1, j;
-            fi dateTime;
+            DateTimeValue dateTime;
             StringBuilder staticBuffer;
             StringBuilder buffer;
-            bz[] dateArgs;
+            SqlValue[] dateArgs;
             string format;
 
             // A format plus at least one date argument is needed; otherwise no result is set.
@@ -41,10 +41,10 @@ namespace BribeRel.Net
                     return;
                 }
             }
-            dateTime = new fi();
+            dateTime = new DateTimeValue();
             format = cnd(argv[0]);
             staticBuffer = new StringBuilder(100);
-            dateArgs = new bz[argc - 1];
+            dateArgs = new SqlValue[argc - 1];
             for (i = 0; i < argc - 1; i++)
                 argv[i + 1].alp(ref dateArgs[i]);
             // An empty format, or a nonzero return from zb on the date arguments, sets no result.
@@ -52,7 +52,7 @@ namespace BribeRel.Net
                 zb(context, argc - 1, dateArgs, ref dateTime) != 0)
                 return;
 
-            dm db = cjg(context);
+            Connection db = cjg(context);
             for (i = 0; i < format.Length; )
             {
                 if (format[i] == '%')
@@ -151,7 +151,7 @@ namespace BribeRel.Net
                         case 'W':
                         case 'j':
                             int dayOfYear;
-                            fi startOfYear = new fi();
+                            DateTimeValue startOfYear = new DateTimeValue();
                             dateTime.bep(startOfYear);
                             startOfYear.ben = 0;
                             startOfYear.bef = 1;
@@ -238,20 +238,20 @@ namespace BribeRel.Net
             zb(context, buffer, -1, buffer == staticBuffer ? TransientDestructor : dynamicDestructor);
         }
 
-        private static void CurrentTimeFunc(bp context, int argc,
-            bz[] argv)
+        private static void CurrentTimeFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             aav(context, 0, null);
         }
 
-        private static void CurrentDateFunc(bp context, int argc,
-            bz[] argv)
+        private static void CurrentDateFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             aaw(context, 0, null);
         }
 
-        private static void CurrentTimestampFunc(bp context, int argc,
-            bz[] argv)
+        private static void CurrentTimestampFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             aau(context, 0, null);
         }
@@ -259,8 +259,8 @@ namespace BribeRel.Net
         /// <summary>
         /// Arguments: start, end and a unit name. The difference is returned as text.
         /// </summary>
-        private static void DateDiffFunc(bp context, int argc,
-            bz[] argv)
+        private static void DateDiffFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             // Any count other than three arguments sets no result.
             if (argc != 3) return;
@@ -450,8 +450,8 @@ namespace BribeRel.Net
         /// <summary>
         /// Arguments: date, amount and a unit name. The moved date is returned as text.
         /// </summary>
-        private static void DateAddFunc(bp context, int argc,
-            bz[] argv)
+        private static void DateAddFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             string result = string.Empty;
             if (zf(argv[0]) == 5 ||
@@ -588,8 +588,8 @@ namespace BribeRel.Net
             }
         }
 
-        private static void NowTicksFunc(bp context, int argc,
-            bz[] argv)
+        private static void NowTicksFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             string result = string.Empty;
 
@@ -603,8 +603,8 @@ namespace BribeRel.Net
             zc(context, result, -1, TransientDestructor);
         }
 
-        private static void EngineClockFunc(bp context, int argc,
-            bz[] argv)
+        private static void EngineClockFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             string result = string.Empty;
 
@@ -617,8 +617,8 @@ namespace BribeRel.Net
             zc(context, result, -1, TransientDestructor);
         }
 
-        private static void UtcNowFunc(bp context, int argc,
-            bz[] argv)
+        private static void UtcNowFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             string result = string.Empty;
 
@@ -633,29 +633,29 @@ namespace BribeRel.Net
 
         private static void RegisterDateTimeFunctions()
         {
-            er[] definitions = new er[]
+            FunctionDefinition[] definitions = new FunctionDefinition[]
             {
-                zb(g.oq(1630839692), -1, 0, 0, new ee(aat)),
-                zb(g.oq(1630830858), -1, 0, 0, new ee(aaw)),
-                zb(g.oq(1630839804), -1, 0, 0, new ee(aav)),
-                zb(g.oq(1630830975), -1, 0, 0, new ee(aau)),
-                zb(g.oq(1630839777), -1, 0, 0, new ee(StrftimeFunc)),
-                zb(g.oq(1630839762), 3, 0, 0, new ee(aay)),
-                zb(g.oq(1630839757), 3, 0, 0, new ee(DateDiffFunc)),
-                zb(g.oq(1630839614), 3, 0, 0, new ee(DateAddFunc)),
-                zb(g.oq(1630839584), 0, 0, 0, new ee(NowTicksFunc)),
-                zb(g.oq(1630839580), 0, 0, 0, new ee(EngineClockFunc)),
-                zb(g.oq(1630839566), 0, 0, 0, new ee(UtcNowFunc))
+                zb(g.oq(1630839692), -1, 0, 0, new ScalarFunction(aat)),
+                zb(g.oq(1630830858), -1, 0, 0, new ScalarFunction(aaw)),
+                zb(g.oq(1630839804), -1, 0, 0, new ScalarFunction(aav)),
+                zb(g.oq(1630830975), -1, 0, 0, new ScalarFunction(aau)),
+                zb(g.oq(1630839777), -1, 0, 0, new ScalarFunction(StrftimeFunc)),
+                zb(g.oq(1630839762), 3, 0, 0, new ScalarFunction(aay)),
+                zb(g.oq(1630839757), 3, 0, 0, new ScalarFunction(DateDiffFunc)),
+                zb(g.oq(1630839614), 3, 0, 0, new ScalarFunction(DateAddFunc)),
+                zb(g.oq(1630839584), 0, 0, 0, new ScalarFunction(NowTicksFunc)),
+                zb(g.oq(1630839580), 0, 0, 0, new ScalarFunction(EngineClockFunc)),
+                zb(g.oq(1630839566), 0, 0, 0, new ScalarFunction(UtcNowFunc))
             };
             // Every definition is added to globalFunctions in array order.
-            for (int i = 0; i < zg<er>(definitions); i++)
+            for (int i = 0; i < zg<FunctionDefinition>(definitions); i++)
             {
                 zb(globalFunctions, definitions[i]);
             }
         }
 
-        private static void AbsFunc(bp context, int argc,
-            bz[] argv)
+        private static void AbsFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             zh<int>(argc);
             int type = zf(argv[0]);
@@ -688,8 +688,8 @@ namespace BribeRel.Net
             zb(context, real);
         }
 
-        private static void IndexOfFunc(bp context, int argc,
-            bz[] argv)
+        private static void IndexOfFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             //Optional arguments: zero-based start position and comparison type
             if (argc < 2) return;
@@ -817,8 +817,8 @@ namespace BribeRel.Net
         /// <summary>
         /// Arguments: a number, an optional decimal count and an optional culture name.
         /// </summary>
-        private static void FormatNumberFunc(bp context, int argc,
-            bz[] argv)
+        private static void FormatNumberFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             string result = string.Empty;
             if (zf(argv[0]) == 5)
@@ -864,8 +864,8 @@ namespace BribeRel.Net
             zc(context, result, -1, StaticDestructor);
         }
 
-        private static void FormatSplitFunc(bp context, int argc,
-            bz[] argv)
+        private static void FormatSplitFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             string result = string.Empty;
             if (argc < 2)
@@ -909,8 +909,8 @@ namespace BribeRel.Net
             }
             zc(context, result, -1, TransientDestructor);
         }
-        private static void FormatCultureFunc(bp context, int argc,
-            bz[] argv)
+        private static void FormatCultureFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             // Fewer than three arguments return the error code text instead of a value.
             if (argc < 3)
@@ -996,8 +996,8 @@ namespace BribeRel.Net
         /// <summary>
         /// Arguments: text, a 1-based start, the length to remove and the text to insert.
         /// </summary>
-        private static void StuffFunc(bp context, int argc,
-            bz[] argv)
+        private static void StuffFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             string result = string.Empty;
             if (argc < 4)
@@ -1044,8 +1044,8 @@ namespace BribeRel.Net
             zc(context, result, -1, StaticDestructor);
         }
 
-        private static void ReverseFunc(bp context, int argc,
-            bz[] argv)
+        private static void ReverseFunc(FunctionContext context, int argc,
+            SqlValue[] argv)
         {
             if (zf(argv[0]) == 5)
             {
@@ -1088,8 +1088,8 @@ namespace BribeRel.Net
         /// <summary>
         /// Arguments: a value, a target length, a pad character and an optional direction.
         /// </summary>
-        private static void PadFunc(bp context, int argc,
-          bz[] argv)
+        private static void PadFunc(FunctionContext context, int argc,
+          SqlValue[] argv)
         {
             if (argc < 3)
             {

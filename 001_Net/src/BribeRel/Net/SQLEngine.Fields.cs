@@ -1,7 +1,7 @@
 using System; using System.Text; using System.Diagnostics; using System.Collections; using System.Collections.Generic; using System.IO; using System.Text.RegularExpressions; using System.Reflection; using System.Data; using System.Data.Common; using System.Data.SqlClient; using System.Data.OleDb; using System.Runtime.InteropServices; using System.Runtime.Serialization; namespace BribeRel.Net { 
 #pragma warning disable 109, 114, 219, 429, 162
 	internal sealed partial class SQLEngine {
-		static SQLEngine.er[] th;
+		static SQLEngine.FunctionDefinition[] th;
 		static SQLEngine.dg to;
 		static string ug;
 		static int uh;
@@ -10,13 +10,13 @@ using System; using System.Text; using System.Diagnostics; using System.Collecti
 		/// the output of all instances at once.
 		/// </summary>
 		internal static TextWriter ur;
-		static SQLEngine.eu ve;
+		static SQLEngine.FunctionTable ve;
 		static int[] vg;
 		static SQLEngine.lc vo;
 		static SQLEngine.mo vp;
 		public static SQLEngine.lc vq;
 		public static SQLEngine.lc vr;
-		static SQLEngine.dx wq;
+		static SQLEngine.Vfs wq;
 		/// <summary>
 		/// The only per-instance field here: each engine gets its own new object at construction,
 		/// while every static field above is shared by all engines.

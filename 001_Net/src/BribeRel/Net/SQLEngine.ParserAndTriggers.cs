@@ -86,7 +86,7 @@ namespace BribeRel.Net
 		/// columnCount values each, in row order.
 		/// </summary>
 		public static int zb ( 
-			SQLEngine.dm db,
+			SQLEngine.Connection db,
 			string sql,
 			ref string[] results,
 			ref int rowCount,
@@ -451,13 +451,13 @@ namespace BribeRel.Net
 		///<summary>Run the parser on the given SQL string. <i>errorMessage</i> is set to an error message if an error occurs.
 		///
 		///Return the number of errors.</summary>
-		private static int zb (SQLEngine.ik parse, string sql, ref string errorMessage) {
+		private static int zb (SQLEngine.ParseContext parse, string sql, ref string errorMessage) {
 			int errorCount = 0;
 			int offset;
 			SQLEngine.je parser;
 			int tokenType = 0, lastTokenParsed = -1;
 			byte savedFlag;
-			SQLEngine.dm db = parse.bsi;
+			SQLEngine.Connection db = parse.bsi;
 			int maxSqlLength = db.ato [1];
 			if (db.att == 0)
 				db.aum.bdq = false;
@@ -601,7 +601,7 @@ namespace BribeRel.Net
 			SQLEngine.yo.Clear ();
 		}
 
-		private static void zc(SQLEngine.ik pParse, SQLEngine.mg pSelect, SQLEngine.mg pOther, SQLEngine.mg pExtra, int iDb, int iReg)
+		private static void zc(SQLEngine.ParseContext pParse, SQLEngine.SelectStatement pSelect, SQLEngine.SelectStatement pOther, SQLEngine.SelectStatement pExtra, int iDb, int iReg)
 		{
 			int column = 0;
 			SQLEngine.cd settings = new SQLEngine.cd ();
@@ -692,17 +692,17 @@ namespace BribeRel.Net
 		{
 		}
 
-		private static void zb(SQLEngine.dm pParse, ref SQLEngine.dz pEList)
+		private static void zb(SQLEngine.Connection pParse, ref SQLEngine.TriggerStep pEList)
 		{
 			while (pEList != null) {
-				SQLEngine.dz pNext = pEList;
+				SQLEngine.TriggerStep pNext = pEList;
 				pEList = pEList.ayb;
 				SQLEngine.zb(pParse, ref pNext.axy);
 				SQLEngine.zb(pParse, ref pNext.axz);
 				SQLEngine.zb(pParse, ref pNext.axw);
 				SQLEngine.zb(pParse, ref pNext.aya);
 				pEList = null;
-				SQLEngine.zp<SQLEngine.dz>(pParse, ref pNext);
+				SQLEngine.zp<SQLEngine.TriggerStep>(pParse, ref pNext);
 			}
 		}
 
@@ -711,15 +711,15 @@ namespace BribeRel.Net
 		/// name are placed ahead of the table's own list. Their avy links are rewritten on every
 		/// call.
 		/// </summary>
-		private static SQLEngine.dq cec(SQLEngine.ik pParse, SQLEngine.bo pTab)
+		private static SQLEngine.Trigger cec(SQLEngine.ParseContext pParse, SQLEngine.bo pTab)
 		{
-			SQLEngine.kd pTempSchema = pParse.bsi.asv[1].beu;
-			SQLEngine.dq pList = null;
+			SQLEngine.Schema pTempSchema = pParse.bsi.asv[1].beu;
+			SQLEngine.Trigger pList = null;
 			if (0 != pParse.btw)
 				return null;
 			if (pTempSchema != pTab.aia)
 				for (SQLEngine.ey pIter = zb (pTempSchema.byk); pIter != null; pIter = zb (pIter)) {
-					SQLEngine.dq pTrigger = (SQLEngine.dq) SQLEngine.clh (pIter);
+					SQLEngine.Trigger pTrigger = (SQLEngine.Trigger) SQLEngine.clh (pIter);
 					if ((pTrigger.avw == pTab.aia) && pTrigger.avq.Equals (pTab.ahh, StringComparison.OrdinalIgnoreCase)) {
 						pTrigger.avy = (pList != null) ? pList : pTab.ahz;
 						pList = pTrigger;
@@ -730,12 +730,12 @@ namespace BribeRel.Net
 			return pList;
 		}
 
-		private static void zb(SQLEngine.ik pParse, SQLEngine.cc pName1, SQLEngine.cc pName2, int triggerTime, int op, SQLEngine.fb pColumns, SQLEngine.cv pTableName, SQLEngine.mg pWhen, int isTemp, int noErr)
+		private static void zb(SQLEngine.ParseContext pParse, SQLEngine.cc pName1, SQLEngine.cc pName2, int triggerTime, int op, SQLEngine.fb pColumns, SQLEngine.cv pTableName, SQLEngine.SelectStatement pWhen, int isTemp, int noErr)
 		{
-			SQLEngine.dq pTrigger = null;
+			SQLEngine.Trigger pTrigger = null;
 			SQLEngine.bo pTab;
 			string zName = null;
-			SQLEngine.dm db = pParse.bsi;
+			SQLEngine.Connection db = pParse.bsi;
 			int iDb;
 			SQLEngine.cc pName = null;
 			SQLEngine.fl sFix = new SQLEngine.fl();
@@ -770,7 +770,7 @@ namespace BribeRel.Net
 						} else {
 							zName = SQLEngine.zb (db, pName);
 							if (zName != null && SQLEngine.zc (pParse, zName) == 0) {
-								if (SQLEngine.zc<SQLEngine.dq> (db.asv[iDb].beu.byk, zName, SQLEngine.zh (zName), null) != null) {
+								if (SQLEngine.zc<SQLEngine.Trigger> (db.asv[iDb].beu.byk, zName, SQLEngine.zh (zName), null) != null) {
 									if (noErr == 0)
 										SQLEngine.zc (pParse, g.oq(1630855860), new object[] { pName });
 									else
@@ -789,7 +789,7 @@ namespace BribeRel.Net
 									SQLEngine.zb (db, pTab.aia);
 									if (triggerTime == 48)
 										triggerTime = 34;
-									pTrigger = new SQLEngine.dq();
+									pTrigger = new SQLEngine.Trigger();
 									if (pTrigger != null) {
 										pTrigger.avp = zName;
 										pTrigger.avq = pTableName.api[0].apl;
@@ -817,11 +817,11 @@ namespace BribeRel.Net
 				SQLEngine.zb (db, ref pTrigger);
 		}
 
-		private static void zb(SQLEngine.ik pParse, SQLEngine.dz pStepList, SQLEngine.cc pAll)
+		private static void zb(SQLEngine.ParseContext pParse, SQLEngine.TriggerStep pStepList, SQLEngine.cc pAll)
 		{
-			SQLEngine.dq pTrigger = pParse.buk;
+			SQLEngine.Trigger pTrigger = pParse.buk;
 			string zName;
-			SQLEngine.dm db = pParse.bsi;
+			SQLEngine.Connection db = pParse.bsi;
 			SQLEngine.fl sFix = new SQLEngine.fl();
 			int iDb;
 			SQLEngine.cc nameToken = new SQLEngine.cc();
@@ -851,11 +851,11 @@ namespace BribeRel.Net
 						}
 					}
 					if (db.atp.bdu != 0) {
-						SQLEngine.dq pLink = pTrigger;
+						SQLEngine.Trigger pLink = pTrigger;
 						SQLEngine.fa pHash = db.asv[iDb].beu.byk;
 						// pTrigger now holds the insert's return value, so the free at the end
 						// never touches pLink.
-						pTrigger = SQLEngine.zd<SQLEngine.dq> (ref pHash, zName, SQLEngine.zh (zName), pTrigger);
+						pTrigger = SQLEngine.zd<SQLEngine.Trigger> (ref pHash, zName, SQLEngine.zh (zName), pTrigger);
 						// A trigger is linked into the table's list only when it lives in the
 						// table's own schema.
 						if (pTrigger == null && pLink.avv == pLink.avw) {
@@ -872,9 +872,9 @@ namespace BribeRel.Net
 			SQLEngine.zb (db, ref pStepList);
 		}
 
-		private static SQLEngine.dz cqp(SQLEngine.dm pParse, SQLEngine.kc p)
+		private static SQLEngine.TriggerStep cqp(SQLEngine.Connection pParse, SQLEngine.kc p)
 		{
-			SQLEngine.dz pRet = new SQLEngine.dz ();
+			SQLEngine.TriggerStep pRet = new SQLEngine.TriggerStep ();
 			if (pRet == null) {
 				SQLEngine.zb (pParse, ref p);
 				return null;
@@ -885,9 +885,9 @@ namespace BribeRel.Net
 		    return pRet;
 		}
 
-		private static SQLEngine.dz zb(SQLEngine.dm pParse, byte op, SQLEngine.cc pToken)
+		private static SQLEngine.TriggerStep zb(SQLEngine.Connection pParse, byte op, SQLEngine.cc pToken)
 		{
-			SQLEngine.dz pNew = new SQLEngine.dz ();
+			SQLEngine.TriggerStep pNew = new SQLEngine.TriggerStep ();
 			string text = pToken.alt;
 			pNew.axx.alt = text;
 			pNew.axx.alu = pToken.alu;
@@ -898,24 +898,24 @@ namespace BribeRel.Net
 		/// <summary>
 		/// base_ and n are not used by this overload or the next two.
 		/// </summary>
-		private static SQLEngine.dz zb(SQLEngine.dm pParse, SQLEngine.cc name, SQLEngine.fb func, int base_, int n, byte use_alias)
+		private static SQLEngine.TriggerStep zb(SQLEngine.Connection pParse, SQLEngine.cc name, SQLEngine.fb func, int base_, int n, byte use_alias)
 		{
 			return zb (pParse, name, func, (SQLEngine.mi) null, (SQLEngine.kc) null, use_alias);
 		}
 
-		private static SQLEngine.dz zb(SQLEngine.dm pParse, SQLEngine.cc name, SQLEngine.fb func, SQLEngine.mi pList_row, int n, byte use_alias)
+		private static SQLEngine.TriggerStep zb(SQLEngine.Connection pParse, SQLEngine.cc name, SQLEngine.fb func, SQLEngine.mi pList_row, int n, byte use_alias)
 		{
 			return zb (pParse, name, func, pList_row, (SQLEngine.kc) null, use_alias);
 		}
 
-		private static SQLEngine.dz zb(SQLEngine.dm pParse, SQLEngine.cc name, SQLEngine.fb func, int base_, SQLEngine.kc p, byte use_alias)
+		private static SQLEngine.TriggerStep zb(SQLEngine.Connection pParse, SQLEngine.cc name, SQLEngine.fb func, int base_, SQLEngine.kc p, byte use_alias)
 		{
 			return zb (pParse, name, func, (SQLEngine.mi) null, p, use_alias);
 		}
 
-		private static SQLEngine.dz zb(SQLEngine.dm pParse, SQLEngine.cc name, SQLEngine.fb func, SQLEngine.mi pList_row, SQLEngine.kc p, byte use_alias)
+		private static SQLEngine.TriggerStep zb(SQLEngine.Connection pParse, SQLEngine.cc name, SQLEngine.fb func, SQLEngine.mi pList_row, SQLEngine.kc p, byte use_alias)
 		{
-			SQLEngine.dz pNew = SQLEngine.zb (pParse, (byte) 105, name);
+			SQLEngine.TriggerStep pNew = SQLEngine.zb (pParse, (byte) 105, name);
 			pNew.axw = SQLEngine.zb (pParse, p, 1);
 			pNew.aya = func;
 			pNew.axz = SQLEngine.zb (pParse, pList_row, 1);
@@ -925,9 +925,9 @@ namespace BribeRel.Net
 			return pNew;
 		}
 
-		private static SQLEngine.dz zb(SQLEngine.dm pParse, SQLEngine.cc name, SQLEngine.mi pList_row, SQLEngine.mg pSelect, byte use_alias)
+		private static SQLEngine.TriggerStep zb(SQLEngine.Connection pParse, SQLEngine.cc name, SQLEngine.mi pList_row, SQLEngine.SelectStatement pSelect, byte use_alias)
 		{
-			SQLEngine.dz pNew = SQLEngine.zb (pParse, (byte) 107, name);
+			SQLEngine.TriggerStep pNew = SQLEngine.zb (pParse, (byte) 107, name);
 			pNew.axz = SQLEngine.zb (pParse, pList_row, 1);
 			pNew.axy = SQLEngine.zb (pParse, pSelect, 1);
 			pNew.axu = use_alias;
@@ -936,16 +936,16 @@ namespace BribeRel.Net
 			return pNew;
 		}
 
-		private static SQLEngine.dz zb(SQLEngine.dm pParse, SQLEngine.cc pName, SQLEngine.mg pSelect)
+		private static SQLEngine.TriggerStep zb(SQLEngine.Connection pParse, SQLEngine.cc pName, SQLEngine.SelectStatement pSelect)
 		{
-			SQLEngine.dz step = SQLEngine.zb (pParse, (byte) 106, pName);
+			SQLEngine.TriggerStep step = SQLEngine.zb (pParse, (byte) 106, pName);
 			step.axy = SQLEngine.zb (pParse, pSelect, 1);
 		    step.axu = 99;
 			SQLEngine.zb (pParse, ref pSelect);
 			return step;
 		}
 
-		private static void zb(SQLEngine.dm pParse, ref SQLEngine.dq pTrigger)
+		private static void zb(SQLEngine.Connection pParse, ref SQLEngine.Trigger pTrigger)
 		{
 			if (pTrigger == null)
 				return;
@@ -955,17 +955,17 @@ namespace BribeRel.Net
 			SQLEngine.zb (pParse, ref pTrigger.avt);
 			SQLEngine.zb (pParse, ref pTrigger.avu);
 			pTrigger = null;
-			SQLEngine.zp<SQLEngine.dq> (pParse, ref pTrigger);
+			SQLEngine.zp<SQLEngine.Trigger> (pParse, ref pTrigger);
 		}
 
-		private static void zc(SQLEngine.ik pParse, SQLEngine.cv pName, int noErr)
+		private static void zc(SQLEngine.ParseContext pParse, SQLEngine.cv pName, int noErr)
 		{
-			SQLEngine.dq pTrigger = null;
+			SQLEngine.Trigger pTrigger = null;
 			int iTab;
 			string zDb;
 			string zName;
 			int nName;
-			SQLEngine.dm db = pParse.bsi;
+			SQLEngine.Connection db = pParse.bsi;
 			if (0 == SQLEngine.clj (pParse)) {
 				zDb = pName.api[0].apk;
 				zName = pName.api[0].apl;
@@ -976,7 +976,7 @@ namespace BribeRel.Net
 					// decides which trigger wins when both hold the name.
 					int i = (iTab < 2) ? (iTab ^ 1) : iTab;
 					if (zDb == null || db.asv[i].beq.Equals (zDb, StringComparison.OrdinalIgnoreCase)) {
-						pTrigger = SQLEngine.zc<SQLEngine.dq> (db.asv[i].beu.byk, zName, nName, null);
+						pTrigger = SQLEngine.zc<SQLEngine.Trigger> (db.asv[i].beu.byk, zName, nName, null);
 						if (pTrigger != null)
 							break;
 					}
@@ -994,13 +994,13 @@ namespace BribeRel.Net
 			SQLEngine.zb (db, ref pName);
 		}
 
-		private static SQLEngine.bo zb(SQLEngine.dq pTrigger)
+		private static SQLEngine.bo zb(SQLEngine.Trigger pTrigger)
 		{
 			int nName = SQLEngine.zh (pTrigger.avq);
 			return SQLEngine.zc<SQLEngine.bo> (pTrigger.avw.byi, pTrigger.avq, nName, null);
 		}
 
-		private static void zb(SQLEngine.ik pParse, SQLEngine.dq pTrigger)
+		private static void zb(SQLEngine.ParseContext pParse, SQLEngine.Trigger pTrigger)
 		{
 			SQLEngine.ep v;
 			int iDb = SQLEngine.zb (pParse.bsi, pTrigger.avv);
@@ -1033,11 +1033,11 @@ namespace BribeRel.Net
 			}
 		}
 
-		private static void ze(SQLEngine.dm db, int iDb, string zName)
+		private static void ze(SQLEngine.Connection db, int iDb, string zName)
 		{
-			SQLEngine.dq p;
+			SQLEngine.Trigger p;
 			SQLEngine.fa pHash = db.asv[iDb].beu.byk;
-			p = SQLEngine.zd<SQLEngine.dq> (ref pHash, zName, SQLEngine.zh (zName), null);
+			p = SQLEngine.zd<SQLEngine.Trigger> (ref pHash, zName, SQLEngine.zh (zName), null);
 			if (SQLEngine.zb (p != null)) {
 				// Only a trigger in its table's own schema sits on that table's avy list, so only
 				// then is it unlinked. Finding it needs its predecessor, unless it is the head.
@@ -1046,7 +1046,7 @@ namespace BribeRel.Net
 					if (pTab.ahz == p)
 						pTab.ahz = p.avy;
 					else
-						for (SQLEngine.dq pTrigger = pTab.ahz; pTrigger != null; pTrigger = pTrigger.avy)
+						for (SQLEngine.Trigger pTrigger = pTab.ahz; pTrigger != null; pTrigger = pTrigger.avy)
 							if (pTrigger.avy == p) {
 								pTrigger.avy = pTrigger.avy.avy;
 								break;
@@ -1070,17 +1070,17 @@ namespace BribeRel.Net
 			return 0;
 		}
 
-		private static SQLEngine.dq zb(SQLEngine.ik pParse, SQLEngine.bo pTab, int op, SQLEngine.mi aChange, out int bHasMatch)
+		private static SQLEngine.Trigger zb(SQLEngine.ParseContext pParse, SQLEngine.bo pTab, int op, SQLEngine.mi aChange, out int bHasMatch)
 		{
 			int mask = 0;
-			SQLEngine.dq p = null;
+			SQLEngine.Trigger p = null;
 			// Triggers are looked up only while bit 0x40000000 of asw is set.
 			if ((pParse.bsi.asw & 1073741824) != 0)
 				p = SQLEngine.cec (pParse, pTab);
 			// mask ORs the avs values (1 or 2) of triggers whose op and column filter match. For
 			// example, one matching trigger of each kind gives 3. The returned list is still the
 			// whole list p, not only the matches.
-			for (SQLEngine.dq i = p; i != null; i = i.avy) {
+			for (SQLEngine.Trigger i = p; i != null; i = i.avy) {
 				if (i.avr == op && SQLEngine.zb (i.avu, aChange) != 0)
 					mask |= i.avs;
 			}
@@ -1090,24 +1090,24 @@ namespace BribeRel.Net
 			return p;
 		}
 
-		private static SQLEngine.cv zb(SQLEngine.ik pParse, SQLEngine.dz pStep)
+		private static SQLEngine.cv zb(SQLEngine.ParseContext pParse, SQLEngine.TriggerStep pStep)
 		{
 			int iDb;
 			SQLEngine.cv pSrc = SQLEngine.cjz (pParse.bsi, 0, pStep.axx, 0);
 			iDb = SQLEngine.zb(pParse.bsi, pStep.axv.avv);
 			// The database name is set only for iDb 0 or >= 2. Index 1 is left unqualified.
 			if (iDb == 0 || iDb >= 2) {
-				SQLEngine.dm db = pParse.bsi;
+				SQLEngine.Connection db = pParse.bsi;
 				pSrc.api[pSrc.apg - 1].apk = db.asv[iDb].beq;
 			}
 			return pSrc;
 		}
 
-		private static int zb(SQLEngine.ik pParse, SQLEngine.dz pStepList, int orconf)
+		private static int zb(SQLEngine.ParseContext pParse, SQLEngine.TriggerStep pStepList, int orconf)
 		{
-			SQLEngine.dz pStep;
+			SQLEngine.TriggerStep pStep;
 			SQLEngine.ep v = pParse.bsl;
-			SQLEngine.dm db = pParse.bsi;
+			SQLEngine.Connection db = pParse.bsi;
 			for (pStep = pStepList; pStep != null; pStep = pStep.ayb) {
 				// An orconf of 99 defers to each step's own axu value. Any other value overrides
 				// every step.

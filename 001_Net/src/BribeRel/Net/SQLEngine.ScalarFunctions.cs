@@ -12,11 +12,11 @@ namespace BribeRel.Net {
     sealed internal partial class SQLEngine
     {
         internal static TextWriter ur;
-        private static eu ve;
+        private static FunctionTable ve;
         public static lc vq;
         public static lc vr;
 
-        static void FnHash(bp context, int argCount, bz[] args) {
+        static void FnHash(FunctionContext context, int argCount, SqlValue[] args) {
             // Fewer than two arguments, or either argument with type code 5, yields zi.
             if (argCount < 2) {
                 zi(context);
@@ -76,7 +76,7 @@ namespace BribeRel.Net {
 
             zc(context, result, -1, vq);
         }
-        static void FnToBase64(bp context, int argCount, bz[] args) {
+        static void FnToBase64(FunctionContext context, int argCount, SqlValue[] args) {
             string result = string.Empty;
             try {
                 int dataType = zf(args[0]);
@@ -105,7 +105,7 @@ namespace BribeRel.Net {
 
             zc(context, result, -1, vq);
         }
-        static void FnFromBase64(bp context, int argCount, bz[] args) {
+        static void FnFromBase64(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -125,7 +125,7 @@ namespace BribeRel.Net {
 
             zc(context, output, -1, vq);
         }
-        static void FnSqrt(bp context, int argCount, bz[] args) {
+        static void FnSqrt(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -161,7 +161,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnPower(bp context, int argCount, bz[] args) {
+        static void FnPower(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5 || zf(args[1]) == 5) {
                 zi(context);
                 return;
@@ -213,7 +213,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnCompute(bp context, int argCount, bz[] args) {
+        static void FnCompute(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -262,7 +262,7 @@ namespace BribeRel.Net {
 
             zc(context, result, -1, vq);
         }
-        static void FnFloor(bp context, int argCount, bz[] args) {
+        static void FnFloor(FunctionContext context, int argCount, SqlValue[] args) {
             double result = 0D;
             double value = 0D;
             if (zf(args[0]) == 5) {
@@ -296,7 +296,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnCeiling(bp context, int argCount, bz[] args) {
+        static void FnCeiling(FunctionContext context, int argCount, SqlValue[] args) {
             double result = 0D;
             double value = 0D;
             if (zf(args[0]) == 5) {
@@ -330,7 +330,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnTruncate(bp context, int argCount, bz[] args) {
+        static void FnTruncate(FunctionContext context, int argCount, SqlValue[] args) {
             double result = 0D;
             double value = 0D;
             if (zf(args[0]) == 5) {
@@ -364,7 +364,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnRound(bp context, int argCount, bz[] args) {
+        static void FnRound(FunctionContext context, int argCount, SqlValue[] args) {
             double result = 0D;
             double value = 0D;
             int digits;
@@ -443,7 +443,7 @@ namespace BribeRel.Net {
             // follows the current culture.
             zc(context, result.ToString(), -1, vr);
         }
-        static void FnRegexEscape(bp context, int argCount, bz[] args) {
+        static void FnRegexEscape(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -477,7 +477,7 @@ namespace BribeRel.Net {
 
             zc(context, result, -1, vr);
         }
-        static void FnRegexUnescape(bp context, int argCount, bz[] args) {
+        static void FnRegexUnescape(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -514,7 +514,7 @@ namespace BribeRel.Net {
                 zc(context, result, -1, vr);
             }
         }
-        static void FnRegexMatchCount(bp context, int argCount, bz[] args) {
+        static void FnRegexMatchCount(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5 || zf(args[1]) == 5) {
                 zi(context);
                 return;
@@ -600,7 +600,7 @@ namespace BribeRel.Net {
             }
             zb(context, count);
         }
-        static void FnRegexReplace(bp context, int argCount, bz[] args) {
+        static void FnRegexReplace(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -737,7 +737,7 @@ namespace BribeRel.Net {
             }
             return result;
         }
-        static void FnFahrenheitToCelsius(bp context, int argCount, bz[] args) {
+        static void FnFahrenheitToCelsius(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -772,7 +772,7 @@ namespace BribeRel.Net {
             }
             zb(context, result);
         }
-        static void FnCelsiusToFahrenheit(bp context, int argCount, bz[] args) {
+        static void FnCelsiusToFahrenheit(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5) {
                 zi(context);
                 return;
@@ -806,7 +806,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnStartsWith(bp context, int argCount, bz[] args) {
+        static void FnStartsWith(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5 || zf(args[1]) == 5) {
                 zi(context);
                 return;
@@ -847,7 +847,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnEndsWith(bp context, int argCount, bz[] args) {
+        static void FnEndsWith(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5 || zf(args[1]) == 5) {
                 zi(context);
                 return;
@@ -896,7 +896,7 @@ namespace BribeRel.Net {
 
             zb(context, result);
         }
-        static void FnNewGuid(bp context, int argCount, bz[] args) {
+        static void FnNewGuid(FunctionContext context, int argCount, SqlValue[] args) {
             string result = string.Empty;
             try {
                 result = string.Format(g.oq(1630840474), Guid.NewGuid());
@@ -906,7 +906,7 @@ namespace BribeRel.Net {
 
             zc(context, result, -1, vr);
         }
-        static void FnEncrypt(bp context, int argCount, bz[] args) {
+        static void FnEncrypt(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5 || zf(args[1]) == 5) {
                 zi(context);
                 return;
@@ -968,7 +968,7 @@ namespace BribeRel.Net {
 
             zc(context, result, -1, vr);
         }
-        static void FnDecrypt(bp context, int argCount, bz[] args) {
+        static void FnDecrypt(FunctionContext context, int argCount, SqlValue[] args) {
             if (zf(args[0]) == 5 || zf(args[1]) == 5) {
                 zi(context);
                 return;
@@ -1028,7 +1028,7 @@ namespace BribeRel.Net {
 
             zc(context, result, -1, vr);
         }
-        static void FnIsNumeric(bp context, int argCount, bz[] args) {
+        static void FnIsNumeric(FunctionContext context, int argCount, SqlValue[] args) {
             if (argCount == 0) {
                 zi(context);
                 return;
@@ -1145,7 +1145,7 @@ namespace BribeRel.Net {
             // Each name is registered once per accepted argument count. The same name with counts
             // 2, 3 and 4 lets the engine pick the same handler for each arity, and -1 marks a
             // variable count.
-            er[] items = new er[] {
+            FunctionDefinition[] items = new FunctionDefinition[] {
                 zb(g.oq(1630854202), 2, 0, 0, abj),
                 zb(g.oq(1630854202), 3, 0, 0, abj),
                 zb(g.oq(1630854202), 4, 0, 0, abj),
@@ -1188,9 +1188,9 @@ namespace BribeRel.Net {
                 zb(g.oq(1630854896), 2, 0, 0, FnIsNumeric),
                 zb(g.oq(1630854896), 3, 0, 0, FnIsNumeric)
             };
-            eu functions = ve;
+            FunctionTable functions = ve;
             // Every entry is added to ve, in array order.
-            for (int index = 0; index < zg<er>(items); index++) {
+            for (int index = 0; index < zg<FunctionDefinition>(items); index++) {
                 zb(functions, items[index]);
             }
         }

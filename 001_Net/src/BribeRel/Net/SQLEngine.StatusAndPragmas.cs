@@ -60,7 +60,7 @@ namespace BribeRel.Net
 			return 0;
 		}
 
-		private static int GetDbStatus(SQLEngine.dm db, int op, ref int current, ref int highwater, int resetFlag)
+		private static int GetDbStatus(SQLEngine.Connection db, int op, ref int current, ref int highwater, int resetFlag)
 		{
 			int rc = 0;
 			zc(db.atn);
@@ -96,7 +96,7 @@ namespace BribeRel.Net
 					int total = 0;
 					for (int index=0; index < db.asu ; index++)
 					{
-						SQLEngine.bd btree = db.asv[index].ber;
+						SQLEngine.Btree btree = db.asv[index].ber;
 						// Entries with a null btree are skipped.
 						if (btree != null)
 						{
@@ -116,7 +116,7 @@ namespace BribeRel.Net
 
 					for (index=0; index < db.asu; index++)
 					{
-						SQLEngine.kd schema = db.asv[index].beu;
+						SQLEngine.Schema schema = db.asv[index].beu;
 						if (zb(schema != null))
 						{
 							SQLEngine.ey element;
@@ -124,9 +124,9 @@ namespace BribeRel.Net
 							element = zb(schema.byk);
 							for (; element != null; element = zb(element))
 							{
-								SQLEngine.dq trigger;
+								SQLEngine.Trigger trigger;
 									
-								trigger = (SQLEngine.dq)clh(element);
+								trigger = (SQLEngine.Trigger)clh(element);
 
 								zb(db, ref trigger);
 							}

@@ -24,18 +24,18 @@ internal sealed partial class SQLEngine {
 	public sealed class dj {
 		public object ask;
 	}
-	public sealed class dk {
+	public sealed class Codec {
 		public int asl;
 		public byte[] asm;
-		public bd asn;
+		public Btree asn;
 		public dh aso;
 		public dh asp;
 		/// <summary>
 		/// The copy gets a buffer from cmv sized to asm.Length, so asm must be non-null. asn stays
 		/// shared with the original, while aso and asp each get their own asg() copy.
 		/// </summary>
-		public dk asq() {
-			dk copy = new();
+		public Codec asq() {
+			Codec copy = new();
 			copy.asl = asl;
 			copy.asm = cmv(asm.Length);
 			copy.asn = asn;
@@ -56,9 +56,9 @@ internal sealed partial class SQLEngine {
 			ass = i;
 		}
 	}
-	public sealed class dm {
-		public fj[] asv = new fj[62];
-		public dx ast;
+	public sealed class Connection {
+		public DatabaseEntry[] asv = new DatabaseEntry[62];
+		public Vfs ast;
 		public int asu;
 		public int asw;
 		public int asx;
@@ -99,7 +99,7 @@ internal sealed partial class SQLEngine {
 		public jr aug;
 		public jr auh;
 		public object aui;
-		public bz auj;
+		public SqlValue auj;
 		public string auk;
 		public string aul;
 		public ff aum;
@@ -111,17 +111,17 @@ internal sealed partial class SQLEngine {
 		public eq aus;
 		public fp[] aut;
 		public int auu;
-		public eu auw = new();
+		public FunctionTable auw = new();
 		public fp auv;
 		public fa aux = new();
 		public bk auy = new();
 		public int auz;
 		/// <summary>
-		/// Two fj entries are created up front, so both slots are non-null on a new instance.
+		/// Two database entries are created up front, so both slots are non-null on a new instance.
 		/// </summary>
-		public fj[] ava = new fj[] {
-			new fj(),
-			new fj()
+		public DatabaseEntry[] ava = new DatabaseEntry[] {
+			new DatabaseEntry(),
+			new DatabaseEntry()
 		};
 		public kb avb;
 		public int avc;
@@ -163,27 +163,27 @@ internal sealed partial class SQLEngine {
 			avo = b;
 		}
 	}
-	public sealed class dq {
+	public sealed class Trigger {
 		public string avp;
 		public string avq;
 		public byte avr;
 		public byte avs;
-		public mg avt;
+		public SelectStatement avt;
 		public fb avu;
-		public kd avv;
-		public kd avw;
-		public dz avx;
-		public dq avy;
+		public Schema avv;
+		public Schema avw;
+		public TriggerStep avx;
+		public Trigger avy;
 		/// <summary>
 		/// Starts from a memberwise clone, then replaces each non-null nested object with its own
-		/// copy. avy is copied through avz itself, so a chain of dq records is copied link by link,
+		/// copy. avy is copied through avz itself, so a chain of Trigger records is copied link by link,
 		/// with recursion as deep as the chain is long.
 		/// </summary>
-		public dq avz() {
+		public Trigger avz() {
 			if (this is null) {
 				return null;
 			}
-			dq copy = (dq)MemberwiseClone();
+			Trigger copy = (Trigger)MemberwiseClone();
 			if (avt is not null) {
 				copy.avt = avt.bzx();
 			}
@@ -244,17 +244,17 @@ internal sealed partial class SQLEngine {
 		}
 	}
 	public sealed class du {
-		public dq awr;
+		public Trigger awr;
 		public int aws;
 		public uint[] awu = new uint[2];
 		public mp awt;
 		public du awv;
 	}
-	public sealed class dx {
+	public sealed class Vfs {
 		public int aww;
 		public int awx;
 		public int awy;
-		public dx awz;
+		public Vfs awz;
 		public string axa;
 		public object axb;
 		public hx axc;
@@ -273,13 +273,13 @@ internal sealed partial class SQLEngine {
 		public kn axp;
 		public dr axq;
 		public hg axr;
-		public dx() {
+		public Vfs() {
 		}
-		public dx(int e, int i, int s, dx dx, string expr, object pExpr, hx hx, lf lf, ir ir, eh eh, ly ly, lx lx, ma ma, lw lw, jd jd, kt kt, km km, en en, lb lb, kn kn, dr dr, hg hg) {
+		public Vfs(int e, int i, int s, Vfs next, string expr, object pExpr, hx hx, lf lf, ir ir, eh eh, ly ly, lx lx, ma ma, lw lw, jd jd, kt kt, km km, en en, lb lb, kn kn, dr dr, hg hg) {
 			aww = e;
 			awx = i;
 			awy = s;
-			awz = dx;
+			awz = next;
 			axa = expr;
 			axb = pExpr;
 			axc = hx;
@@ -300,53 +300,53 @@ internal sealed partial class SQLEngine {
 			axr = hg;
 		}
 		/// <summary>
-		/// Copies fields into dx only up to axo. dx keeps its own values for axp, axq and axr.
+		/// Copies fields into target only up to axo. target keeps its own values for axp, axq and axr.
 		/// </summary>
-		public void axs(dx dx) {
-			dx.aww = aww;
-			dx.awx = awx;
-			dx.awy = awy;
-			dx.awz = awz;
-			dx.axa = axa;
-			dx.axb = axb;
-			dx.axc = axc;
-			dx.axd = axd;
-			dx.axe = axe;
-			dx.axf = axf;
-			dx.axg = axg;
-			dx.axh = axh;
-			dx.axi = axi;
-			dx.axj = axj;
-			dx.axk = axk;
-			dx.axl = axl;
-			dx.axm = axm;
-			dx.axn = axn;
-			dx.axo = axo;
+		public void axs(Vfs target) {
+			target.aww = aww;
+			target.awx = awx;
+			target.awy = awy;
+			target.awz = awz;
+			target.axa = axa;
+			target.axb = axb;
+			target.axc = axc;
+			target.axd = axd;
+			target.axe = axe;
+			target.axf = axf;
+			target.axg = axg;
+			target.axh = axh;
+			target.axi = axi;
+			target.axj = axj;
+			target.axk = axk;
+			target.axl = axl;
+			target.axm = axm;
+			target.axn = axn;
+			target.axo = axo;
 		}
 	}
-	public sealed class dz {
+	public sealed class TriggerStep {
 		public byte axt;
 		public byte axu;
-		public dq axv;
+		public Trigger axv;
 		public kc axw;
 		public cc axx = new();
-		public mg axy;
+		public SelectStatement axy;
 		public mi axz;
 		public fb aya;
-		public dz ayb;
-		public dz ayc;
+		public TriggerStep ayb;
+		public TriggerStep ayc;
 		/// <summary>
 		/// Shallow clone: axx, the nested records and the ayb and ayc links are shared with the
 		/// original.
 		/// </summary>
-		public dz ayd() {
+		public TriggerStep ayd() {
 			if (this is null) {
 				return null;
 			}
-			return (dz)MemberwiseClone();
+			return (TriggerStep)MemberwiseClone();
 		}
 	}
-	public sealed class eb {
+	public sealed class VirtualTable {
 		public gl aye;
 		public int ayf;
 		public string ayg;
@@ -356,10 +356,10 @@ internal sealed partial class SQLEngine {
 		public ushort ayi;
 		public ushort ayj;
 		public long ayk;
-		public bz[] ayl;
+		public SqlValue[] ayl;
 	}
-	public sealed class ef {
-		public eb aym;
+	public sealed class VirtualTableCursor {
+		public VirtualTable aym;
 	}
 	public sealed class eg {
 		public int ayn;
@@ -367,10 +367,10 @@ internal sealed partial class SQLEngine {
 		public string ayp;
 		public long ayq;
 		public double ayr;
-		public er ays;
+		public FunctionDefinition ays;
 		public cb ayt;
 		public db ayu;
-		public bz ayv;
+		public SqlValue ayv;
 		public fp ayw;
 		public ev ayx;
 		public int[] ayy;
@@ -401,12 +401,12 @@ internal sealed partial class SQLEngine {
 	}
 	public sealed class ep {
 		public int[] baq = new int[3];
-		public dm azc;
+		public Connection azc;
 		public ce[] azd;
-		public bz[] aze;
-		public bz[] azf;
-		public bz[] azg;
-		public bz[] azh;
+		public SqlValue[] aze;
+		public SqlValue[] azf;
+		public SqlValue[] azg;
+		public SqlValue[] azh;
 		public int azi;
 		public int azj;
 		public int azk;
@@ -421,7 +421,7 @@ internal sealed partial class SQLEngine {
 		public ep azs;
 		public ep azt;
 		public bq[] azu;
-		public bz[] azv;
+		public SqlValue[] azv;
 		public string[] azw;
 		public short azx;
 		public short azy;
@@ -521,27 +521,27 @@ internal sealed partial class SQLEngine {
 		public bo bbd;
 		public fp bbe;
 	}
-	public class er {
-		public er() {
+	public class FunctionDefinition {
+		public FunctionDefinition() {
 		}
-		public er(short a, byte b, byte p, object t, er left, ee expr, li zToken, bw z, string w, er right, ew op) {
-			bbf = a;
-			bbg = b;
-			bbh = p;
-			bbi = t;
-			bbj = left;
-			bbk = expr;
-			bbl = zToken;
-			bbm = z;
-			bbn = w;
-			bbo = right;
-			bbp = op;
+		public FunctionDefinition(short argumentCount, byte encoding, byte flags, object userData, FunctionDefinition next, ScalarFunction scalar, StepFunction step, FinalFunction final, string name, FunctionDefinition hashNext, FunctionDestructor destructor) {
+			bbf = argumentCount;
+			bbg = encoding;
+			bbh = flags;
+			bbi = userData;
+			bbj = next;
+			bbk = scalar;
+			bbl = step;
+			bbm = final;
+			bbn = name;
+			bbo = hashNext;
+			bbp = destructor;
 		}
 		/// <summary>
 		/// Argument order differs from field order: b goes to bbf and e to bbg. i is boxed into
 		/// bbi. bbo and bbp keep their defaults.
 		/// </summary>
-		public er(string z, byte e, short b, int i, byte p, ee d) {
+		public FunctionDefinition(string z, byte e, short b, int i, byte p, ScalarFunction d) {
 			bbf = b;
 			bbg = e;
 			bbh = p;
@@ -552,7 +552,7 @@ internal sealed partial class SQLEngine {
 			bbm = null;
 			bbn = z;
 		}
-		public er(string z, byte e, short b, int i, byte p, li l, bw o) {
+		public FunctionDefinition(string z, byte e, short b, int i, byte p, StepFunction l, FinalFunction o) {
 			bbf = b;
 			bbg = e;
 			bbh = p;
@@ -563,7 +563,7 @@ internal sealed partial class SQLEngine {
 			bbm = o;
 			bbn = z;
 		}
-		public er(string z, byte e, short b, object o, ee p, byte l) {
+		public FunctionDefinition(string z, byte e, short b, object o, ScalarFunction p, byte l) {
 			bbf = b;
 			bbg = e;
 			bbh = l;
@@ -578,18 +578,18 @@ internal sealed partial class SQLEngine {
 		public byte bbg;
 		public byte bbh;
 		public object bbi;
-		public er bbj;
-		public ee bbk;
-		public li bbl;
-		public bw bbm;
+		public FunctionDefinition bbj;
+		public ScalarFunction bbk;
+		public StepFunction bbl;
+		public FinalFunction bbm;
 		public string bbn;
-		public er bbo;
-		public ew bbp;
+		public FunctionDefinition bbo;
+		public FunctionDestructor bbp;
 		/// <summary>
-		/// Field-by-field shallow copy. The child expressions bbj and bbo stay shared, so editing a
-		/// subtree through the copy also changes the original.
+		/// Field-by-field shallow copy. The linked definitions bbj and bbo stay shared, so editing
+		/// them through the copy also changes the original.
 		/// </summary>
-		public er bbq() {
+		public FunctionDefinition bbq() {
 			return new() {
 				bbf = bbf,
 				bbg = bbg,
@@ -610,7 +610,7 @@ internal sealed partial class SQLEngine {
 		public int bbs;
 	}
 	public sealed class et {
-		public bf bbt;
+		public SharedBtree bbt;
 		public ij bbu;
 		public uint bbv;
 		public int[] bbw;
@@ -618,11 +618,11 @@ internal sealed partial class SQLEngine {
 		public int bby;
 		public ba bbz = new(100);
 	}
-	public sealed class eu {
-		public er[] bca = new er[23];
+	public sealed class FunctionTable {
+		public FunctionDefinition[] bca = new FunctionDefinition[23];
 	}
 	public sealed class ev {
-		public dm bcb;
+		public Connection bcb;
 		public byte bcc;
 		public ushort bcd;
 		public byte[] bce;
@@ -635,7 +635,7 @@ internal sealed partial class SQLEngine {
 			return (ev)MemberwiseClone();
 		}
 	}
-	public sealed class ew {
+	public sealed class FunctionDestructor {
 		public int bch;
 		public bs bci;
 		public object bcj;
@@ -713,7 +713,7 @@ internal sealed partial class SQLEngine {
 		public string beb;
 		public int bec = 1;
 	}
-	public sealed class fi {
+	public sealed class DateTimeValue {
 		public long bed;
 		public int bee;
 		public int bef;
@@ -726,7 +726,7 @@ internal sealed partial class SQLEngine {
 		public byte bem;
 		public byte ben;
 		public byte beo;
-		public void bep(fi o) {
+		public void bep(DateTimeValue o) {
 			o.bed = bed;
 			o.bee = bee;
 			o.bef = bef;
@@ -741,23 +741,23 @@ internal sealed partial class SQLEngine {
 			o.beo = beo;
 		}
 	}
-	public sealed class fj {
+	public sealed class DatabaseEntry {
 		public string beq;
-		public bd ber;
+		public Btree ber;
 		public byte bes;
 		public byte bet;
-		public kd beu;
+		public Schema beu;
 	}
 	public sealed class fl {
-		public ik bev;
+		public ParseContext bev;
 		public string bew;
 		public string bex;
 		public cc bey;
 	}
 	public sealed class fp {
-		public dm bez;
+		public Connection bez;
 		public gk bfa;
-		public eb bfb;
+		public VirtualTable bfb;
 		public int bfc;
 		public byte bfd;
 		public int bfe;
@@ -770,7 +770,7 @@ internal sealed partial class SQLEngine {
 		}
 		public lz bfg;
 		public jy bfh;
-		public ik bfi;
+		public ParseContext bfi;
 		public gc bfj;
 	}
 	public sealed class ft {
@@ -791,7 +791,7 @@ internal sealed partial class SQLEngine {
 		}
 	}
 	public sealed class fx {
-		public ik bfp;
+		public ParseContext bfp;
 		public gv bfq;
 		public ulong bfr;
 		public byte bfs;
@@ -820,7 +820,7 @@ internal sealed partial class SQLEngine {
 		public gb[] bgk = new gb[] {
 			new gb()
 		};
-		public ik bfy;
+		public ParseContext bfy;
 		public ushort bfz;
 		public byte bga;
 		public byte bgb;
@@ -883,7 +883,7 @@ internal sealed partial class SQLEngine {
 		public int[] bho;
 		public int[] bhp;
 		public int[][] bhq;
-		public bz[] bhr;
+		public SqlValue[] bhr;
 		public az[] bhs;
 		public gg() {
 		}
@@ -909,7 +909,7 @@ internal sealed partial class SQLEngine {
 				bhn[n] = new byte[slotCount][];
 			}
 			bhq = new int[listCount][];
-			bhr = new bz[Math.Max(cursorCount, 4)];
+			bhr = new SqlValue[Math.Max(cursorCount, 4)];
 			bhs = new az[Math.Max(tableCount, 4)];
 			bhm = false;
 		}
@@ -959,7 +959,7 @@ internal sealed partial class SQLEngine {
 		public ushort bit;
 		public ushort biu;
 		public ushort biv;
-		public bf bix;
+		public SharedBtree bix;
 		public byte[] biy;
 		public ih biz;
 		public uint bja;
@@ -983,13 +983,13 @@ internal sealed partial class SQLEngine {
 			return copy;
 		}
 	}
-	public sealed class gj {
+	public sealed class OsFile {
 		public dt bjc;
 		public dt bjd;
 		public cn bje;
 		public cp bjf;
 		public cp bjg;
-		public dx bjh;
+		public Vfs bjh;
 		public FileStream bji;
 		public int bjj;
 		public int bjk;
@@ -1143,7 +1143,7 @@ internal sealed partial class SQLEngine {
 		public int blo;
 	}
 	public sealed class hd {
-		public mg blp;
+		public SelectStatement blp;
 		public int blq;
 		public int blr;
 		public hi bls = new();

@@ -40,7 +40,7 @@ namespace BribeRel.Net
 
         public sealed class hl
         {
-            public SQLEngine.ik bmx = null;
+            public SQLEngine.ParseContext bmx = null;
             public SQLEngine.cv bmy = null;
             public SQLEngine.mi bmz = null;
             public int bna = 0;
@@ -94,12 +94,12 @@ namespace BribeRel.Net
             }
         }
 
-        private sealed class hn
+        private sealed class OpenMode
         {
             public string bnv;
             public int bnw;
 
-            public hn(string e, int i)
+            public OpenMode(string e, int i)
             {
                 this.bnv = e;
                 this.bnw = i;
@@ -285,7 +285,7 @@ namespace BribeRel.Net
 
         public sealed class ij
         {
-            public SQLEngine.dx bqc = null;
+            public SQLEngine.Vfs bqc = null;
             public bool bqd;
             public byte bqe;
             public byte bqf;
@@ -314,9 +314,9 @@ namespace BribeRel.Net
             public uint brc = 0u;
             public uint brd = 0u;
             public SQLEngine.dn bre = null;
-            public SQLEngine.gj brf = null;
-            public SQLEngine.gj brg = null;
-            public SQLEngine.gj brh = null;
+            public SQLEngine.OsFile brf = null;
+            public SQLEngine.OsFile brg = null;
+            public SQLEngine.OsFile brh = null;
             public long bri = 0L;
             public long brj = 0L;
             public SQLEngine.dg brk = null;
@@ -339,15 +339,15 @@ namespace BribeRel.Net
             public SQLEngine.jp bsb = null;
             public SQLEngine.jq bsc = null;
             public SQLEngine.jo bsd = null;
-            public SQLEngine.dk bse = null;
+            public SQLEngine.Codec bse = null;
             public byte[] bsf;
             public SQLEngine.hm bsg = null;
-            public SQLEngine.dx bsh = null;
+            public SQLEngine.Vfs bsh = null;
         }
 
-        public sealed class ik
+        public sealed class ParseContext
         {
-            public SQLEngine.dm bsi = null;
+            public SQLEngine.Connection bsi = null;
             public int bsj = 0;
             public string bsk = null;
             public SQLEngine.ep bsl = null;
@@ -381,7 +381,7 @@ namespace BribeRel.Net
             public int btn;
             public SQLEngine.de bto = null;
             public int btp = 0;
-            public SQLEngine.ik btq = null;
+            public SQLEngine.ParseContext btq = null;
             public SQLEngine.bo btr = null;
             public uint bts = 0u;
             public uint btt;
@@ -401,7 +401,7 @@ namespace BribeRel.Net
             public SQLEngine.cc buh;
             public StringBuilder bui = null;
             public SQLEngine.bo buj;
-            public SQLEngine.dq buk;
+            public SQLEngine.Trigger buk;
             public string bul;
             public SQLEngine.cc bum;
             public byte bun = 0;
@@ -412,13 +412,13 @@ namespace BribeRel.Net
             public SQLEngine.du bus = null;
             public int but = 0;
             public int buu = 0;
-            private SQLEngine.ik[] buv = new SQLEngine.ik[10];
+            private SQLEngine.ParseContext[] buv = new SQLEngine.ParseContext[10];
 
             /// <summary>
             /// Preallocates the fixed-size work arrays. buh and bum get instances here, while bug
             /// and bui do not.
             /// </summary>
-            public ik()
+            public ParseContext()
             {
                 this.bst = new int[8];
                 this.btf = new SQLEngine.ha[10];
@@ -502,16 +502,16 @@ namespace BribeRel.Net
             }
 
             /// <summary>
-            /// Saves the same twenty fields that bux restores into a new ik kept at slot bsp. An
+            /// Saves the same twenty fields that bux restores into a new ParseContext kept at slot bsp. An
             /// earlier save at that slot is overwritten, not stacked. Arrays, the StringBuilder and
             /// other object fields are copied as references, so the saved copy and the live fields
             /// point at the same objects until one side is reassigned.
             /// </summary>
             public void buy()
             {
-                // Building a full ik here also runs its constructor, which allocates bst, btf with
+                // Building a full ParseContext here also runs its constructor, which allocates bst, btf with
                 // ten ha objects, btl, buh and bum on every save.
-                this.buv[(int)this.bsp] = new SQLEngine.ik();
+                this.buv[(int)this.bsp] = new SQLEngine.ParseContext();
                 this.buv[(int)this.bsp].bty = this.bty;
                 this.buv[(int)this.bsp].btz = this.btz;
                 this.buv[(int)this.bsp].bua = this.bua;
@@ -540,7 +540,7 @@ namespace BribeRel.Net
             public int buz = 0;
             public int bvb = 0;
             public SQLEngine.ch bvc;
-            public SQLEngine.dz bve = null;
+            public SQLEngine.TriggerStep bve = null;
             public byte bvf;
             /// <summary>
             /// default(io) sets bvo and bvp to zero.
@@ -548,7 +548,7 @@ namespace BribeRel.Net
             public SQLEngine.im.io bvg = default(im.io);
             public SQLEngine.cv bvh = null;
             public SQLEngine.fc bvi;
-            public SQLEngine.mg bvj = null;
+            public SQLEngine.SelectStatement bvj = null;
             public SQLEngine.mi bvk = null;
             public SQLEngine.ex bvl;
             public SQLEngine.fb bvm = null;
@@ -567,7 +567,7 @@ namespace BribeRel.Net
         {
             public int bvq = 0;
             public int bvr = 0;
-            public SQLEngine.ik bvs = null;
+            public SQLEngine.ParseContext bvs = null;
             /// <summary>
             /// The 100 jf slots start null and must be assigned before use.
             /// </summary>
@@ -629,7 +629,7 @@ namespace BribeRel.Net
         public sealed class jj
         {
             public SQLEngine.jk bwp = null;
-            public SQLEngine.dm bwq;
+            public SQLEngine.Connection bwq;
             public SQLEngine.jz bwr;
             public SQLEngine.jz bws;
             public SQLEngine.jz[] bwt;
@@ -642,7 +642,7 @@ namespace BribeRel.Net
             /// bwt gets i empty slots and bwv records the same count. A negative i throws
             /// OverflowException when the array is created.
             /// </summary>
-            public jj(SQLEngine.dm e, int i)
+            public jj(SQLEngine.Connection e, int i)
             {
                 this.bwq = e;
                 this.bwr = null;
@@ -677,10 +677,10 @@ namespace BribeRel.Net
             public sbyte bxe;
             public byte bxf;
             public byte bxg;
-            public SQLEngine.li bxh;
-            public SQLEngine.bw bxi;
+            public SQLEngine.StepFunction bxh;
+            public SQLEngine.FinalFunction bxi;
 
-            public ka(string e, sbyte i, byte @as, byte by, SQLEngine.li @do, SQLEngine.bw @if)
+            public ka(string e, sbyte i, byte @as, byte by, SQLEngine.StepFunction @do, SQLEngine.FinalFunction @if)
             {
                 this.bxd = e;
                 this.bxe = i;
@@ -705,23 +705,23 @@ namespace BribeRel.Net
             public char bxo;
             public ushort bxp;
             public SQLEngine.cv bxq = null;
-            public SQLEngine.mg bxr = null;
+            public SQLEngine.SelectStatement bxr = null;
             public SQLEngine.mi bxs = null;
-            public SQLEngine.mg bxt = null;
+            public SQLEngine.SelectStatement bxt = null;
             public SQLEngine.mi bxu = null;
             public SQLEngine.kc bxv = null;
             public SQLEngine.kc bxw = null;
             public SQLEngine.kc bxx = null;
-            public SQLEngine.mg bxy = null;
-            public SQLEngine.mg bxz = null;
+            public SQLEngine.SelectStatement bxy = null;
+            public SQLEngine.SelectStatement bxz = null;
             public int bya;
             public int byb;
             public int[] byc = new int[3];
-            public SQLEngine.mg byd = null;
+            public SQLEngine.SelectStatement byd = null;
             public double bye;
 
             /// <summary>
-            /// MemberwiseClone copies the scalar fields. Each non-null mi, cv, mg and kc member is
+            /// MemberwiseClone copies the scalar fields. Each non-null mi, cv, SelectStatement and kc member is
             /// then replaced by its own clone, so the copy can be changed without affecting the
             /// source. byc is not replaced, so its int[3] array stays shared between the two
             /// objects.
@@ -783,7 +783,7 @@ namespace BribeRel.Net
             }
         }
 
-        public sealed class kd
+        public sealed class Schema
         {
             public int byg;
             public uint byh;
@@ -801,13 +801,13 @@ namespace BribeRel.Net
             /// Shallow copy: the four fa objects and bym are shared between the copy and the
             /// original.
             /// </summary>
-            public SQLEngine.kd byr()
+            public SQLEngine.Schema byr()
             {
                 if (this == null)
                 {
                     return null;
                 }
-                return (SQLEngine.kd)this.MemberwiseClone();
+                return (SQLEngine.Schema)this.MemberwiseClone();
             }
 
             /// <summary>
@@ -874,9 +874,9 @@ namespace BribeRel.Net
             public byte byz;
             public byte bza;
             public byte bzb;
-            public SQLEngine.ee bzc;
+            public SQLEngine.ScalarFunction bzc;
 
-            public kf(string e, sbyte i, byte @as, byte by, byte @do, SQLEngine.ee @if)
+            public kf(string e, sbyte i, byte @as, byte by, byte @do, SQLEngine.ScalarFunction @if)
             {
                 this.byx = e;
                 this.byy = i;
@@ -887,15 +887,15 @@ namespace BribeRel.Net
             }
         }
 
-        public sealed class mg
+        public sealed class SelectStatement
         {
             public byte bzf = 0;
             public char bzg;
             public ushort bzh;
-            public SQLEngine.mg.mk bzi = new mg.mk();
-            public SQLEngine.mg bzj = null;
-            public SQLEngine.mg bzk = null;
-            public SQLEngine.mg.ml bzl = new mg.ml();
+            public SQLEngine.SelectStatement.mk bzi = new SelectStatement.mk();
+            public SQLEngine.SelectStatement bzj = null;
+            public SQLEngine.SelectStatement bzk = null;
+            public SQLEngine.SelectStatement.ml bzl = new SelectStatement.ml();
             public SQLEngine.db bzm = null;
             public int bzn;
             public short bzo;
@@ -913,7 +913,7 @@ namespace BribeRel.Net
             /// cloned, so later changes to e do not reach this node. bzu and bzw are copied as
             /// references and stay shared with e.
             /// </summary>
-            public void bzx(SQLEngine.mg e)
+            public void bzx(SQLEngine.SelectStatement e)
             {
                 this.bzf = e.bzf;
                 this.bzg = e.bzg;
@@ -943,7 +943,7 @@ namespace BribeRel.Net
             /// 0x1000 yields a copy with cloned children but bzn through bzw left at their
             /// defaults.
             /// </summary>
-            public SQLEngine.mg bzx()
+            public SQLEngine.SelectStatement bzx()
             {
                 if (this == null)
                 {
@@ -959,9 +959,9 @@ namespace BribeRel.Net
             /// scalar fields and the bzt, bzu and bzw references are copied as well. 0x2000 is
             /// tested first, so it wins when both bits are set.
             /// </summary>
-            public SQLEngine.mg bzx(int e)
+            public SQLEngine.SelectStatement bzx(int e)
             {
-                SQLEngine.mg i = new SQLEngine.mg();
+                SQLEngine.SelectStatement i = new SQLEngine.SelectStatement();
                 i.bzf = this.bzf;
                 i.bzg = this.bzg;
                 i.bzh = this.bzh;
@@ -1058,7 +1058,7 @@ namespace BribeRel.Net
 
         public sealed class mj
         {
-            public SQLEngine.mg caj;
+            public SQLEngine.SelectStatement caj;
             public string cak;
             public string cal;
             public byte cam;
@@ -1165,18 +1165,18 @@ namespace BribeRel.Net
             public long ccl;
             public int ccm;
             public bool ccn = false;
-            public SQLEngine.bz cco = null;
+            public SQLEngine.SqlValue cco = null;
 
-            public SQLEngine.bz ccp()
+            public SQLEngine.SqlValue ccp()
             {
                 return this.cco;
             }
 
             /// <summary>
-            /// Stores the bz and caches its akx converted to long in cck. A null bz or a null akx
+            /// Stores the SqlValue and caches its akx converted to long in cck. A null SqlValue or a null akx
             /// gives 0.
             /// </summary>
-            public void ccp(SQLEngine.bz e)
+            public void ccp(SQLEngine.SqlValue e)
             {
                 this.cco = e;
                 if ((this.cco == null) || (this.cco.akx == null))
@@ -1248,7 +1248,7 @@ namespace BribeRel.Net
 
         public struct bg
         {
-            public SQLEngine.dm agi;
+            public SQLEngine.Connection agi;
             public string agj;
         }
 
@@ -1258,15 +1258,15 @@ namespace BribeRel.Net
             public SQLEngine.cc ahg;
         }
 
-        public delegate int bn(object e0, SQLEngine.mg e1);
+        public delegate int bn(object e0, SQLEngine.SelectStatement e1);
 
         public delegate void bs(object e);
 
-        public delegate int bu(SQLEngine.gj e0, int e1, ref long e2);
+        public delegate int bu(SQLEngine.OsFile e0, int e1, ref long e2);
 
-        public delegate void bw(SQLEngine.bp e);
+        public delegate void FinalFunction(SQLEngine.FunctionContext e);
 
-        public delegate int ca(SQLEngine.gj e0, ref long e1);
+        public delegate int ca(SQLEngine.OsFile e0, ref long e1);
 
         /// <summary>
         /// ref lets the callee replace or null the caller's buffer variable itself, not just its
@@ -1294,29 +1294,29 @@ namespace BribeRel.Net
         public delegate void ds(ref int[] e);
 
         /// <summary>
-        /// ref lets the callee replace the caller's bz reference.
+        /// ref lets the callee replace the caller's SqlValue reference.
         /// </summary>
-        public delegate void dv(ref SQLEngine.bz e);
+        public delegate void dv(ref SQLEngine.SqlValue e);
 
-        public delegate void ea(SQLEngine.kd e);
+        public delegate void ea(SQLEngine.Schema e);
 
-        public delegate void ee(SQLEngine.bp e0, int e1, SQLEngine.bz[] e2);
+        public delegate void ScalarFunction(SQLEngine.FunctionContext e0, int e1, SQLEngine.SqlValue[] e2);
 
-        public delegate int eh(SQLEngine.dx e0, string e1, int e2, StringBuilder e3);
+        public delegate int eh(SQLEngine.Vfs e0, string e1, int e2, StringBuilder e3);
 
-        public delegate int el(SQLEngine.bd e);
+        public delegate int el(SQLEngine.Btree e);
 
-        public delegate int en(SQLEngine.dx e0, int e1, ref string e2);
+        public delegate int en(SQLEngine.Vfs e0, int e1, ref string e2);
 
-        public delegate int dr(SQLEngine.dx e0, string e1, long e2);
+        public delegate int dr(SQLEngine.Vfs e0, string e1, long e2);
 
-        public delegate int dw(SQLEngine.dm e0, ref string e1, SQLEngine.bj e2);
+        public delegate int dw(SQLEngine.Connection e0, ref string e1, SQLEngine.bj e2);
 
         public delegate void dy(SQLEngine.ih e);
 
         public delegate void ed(object e0, int e1, string e2);
 
-        public delegate int ei(SQLEngine.gj e0, int e1);
+        public delegate int ei(SQLEngine.OsFile e0, int e1);
 
         public delegate void ej(object e0, int e1, string e2);
 
@@ -1330,21 +1330,21 @@ namespace BribeRel.Net
 
         public struct fc
         {
-            public SQLEngine.mg bdd;
-            public SQLEngine.mg bde;
+            public SQLEngine.SelectStatement bdd;
+            public SQLEngine.SelectStatement bde;
         }
 
         public delegate void em();
 
-        public delegate int fk(SQLEngine.eb e);
+        public delegate int fk(SQLEngine.VirtualTable e);
 
-        public delegate int fm(SQLEngine.eb e0, ref SQLEngine.cm e1);
+        public delegate int fm(SQLEngine.VirtualTable e0, ref SQLEngine.cm e1);
 
-        public delegate int fn(SQLEngine.ef e);
+        public delegate int fn(SQLEngine.VirtualTableCursor e);
 
         public delegate int[] fo(int e);
 
-        public delegate SQLEngine.bz fq(SQLEngine.bz e);
+        public delegate SQLEngine.SqlValue fq(SQLEngine.SqlValue e);
 
         public delegate int fs(object e);
 
@@ -1356,19 +1356,19 @@ namespace BribeRel.Net
 
         public delegate void ga(SQLEngine.hj e);
 
-        public delegate int gn(SQLEngine.ef e0, SQLEngine.bp e1, int e2);
+        public delegate int gn(SQLEngine.VirtualTableCursor e0, SQLEngine.FunctionContext e1, int e2);
 
-        public delegate int go(SQLEngine.eb e);
+        public delegate int go(SQLEngine.VirtualTable e);
 
-        public delegate int gp(SQLEngine.dm e0, object e1, int e2, string e3, object e4, SQLEngine.eb e5, char e6);
+        public delegate int gp(SQLEngine.Connection e0, object e1, int e2, string e3, object e4, SQLEngine.VirtualTable e5, char e6);
 
-        public delegate int gq(SQLEngine.eb e);
+        public delegate int gq(SQLEngine.VirtualTable e);
 
-        public delegate int gr(SQLEngine.dm e0, object e1, int e2, string e3, object e4, SQLEngine.eb e5, char e6);
+        public delegate int gr(SQLEngine.Connection e0, object e1, int e2, string e3, object e4, SQLEngine.VirtualTable e5, char e6);
 
-        public delegate int gs(SQLEngine.eb e);
+        public delegate int gs(SQLEngine.VirtualTable e);
 
-        public delegate int gt(SQLEngine.ef e);
+        public delegate int gt(SQLEngine.VirtualTableCursor e);
 
         public delegate void gu(SQLEngine.hj e);
 
@@ -1382,26 +1382,26 @@ namespace BribeRel.Net
 
         public delegate int he(SQLEngine.hj e);
 
-        public delegate int hg(SQLEngine.dx e0, string e1, long e2);
+        public delegate int hg(SQLEngine.Vfs e0, string e1, long e2);
 
-        public delegate int hq(SQLEngine.ef e0, int e1, string e2, int e3, SQLEngine.bz e4);
+        public delegate int hq(SQLEngine.VirtualTableCursor e0, int e1, string e2, int e3, SQLEngine.SqlValue e4);
 
-        public delegate int hr(SQLEngine.eb e0, int e1, string e2);
+        public delegate int hr(SQLEngine.VirtualTable e0, int e1, string e2);
 
-        public delegate int hs(SQLEngine.ef e);
+        public delegate int hs(SQLEngine.VirtualTableCursor e);
 
-        public delegate int ht(SQLEngine.eb e0, string e1);
+        public delegate int ht(SQLEngine.VirtualTable e0, string e1);
 
-        public delegate int hu(SQLEngine.eb e0, SQLEngine.ef e1);
+        public delegate int hu(SQLEngine.VirtualTable e0, SQLEngine.VirtualTableCursor e1);
 
-        public delegate int hv(SQLEngine.eb e);
+        public delegate int hv(SQLEngine.VirtualTable e);
 
-        public delegate int hw(SQLEngine.ef e0, long e1);
+        public delegate int hw(SQLEngine.VirtualTableCursor e0, long e1);
 
         /// <summary>
         /// The callee must assign e4 before returning, as C# requires for out parameters.
         /// </summary>
-        public delegate int hx(SQLEngine.dx e0, string e1, SQLEngine.gj e2, int e3, out int e4);
+        public delegate int hx(SQLEngine.Vfs e0, string e1, SQLEngine.OsFile e2, int e3, out int e4);
 
         public delegate void hy(SQLEngine.hp e0, int e1);
 
@@ -1418,14 +1418,14 @@ namespace BribeRel.Net
 
         public delegate int id(SQLEngine.hp e);
 
-        public delegate int ip(SQLEngine.eb e);
+        public delegate int ip(SQLEngine.VirtualTable e);
 
-        public delegate int iq(SQLEngine.eb e0, int e1, SQLEngine.bz e2, long e3);
+        public delegate int iq(SQLEngine.VirtualTable e0, int e1, SQLEngine.SqlValue e2, long e3);
 
         /// <summary>
         /// The callee must assign e3 before returning.
         /// </summary>
-        public delegate int ir(SQLEngine.dx e0, string e1, int e2, out int e3);
+        public delegate int ir(SQLEngine.Vfs e0, string e1, int e2, out int e3);
 
         public delegate void it(object e0, int e1, string e2, string e3, string e4, string e5);
 
@@ -1447,26 +1447,26 @@ namespace BribeRel.Net
 
         public delegate int jc(object e);
 
-        public delegate int jd(SQLEngine.dx e0, int e1, byte[] e2);
+        public delegate int jd(SQLEngine.Vfs e0, int e1, byte[] e2);
 
         public delegate int jl(object e0, long e1, object e2, object e3);
 
-        public delegate int jm(SQLEngine.gj e0, ref int e1);
+        public delegate int jm(SQLEngine.OsFile e0, ref int e1);
 
-        public delegate int jn(SQLEngine.gj e);
+        public delegate int jn(SQLEngine.OsFile e);
 
         /// <summary>
-        /// ref lets the callee replace or clear the caller's dk reference.
+        /// ref lets the callee replace or clear the caller's Codec reference.
         /// </summary>
-        public delegate void jo(ref SQLEngine.dk e);
+        public delegate void jo(ref SQLEngine.Codec e);
 
-        public delegate byte[] jp(SQLEngine.dk e0, byte[] e1, uint e2, int e3);
+        public delegate byte[] jp(SQLEngine.Codec e0, byte[] e1, uint e2, int e3);
 
-        public delegate void jq(SQLEngine.dk e0, int e1, short e2);
+        public delegate void jq(SQLEngine.Codec e0, int e1, short e2);
 
-        public delegate void jr(object e0, SQLEngine.dm e1, int e2, string e3);
+        public delegate void jr(object e0, SQLEngine.Connection e1, int e2, string e3);
 
-        public delegate int js(SQLEngine.gj e0, byte[] e1, int e2, long e3);
+        public delegate int js(SQLEngine.OsFile e0, byte[] e1, int e2, long e3);
 
         public delegate byte[] jt(byte[] e0, int e1);
 
@@ -1476,11 +1476,11 @@ namespace BribeRel.Net
 
         public delegate void jw(object e);
 
-        public delegate int jx(SQLEngine.gj e);
+        public delegate int jx(SQLEngine.OsFile e);
 
         public delegate int jy(SQLEngine.fr e0, SQLEngine.kc e1);
 
-        public delegate string kg(SQLEngine.bz e);
+        public delegate string kg(SQLEngine.SqlValue e);
 
         public delegate object kh(SQLEngine.ep e0, int e1);
 
@@ -1492,32 +1492,32 @@ namespace BribeRel.Net
 
         public delegate bool kl(string e0, int e1, string e2, int e3);
 
-        public delegate int km(SQLEngine.dx e0, ref double e1);
+        public delegate int km(SQLEngine.Vfs e0, ref double e1);
 
-        public delegate int kn(SQLEngine.dx e0, string e1, long e2);
+        public delegate int kn(SQLEngine.Vfs e0, string e1, long e2);
 
-        public delegate void ko(SQLEngine.gj e);
+        public delegate void ko(SQLEngine.OsFile e);
 
-        public delegate int kp(SQLEngine.gj e0, int e1, int e2, int e3);
+        public delegate int kp(SQLEngine.OsFile e0, int e1, int e2, int e3);
 
-        public delegate int kq(SQLEngine.gj e0, int e1);
+        public delegate int kq(SQLEngine.OsFile e0, int e1);
 
         /// <summary>
         /// The callee must assign e4 before returning.
         /// </summary>
-        public delegate int kr(SQLEngine.gj e0, int e1, int e2, int e3, out object e4);
+        public delegate int kr(SQLEngine.OsFile e0, int e1, int e2, int e3, out object e4);
 
         public delegate int ks(byte[] e);
 
-        public delegate int kt(SQLEngine.dx e0, int e1);
+        public delegate int kt(SQLEngine.Vfs e0, int e1);
 
-        public delegate int ku(SQLEngine.eb e0, ref SQLEngine.cm e1);
+        public delegate int ku(SQLEngine.VirtualTable e0, ref SQLEngine.cm e1);
 
         /// <summary>
-        /// ref lets the callee replace the caller's ef reference.
+        /// ref lets the callee replace the caller's VirtualTableCursor reference.
         /// </summary>
-        public delegate int kv(ref SQLEngine.ef e);
+        public delegate int kv(ref SQLEngine.VirtualTableCursor e);
 
-        public delegate int kw(SQLEngine.ef e0, SQLEngine.bp e1, int e2);
+        public delegate int kw(SQLEngine.VirtualTableCursor e0, SQLEngine.FunctionContext e1, int e2);
     }
 }

@@ -11,7 +11,7 @@ internal sealed partial class SQLEngine
 /*
 ** Built-in entries searched when a connection has no matching entry of its own.
 */
-private static SQLEngine.eu ve;
+private static SQLEngine.FunctionTable ve;
 
 /*
 ** Check one tree page and all pages below it. Returns the depth of the subtree plus one.
@@ -36,7 +36,7 @@ object curRow, object prevRow
   int pgIdx;
   int maxLocal;
   byte[] cellData;
-  SQLEngine.bf btr;
+  SQLEngine.SharedBtree btr;
   System.Text.StringBuilder zStr = new System.Text.StringBuilder(100);
   byte[] prevCellData = null;
   long firstKey = 0;
@@ -242,7 +242,7 @@ object curRow, object prevRow
 }
 
 private static string zb(
- SQLEngine.bd db,
+ SQLEngine.Btree db,
  int[] aRoot, int nRoot,
  int other_cursors,
  ref int pnCell
@@ -252,7 +252,7 @@ private static string zb(
 {
   SQLEngine.et p = new SQLEngine.et();
 
-  SQLEngine.bf btr = db.aeu;
+  SQLEngine.SharedBtree btr = db.aeu;
 
   System.Text.StringBuilder zResult = new System.Text.StringBuilder(100);
   int cellCount;
@@ -337,30 +337,30 @@ private static string zb(
 }
 
 private static string cgi(
-  SQLEngine.bd db
+  SQLEngine.Btree db
 )
 {
     return cpj(db.aeu.afi);
 }
 
 private static string cgl(
- SQLEngine.bd db
+ SQLEngine.Btree db
 )
 {
     return cpn(db.aeu.afi);
 }
 
-private static bool cgj(SQLEngine.bd db)
+private static bool cgj(SQLEngine.Btree db)
 {
     return ((db) != null && ((db).aev) == 2);
 }
 
-private static bool cgm(SQLEngine.bd db)
+private static bool cgm(SQLEngine.Btree db)
 {
     return db.aev != 0;
 }
 
-private static bool chu(SQLEngine.bd db)
+private static bool chu(SQLEngine.Btree db)
 {
     return db.aez != 0;
 }
@@ -369,22 +369,22 @@ private static bool chu(SQLEngine.bd db)
 /*
 ** Return the shared object of the database, creating it when level is not zero.
 */
-private static SQLEngine.kd zb(
-  SQLEngine.bd db,
+private static SQLEngine.Schema zb(
+  SQLEngine.Btree db,
   int level,
   SQLEngine.ea xDel)
 {
-    SQLEngine.bf em = db.aeu;
+    SQLEngine.SharedBtree em = db.aeu;
     if (em.agd == null && level != 0)
     {
-        em.agd = new SQLEngine.kd();
+        em.agd = new SQLEngine.Schema();
         em.age = xDel;
     }
     return em.agd;
 }
 
 
-private static int zi(SQLEngine.bd db)
+private static int zi(SQLEngine.Btree db)
 {
     return zb(db, (uint)1, (byte)1);
 }
@@ -393,10 +393,10 @@ private static int zi(SQLEngine.bd db)
 ** Set the header bytes 18 and 19 to wrflag if they differ.
 */
 private static int zh(
- SQLEngine.bd db, int wrflag
+ SQLEngine.Btree db, int wrflag
 )
 {
-    SQLEngine.bf p = db.aeu;
+    SQLEngine.SharedBtree p = db.aeu;
     p.afu = (wrflag == 1);
     int rc = ze(db, 0);
     if (rc == 0)
@@ -423,14 +423,14 @@ private static int zh(
 
 
 private static int chw(
- SQLEngine.bf em
+ SQLEngine.SharedBtree em
 ){
     return (int)em.afz - 8;
 }
 
 
 private static int zg(
- SQLEngine.bf em
+ SQLEngine.SharedBtree em
 )
 {
     return (int)(em.afz - 8) / 6;
@@ -438,14 +438,14 @@ private static int zg(
 
 
 private static uint cgy(
-  SQLEngine.bf em
+  SQLEngine.SharedBtree em
 )
 {
     return cin(em.afi);
 }
 
 private static uint zc(
-  SQLEngine.bf em,
+  SQLEngine.SharedBtree em,
   uint i
 )
 {
@@ -461,13 +461,13 @@ private static uint zb(
 }
 
 private static bool cia(
-  SQLEngine.bf em,
+  SQLEngine.SharedBtree em,
   uint i
 ){
     return zc(em, i) == i;
 }
 
-private static void chv(SQLEngine.bd db)
+private static void chv(SQLEngine.Btree db)
 {
 }
 
@@ -499,7 +499,7 @@ private static void zb(byte[] p, int i, int x)
 
 /* Invoke the callback of the connection for a missing entry */
 private static void zb(
-  SQLEngine.dm db,
+  SQLEngine.Connection db,
   int pos,
   string len
 )
@@ -516,7 +516,7 @@ private static void zb(
 }
 
 private static int zb(
-  SQLEngine.dm db, SQLEngine.db ctx
+  SQLEngine.Connection db, SQLEngine.db ctx
 )
 {
     SQLEngine.db mem;
@@ -543,7 +543,7 @@ private static int zb(
 
 
 private static SQLEngine.db zb(
-  SQLEngine.dm db,
+  SQLEngine.Connection db,
   byte enc,
   SQLEngine.db ctx,
   string str)
@@ -566,13 +566,13 @@ private static SQLEngine.db zb(
 }
 
 private static int zb(
-  SQLEngine.ik db,
+  SQLEngine.ParseContext db,
   SQLEngine.db ctx)
 {
     if (ctx != null)
     {
         string zPtr = ctx.aqk;
-        SQLEngine.dm file = db.bsi;
+        SQLEngine.Connection file = db.bsi;
         SQLEngine.db pNew = zb(file,
 cfq(file),
           ctx,
@@ -603,7 +603,7 @@ cfq(file),
 ** Find the three entries with the given name, creating them when createFlag is set.
 */
 private static SQLEngine.db[] zb(
- SQLEngine.dm db,
+ SQLEngine.Connection db,
   string z,
   int createFlag
 )
@@ -651,7 +651,7 @@ private static SQLEngine.db[] zb(
 }
 
 private static SQLEngine.db zb(
-  SQLEngine.dm db,
+  SQLEngine.Connection db,
   byte enc,
   string z,
   byte create)
@@ -680,7 +680,7 @@ private static SQLEngine.db zb(
 ** Rate how well the entry c matches the argument count pos and the text encoding txt_enc.
 */
 private static int zb(
-  SQLEngine.er c,
+  SQLEngine.FunctionDefinition c,
   int pos,
   int txt_enc
 )
@@ -712,14 +712,14 @@ private static int zb(
 /*
 ** Search bucket h of the list for an entry named z of length nz.
 */
-private static SQLEngine.er zb(
-  SQLEngine.eu list,
+private static SQLEngine.FunctionDefinition zb(
+  SQLEngine.FunctionTable list,
   int h,
   string z,
   int nz
 )
 {
-    for (SQLEngine.er s = list.bca[h]; s != null; s = s.bbo)
+    for (SQLEngine.FunctionDefinition s = list.bca[h]; s != null; s = s.bbo)
     {
         if (s.bbn.Length == nz && s.bbn.StartsWith(z, System.StringComparison.OrdinalIgnoreCase))
         {
@@ -733,15 +733,15 @@ private static SQLEngine.er zb(
 ** Insert the entry into the list, chaining it behind an entry of the same name.
 */
 private static void zb(
-  SQLEngine.eu list,
-  SQLEngine.er schema
+  SQLEngine.FunctionTable list,
+  SQLEngine.FunctionDefinition schema
 )
 {
-    SQLEngine.er del;
+    SQLEngine.FunctionDefinition del;
     int nz = zh(schema.bbn);
     byte h = (byte)schema.bbn[0]
     ;
-    int pos = (ui.azb(h) + nz) % zg<SQLEngine.er>(list.bca);
+    int pos = (ui.azb(h) + nz) % zg<SQLEngine.FunctionDefinition>(list.bca);
     del = zb(list, pos, schema.bbn, nz);
     if (del != null)
     {
@@ -758,8 +758,8 @@ private static void zb(
 ** Find the best matching entry named z. When create is set, a new entry is
 ** added if no exact match exists. Return NULL if nothing usable was found.
 */
-private static SQLEngine.er zb(
-  SQLEngine.dm db,
+private static SQLEngine.FunctionDefinition zb(
+  SQLEngine.Connection db,
   string z,
   int nz,
   int mask,
@@ -767,10 +767,10 @@ private static SQLEngine.er zb(
   byte create
 )
 {
-    SQLEngine.er p;
-    SQLEngine.er found_schema = null;
+    SQLEngine.FunctionDefinition p;
+    SQLEngine.FunctionDefinition found_schema = null;
     int match_rate = 0;
-    int h = (ui.azb((int)(byte)z[0]) + nz) % zg<SQLEngine.er>(db.auw.bca)
+    int h = (ui.azb((int)(byte)z[0]) + nz) % zg<SQLEngine.FunctionDefinition>(db.auw.bca)
     ;
     p = zb(db.auw, h, z, nz);
     for (; p != null; p = p.bbj)
@@ -788,7 +788,7 @@ private static SQLEngine.er zb(
     {
         if (found_schema == null || (db.asw & 0x10000000) != 0)
         {
-            SQLEngine.eu pBuiltin = ve;
+            SQLEngine.FunctionTable pBuiltin = ve;
             match_rate = 0;
             p = zb(pBuiltin, h, z, nz);
             for (; p != null; p = p.bbj)
@@ -808,7 +808,7 @@ private static SQLEngine.er zb(
     {
         if (match_rate < 6 || found_schema.bbf != mask)
         {
-            if ((found_schema = new SQLEngine.er()) != null)
+            if ((found_schema = new SQLEngine.FunctionDefinition()) != null)
             {
                 found_schema.bbf = (short)mask;
                 found_schema.bbg = txtenc;
@@ -832,11 +832,11 @@ private static SQLEngine.er zb(
 /*
 ** Get the shared object of r, or a new one if r is NULL, and initialise it on first use.
 */
-private static SQLEngine.kd zb(
-  SQLEngine.dm db,
-  SQLEngine.bd r)
+private static SQLEngine.Schema zb(
+  SQLEngine.Connection db,
+  SQLEngine.Btree r)
 {
-    SQLEngine.kd rptr;
+    SQLEngine.Schema rptr;
     if (r != null)
     {
         rptr = zb(r, -1,
@@ -844,7 +844,7 @@ new SQLEngine.ea(zb));
     }
     else
     {
-        rptr = new SQLEngine.kd();
+        rptr = new SQLEngine.Schema();
     }
     if (rptr != null && rptr.byn == 0)
     {
@@ -860,12 +860,12 @@ new SQLEngine.ea(zb));
 /*
 ** Free the contents of the shared object.
 */
-private static void zb(SQLEngine.kd em)
+private static void zb(SQLEngine.Schema em)
 {
     SQLEngine.fa pBtCursor;
     SQLEngine.fa pOther;
     SQLEngine.ey pWalker;
-    SQLEngine.kd pBt = em;
+    SQLEngine.Schema pBt = em;
     pBtCursor = pBt.byi;
     pOther = pBt.byk;
 
@@ -874,9 +874,9 @@ private static void zb(SQLEngine.kd em)
     pWalker = zb(pOther);
     for (; pWalker != null; pWalker = zb(pWalker))
     {
-        SQLEngine.dq pVar = (SQLEngine.dq)clh(pWalker);
+        SQLEngine.Trigger pVar = (SQLEngine.Trigger)clh(pWalker);
 
-        zb((SQLEngine.dm)null, ref pVar);
+        zb((SQLEngine.Connection)null, ref pVar);
     }
     zc(pOther);
     clg(pBt.byk);
@@ -887,7 +887,7 @@ private static void zb(SQLEngine.kd em)
         SQLEngine.bo pSavepoint = (SQLEngine.bo)pWalker.bco;
         if (pSavepoint != null)
         {
-            zb((SQLEngine.dm)null, ref pSavepoint);
+            zb((SQLEngine.Connection)null, ref pSavepoint);
         }
     }
     zc(pBtCursor);
@@ -912,7 +912,7 @@ private static void zc(string shortreason, object[] msg)
 */
 private static void zb(
   SQLEngine.ij conn,
-  ref SQLEngine.dk em
+  ref SQLEngine.Codec em
 ){
     em = conn.bse;
 }
@@ -935,7 +935,7 @@ private static int zb(
 }
 
 
-private static SQLEngine.gj zb(
+private static SQLEngine.OsFile zb(
   SQLEngine.ij conn
 ){
     if (cog(conn.brf))
@@ -951,7 +951,7 @@ private static void zb(
   SQLEngine.jp f1,
   SQLEngine.jq f2,
   SQLEngine.jo f3,
-  SQLEngine.dk f4
+  SQLEngine.Codec f4
 ){
     zc(conn, f1, f2, f3, f4);
 }
@@ -1044,12 +1044,12 @@ private static int zc(
 /*
 ** Clear both key settings of the codec.
 */
-private static void zb(ref SQLEngine.dk e)
+private static void zb(ref SQLEngine.Codec e)
 {
-  SQLEngine.dk n = e;
+  SQLEngine.Codec n = e;
   cix(ref n.aso);
   cix(ref n.asp);
-  e = new SQLEngine.dk();
+  e = new SQLEngine.Codec();
 }
 
 /*
@@ -1065,7 +1065,7 @@ System.StringComparison.OrdinalIgnoreCase))
         {
             int regCount = (int)register.ary - 3;
             string inputStr = register.arx.Substring(2);
-            register.asa = cij((SQLEngine.dm)null, inputStr, regCount);
+            register.asa = cij((SQLEngine.Connection)null, inputStr, regCount);
         }
         else
         {
@@ -1114,14 +1114,14 @@ private static int zb(
 }
 
 private static int zb(
-  SQLEngine.dm db,
+  SQLEngine.Connection db,
   int nDb,
   string zKey,
   int nKey
 ){
-  SQLEngine.fj pDb = db.asv[nDb];
+  SQLEngine.DatabaseEntry pDb = db.asv[nDb];
   if(pDb.ber != null){
-    SQLEngine.dk pCodec = null;
+    SQLEngine.Codec pCodec = null;
     zb(pDb.ber.aeu.afi, ref pCodec);
     SQLEngine.dh key = nKey != 0 ? pCodec.asp : pCodec.aso;
     key.arz = true;
@@ -1137,15 +1137,15 @@ private static int zb(
 ** Set the key of database nDb.
 */
 private static int zb(
-  SQLEngine.dm db,      /* Database handle */
+  SQLEngine.Connection db,      /* Database handle */
   int nDb,              /* Database number */
   string zKey,          /* Key data */
   int nKey,             /* Key length */
   int cKey
 ){
-  SQLEngine.fj pDb = db.asv[nDb];
+  SQLEngine.DatabaseEntry pDb = db.asv[nDb];
   if(pDb.ber != null){
-    SQLEngine.dk pCodec = null;
+    SQLEngine.Codec pCodec = null;
     zb(pDb.ber.aeu.afi, ref pCodec);
     SQLEngine.dh key = cKey != 0 ? pCodec.asp : pCodec.aso;
     zb(key, zKey, nKey);
@@ -1162,12 +1162,12 @@ private static int zb(
 ** Encrypt or decrypt one page. Pending key changes are applied first.
 */
 private static byte[] zb(
-  SQLEngine.dk pCodecArg,
+  SQLEngine.Codec pCodecArg,
   byte[] data,
   uint pgno,
   int mode
 ){
-  SQLEngine.dk pCodec = pCodecArg;
+  SQLEngine.Codec pCodec = pCodecArg;
   int pageSize = cgk(pCodec.asn);
   byte[] pData = data;
   if(pCodec.aso.arz){
@@ -1213,17 +1213,17 @@ private static byte[] zb(
 /*
 ** Attach a new codec with the given key to database nDb.
 */
-private static int zc(SQLEngine.dm db,
+private static int zc(SQLEngine.Connection db,
 int nDb,
 string zKey,
 int nKey)
 
 {
-SQLEngine.fj pDb = db.asv[nDb];
+SQLEngine.DatabaseEntry pDb = db.asv[nDb];
 if(zKey != null && pDb.ber != null){
     uc.KeySize = 256;
     uc.Padding = PaddingMode.None;
-    SQLEngine.dk codec = new SQLEngine.dk();
+    SQLEngine.Codec codec = new SQLEngine.Codec();
     codec.asn = pDb.ber;
     int war = zb(ref codec.aso);
     if (war != 0) return war;
@@ -1247,7 +1247,7 @@ if(zKey != null && pDb.ber != null){
   return 0;
 }
 
-private static void zc(ref SQLEngine.dk e)
+private static void zc(ref SQLEngine.Codec e)
 {
     if (e == null) return;
     zb(ref e);
@@ -1257,15 +1257,15 @@ private static void zc(ref SQLEngine.dk e)
 ** Set the key of the main database and read the page size and settings from its header.
 */
 public static int cih(
-  SQLEngine.dm db,
+  SQLEngine.Connection db,
   string zKey,
   int nKey
 ){
   if( db != null && zKey != null){
-    SQLEngine.fj pDb;
+    SQLEngine.DatabaseEntry pDb;
     zc(db, 0, zKey, nKey);
     pDb = db.asv[0];
-    SQLEngine.bf btActual = pDb.ber.aeu;
+    SQLEngine.SharedBtree btActual = pDb.ber.aeu;
 
     byte[] afZero = cmv((int)btActual.afz);
     zb(btActual.afi, afZero.Length,afZero);
@@ -1294,14 +1294,14 @@ public static int cih(
 ** Change the key of the main database and rewrite every page with it.
 */
 private static int zc(
-  SQLEngine.dm db,
+  SQLEngine.Connection db,
   string zKey,
   int nKey
 ){
   if(db != null && zKey != null){
-    SQLEngine.fj pDb = db.asv[0];
+    SQLEngine.DatabaseEntry pDb = db.asv[0];
     if(pDb.ber != null){
-      SQLEngine.dk pCodec = null;
+      SQLEngine.Codec pCodec = null;
       int war;
       uint nPage = 0;
       uint pPage;
@@ -1352,14 +1352,14 @@ private static int zc(
 ** Return the key of database nDb, or NULL if none is set.
 */
 private static void zb(
-  SQLEngine.dm db,
+  SQLEngine.Connection db,
   int nDb,
   out string zKey,
   out int nKey
 ){
-  SQLEngine.fj pDb = db.asv[nDb];
+  SQLEngine.DatabaseEntry pDb = db.asv[nDb];
   if(pDb.ber != null){
-    SQLEngine.dk pCodec = null;
+    SQLEngine.Codec pCodec = null;
     zb(pDb.ber.aeu.afi, ref pCodec);
     if(pCodec != null){
       zKey = pCodec.aso.arx;
