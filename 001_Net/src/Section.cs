@@ -300,24 +300,24 @@ internal partial class FormulaFunctions {
 
     public class Profile {
         public int Version;
-        public bu Close;
-        public cb Read;
-        public cg Write;
-        public ce Truncate;
-        public cd Sync;
-        public bz FileSize;
-        public ca Lock;
-        public cf Unlock;
-        public bv CheckReservedLock;
-        public bx FileControl;
-        public cc SectorSize;
-        public bw DeviceCharacteristics;
-        public ch ShmMap;
-        public ci ShmLock;
-        public cj ShmBarrier;
-        public ck ShmUnmap;
+        public FileCloseCallback Close;
+        public FileReadCallback Read;
+        public FileWriteCallback Write;
+        public FileTruncateCallback Truncate;
+        public FileSyncCallback Sync;
+        public FileSizeCallback FileSize;
+        public FileLockCallback Lock;
+        public FileUnlockCallback Unlock;
+        public FileCheckReservedLockCallback CheckReservedLock;
+        public FileControlCallback FileControl;
+        public FileSectorSizeCallback SectorSize;
+        public FileDeviceCharacteristicsCallback DeviceCharacteristics;
+        public FileShmMapCallback ShmMap;
+        public FileShmLockCallback ShmLock;
+        public FileShmBarrierCallback ShmBarrier;
+        public FileShmUnmapCallback ShmUnmap;
 
-        public Profile(int version, bu close, cb read, cg write, ce truncate, cd sync, bz fileSize, ca lockFile, cf unlock, bv checkReservedLock, bx fileControl, cc sectorSize, bw deviceCharacteristics, ch shmMap, ci shmLock, cj shmBarrier, ck shmUnmap) {
+        public Profile(int version, FileCloseCallback close, FileReadCallback read, FileWriteCallback write, FileTruncateCallback truncate, FileSyncCallback sync, FileSizeCallback fileSize, FileLockCallback lockFile, FileUnlockCallback unlock, FileCheckReservedLockCallback checkReservedLock, FileControlCallback fileControl, FileSectorSizeCallback sectorSize, FileDeviceCharacteristicsCallback deviceCharacteristics, FileShmMapCallback shmMap, FileShmLockCallback shmLock, FileShmBarrierCallback shmBarrier, FileShmUnmapCallback shmUnmap) {
             Version = version;
             Close = close;
             Read = read;
@@ -345,27 +345,27 @@ internal partial class FormulaFunctions {
         public Context2 Next;
         public string Name;
         public object AppData;
-        public cl Open;
-        public cm Delete;
-        public cn Access;
-        public co FullPathname;
-        public cp DlOpen;
-        public cq DlError;
-        public cr DlSym;
-        public cs DlClose;
-        public ct Randomness;
-        public cu Sleep;
-        public cv CurrentTime;
-        public cw GetLastError;
-        public cx CurrentTimeInt64;
-        public cy SetSystemCall;
-        public cz GetSystemCall;
-        public da NextSystemCall;
+        public VfsOpenCallback Open;
+        public VfsDeleteCallback Delete;
+        public VfsAccessCallback Access;
+        public VfsFullPathnameCallback FullPathname;
+        public VfsDlOpenCallback DlOpen;
+        public VfsDlErrorCallback DlError;
+        public VfsDlSymCallback DlSym;
+        public VfsDlCloseCallback DlClose;
+        public VfsRandomnessCallback Randomness;
+        public VfsSleepCallback Sleep;
+        public VfsCurrentTimeCallback CurrentTime;
+        public VfsGetLastErrorCallback GetLastError;
+        public VfsCurrentTimeInt64Callback CurrentTimeInt64;
+        public VfsSetSystemCallCallback SetSystemCall;
+        public VfsGetSystemCallCallback GetSystemCall;
+        public VfsNextSystemCallCallback NextSystemCall;
 
         public Context2() {
         }
 
-        public Context2(int version, int fileSize, int maxPathLength, Context2 next, string name, object appData, cl open, cm delete, cn access, co fullPathname, cp dlOpen, cq dlError, cr dlSym, cs dlClose, ct randomness, cu sleep, cv currentTime, cw getLastError, cx currentTimeInt64, cy setSystemCall, cz getSystemCall, da nextSystemCall) {
+        public Context2(int version, int fileSize, int maxPathLength, Context2 next, string name, object appData, VfsOpenCallback open, VfsDeleteCallback delete, VfsAccessCallback access, VfsFullPathnameCallback fullPathname, VfsDlOpenCallback dlOpen, VfsDlErrorCallback dlError, VfsDlSymCallback dlSym, VfsDlCloseCallback dlClose, VfsRandomnessCallback randomness, VfsSleepCallback sleep, VfsCurrentTimeCallback currentTime, VfsGetLastErrorCallback getLastError, VfsCurrentTimeInt64Callback currentTimeInt64, VfsSetSystemCallCallback setSystemCall, VfsGetSystemCallCallback getSystemCall, VfsNextSystemCallCallback nextSystemCall) {
             Version = version;
             FileSize = fileSize;
             MaxPathLength = maxPathLength;
@@ -418,15 +418,15 @@ internal partial class FormulaFunctions {
     }
 
     public class Codebook {
-        public ez Malloc;
-        public fa Free;
-        public fb Realloc;
-        public fc Size;
-        public fd Roundup;
-        public fe Init;
-        public ff Shutdown;
-        public fg Track;
-        public fh Release;
+        public MemoryMallocCallback Malloc;
+        public MemoryFreeCallback Free;
+        public MemoryReallocCallback Realloc;
+        public MemorySizeCallback Size;
+        public MemoryRoundupCallback Roundup;
+        public MemoryInitCallback Init;
+        public MemoryShutdownCallback Shutdown;
+        public MemoryTrackCallback Track;
+        public MemoryReleaseCallback Release;
         public ex Before;
         public ey After;
         public object AppData;
@@ -434,7 +434,7 @@ internal partial class FormulaFunctions {
         public Codebook() {
         }
 
-        public Codebook(ez malloc, fa free, fb realloc, fc size, fd roundup, fe init, ff shutdown, fg track, fh release, ex before, ey after, object appData) {
+        public Codebook(MemoryMallocCallback malloc, MemoryFreeCallback free, MemoryReallocCallback realloc, MemorySizeCallback size, MemoryRoundupCallback roundup, MemoryInitCallback init, MemoryShutdownCallback shutdown, MemoryTrackCallback track, MemoryReleaseCallback release, ex before, ey after, object appData) {
             Malloc = malloc;
             Free = free;
             Realloc = realloc;
@@ -452,34 +452,34 @@ internal partial class FormulaFunctions {
 
     public class Layout {
         public int Version;
-        public dl Create;
-        public dl Connect;
-        public dm BestIndex;
-        public dn Disconnect;
-        public dp Destroy;
-        public dq Open;
-        public dr Close;
-        public ds Filter;
-        public dt Next;
-        public du Eof;
-        public dv Column;
-        public dw Rowid;
-        public dx Update;
-        public dy Begin;
-        public dy Sync;
-        public dy Commit;
-        public dy Rollback;
-        public dz FindFunction;
-        public ea Rename;
-        public eb Savepoint;
-        public eb Release;
-        public eb RollbackTo;
+        public TableConnectCallback Create;
+        public TableConnectCallback Connect;
+        public TableBestIndexCallback BestIndex;
+        public TableDisconnectCallback Disconnect;
+        public TableDestroyCallback Destroy;
+        public TableOpenCallback Open;
+        public TableCloseCallback Close;
+        public TableFilterCallback Filter;
+        public TableNextCallback Next;
+        public TableEofCallback Eof;
+        public TableColumnCallback Column;
+        public TableRowidCallback Rowid;
+        public TableUpdateCallback Update;
+        public TableTransactionCallback Begin;
+        public TableTransactionCallback Sync;
+        public TableTransactionCallback Commit;
+        public TableTransactionCallback Rollback;
+        public TableFindFunctionCallback FindFunction;
+        public TableRenameCallback Rename;
+        public TableSavepointCallback Savepoint;
+        public TableSavepointCallback Release;
+        public TableSavepointCallback RollbackTo;
 
         /// <summary>
         /// With this overload Savepoint, Release and RollbackTo stay null, so they must be checked
         /// before they are invoked.
         /// </summary>
-        public Layout(int version, dl create, dl connect, dm bestIndex, dn disconnect, dp destroy, dq open, dr close, ds filter, dt next, du eof, dv column, dw rowid, dx update, dy begin, dy sync, dy commit, dy rollback, dz findFunction, ea rename) {
+        public Layout(int version, TableConnectCallback create, TableConnectCallback connect, TableBestIndexCallback bestIndex, TableDisconnectCallback disconnect, TableDestroyCallback destroy, TableOpenCallback open, TableCloseCallback close, TableFilterCallback filter, TableNextCallback next, TableEofCallback eof, TableColumnCallback column, TableRowidCallback rowid, TableUpdateCallback update, TableTransactionCallback begin, TableTransactionCallback sync, TableTransactionCallback commit, TableTransactionCallback rollback, TableFindFunctionCallback findFunction, TableRenameCallback rename) {
             Version = version;
             Create = create;
             Connect = connect;
@@ -502,7 +502,7 @@ internal partial class FormulaFunctions {
             Rename = rename;
         }
 
-        public Layout(int version, dl create, dl connect, dm bestIndex, dn disconnect, dp destroy, dq open, dr close, ds filter, dt next, du eof, dv column, dw rowid, dx update, dy begin, dy sync, dy commit, dy rollback, dz findFunction, ea rename, eb savepoint, eb release, eb rollbackTo) {
+        public Layout(int version, TableConnectCallback create, TableConnectCallback connect, TableBestIndexCallback bestIndex, TableDisconnectCallback disconnect, TableDestroyCallback destroy, TableOpenCallback open, TableCloseCallback close, TableFilterCallback filter, TableNextCallback next, TableEofCallback eof, TableColumnCallback column, TableRowidCallback rowid, TableUpdateCallback update, TableTransactionCallback begin, TableTransactionCallback sync, TableTransactionCallback commit, TableTransactionCallback rollback, TableFindFunctionCallback findFunction, TableRenameCallback rename, TableSavepointCallback savepoint, TableSavepointCallback release, TableSavepointCallback rollbackTo) {
             Version = version;
             Create = create;
             Connect = connect;
@@ -582,20 +582,20 @@ internal partial class FormulaFunctions {
     }
 
     public class Mapping {
-        public fi Init;
-        public fj Shutdown;
-        public fk Alloc;
-        public fl Free;
-        public fm Enter;
-        public fn TryEnter;
-        public fo Leave;
-        public fp Held;
-        public fq NotHeld;
+        public MutexInitCallback Init;
+        public MutexShutdownCallback Shutdown;
+        public MutexAllocCallback Alloc;
+        public MutexFreeCallback Free;
+        public MutexEnterCallback Enter;
+        public MutexTryEnterCallback TryEnter;
+        public MutexLeaveCallback Leave;
+        public MutexHeldCallback Held;
+        public MutexNotHeldCallback NotHeld;
 
         public Mapping() {
         }
 
-        public Mapping(fi init, fj shutdown, fk alloc, fl free, fm enter, fn tryEnter, fo leave, fp held, fq notHeld) {
+        public Mapping(MutexInitCallback init, MutexShutdownCallback shutdown, MutexAllocCallback alloc, MutexFreeCallback free, MutexEnterCallback enter, MutexTryEnterCallback tryEnter, MutexLeaveCallback leave, MutexHeldCallback held, MutexNotHeldCallback notHeld) {
             Init = init;
             Shutdown = shutdown;
             Alloc = alloc;
@@ -625,21 +625,21 @@ internal partial class FormulaFunctions {
 
     public class Binding2 {
         public object Arg;
-        public fv Init;
-        public fw Shutdown;
-        public fx Create;
-        public fy CacheSize;
-        public fz PageCount;
-        public ga Fetch;
-        public gb Unpin;
-        public gc Rekey;
-        public gd Truncate;
-        public ge Destroy;
+        public PageCacheInitCallback Init;
+        public PageCacheShutdownCallback Shutdown;
+        public PageCacheCreateCallback Create;
+        public PageCacheCacheSizeCallback CacheSize;
+        public PageCachePageCountCallback PageCount;
+        public PageCacheFetchCallback Fetch;
+        public PageCacheUnpinCallback Unpin;
+        public PageCacheRekeyCallback Rekey;
+        public PageCacheTruncateCallback Truncate;
+        public PageCacheDestroyCallback Destroy;
 
         public Binding2() {
         }
 
-        public Binding2(object arg, fv init, fw shutdown, fx create, fy cacheSize, fz pageCount, ga fetch, gb unpin, gc rekey, gd truncate, ge destroy) {
+        public Binding2(object arg, PageCacheInitCallback init, PageCacheShutdownCallback shutdown, PageCacheCreateCallback create, PageCacheCacheSizeCallback cacheSize, PageCachePageCountCallback pageCount, PageCacheFetchCallback fetch, PageCacheUnpinCallback unpin, PageCacheRekeyCallback rekey, PageCacheTruncateCallback truncate, PageCacheDestroyCallback destroy) {
             Arg = arg;
             Init = init;
             Shutdown = shutdown;
@@ -853,7 +853,7 @@ internal partial class FormulaFunctions {
         public int ExtraSize;
         public int CacheSize;
         public bool Purgeable;
-        public dk Stress;
+        public StressCallback Stress;
         public object StressArg;
         public Bucket2 Bucket;
         public Node FirstPage;
@@ -1045,13 +1045,13 @@ internal partial class FormulaFunctions {
         public long JournalSizeLimit;
         public string FileName;
         public string JournalName;
-        public dd BusyHandler;
+        public BusyHandlerCallback BusyHandler;
         public object BusyArg;
         public int ReadCount;
-        public de Reiniter;
-        public dg Codec;
-        public dh CodecSizeChange;
-        public di CodecFree;
+        public ReinitCallback Reiniter;
+        public CodecCallback Codec;
+        public CodecSizeChangeCallback CodecSizeChange;
+        public CodecFreeCallback CodecFree;
         public Snapshot Snapshot;
         public byte[] TempSpace;
         public Cell PageCache;
