@@ -21,29 +21,29 @@ public class BribeRelDataAdapter : DbDataAdapter
 		// the read and the CompareExchange, so concurrent adds are never lost.
 		add
 		{
-			BribeRelRowUpdatedEventHandler bribeRelRowUpdatedEventHandler = rowUpdatedHandler;
-			BribeRelRowUpdatedEventHandler bribeRelRowUpdatedEventHandler2;
+			BribeRelRowUpdatedEventHandler current = rowUpdatedHandler;
+			BribeRelRowUpdatedEventHandler original;
 			do
 			{
-				bribeRelRowUpdatedEventHandler2 = bribeRelRowUpdatedEventHandler;
-				BribeRelRowUpdatedEventHandler value2 = (BribeRelRowUpdatedEventHandler)Delegate.Combine(bribeRelRowUpdatedEventHandler2, value);
-				bribeRelRowUpdatedEventHandler = Interlocked.CompareExchange(ref rowUpdatedHandler, value2, bribeRelRowUpdatedEventHandler2);
+				original = current;
+				BribeRelRowUpdatedEventHandler changed = (BribeRelRowUpdatedEventHandler)Delegate.Combine(original, value);
+				current = Interlocked.CompareExchange(ref rowUpdatedHandler, changed, original);
 			}
-			while ((object)bribeRelRowUpdatedEventHandler != bribeRelRowUpdatedEventHandler2);
+			while ((object)current != original);
 		}
 		// Same retry loop as add; removing a handler that was never added leaves the list
 		// unchanged.
 		remove
 		{
-			BribeRelRowUpdatedEventHandler bribeRelRowUpdatedEventHandler = rowUpdatedHandler;
-			BribeRelRowUpdatedEventHandler bribeRelRowUpdatedEventHandler2;
+			BribeRelRowUpdatedEventHandler current = rowUpdatedHandler;
+			BribeRelRowUpdatedEventHandler original;
 			do
 			{
-				bribeRelRowUpdatedEventHandler2 = bribeRelRowUpdatedEventHandler;
-				BribeRelRowUpdatedEventHandler value2 = (BribeRelRowUpdatedEventHandler)Delegate.Remove(bribeRelRowUpdatedEventHandler2, value);
-				bribeRelRowUpdatedEventHandler = Interlocked.CompareExchange(ref rowUpdatedHandler, value2, bribeRelRowUpdatedEventHandler2);
+				original = current;
+				BribeRelRowUpdatedEventHandler changed = (BribeRelRowUpdatedEventHandler)Delegate.Remove(original, value);
+				current = Interlocked.CompareExchange(ref rowUpdatedHandler, changed, original);
 			}
-			while ((object)bribeRelRowUpdatedEventHandler != bribeRelRowUpdatedEventHandler2);
+			while ((object)current != original);
 		}
 	}
 
@@ -53,27 +53,27 @@ public class BribeRelDataAdapter : DbDataAdapter
 		// delegate list.
 		add
 		{
-			BribeRelRowUpdatingEventHandler bribeRelRowUpdatingEventHandler = rowUpdatingHandler;
-			BribeRelRowUpdatingEventHandler bribeRelRowUpdatingEventHandler2;
+			BribeRelRowUpdatingEventHandler current = rowUpdatingHandler;
+			BribeRelRowUpdatingEventHandler original;
 			do
 			{
-				bribeRelRowUpdatingEventHandler2 = bribeRelRowUpdatingEventHandler;
-				BribeRelRowUpdatingEventHandler value2 = (BribeRelRowUpdatingEventHandler)Delegate.Combine(bribeRelRowUpdatingEventHandler2, value);
-				bribeRelRowUpdatingEventHandler = Interlocked.CompareExchange(ref rowUpdatingHandler, value2, bribeRelRowUpdatingEventHandler2);
+				original = current;
+				BribeRelRowUpdatingEventHandler changed = (BribeRelRowUpdatingEventHandler)Delegate.Combine(original, value);
+				current = Interlocked.CompareExchange(ref rowUpdatingHandler, changed, original);
 			}
-			while ((object)bribeRelRowUpdatingEventHandler != bribeRelRowUpdatingEventHandler2);
+			while ((object)current != original);
 		}
 		remove
 		{
-			BribeRelRowUpdatingEventHandler bribeRelRowUpdatingEventHandler = rowUpdatingHandler;
-			BribeRelRowUpdatingEventHandler bribeRelRowUpdatingEventHandler2;
+			BribeRelRowUpdatingEventHandler current = rowUpdatingHandler;
+			BribeRelRowUpdatingEventHandler original;
 			do
 			{
-				bribeRelRowUpdatingEventHandler2 = bribeRelRowUpdatingEventHandler;
-				BribeRelRowUpdatingEventHandler value2 = (BribeRelRowUpdatingEventHandler)Delegate.Remove(bribeRelRowUpdatingEventHandler2, value);
-				bribeRelRowUpdatingEventHandler = Interlocked.CompareExchange(ref rowUpdatingHandler, value2, bribeRelRowUpdatingEventHandler2);
+				original = current;
+				BribeRelRowUpdatingEventHandler changed = (BribeRelRowUpdatingEventHandler)Delegate.Remove(original, value);
+				current = Interlocked.CompareExchange(ref rowUpdatingHandler, changed, original);
 			}
-			while ((object)bribeRelRowUpdatingEventHandler != bribeRelRowUpdatingEventHandler2);
+			while ((object)current != original);
 		}
 	}
 

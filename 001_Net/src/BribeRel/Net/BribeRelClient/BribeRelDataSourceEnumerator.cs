@@ -17,16 +17,11 @@ public sealed class BribeRelDataSourceEnumerator : DbDataSourceEnumerator
 		// Column order matters: rows below are filled by index 0 to 4, and index 2 is the only
 		// bool column.
 		DataTable dataTable = new DataTable();
-		DataColumn dataColumn = new DataColumn(Module.ng<string>(910339832u), typeof(string));
-		dataTable.Columns.Add(dataColumn);
-		dataColumn = new DataColumn(Module.nf<string>(3556177678u), typeof(string));
-		dataTable.Columns.Add(dataColumn);
-		dataColumn = new DataColumn(Module.nh<string>(2065869264u), typeof(bool));
-		dataTable.Columns.Add(dataColumn);
-		dataColumn = new DataColumn(Module.nf<string>(4061983345u), typeof(string));
-		dataTable.Columns.Add(dataColumn);
-		dataColumn = new DataColumn(Module.ng<string>(485742300u), typeof(string));
-		dataTable.Columns.Add(dataColumn);
+		dataTable.Columns.Add(new DataColumn(Module.ng<string>(910339832u), typeof(string)));
+		dataTable.Columns.Add(new DataColumn(Module.nf<string>(3556177678u), typeof(string)));
+		dataTable.Columns.Add(new DataColumn(Module.nh<string>(2065869264u), typeof(bool)));
+		dataTable.Columns.Add(new DataColumn(Module.nf<string>(4061983345u), typeof(string)));
+		dataTable.Columns.Add(new DataColumn(Module.ng<string>(485742300u), typeof(string)));
 		DataRow dataRow = dataTable.NewRow();
 		dataRow[0] = Module.ne<string>(2671927208u);
 		dataRow[1] = Module.ni<string>(1112858697u);
