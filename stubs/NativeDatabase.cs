@@ -19,9 +19,9 @@ internal partial class NativeDatabase
     {
         internal sqlite3 handle;
         /// <summary>The connection name.</summary>
-        public string egl;
+        public string Name;
         /// <summary>Changes made by the last statement stepped on this connection.</summary>
-        public int eeo;
+        public int LastChanges;
     }
 
     /// <summary>A prepared statement.</summary>
@@ -29,28 +29,30 @@ internal partial class NativeDatabase
     {
         internal sqlite3_stmt handle;
         /// <summary>The connection the statement belongs to.</summary>
-        public Database fns;
+        public Database Connection;
         /// <summary>The error text of the statement's last failed step.</summary>
-        public string foh;
+        public string ErrorMessage;
         /// <summary>The statement's SQL text.</summary>
-        public string fpl;
+        public string Sql;
         /// <summary>The statement's parameter names, null for a positional one.</summary>
-        public List<string> fom;
-        public bool fov;
-        public string fsh;
-        public ConcurrentDictionary<string, object> fsi;
-        public object fsj;
+        public List<string> ParameterNames;
+        /// <summary>Set when the statement runs in a command that returns result sets.</summary>
+        public bool InResultSets;
+        /// <summary>The server's session user, its attached files and its grant.</summary>
+        public string SessionUser;
+        public ConcurrentDictionary<string, object> Attachments;
+        public object Grant;
     }
 
     /// <summary>The row callback of Exec.</summary>
-    public delegate int ProgressCallback(object arg, string[] values, string[] names);
+    public delegate int RowCallback(object arg, string[] values, string[] names);
 
     public static readonly object StreamLock = new object();
     public static readonly object MemoryStreamDictionaryLock = new object();
     public static readonly object StringStreamDictionaryLock = new object();
 
     /// <summary>While set, prepare records the schemas and tables each statement reads.</summary>
-    public static bool ts;
+    public static bool RecordReads;
     private static readonly ConcurrentDictionary<string, List<string>> readSchemas = new ConcurrentDictionary<string, List<string>>();
     private static readonly ConcurrentDictionary<string, List<string>> readTables = new ConcurrentDictionary<string, List<string>>();
 
@@ -75,7 +77,7 @@ internal partial class NativeDatabase
     public static int OpenV2(string fileName, out Database db, int flags, string vfs, string cacheRoot, string name)
     {
         int rc = OpenV2(fileName, out db, flags, vfs, cacheRoot);
-        db.egl = name;
+        db.Name = name;
         return rc;
     }
 
@@ -99,7 +101,7 @@ internal partial class NativeDatabase
         return raw.sqlite3_exec(db.handle, sql);
     }
 
-    public static int Exec(Database db, string sql, ProgressCallback callback, object arg, ref string errorMessage)
+    public static int Exec(Database db, string sql, RowCallback callback, object arg, ref string errorMessage)
     {
         strdelegate_exec rowCallback = null;
         if (callback != null)
@@ -122,7 +124,7 @@ internal partial class NativeDatabase
     }
 
     /// <summary>Changes made by the most recent statement on the connection.</summary>
-    public static int cft(Database db)
+    public static int Changes(Database db)
     {
         return raw.sqlite3_changes(db.handle);
     }
@@ -131,9 +133,9 @@ internal partial class NativeDatabase
     /// Prepares the first statement of sql; the rest comes back in tail. Returns 0 or the error
     /// code; statement stays null when sql holds no statement.
     /// </summary>
-    public static int cyj(Database db, string sql, int length, ref Statement statement, ref string tail)
+    public static int Prepare(Database db, string sql, int length, ref Statement statement, ref string tail)
     {
-        bool record = ts;
+        bool record = RecordReads;
         List<string> schemas = new List<string>();
         List<string> tables = new List<string>();
         if (record)
@@ -158,10 +160,10 @@ internal partial class NativeDatabase
             {
                 return rc;
             }
-            statement = new Statement { handle = handle, fns = db, fpl = raw.sqlite3_sql(handle).utf8_to_string(), fom = new List<string>() };
+            statement = new Statement { handle = handle, Connection = db, Sql = raw.sqlite3_sql(handle).utf8_to_string(), ParameterNames = new List<string>() };
             for (int i = 1; i <= raw.sqlite3_bind_parameter_count(handle); i++)
             {
-                statement.fom.Add(raw.sqlite3_bind_parameter_name(handle, i).utf8_to_string());
+                statement.ParameterNames.Add(raw.sqlite3_bind_parameter_name(handle, i).utf8_to_string());
             }
         }
         finally
@@ -173,43 +175,43 @@ internal partial class NativeDatabase
         }
         if (record)
         {
-            readSchemas[statement.fpl.Trim()] = schemas;
-            readTables[statement.fpl.Trim()] = tables;
+            readSchemas[statement.Sql.Trim()] = schemas;
+            readTables[statement.Sql.Trim()] = tables;
         }
         return rc;
     }
 
-    /// <summary>The schemas the statement with this SQL text read, as recorded while ts was set.</summary>
-    public static List<string> dds(string sql)
+    /// <summary>The schemas the statement with this SQL text read, as recorded while RecordReads was set.</summary>
+    public static List<string> ReadSchemas(string sql)
     {
         return readSchemas.TryRemove(sql.Trim(), out List<string> schemas) ? schemas : new List<string>();
     }
 
-    /// <summary>The tables the statement with this SQL text read, as recorded while ts was set.</summary>
-    public static List<string> ddr(string sql)
+    /// <summary>The tables the statement with this SQL text read, as recorded while RecordReads was set.</summary>
+    public static List<string> ReadTables(string sql)
     {
         return readTables.TryRemove(sql.Trim(), out List<string> tables) ? tables : new List<string>();
     }
 
     /// <summary>Steps the statement; returns 100 for a row, 101 when done, else the error code.</summary>
-    public static int dht(Statement statement)
+    public static int Step(Statement statement)
     {
         int rc = raw.sqlite3_step(statement.handle);
-        statement.fns.eeo = raw.sqlite3_changes(statement.fns.handle);
+        statement.Connection.LastChanges = raw.sqlite3_changes(statement.Connection.handle);
         if (rc != 100 && rc != 101)
         {
-            statement.foh = GetErrorMessage(statement.fns);
+            statement.ErrorMessage = GetErrorMessage(statement.Connection);
         }
         return rc;
     }
 
-    public static int did(Statement statement)
+    public static int ColumnCount(Statement statement)
     {
         return raw.sqlite3_column_count(statement.handle);
     }
 
     /// <summary>Finalizes the statement.</summary>
-    public static int dgs(Statement statement)
+    public static int FinalizeStatement(Statement statement)
     {
         return statement == null ? 0 : raw.sqlite3_finalize(statement.handle);
     }
@@ -254,43 +256,43 @@ internal partial class NativeDatabase
         return raw.sqlite3_column_blob(statement.handle, column).ToArray();
     }
 
-    public static int diz(Statement statement)
+    public static int BindParameterCount(Statement statement)
     {
         return raw.sqlite3_bind_parameter_count(statement.handle);
     }
 
-    public static string dja(Statement statement, int index)
+    public static string BindParameterName(Statement statement, int index)
     {
         return raw.sqlite3_bind_parameter_name(statement.handle, index).utf8_to_string();
     }
 
-    public static int diw(Statement statement, int index)
+    public static int BindNull(Statement statement, int index)
     {
         return raw.sqlite3_bind_null(statement.handle, index);
     }
 
     /// <summary>Binds text; a negative length binds the whole string.</summary>
-    public static int dis(Statement statement, int index, string text, int length, object destructor)
+    public static int BindText(Statement statement, int index, string text, int length, object destructor)
     {
         return raw.sqlite3_bind_text(statement.handle, index, length < 0 || length >= text.Length ? text : text.Substring(0, length));
     }
 
-    public static int diu(Statement statement, int index, int value)
+    public static int BindInt(Statement statement, int index, int value)
     {
         return raw.sqlite3_bind_int(statement.handle, index, value);
     }
 
-    public static int div(Statement statement, int index, long value)
+    public static int BindInt64(Statement statement, int index, long value)
     {
         return raw.sqlite3_bind_int64(statement.handle, index, value);
     }
 
-    public static int dit(Statement statement, int index, double value)
+    public static int BindDouble(Statement statement, int index, double value)
     {
         return raw.sqlite3_bind_double(statement.handle, index, value);
     }
 
-    public static int dir(Statement statement, int index, byte[] blob, int length, object destructor)
+    public static int BindBlob(Statement statement, int index, byte[] blob, int length, object destructor)
     {
         return raw.sqlite3_bind_blob(statement.handle, index, new ReadOnlySpan<byte>(blob, 0, length));
     }

@@ -73,11 +73,11 @@ public class ServerFixture : IDisposable
         NativeDatabase.Exec(db, "CREATE TABLE task (id INTEGER PRIMARY KEY, category INT, clientKey INT DEFAULT 0, reqData INT DEFAULT 0, isDbNoBlocking INT DEFAULT 0, isProcessNoBlocking INT DEFAULT 0, flags INT DEFAULT 0);", 0, 0, 0);
         NativeDatabase.Statement insert = null;
         string tail = null;
-        NativeDatabase.cyj(db, "INSERT INTO task (category, clientKey, flags) VALUES (?, ?, 1)", -1, ref insert, ref tail);
-        NativeDatabase.dis(insert, 1, User, -1, null);
-        NativeDatabase.dis(insert, 2, Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(Key))), -1, null);
-        NativeDatabase.dht(insert);
-        NativeDatabase.dgs(insert);
+        NativeDatabase.Prepare(db, "INSERT INTO task (category, clientKey, flags) VALUES (?, ?, 1)", -1, ref insert, ref tail);
+        NativeDatabase.BindText(insert, 1, User, -1, null);
+        NativeDatabase.BindText(insert, 2, Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(Key))), -1, null);
+        NativeDatabase.Step(insert);
+        NativeDatabase.FinalizeStatement(insert);
         NativeDatabase.CloseDatabase(db);
     }
 

@@ -124,11 +124,11 @@ disposed = true;
 /// </summary>
 internal int ReadChangeCount()
 {
-return NativeDatabase.cft (connection.Handle2);
+return NativeDatabase.Changes (connection.Handle2);
 }
 private void PrepareStatement (string sql, ref string remainingSql, ref NativeDatabase.Statement statement)
 {
-if (NativeDatabase.cyj (connection.Handle2, sql, sql.Length, ref statement, ref remainingSql) != 0)
+if (NativeDatabase.Prepare (connection.Handle2, sql, sql.Length, ref statement, ref remainingSql) != 0)
 {
 throw new Exception (GetErrorMessage ());
 }
@@ -145,12 +145,12 @@ ExecuteStatement (statement, out columnCount, out firstHandle, out secondHandle)
 /// </summary>
 internal bool ExecuteStatement (NativeDatabase.Statement statement, out int columnCount, out IntPtr firstHandle, out IntPtr secondHandle)
 {
-int stepResult = NativeDatabase.dht (statement);
+int stepResult = NativeDatabase.Step (statement);
 if (stepResult != 100 && stepResult != 101 && stepResult != 5 && stepResult != 21)
-throw new Exception (GetErrorMessage () + Module.my<string>(2602351324u) + statement.foh);
+throw new Exception (GetErrorMessage () + Module.my<string>(2602351324u) + statement.ErrorMessage);
 firstHandle = System.IntPtr.Zero;
 secondHandle = System.IntPtr.Zero;
-columnCount = NativeDatabase.did (statement);
+columnCount = NativeDatabase.ColumnCount (statement);
 if (stepResult == 5)
 {
 throw new Exception (Module.mx<string>(2487209951u));
@@ -259,7 +259,7 @@ changes = ReadChangeCount ();
 }
 finally
 {
-NativeDatabase.dgs (statement);
+NativeDatabase.FinalizeStatement (statement);
 }
 if (isLast)
 break;
@@ -326,7 +326,7 @@ NativeDatabase.Statement statement = null;
 // This flag is static and shared by all commands. It is switched on here, and in the outer finally
 // it is cleared only when the connection itself does not ask for extended result sets.
 if (connection.ExtendedResultSets | extendedResultSets)
-NativeDatabase.ts = true;
+NativeDatabase.RecordReads = true;
 try
 {
 PrepareStatement(currentSql, ref remainingSql, ref statement);
@@ -340,7 +340,7 @@ continue;
 }
 if (statement == null)
 throw new System.Exception(Module.my<string>(1721200888u));
-statement.fov = true;
+statement.InResultSets = true;
 try
 {
 BindParameters(statement);
@@ -355,13 +355,13 @@ continue;
 int columnType;
 if (connection.ExtendedResultSets | extendedResultSets)
 {
-if (statement.fpl != null && !string.IsNullOrWhiteSpace(statement.fpl))
-resultSet.SQLText = statement.fpl.Trim();
+if (statement.Sql != null && !string.IsNullOrWhiteSpace(statement.Sql))
+resultSet.SQLText = statement.Sql.Trim();
 try
 {
-if (statement.fom != null)
+if (statement.ParameterNames != null)
 {
-foreach (var parameterName in statement.fom)
+foreach (var parameterName in statement.ParameterNames)
 {
 if (parameterName != null)
 {
@@ -379,7 +379,7 @@ try
 {
 // Each step result of 100 means a row is ready; any other code ends the loop and is judged below
 // as done or failed.
-while ((int)(resultCode = (SqliteResultCode)NativeDatabase.dht(statement)) == 100)
+while ((int)(resultCode = (SqliteResultCode)NativeDatabase.Step(statement)) == 100)
 {
 // A non-query statement still yields its first row here, but the row is never read; the code is
 // forced to DONE so the change count and the schema and table lists are still filled in.
@@ -388,7 +388,7 @@ if (nonQuery)
 resultCode = SqliteResultCode.DONE;
 break;
 }
-int columnCount = NativeDatabase.did(statement);
+int columnCount = NativeDatabase.ColumnCount(statement);
 var values = new object[columnCount];
 int[] columnKinds = null;
 string[] declaredTypes = new string[columnCount];
@@ -497,36 +497,36 @@ resultSet.RowCount++;
 }
 if (resultCode == SqliteResultCode.DONE)
 {
-if (statement.fpl!=null && !string.IsNullOrWhiteSpace(statement.fpl))
+if (statement.Sql!=null && !string.IsNullOrWhiteSpace(statement.Sql))
 {
-if (statement.fpl.Trim().ToUpperInvariant().StartsWith(Module.mw<string>(1303262952u))
-|| (statement.fpl.Trim().ToUpperInvariant().StartsWith(Module.mx<string>(743394292u))
-|| (statement.fpl.Trim().ToUpperInvariant().StartsWith(Module.my<string>(475799257u)))))
+if (statement.Sql.Trim().ToUpperInvariant().StartsWith(Module.mw<string>(1303262952u))
+|| (statement.Sql.Trim().ToUpperInvariant().StartsWith(Module.mx<string>(743394292u))
+|| (statement.Sql.Trim().ToUpperInvariant().StartsWith(Module.my<string>(475799257u)))))
 {
 resultSet.RowsAffected = ReadChangeCount();
 }
 }
 if (connection.ExtendedResultSets | extendedResultSets)
 {
-resultSet.Schemas = NativeDatabase.dds(resultSet.SQLText);
-resultSet.Tables = NativeDatabase.ddr(resultSet.SQLText);
+resultSet.Schemas = NativeDatabase.ReadSchemas(resultSet.SQLText);
+resultSet.Tables = NativeDatabase.ReadTables(resultSet.SQLText);
 }
 }
 // Codes from 1 to 99 are errors. They are reported on this result set only, and the remaining
 // statements still run.
 if ( (int)resultCode > 0 && (int)resultCode < 100)
 {
-errorText = NativeDatabase.GetErrorMessage(statement.fns);
-if (statement.foh != null)
-errorText += Module.na<string>(317091957u) + statement.foh;
+errorText = NativeDatabase.GetErrorMessage(statement.Connection);
+if (statement.ErrorMessage != null)
+errorText += Module.na<string>(317091957u) + statement.ErrorMessage;
 resultSet.ErrorMessage = errorText;
 }
 }
 catch (Exception ex)
 {
-errorText = NativeDatabase.GetErrorMessage(statement.fns);
-if (statement.foh != null)
-errorText += Module.na<string>(317091957u) + statement.foh;
+errorText = NativeDatabase.GetErrorMessage(statement.Connection);
+if (statement.ErrorMessage != null)
+errorText += Module.na<string>(317091957u) + statement.ErrorMessage;
 errorText += Module.mx<string>(377131792u) + ex.Message;
 resultSet.ErrorMessage = errorText;
 }
@@ -536,7 +536,7 @@ if (connection.ExtendedResultSets | extendedResultSets)
 resultSet.ProcessingTime = stopwatch.ElapsedMilliseconds;
 // The statement is released in every case, including after an error, so each loop pass frees the
 // statement it prepared.
-NativeDatabase.dgs(statement);
+NativeDatabase.FinalizeStatement(statement);
 }
 // An empty remainder means the last statement has just run. When there is only whitespace after
 // it, the check at the top of the loop ends things instead.
@@ -553,7 +553,7 @@ finally
 {
 connection.SetOpenState();
 if (connection.ExtendedResultSets == false)
-NativeDatabase.ts = false;
+NativeDatabase.RecordReads = false;
 }
 return resultSets.ToArray();
 }
@@ -565,10 +565,10 @@ private void BindParameters(NativeDatabase.Statement statement)
 {
 if ((parameters == null) || (parameters.Count() == 0))
 return;
-var parameterCount = NativeDatabase.diz(statement);
+var parameterCount = NativeDatabase.BindParameterCount(statement);
 for (var index = 1; index <= parameterCount; index++)
 {
-var parameterName = NativeDatabase.dja (statement, index);
+var parameterName = NativeDatabase.BindParameterName (statement, index);
 BribeRelParameter parameter = null;
 if (!string.IsNullOrEmpty (parameterName))
 {
@@ -582,7 +582,7 @@ parameter = parameters.GetParameter (index - 1);
 // checked.
 if (parameter.Value == null)
 {
-NativeDatabase.diw(statement, index);
+NativeDatabase.BindNull(statement, index);
 }
 else
 {
@@ -594,77 +594,77 @@ if (valueType.Equals (typeof (string)))
 {
 string text = (string)parameter.Value;
 // A length of -1 is passed, so the native side measures the text itself.
-result = (SqliteResultCode)NativeDatabase.dis(statement, index, text, -1, null);
+result = (SqliteResultCode)NativeDatabase.BindText(statement, index, text, -1, null);
 }
 else if (parameter.DbType == DbType.Null)
 {
-result = (SqliteResultCode)NativeDatabase.diw (statement, index);
+result = (SqliteResultCode)NativeDatabase.BindNull (statement, index);
 }
 else if (valueType.Equals (typeof (bool)))
 {
 var flag = (Boolean)parameter.Value;
-result = (SqliteResultCode)NativeDatabase.diu (statement, index, flag ? 1 : 0);
+result = (SqliteResultCode)NativeDatabase.BindInt (statement, index, flag ? 1 : 0);
 }
 else if (valueType.Equals (typeof (byte)))
 {
-result = (SqliteResultCode)NativeDatabase.diu (statement, index, (byte)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt (statement, index, (byte)parameter.Value);
 }
 else if (valueType.Equals (typeof (Char)))
 {
-result = (SqliteResultCode)NativeDatabase.diu (statement, index, (Char)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt (statement, index, (Char)parameter.Value);
 }
 else if (valueType.Equals (typeof (Int16)))
 {
-result = (SqliteResultCode)NativeDatabase.diu (statement, index, (Int16)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt (statement, index, (Int16)parameter.Value);
 }
 else if (valueType.Equals (typeof (Int32)))
 {
-result = (SqliteResultCode)NativeDatabase.diu (statement, index, (Int32)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt (statement, index, (Int32)parameter.Value);
 }
 else if (valueType.Equals (typeof (SByte)))
 {
-result = (SqliteResultCode)NativeDatabase.diu (statement, index, (SByte)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt (statement, index, (SByte)parameter.Value);
 }
 else if (valueType.Equals (typeof (UInt16)))
 {
-result = (SqliteResultCode)NativeDatabase.diu (statement, index, (UInt16)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt (statement, index, (UInt16)parameter.Value);
 }
 else if (valueType.Equals (typeof (DateTime)))
 {
 var date = (DateTime)parameter.Value;
 // Dates are bound as text in a fixed format, not as numbers.
-result = (SqliteResultCode)NativeDatabase.dis (statement, index, date.ToString (Module.my<string>(604645046u)), -1, null);
+result = (SqliteResultCode)NativeDatabase.BindText (statement, index, date.ToString (Module.my<string>(604645046u)), -1, null);
 }
 else if (valueType.Equals (typeof (Decimal)))
 {
 // Decimals are bound as text in the invariant format, which the engine reads back as a number.
 var decimalText = ((Decimal)parameter.Value).ToString(CultureInfo.InvariantCulture);
-result = (SqliteResultCode)NativeDatabase.dis (statement, index, decimalText, decimalText.Length, null);
+result = (SqliteResultCode)NativeDatabase.BindText (statement, index, decimalText, decimalText.Length, null);
 }
 else if (valueType.Equals (typeof (Double)))
 {
-result = (SqliteResultCode)NativeDatabase.dit (statement, index, (Double)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindDouble (statement, index, (Double)parameter.Value);
 }
 else if (valueType.Equals (typeof (Single)))
 {
-result = (SqliteResultCode)NativeDatabase.dit (statement, index, (Single)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindDouble (statement, index, (Single)parameter.Value);
 }
 else if (valueType.Equals (typeof (UInt32)))
 {
 // UInt32 and Int64 take the 64-bit bind call, because a uint can be larger than Int32.MaxValue.
-result = (SqliteResultCode)NativeDatabase.div (statement, index, (UInt32)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt64 (statement, index, (UInt32)parameter.Value);
 }
 else if (valueType.Equals (typeof (Int64)))
 {
-result = (SqliteResultCode)NativeDatabase.div (statement, index, (Int64)parameter.Value);
+result = (SqliteResultCode)NativeDatabase.BindInt64 (statement, index, (Int64)parameter.Value);
 }
 else if (valueType.Equals (typeof (Byte [])))
 {
-result = (SqliteResultCode)NativeDatabase.dir (statement, index, (Byte [])parameter.Value, ((Byte [])parameter.Value).Length, null);
+result = (SqliteResultCode)NativeDatabase.BindBlob (statement, index, (Byte [])parameter.Value, ((Byte [])parameter.Value).Length, null);
 }
 else if (valueType.Equals (typeof (Guid)))
 {
-result = (SqliteResultCode)NativeDatabase.dis (statement, index, parameter.Value.ToString (), parameter.Value.ToString ().Length, null);
+result = (SqliteResultCode)NativeDatabase.BindText (statement, index, parameter.Value.ToString (), parameter.Value.ToString ().Length, null);
 }
 else
 {
@@ -720,7 +720,7 @@ return NativeDatabase.GetErrorMessage(connection.Handle2);
 }
 public int Changes()
 {
-return NativeDatabase.cft(connection.Handle2);
+return NativeDatabase.Changes(connection.Handle2);
 }
 }
 #endregion

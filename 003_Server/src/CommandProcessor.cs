@@ -26,10 +26,10 @@ internal class CommandProcessor
         string pzErr = null;
         DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
         string sql = string.Empty;
-        if (NativeDatabase.cyj(db, Sql, -1, ref pStmt, ref pzErr) > 0) { sql = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(sql); NativeDatabase.CloseDatabase(db); return sql; }
-        do { Rc = NativeDatabase.dht(pStmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; } while (Rc == 100); // SQLITE_ROW
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { sql = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { sql += ":" + pStmt.foh; } ServerHost.WriteLog(sql); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return sql; }
+        if (NativeDatabase.Prepare(db, Sql, -1, ref pStmt, ref pzErr) > 0) { sql = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(sql); NativeDatabase.CloseDatabase(db); return sql; }
+        do { Rc = NativeDatabase.Step(pStmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; } while (Rc == 100); // SQLITE_ROW
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { sql = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { sql += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(sql); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return sql; }
         NativeDatabase.CloseDatabase(db);
         return null;
     }
@@ -50,14 +50,14 @@ internal class CommandProcessor
         RunCommand(ExtraTableSql);
         RunCommand(BuildAttachSql());
 
-        NativeDatabase.Exec(sqlite3, EntitySeedSql, (NativeDatabase.ProgressCallback)null, null, ref Err);
+        NativeDatabase.Exec(sqlite3, EntitySeedSql, (NativeDatabase.RowCallback)null, null, ref Err);
         NativeDatabase.GetErrorMessage(sqlite3);
         int I = 0;
         sql = "select count(*) from main.entity;";
-        if (NativeDatabase.cyj(sqlite3, sql, -1, ref sqlite3_stmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(sqlite3); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(sqlite3); return false; }
-        do { Rc = NativeDatabase.dht(sqlite3_stmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; if (Rc == 100) { I = (int)NativeDatabase.ColumnInt64(sqlite3_stmt, 0); } } while (Rc == 100); // SQLITE_ROW
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(sqlite3_stmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(sqlite3); if (sqlite3_stmt.foh != null) { Err += ":" + sqlite3_stmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(sqlite3_stmt); NativeDatabase.CloseDatabase(sqlite3); return false; }
+        if (NativeDatabase.Prepare(sqlite3, sql, -1, ref sqlite3_stmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(sqlite3); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(sqlite3); return false; }
+        do { Rc = NativeDatabase.Step(sqlite3_stmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; if (Rc == 100) { I = (int)NativeDatabase.ColumnInt64(sqlite3_stmt, 0); } } while (Rc == 100); // SQLITE_ROW
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(sqlite3_stmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(sqlite3); if (sqlite3_stmt.ErrorMessage != null) { Err += ":" + sqlite3_stmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(sqlite3_stmt); NativeDatabase.CloseDatabase(sqlite3); return false; }
         if (I < 4) { ServerHost.WriteLog("cannot found the first 4 classes: core.entity, core.entityRight, core.flag, core.project!"); return false; }
         NativeDatabase.CloseDatabase(sqlite3);
         return true;
@@ -79,11 +79,11 @@ internal class CommandProcessor
         string Err = string.Empty;
         string sql = string.Empty;
         sql = "Select * from entity where flags&0x1<>1 order by type asc, name asc limit 1000000;";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
+        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
         {
             ArchiveEntry cNd = new ArchiveEntry();
-            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
             {
                 string Name = NativeDatabase.ColumnName(pStmt, I);
                 object Value = NativeDatabase.ColumnText(pStmt, I);
@@ -135,8 +135,8 @@ internal class CommandProcessor
 
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
 
     }
@@ -155,11 +155,11 @@ internal class CommandProcessor
         string sql = string.Empty;
         List<ExtractTarget> cneL = new List<ExtractTarget>();
         sql = "Select * from card where flags&0x1<>1 order by id limit 1000000;";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
+        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
         {
             ExtractTarget cNe = new ExtractTarget();
-            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
             {
                 string Name = NativeDatabase.ColumnName(pStmt, I);
                 object Value = NativeDatabase.ColumnText(pStmt, I);
@@ -200,9 +200,9 @@ internal class CommandProcessor
         {
             foreach (EntityKeyValue cEkv in ServerHost.ServiceRegistry)
             { ServerHost.SubscriberRegistry.TryAdd(cEkv.Key, cneL.Where(t => (t.Id.Equals(cEkv.Key))).ToList()); }
-            NativeDatabase.dgs(pStmt);
+            NativeDatabase.FinalizeStatement(pStmt);
         }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
     }
 
@@ -219,11 +219,11 @@ internal class CommandProcessor
         string Err = string.Empty;
         string sql = string.Empty;
         sql = "Select * from task order by id;";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
+        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
         {
             RetryPolicy cNf = new RetryPolicy();
-            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
             {
                 string Name = NativeDatabase.ColumnName(pStmt, I);
                 object Value = NativeDatabase.ColumnText(pStmt, I);
@@ -267,8 +267,8 @@ internal class CommandProcessor
             ServerHost.ProviderRegistry.TryAdd(cNf.PrimaryKey, cNf);
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db);
         return true;
     }
@@ -296,11 +296,11 @@ internal class CommandProcessor
             sql += " where entityId=" + EntityId + "";
         }
         sql += " order by entityId,flags desc,name";
-        if (NativeDatabase.cyj(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.dht(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
+        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
         {
             Account Ng = new Account();
-            for (int I = 0; I < NativeDatabase.did(pStmt); I++)
+            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
             {
                 string Name = NativeDatabase.ColumnName(pStmt, I);
                 object Value = NativeDatabase.ColumnText(pStmt, I);
@@ -368,8 +368,8 @@ internal class CommandProcessor
             if (ServerHost.ListenerRegistry.ContainsKey(Ng.DisplayName)) { ServerHost.ListenerRegistry[Ng.DisplayName].Add(Ng); }
         }
         RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.dgs(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.foh != null) { Err += ":" + pStmt.foh; } ServerHost.WriteLog(Err); NativeDatabase.dgs(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
+        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
     }
     #endregion

@@ -10,7 +10,7 @@ internal class DatabaseCommands
 	private static int Prepare(ref NativeDatabase.Database handle, string sql, ref string tail, ref NativeDatabase.Statement statement)
 	{
 		new UTF8Encoding();
-		return NativeDatabase.cyj(handle, sql, sql.Length, ref statement, ref tail);
+		return NativeDatabase.Prepare(handle, sql, sql.Length, ref statement, ref tail);
 	}
 
 	public static string Execute(string sql)
@@ -46,16 +46,16 @@ internal class DatabaseCommands
 					int step;
 					do
 					{
-						step = NativeDatabase.dht(statement);
+						step = NativeDatabase.Step(statement);
 						resultCode = (DbDiagnostics.SqliteResultCode)step;
 					}
 					while (step == 100);
 					if (step > 0 && step < 100)
 					{
 						message = NativeDatabase.GetErrorMessage(handle);
-						if (statement.foh != null)
+						if (statement.ErrorMessage != null)
 						{
-							message = message + Module.ow<string>(3047913727u) + statement.foh;
+							message = message + Module.ow<string>(3047913727u) + statement.ErrorMessage;
 						}
 						return message.ToString();
 					}
@@ -63,15 +63,15 @@ internal class DatabaseCommands
 				catch
 				{
 					message = NativeDatabase.GetErrorMessage(handle);
-					if (statement.foh != null)
+					if (statement.ErrorMessage != null)
 					{
-						message = message + Module.os<string>(599322994u) + statement.foh;
+						message = message + Module.os<string>(599322994u) + statement.ErrorMessage;
 					}
 					return message.ToString();
 				}
 				finally
 				{
-					NativeDatabase.dgs(statement);
+					NativeDatabase.FinalizeStatement(statement);
 				}
 			}
 			while (!finished);
@@ -121,7 +121,7 @@ internal class DatabaseCommands
 					int step;
 					while (true)
 					{
-						step = NativeDatabase.dht(statement);
+						step = NativeDatabase.Step(statement);
 						resultCode = (DbDiagnostics.SqliteResultCode)step;
 						if (step != 100)
 						{
@@ -132,9 +132,9 @@ internal class DatabaseCommands
 					if (step > 0 && step < 100)
 					{
 						message = NativeDatabase.GetErrorMessage(handle);
-						if (statement.foh != null)
+						if (statement.ErrorMessage != null)
 						{
-							message = message + Module.ou<string>(49817840u) + statement.foh;
+							message = message + Module.ou<string>(49817840u) + statement.ErrorMessage;
 						}
 						return message.ToString();
 					}
@@ -142,15 +142,15 @@ internal class DatabaseCommands
 				catch
 				{
 					message = NativeDatabase.GetErrorMessage(handle);
-					if (statement.foh != null)
+					if (statement.ErrorMessage != null)
 					{
-						message = message + Module.os<string>(599322994u) + statement.foh;
+						message = message + Module.os<string>(599322994u) + statement.ErrorMessage;
 					}
 					return message.ToString();
 				}
 				finally
 				{
-					NativeDatabase.dgs(statement);
+					NativeDatabase.FinalizeStatement(statement);
 				}
 			}
 			while (!finished);

@@ -35,7 +35,7 @@ internal class QueryHandler
 	///<Summary>Assign database connection and query information</Summary>
 	private int PrepareStatement(ref NativeDatabase.Database connection, string sql, ref string remaining, ref NativeDatabase.Statement statement)
 	{
-		return NativeDatabase.cyj(connection, sql, sql.Length, ref statement, ref remaining);
+		return NativeDatabase.Prepare(connection, sql, sql.Length, ref statement, ref remaining);
 	}
 
 	///<Summary>Method to run ExecuteNonQuery queries on the database</Summary>
@@ -72,7 +72,7 @@ internal class QueryHandler
 				ret.ErrorMessage = Module.ou<string>(1106915361u) + request.CommandName;
 				return 1;
 			}
-			con.egl = request.CommandName;
+			con.Name = request.CommandName;
 		}
 		else
 		{
@@ -144,7 +144,7 @@ internal class QueryHandler
 				var account = AccessService.FindActiveGrant(request.CommandName, request.SessionId);
 				if (account != null)
 				{
-					statement.fsj = account;
+					statement.Grant = account;
 				}
 				#endregion
 
@@ -167,12 +167,12 @@ internal class QueryHandler
 				}
 
 				//// Find the number of parameters expected
-				parameterCount = NativeDatabase.diz(statement);
-				statement.fsi = attachmentsDict;
-				statement.fsh = request.SessionId; //// Adding the session user into the data structure
-				if (statement.fpl != null && !String.IsNullOrWhiteSpace(statement.fpl))
+				parameterCount = NativeDatabase.BindParameterCount(statement);
+				statement.Attachments = attachmentsDict;
+				statement.SessionUser = request.SessionId; //// Adding the session user into the data structure
+				if (statement.Sql != null && !String.IsNullOrWhiteSpace(statement.Sql))
 				{
-					ret.SQLText = statement.fpl;
+					ret.SQLText = statement.Sql;
 				}
 				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
 
@@ -199,7 +199,7 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.Parameters.Add(statement.fom[index - parameterOffset]);
+								ret.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
 							}
 							catch
 							{
@@ -220,14 +220,14 @@ internal class QueryHandler
 					int stepResult;
 					do
 					{
-						stepResult = NativeDatabase.dht(statement);
+						stepResult = NativeDatabase.Step(statement);
 						sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					} while (stepResult == 100); //// Loop through all rows
 
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.RowsAffected = statement.fns.eeo;
+						ret.RowsAffected = statement.Connection.LastChanges;
 						ret.ColumnCount = 1;
 
 						//// Prepare the table preparation arrays
@@ -246,9 +246,9 @@ internal class QueryHandler
 						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
 
 						//// Append the database provided error information
-						if (statement.foh != null)
+						if (statement.ErrorMessage != null)
 						{
-							errorText = errorText + Module.ot<string>(554602385u) + statement.foh;
+							errorText = errorText + Module.ot<string>(554602385u) + statement.ErrorMessage;
 						}
 						ret.ErrorMessage = errorText.ToString();
 						return 1;
@@ -257,9 +257,9 @@ internal class QueryHandler
 				catch
 				{
 					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
-					if (statement.foh != null)
+					if (statement.ErrorMessage != null)
 					{
-						errorText = errorText + Module.ou<string>(49817840u) + statement.foh;
+						errorText = errorText + Module.ou<string>(49817840u) + statement.ErrorMessage;
 					}
 					ret.ErrorMessage = errorText.ToString();
 					return 1;
@@ -267,8 +267,8 @@ internal class QueryHandler
 				finally
 				{
 					//// Dispose the handles
-					attachmentsDict = statement.fsi; //// Ensure this is retrieved to prevent clearing structure.
-					NativeDatabase.dgs(statement);
+					attachmentsDict = statement.Attachments; //// Ensure this is retrieved to prevent clearing structure.
+					NativeDatabase.FinalizeStatement(statement);
 
 					//// Report the execution time in the output.
 					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
@@ -323,7 +323,7 @@ internal class QueryHandler
 				ret.ErrorMessage = Module.ov<string>(1427356136u) + request.CommandName;
 				return 1;
 			}
-			con.egl = request.CommandName;
+			con.Name = request.CommandName;
 		}
 		else
 		{
@@ -383,12 +383,12 @@ internal class QueryHandler
 				}
 
 				//// Find the number of parameters expected
-				parameterCount = NativeDatabase.diz(statement);
-				statement.fsi = attachmentsDict;
-				statement.fsh = request.SessionId; //// Adding the session user into the data structure
-				if (statement.fpl != null && !String.IsNullOrWhiteSpace(statement.fpl))
+				parameterCount = NativeDatabase.BindParameterCount(statement);
+				statement.Attachments = attachmentsDict;
+				statement.SessionUser = request.SessionId; //// Adding the session user into the data structure
+				if (statement.Sql != null && !String.IsNullOrWhiteSpace(statement.Sql))
 				{
-					ret.SQLText = statement.fpl;
+					ret.SQLText = statement.Sql;
 				}
 				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
 				#endregion
@@ -415,7 +415,7 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.Parameters.Add(statement.fom[index - parameterOffset]);
+								ret.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
 							}
 							catch
 							{
@@ -433,11 +433,11 @@ internal class QueryHandler
 
 
 					//// Execute the query and read the first column of the first returned row
-					int stepResult = NativeDatabase.dht(statement);
+					int stepResult = NativeDatabase.Step(statement);
 					sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					if (stepResult == 100)
 					{
-						int columnCount = NativeDatabase.did(statement);
+						int columnCount = NativeDatabase.ColumnCount(statement);
 						object[] row = new object[1];
 						int[] columnKinds = new int[columnCount];
 						if (columnCount > 0)
@@ -525,7 +525,7 @@ internal class QueryHandler
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.RowsAffected = statement.fns.eeo;
+						ret.RowsAffected = statement.Connection.LastChanges;
 					}
 
 					//// Report the database errors
@@ -534,9 +534,9 @@ internal class QueryHandler
 						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
 
 						//// Append the database provided error information
-						if (statement.foh != null)
+						if (statement.ErrorMessage != null)
 						{
-							errorText = errorText + Module.ou<string>(49817840u) + statement.foh;
+							errorText = errorText + Module.ou<string>(49817840u) + statement.ErrorMessage;
 						}
 						ret.ErrorMessage = errorText.ToString();
 						return 1;
@@ -545,9 +545,9 @@ internal class QueryHandler
 				catch
 				{
 					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
-					if (statement.foh != null)
+					if (statement.ErrorMessage != null)
 					{
-						errorText = errorText + Module.ov<string>(3699880321u) + statement.foh;
+						errorText = errorText + Module.ov<string>(3699880321u) + statement.ErrorMessage;
 					}
 					ret.ErrorMessage = errorText.ToString();
 					return 1;
@@ -555,8 +555,8 @@ internal class QueryHandler
 				finally
 				{
 					//// Dispose the handles
-					attachmentsDict = statement.fsi; //// Ensure this is retrieved to prevent clearing structure.
-					NativeDatabase.dgs(statement);
+					attachmentsDict = statement.Attachments; //// Ensure this is retrieved to prevent clearing structure.
+					NativeDatabase.FinalizeStatement(statement);
 
 					//// Report the execution time in the output.
 					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
@@ -608,7 +608,7 @@ internal class QueryHandler
 				ret.ErrorMessage = Module.ou<string>(1106915361u) + request.CommandName;
 				return 1;
 			}
-			con.egl = request.CommandName;
+			con.Name = request.CommandName;
 		}
 		else
 		{
@@ -677,12 +677,12 @@ internal class QueryHandler
 				}
 
 				//// Find the number of parameters expected
-				parameterCount = NativeDatabase.diz(statement);
-				statement.fsi = attachmentsDict;
-				statement.fsh = request.SessionId; //// Adding the session user into the data structure
-				if (statement.fpl != null && !String.IsNullOrWhiteSpace(statement.fpl))
+				parameterCount = NativeDatabase.BindParameterCount(statement);
+				statement.Attachments = attachmentsDict;
+				statement.SessionUser = request.SessionId; //// Adding the session user into the data structure
+				if (statement.Sql != null && !String.IsNullOrWhiteSpace(statement.Sql))
 				{
-					ret.SQLText = statement.fpl;
+					ret.SQLText = statement.Sql;
 				}
 				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
 				#endregion
@@ -710,7 +710,7 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.Parameters.Add(statement.fom[index - parameterOffset]);
+								ret.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
 							}
 							catch
 							{
@@ -740,7 +740,7 @@ internal class QueryHandler
 						{
 							//// Query object exists from query cache
 							BribeRelResultSet cached = new BribeRelResultSet();
-							cached = CacheRegistry.FindMatch(con.egl, ret.SQLText, boundValues);
+							cached = CacheRegistry.FindMatch(con.Name, ret.SQLText, boundValues);
 							if (cached != null)
 							{
 								//// Set from cache and forward
@@ -753,11 +753,11 @@ internal class QueryHandler
 					}
 
 					//// Execute the query and read every returned row
-					int stepResult = NativeDatabase.dht(statement);
+					int stepResult = NativeDatabase.Step(statement);
 					sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					while (stepResult == 100)
 					{
-						int columnCount = NativeDatabase.did(statement);
+						int columnCount = NativeDatabase.ColumnCount(statement);
 						object[] row = new object[columnCount];
 						int[] columnKinds = null;
 						string[] columnTypes = new string[columnCount];
@@ -847,19 +847,19 @@ internal class QueryHandler
 						ret.Rows.Add(row);
 						ret.RowCount++;
 
-						stepResult = NativeDatabase.dht(statement);
+						stepResult = NativeDatabase.Step(statement);
 						sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
 					} //// Loop through all rows before associating with a column
 
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.RowsAffected = statement.fns.eeo;
+						ret.RowsAffected = statement.Connection.LastChanges;
 
 						//// Write to query and object cache
 						if (Settings.EnableEncryption && !request.IsReadOnly)
 						{
-							CacheRegistry.AttachResultSet(con.egl, ret);
+							CacheRegistry.AttachResultSet(con.Name, ret);
 						}
 					}
 
@@ -869,16 +869,16 @@ internal class QueryHandler
 						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
 
 						//// Append the database provided error information
-						if (statement.foh != null)
+						if (statement.ErrorMessage != null)
 						{
-							errorText = errorText + Module.ov<string>(3699880321u) + statement.foh;
+							errorText = errorText + Module.ov<string>(3699880321u) + statement.ErrorMessage;
 						}
 						ret.ErrorMessage = errorText.ToString();
 
 						//// Properly handle cache errors to prevent overwriting valid object/query cache data
 						try
 						{
-							CacheRegistry.RemoveEntry(con.egl, ret.SQLText);
+							CacheRegistry.RemoveEntry(con.Name, ret.SQLText);
 						}
 						catch
 						{
@@ -891,16 +891,16 @@ internal class QueryHandler
 				catch
 				{
 					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
-					if (statement.foh != null)
+					if (statement.ErrorMessage != null)
 					{
-						errorText = errorText + Module.ou<string>(49817840u) + statement.foh;
+						errorText = errorText + Module.ou<string>(49817840u) + statement.ErrorMessage;
 					}
 					ret.ErrorMessage = errorText.ToString();
 
 					//// Properly handle cache errors to prevent overwriting valid object/query cache data
 					try
 					{
-						CacheRegistry.RemoveEntry(con.egl, ret.SQLText);
+						CacheRegistry.RemoveEntry(con.Name, ret.SQLText);
 					}
 					catch
 					{
@@ -912,8 +912,8 @@ internal class QueryHandler
 				finally
 				{
 					//// Dispose the handles
-					attachmentsDict = statement.fsi; //// Ensure this is retrieved to prevent clearing structure.
-					NativeDatabase.dgs(statement);
+					attachmentsDict = statement.Attachments; //// Ensure this is retrieved to prevent clearing structure.
+					NativeDatabase.FinalizeStatement(statement);
 
 					//// Report the execution time in the output.
 					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
@@ -1034,7 +1034,7 @@ internal class QueryHandler
 		#endregion
 
 		//// Check for parameter count
-		int parameterCount = NativeDatabase.diz(statement);
+		int parameterCount = NativeDatabase.BindParameterCount(statement);
 		if (parameterCount > values.Length)
 		{
 			error = Module.ot<string>(874935157u) + parameterCount + Module.os<string>(2349842507u);
@@ -1044,14 +1044,14 @@ internal class QueryHandler
 		//// Associate type for SQL Parameters
 		for (int i = 1; i <= parameterCount; i++)
 		{
-			NativeDatabase.dja(statement, i);
+			NativeDatabase.BindParameterName(statement, i);
 
 			object obj = null;
 			obj = values[i - 1];
 
 			if (obj == null)
 			{
-				NativeDatabase.diw(statement, i);
+				NativeDatabase.BindNull(statement, i);
 			}
 			else
 			{
@@ -1065,74 +1065,74 @@ internal class QueryHandler
 				if (type.Equals(typeof(string)))
 				{
 					string text = (string)obj;
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, text, -1, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindText(statement, i, text, -1, null);
 				}
 				else if (type.Equals(typeof(DBNull)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diw(statement, i);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindNull(statement, i);
 				}
 				else if (type.Equals(typeof(bool)))
 				{
 					bool flag = (bool)obj;
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (flag ? 1 : 0));
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt(statement, i, (flag ? 1 : 0));
 				}
 				else if (type.Equals(typeof(byte)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (byte)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt(statement, i, (byte)obj);
 				}
 				else if (type.Equals(typeof(char)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (char)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt(statement, i, (char)obj);
 				}
 				else if (type.Equals(typeof(short)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (short)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt(statement, i, (short)obj);
 				}
 				else if (type.Equals(typeof(int)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (int)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt(statement, i, (int)obj);
 				}
 				else if (type.Equals(typeof(sbyte)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (sbyte)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt(statement, i, (sbyte)obj);
 				}
 				else if (type.Equals(typeof(ushort)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.diu(statement, i, (ushort)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt(statement, i, (ushort)obj);
 				}
 				else if (type.Equals(typeof(DateTime)))
 				{
 					DateTime dateTime = (DateTime)obj;
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, dateTime.ToString(Module.os<string>(1342541175u)), -1, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindText(statement, i, dateTime.ToString(Module.os<string>(1342541175u)), -1, null);
 				}
 				else if (type.Equals(typeof(decimal)))
 				{
 					string text2 = ((decimal)obj).ToString(CultureInfo.InvariantCulture);
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, text2, text2.Length, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindText(statement, i, text2, text2.Length, null);
 				}
 				else if (type.Equals(typeof(double)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dit(statement, i, (double)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindDouble(statement, i, (double)obj);
 				}
 				else if (type.Equals(typeof(float)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dit(statement, i, (float)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindDouble(statement, i, (float)obj);
 				}
 				else if (type.Equals(typeof(uint)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.div(statement, i, (uint)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt64(statement, i, (uint)obj);
 				}
 				else if (type.Equals(typeof(long)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.div(statement, i, (long)obj);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindInt64(statement, i, (long)obj);
 				}
 				else if (type.Equals(typeof(byte[])))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dir(statement, i, (byte[])obj, ((byte[])obj).Length, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindBlob(statement, i, (byte[])obj, ((byte[])obj).Length, null);
 				}
 				else if (type.Equals(typeof(Guid)))
 				{
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.dis(statement, i, obj.ToString(), obj.ToString().Length, null);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindText(statement, i, obj.ToString(), obj.ToString().Length, null);
 				}
 				else
 				{
