@@ -27,7 +27,7 @@ namespace BribeRel.Net.PCL.BribeRelClient
         private DatabaseMode databaseMode;
         private IntPtr processHandle;
         private NativeDatabase.Database databaseHandle;
-        private BribeRel.Net.PCL.BribeRelClient.ConnectionState connectionState;
+        private ConnectionState connectionState;
         private int timeout;
         private bool disposed;
         private string cacheRoot;
@@ -50,8 +50,8 @@ namespace BribeRel.Net.PCL.BribeRelClient
         public BribeRelConnection()
         {
             databaseName = null;
-            databaseMode = BribeRel.Net.PCL.BribeRelClient.DatabaseMode.ReadWrite;
-            connectionState = BribeRel.Net.PCL.BribeRelClient.ConnectionState.Closed;
+            databaseMode = DatabaseMode.ReadWrite;
+            connectionState = ConnectionState.Closed;
 
             processHandle = IntPtr.Zero;
             timeout = 0;
@@ -185,7 +185,7 @@ namespace BribeRel.Net.PCL.BribeRelClient
             set { extendedResultSets = value; }
         }
 
-        internal NativeDatabase.Database Handle2
+        internal NativeDatabase.Database Handle
         {
             get { return databaseHandle; }
         }
@@ -199,12 +199,12 @@ namespace BribeRel.Net.PCL.BribeRelClient
         /// </summary>
         public void Close()
         {
-            if (connectionState == BribeRel.Net.PCL.BribeRelClient.ConnectionState.Open)
+            if (connectionState == ConnectionState.Open)
             {
                 pooled = false;
 
                 // Close the database handle
-                connectionState = BribeRel.Net.PCL.BribeRelClient.ConnectionState.Closed;
+                connectionState = ConnectionState.Closed;
                 // State is marked Closed before the native close, so the connection reads as
                 // closed even if CloseDatabase throws.
                 NativeDatabase.CloseDatabase(databaseHandle);
@@ -244,19 +244,19 @@ namespace BribeRel.Net.PCL.BribeRelClient
                 #region "Parse the connection string for known connection parameters"
 
                 // Ignore the trailing semi-colon if included
-                string[] sConnectionKeyVals = connectionString.Split(';');
+                string[] pairs = connectionString.Split(';');
 
-                foreach (string sKeyVal in sConnectionKeyVals)
+                foreach (string pair in pairs)
                 {
-                    string sKeyValue = sKeyVal.Trim();
+                    string trimmedPair = pair.Trim();
 
                     // Ignore any standalone semi-colons
-                    if (sKeyValue.Length > 0)
+                    if (trimmedPair.Length > 0)
                     {
                         // Split the property name and value
-                        int nPos_AsIsValue = sKeyValue.IndexOf('=');
+                        int separator = trimmedPair.IndexOf('=');
 
-                        if (nPos_AsIsValue == -1)
+                        if (separator == -1)
                         {
                             // Any non-empty segment without an equals sign fails the whole parse,
                             // after the old connection is already closed and the new string
@@ -265,45 +265,45 @@ namespace BribeRel.Net.PCL.BribeRelClient
                         }
                         else
                         {
-                            string sKey_AsIsValue = sKeyValue.Substring(0, nPos_AsIsValue);
+                            string rawKey = trimmedPair.Substring(0, separator);
                             // Only the first equals sign splits key from value, so a value may
                             // itself contain equals signs.
-                            string sVal_AsIsValue = sKeyValue.Remove(0, nPos_AsIsValue + 1).Trim();
+                            string rawValue = trimmedPair.Remove(0, separator + 1).Trim();
 
-                            // sVal is lowercased, so the prefix checks below that contain capitals
+                            // The value is lowercased, so the prefix checks below that contain capitals
                             // can never match it; only the memory and fallback branches are
                             // reached.
-                            string sVal = sVal_AsIsValue.ToLower().Trim();
-                            string sKey = sKey_AsIsValue.ToLower().Trim();
+                            string value = rawValue.ToLower().Trim();
+                            string key = rawKey.ToLower().Trim();
 
-                            switch (sKey)
+                            switch (key)
                             {
                                 case "data source":
                                 case "database file":
                                 case "database":
-                                    if (sVal.StartsWith("Data Source="))
-                                        databaseName = sVal_AsIsValue.Substring(7);
-                                    else if (sVal.StartsWith("Database="))
-                                        databaseName = sVal_AsIsValue.Substring(5);
-                                    else if (sVal.StartsWith("Database="))
-                                        databaseName = sVal_AsIsValue;
-                                    else if (sVal.StartsWith("Database=") && sVal.EndsWith(";new=True"))
-                                        databaseName = sVal_AsIsValue.Substring(1).Trim().Substring(0, sVal.Length - 2);
+                                    if (value.StartsWith("Data Source="))
+                                        databaseName = rawValue.Substring(7);
+                                    else if (value.StartsWith("Database="))
+                                        databaseName = rawValue.Substring(5);
+                                    else if (value.StartsWith("Database="))
+                                        databaseName = rawValue;
+                                    else if (value.StartsWith("Database=") && value.EndsWith(";new=True"))
+                                        databaseName = rawValue.Substring(1).Trim().Substring(0, value.Length - 2);
                                     else
                                     {
                                         // memory names the shared in-memory database; any other
                                         // value names a database file.
                                         databaseNameSet = true;
-                                        databaseName = sVal_AsIsValue;
+                                        databaseName = rawValue;
                                     }
 
                                     break;
                                 case "cache root":
                                     // The folder name must pass the native check and trim to fewer
                                     // than 100 characters, so a 100 character name is rejected.
-                                    if (NativeDatabase.IsValidFolderName(sVal_AsIsValue) && sVal_AsIsValue.Trim().Length < 100)
+                                    if (NativeDatabase.IsValidFolderName(rawValue) && rawValue.Trim().Length < 100)
                                     {
-                                        cacheRoot = sVal_AsIsValue.Trim();
+                                        cacheRoot = rawValue.Trim();
                                     }
                                     else
                                     {
@@ -315,26 +315,26 @@ namespace BribeRel.Net.PCL.BribeRelClient
                                 case "timeout":
                                     // Convert.ToInt32 throws on a non-numeric value; the number is
                                     // only tested against zero when opening.
-                                    timeout = Convert.ToInt32(sVal_AsIsValue);
+                                    timeout = Convert.ToInt32(rawValue);
                                     break;
                                 case "database mode":
                                     // A value other than ReadOnly or ReadWrite leaves the previous
                                     // mode unchanged.
-                                    if (sVal_AsIsValue.Trim().Equals("ReadOnly", StringComparison.OrdinalIgnoreCase))
-                                        databaseMode = BribeRel.Net.PCL.BribeRelClient.DatabaseMode.ReadOnly;
-                                    if (sVal_AsIsValue.Trim().Equals("ReadWrite", StringComparison.OrdinalIgnoreCase))
-                                        databaseMode = BribeRel.Net.PCL.BribeRelClient.DatabaseMode.ReadWrite;
+                                    if (rawValue.Trim().Equals("ReadOnly", StringComparison.OrdinalIgnoreCase))
+                                        databaseMode = DatabaseMode.ReadOnly;
+                                    if (rawValue.Trim().Equals("ReadWrite", StringComparison.OrdinalIgnoreCase))
+                                        databaseMode = DatabaseMode.ReadWrite;
                                     break;
                                 case "multiple active result sets":
                                     // Any value other than True, ignoring case, turns the flag off
                                     // rather than leaving it unchanged.
-                                    if (sVal_AsIsValue.Trim().Equals("True", StringComparison.OrdinalIgnoreCase))
+                                    if (rawValue.Trim().Equals("True", StringComparison.OrdinalIgnoreCase))
                                         multipleActiveResultSets = true;
                                     else
                                         multipleActiveResultSets = false;
                                     break;
                                 case "extended result sets":
-                                    if (sVal_AsIsValue.Trim().Equals("True", StringComparison.OrdinalIgnoreCase))
+                                    if (rawValue.Trim().Equals("True", StringComparison.OrdinalIgnoreCase))
                                         extendedResultSets = true;
                                     else
                                         extendedResultSets = false;
@@ -357,12 +357,12 @@ namespace BribeRel.Net.PCL.BribeRelClient
 
         internal void SetExecutingState()
         {
-            connectionState = BribeRel.Net.PCL.BribeRelClient.ConnectionState.Executing;
+            connectionState = ConnectionState.Executing;
         }
 
         internal void SetOpenState()
         {
-            connectionState = BribeRel.Net.PCL.BribeRelClient.ConnectionState.Open;
+            connectionState = ConnectionState.Open;
         }
 
         /// <summary>
@@ -382,22 +382,22 @@ namespace BribeRel.Net.PCL.BribeRelClient
                 throw new InvalidOperationException("Invalid connection string, no setting defined.");
             }
 
-            if (connectionState == BribeRel.Net.PCL.BribeRelClient.ConnectionState.Closed)
+            if (connectionState == ConnectionState.Closed)
             {
                 // Non-zero marker only; no real process handle is stored.
                 processHandle = new IntPtr(1);
 
                 // Always open the database using URI processing so that shared cache mode can be used
-                int nOpenMode = OpenSharedCache | OpenNoMutex | OpenUri;
+                int openMode = OpenSharedCache | OpenNoMutex | OpenUri;
 
                 // Set the database mode
-                if (databaseMode == BribeRel.Net.PCL.BribeRelClient.DatabaseMode.ReadOnly)
-                    nOpenMode = (nOpenMode | OpenReadOnly);
-                if (databaseMode == BribeRel.Net.PCL.BribeRelClient.DatabaseMode.ReadWrite)
-                    nOpenMode = (nOpenMode | OpenReadWrite);
+                if (databaseMode == DatabaseMode.ReadOnly)
+                    openMode = (openMode | OpenReadOnly);
+                if (databaseMode == DatabaseMode.ReadWrite)
+                    openMode = (openMode | OpenReadWrite);
 
                 // Open the database connection
-                if (NativeDatabase.OpenV2(databaseName, out databaseHandle, nOpenMode, null, cacheRoot) != (int)SqliteResultCode.OK)
+                if (NativeDatabase.OpenV2(databaseName, out databaseHandle, openMode, null, cacheRoot) != (int)SqliteResultCode.OK)
                 {
                     throw new Exception(NativeDatabase.GetErrorMessage(databaseHandle));
                 }
@@ -421,19 +421,19 @@ namespace BribeRel.Net.PCL.BribeRelClient
                 }
 
                 // Set the connection to being open and usable
-                connectionState = BribeRel.Net.PCL.BribeRelClient.ConnectionState.Open;
+                connectionState = ConnectionState.Open;
             }
         }
 
         public int TotalChanges()
         {
             // Reads from the native handle, so it needs a connection that has been opened.
-            return NativeDatabase.TotalChanges(Handle2);
+            return NativeDatabase.TotalChanges(Handle);
         }
 
         public Int64 LastInsertRowId
         {
-            get { return NativeDatabase.LastInsertRowId(Handle2); }
+            get { return NativeDatabase.LastInsertRowId(Handle); }
         }
 
         #endregion

@@ -23,9 +23,9 @@ namespace BribeRel.Net.PCL.BribeRelClient
         private string[] columnTypes;
         private HashSet<object[,]> resultBlocks = new HashSet<object[,]>();
 
-        internal BribeRelDataReader(BribeRelCommand cmd, NativeDatabase.Statement vm, int timeout)
+        internal BribeRelDataReader(BribeRelCommand command, NativeDatabase.Statement statement, int timeout)
         {
-            command = cmd;
+            this.command = command;
             rows = new List<object[]>();
 
             columnOrdinals = new Dictionary<string, object>();
@@ -38,7 +38,7 @@ namespace BribeRel.Net.PCL.BribeRelClient
 
             // Rows load before the change count is read, so RecordsAffected reflects the fully
             // stepped statement.
-            LoadRows(vm, timeout, cmd);
+            LoadRows(statement, timeout, command);
             LoadRecordsAffected();
         }
 
@@ -72,71 +72,71 @@ namespace BribeRel.Net.PCL.BribeRelClient
             get { return recordsAffected; }
         }
 
-        const int BooleanColumn = 1;
-        const int DateTimeColumn = 2;
+        internal const int BooleanColumn = 1;
+        internal const int DateTimeColumn = 2;
 
-        const int IntegerType = 1;
-        const int FloatType = 2;
-        const int TextType = 3;
-        const int BlobType = 4;
-        const int NullType = 5;
+        internal const int IntegerType = 1;
+        internal const int FloatType = 2;
+        internal const int TextType = 3;
+        internal const int BlobType = 4;
+        internal const int NullType = 5;
 
-        internal void LoadRows(NativeDatabase.Statement vm, int timeout, BribeRelCommand cmd)
+        internal void LoadRows(NativeDatabase.Statement statement, int timeout, BribeRelCommand command)
         {
-            bool cols_done = false;
-            int nColumns = 0;
-            int[] colscheck = null;
+            bool columnsRead = false;
+            int columnCount = 0;
+            int[] columnKinds = null;
 
             while (true)
             {
-                IntPtr nError;
-                IntPtr sqlite3_stmt;
+                IntPtr firstHandle;
+                IntPtr secondHandle;
 
                 // A false result means no more rows, but column metadata is still read on that
                 // first pass so an empty result keeps its column names.
                 bool result =
-                    cmd.ExecuteStatement(vm, out nColumns, out nError, out sqlite3_stmt);
+                    command.ExecuteStatement(statement, out columnCount, out firstHandle, out secondHandle);
 
-                object[] row_objects;
+                object[] row;
 
-                if (!cols_done)
+                if (!columnsRead)
                 {
-                    cols_done = true;
+                    columnsRead = true;
 
                     // Declared types are read once, from the first step; columns with no declared
                     // type stay null and report as TEXT.
-                    columnTypes = new string[nColumns];
+                    columnTypes = new string[columnCount];
 
-                    colscheck = new int[nColumns];
+                    columnKinds = new int[columnCount];
 
-                    for (int i = 0; i < nColumns; i++)
+                    for (int i = 0; i < columnCount; i++)
                     {
-                        string dtype = NativeDatabase.ColumnDeclType(vm, i);
+                        string declaredType = NativeDatabase.ColumnDeclType(statement, i);
 
-                        if (dtype != null)
+                        if (declaredType != null)
                         {
-                            columnTypes[i] = dtype.ToLower();
+                            columnTypes[i] = declaredType.ToLower();
 
                             if (columnTypes[i] == "boolean" || columnTypes[i] == "bool")
                             {
-                                colscheck[i] = BooleanColumn; // Boolean
+                                columnKinds[i] = BooleanColumn;
                             }
                             else if (columnTypes[i] == "datetime" || columnTypes[i] == "date")
                             {
-                                colscheck[i] = DateTimeColumn; // DateTime
+                                columnKinds[i] = DateTimeColumn;
                             }
                         }
                     }
 
-                    columnNames = new string[nColumns];
-                    for (int i = 0; i < nColumns; i++)
+                    columnNames = new string[columnCount];
+                    for (int i = 0; i < columnCount; i++)
                     {
-                        string colname = NativeDatabase.ColumnName(vm, i);
-                        columnNames[i] = colname;
+                        string columnName = NativeDatabase.ColumnName(statement, i);
+                        columnNames[i] = columnName;
                         // A repeated column name overwrites the earlier entry, so lookup by name
                         // returns the last such column.
-                        columnOrdinals[colname] = i;
-                        columnOrdinalsIgnoreCase[colname] = i;
+                        columnOrdinals[columnName] = i;
+                        columnOrdinalsIgnoreCase[columnName] = i;
                     }
                 }
 
@@ -145,88 +145,88 @@ namespace BribeRel.Net.PCL.BribeRelClient
                     break;
                 }
 
-                row_objects = new object[nColumns];
+                row = new object[columnCount];
 
-                for (int i = 0; i < nColumns; i++)
+                for (int i = 0; i < columnCount; i++)
                 {
-                    int type = NativeDatabase.ColumnType(vm, i);
+                    int type = NativeDatabase.ColumnType(statement, i);
 
                     switch (type)
                     {
                         // Integer
                         case IntegerType:
-                            Int64 val_int = NativeDatabase.ColumnInt64(vm, i);
+                            Int64 integerValue = NativeDatabase.ColumnInt64(statement, i);
 
                             // Force type conversions if told (SQLite doesn't support!)
-                            if (colscheck[i] == BooleanColumn && val_int >= int.MinValue && val_int <= int.MaxValue)
+                            if (columnKinds[i] == BooleanColumn && integerValue >= int.MinValue && integerValue <= int.MaxValue)
                             {
-                                row_objects[i] = (int)val_int;
+                                row[i] = (int)integerValue;
                             }
-                            else if (colscheck[i] == DateTimeColumn)
+                            else if (columnKinds[i] == DateTimeColumn)
                             {
                                 // Integer date columns are read as Windows file times, ticks of
                                 // 100 ns since 1601-01-01 UTC, converted to local time; an
                                 // out-of-range value throws.
-                                row_objects[i] = DateTime.FromFileTime(val_int);
+                                row[i] = DateTime.FromFileTime(integerValue);
                             }
                             else
                             {
-                                row_objects[i] = val_int;
+                                row[i] = integerValue;
                             }
 
                             break;
 
                         // Float
                         case FloatType:
-                            row_objects[i] = NativeDatabase.ColumnDouble(vm, i);
+                            row[i] = NativeDatabase.ColumnDouble(statement, i);
                             break;
 
                         // Text, optionally parsed as a date and time
                         case TextType:
-                            string val_text = NativeDatabase.ColumnText(vm, i);
+                            string text = NativeDatabase.ColumnText(statement, i);
 
                             // Force type conversions if told (SQLite doesn't support!)
-                            if (colscheck[i] == DateTimeColumn)
+                            if (columnKinds[i] == DateTimeColumn)
                             {
-                                if (!ReferenceEquals(val_text, null))
+                                if (!ReferenceEquals(text, null))
                                 {
-                                    DateTime tminit = new DateTime();
+                                    DateTime parsedDate = new DateTime();
 
                                     // Text that does not parse as a date under the current culture
                                     // is kept as the original string.
-                                    if (DateTime.TryParse(val_text.ToString(), out tminit))
+                                    if (DateTime.TryParse(text, out parsedDate))
                                     {
-                                        row_objects[i] = tminit;
+                                        row[i] = parsedDate;
                                     }
                                     else
                                     {
-                                        row_objects[i] = val_text;
+                                        row[i] = text;
                                     }
                                 }
                                 else
                                 {
-                                    row_objects[i] = null;
+                                    row[i] = null;
                                 }
                             }
                             else
                             {
-                                row_objects[i] = val_text;
+                                row[i] = text;
                             }
                             break;
 
                         // Blob
                         case BlobType:
-                            NativeDatabase.ColumnBytes(vm, i);
+                            NativeDatabase.ColumnBytes(statement, i);
 
-                            byte[] val_blob = NativeDatabase.ColumnBlob(vm, i);
+                            byte[] blob = NativeDatabase.ColumnBlob(statement, i);
 
-                            row_objects[i] = val_blob;
+                            row[i] = blob;
 
                             break;
 
                         // Null
                         case NullType:
-                            row_objects[i] = null;
+                            row[i] = null;
                             break;
 
                         default:
@@ -235,7 +235,7 @@ namespace BribeRel.Net.PCL.BribeRelClient
                     }
                 }
 
-                rows.Add(row_objects);
+                rows.Add(row);
             }
         }
 
@@ -283,20 +283,20 @@ namespace BribeRel.Net.PCL.BribeRelClient
 
         public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
         {
-            byte[] val = ((byte[])rows[currentRow][i]);
+            byte[] blob = (byte[])rows[currentRow][i];
 
             if (!ReferenceEquals(buffer, null))
             {
                 // Copies up to length bytes starting at fieldOffset and returns how many were
                 // copied; a null buffer only queries the remaining length.
-                int count = (int)Math.Min(length, val.Length - fieldOffset);
-                Array.Copy(val, (int)fieldOffset, buffer, bufferOffset, count);
+                int count = (int)Math.Min(length, blob.Length - fieldOffset);
+                Array.Copy(blob, (int)fieldOffset, buffer, bufferOffset, count);
                 return count;
             }
 
             // Returns the bytes left from fieldOffset, e.g. a 10 byte blob with offset 4 returns
             // 6.
-            return val.Length - fieldOffset;
+            return blob.Length - fieldOffset;
         }
 
         public char GetChar(int i)
@@ -388,19 +388,19 @@ namespace BribeRel.Net.PCL.BribeRelClient
         {
             // Exact-case lookup is tried first, then a case-insensitive one, so a name differing
             // only by case still resolves.
-            object index_obj = columnOrdinals.ContainsKey(name) ? columnOrdinals[name] : null;
+            object ordinal = columnOrdinals.ContainsKey(name) ? columnOrdinals[name] : null;
 
-            if (index_obj == null)
+            if (ordinal == null)
             {
-                index_obj = columnOrdinalsIgnoreCase.ContainsKey(name) ? columnOrdinalsIgnoreCase[name] : null;
+                ordinal = columnOrdinalsIgnoreCase.ContainsKey(name) ? columnOrdinalsIgnoreCase[name] : null;
             }
 
-            if (index_obj == null)
+            if (ordinal == null)
             {
                 throw new ArgumentException("Column name not found.");
             }
 
-            return (int)index_obj;
+            return (int)ordinal;
         }
 
         public string GetString(int i)

@@ -24,12 +24,11 @@ namespace BribeRel.Net.PCL.BribeRelClient
                 }
             }
 
-            BribeRelParameter par = new BribeRelParameter();
-            par.ParameterName = name;
-            par.DbType = dbType;
-            par.Value = value;
-            parameters.Add(par);
-            par = null;
+            BribeRelParameter parameter = new BribeRelParameter();
+            parameter.ParameterName = name;
+            parameter.DbType = dbType;
+            parameter.Value = value;
+            parameters.Add(parameter);
         }
 
         /// <summary>
@@ -67,13 +66,13 @@ namespace BribeRel.Net.PCL.BribeRelClient
                 }
             }
 
-            BribeRelParameter par = new BribeRelParameter();
-            par.ParameterName = name;
-            par.DbType = BribeRel.Net.PCL.BribeRelClient.DbType.Unknown;
-            par.Value = value;
-            parameters.Add(par);
+            BribeRelParameter parameter = new BribeRelParameter();
+            parameter.ParameterName = name;
+            parameter.DbType = DbType.Unknown;
+            parameter.Value = value;
+            parameters.Add(parameter);
 
-            return par;
+            return parameter;
         }
 
         public void Clear()
