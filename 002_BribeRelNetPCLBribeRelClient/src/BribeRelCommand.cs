@@ -2,67 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using BribeRel.Net.PCL.BribeRelClient;
 
 namespace BribeRel.Net.PCL.BribeRelClient
 {
-#region BribeRelResultSet CLASS
-public class BribeRelResultSet
-{
-/// <summary>
-/// Position counts from 1, in the order of statements in the command text.
-/// </summary>
-private int position;
-public int Position{get{return position;}
-set{position = value;}}
-private string sqlText = "";
-public string SQLText{get{return sqlText;}
-set{sqlText = value;}}
-private List<string> schemas = new List<string>();
-public List<string> Schemas{get{return schemas;}
-set{schemas = value;}}
-private List<string> tables = new List<string>();
-public List<string> Tables{get{return tables;}
-set{tables = value;}}
-private List<string> parameters = new List<string>();
-public List<string> Parameters{get{return parameters;}
-set{parameters = value;}}
-private long processingTime;
-/// <summary>
-/// Time in milliseconds. It is filled in only when extended result sets are on.
-/// </summary>
-public long ProcessingTime{get{return processingTime;}
-set{processingTime = value;}}
-private List<string> columns = new List<string>();
-public List<string> Columns{get{return columns;}
-set{columns = value;}}
-private List<string> dataTypes = new List<string>();
-public List<string> DataTypes{get{return dataTypes;}
-set{dataTypes = value;}}
-private List<object[]> rows = new List<object[]>();
-public List<object[]> Rows{get{return rows;}
-set{rows = value;}}
-private int rowCount;
-public int RowCount{get{return rowCount;}
-set{rowCount = value;}}
-private int columnCount;
-public int ColumnCount{get{return columnCount;}
-set{columnCount = value;}}
-private int rowsAffected;
-public int RowsAffected{get{return rowsAffected;}
-set{rowsAffected = value;}}
-private string errorMessage = string.Empty;
-public string ErrorMessage{get{return errorMessage;}
-set{errorMessage = value;}}
-private List<string> requiredTerms = new List<string>();
-public List<string> RequiredTerms{get{return requiredTerms;}
-set{requiredTerms = value;}}
-private List<string> forbiddenTerms = new List<string>();
-public List<string> ForbiddenTerms{get{return forbiddenTerms;}
-set{forbiddenTerms = value;}}
-public BribeRelResultSet() {}
-}
-#endregion
 #region BribeRelCommand CLASS
 public class BribeRelCommand : IDisposable
 {
@@ -81,7 +23,7 @@ set{commandType = value;}}
 public BribeRelConnection Connection{get{return connection;}
 set{connection = value;}}
 #endregion
-#region CONSTRUCTOR & DECONSTRUCOR
+#region CONSTRUCTORS & DISPOSAL
 public BribeRelCommand()
 {
 commandText = "";
@@ -117,18 +59,18 @@ return;
 disposed = true;
 }
 #endregion
-#region ORIGINAL FUNCTIONS
+#region STATEMENT EXECUTION
 /// <summary>
 /// Reads the change count of the most recent statement on this connection, not of this command
 /// alone.
 /// </summary>
 internal int ReadChangeCount()
 {
-return NativeDatabase.Changes (connection.Handle2);
+return NativeDatabase.Changes (connection.Handle);
 }
 private void PrepareStatement (string sql, ref string remainingSql, ref NativeDatabase.Statement statement)
 {
-if (NativeDatabase.Prepare (connection.Handle2, sql, sql.Length, ref statement, ref remainingSql) != 0)
+if (NativeDatabase.Prepare (connection.Handle, sql, sql.Length, ref statement, ref remainingSql) != 0)
 {
 throw new Exception (GetErrorMessage ());
 }
@@ -146,22 +88,22 @@ ExecuteStatement (statement, out columnCount, out firstHandle, out secondHandle)
 internal bool ExecuteStatement (NativeDatabase.Statement statement, out int columnCount, out IntPtr firstHandle, out IntPtr secondHandle)
 {
 int stepResult = NativeDatabase.Step (statement);
-if (stepResult != 100 && stepResult != 101 && stepResult != 5 && stepResult != 21)
+if (stepResult != (int)SqliteResultCode.ROW && stepResult != (int)SqliteResultCode.DONE && stepResult != (int)SqliteResultCode.BUSY && stepResult != (int)SqliteResultCode.MISUSE)
 throw new Exception (GetErrorMessage () + Module.my<string>(2602351324u) + statement.ErrorMessage);
-firstHandle = System.IntPtr.Zero;
-secondHandle = System.IntPtr.Zero;
+firstHandle = IntPtr.Zero;
+secondHandle = IntPtr.Zero;
 columnCount = NativeDatabase.ColumnCount (statement);
-if (stepResult == 5)
+if (stepResult == (int)SqliteResultCode.BUSY)
 {
 throw new Exception (Module.mx<string>(2487209951u));
 }
-if (stepResult == 21)
+if (stepResult == (int)SqliteResultCode.MISUSE)
 {
 throw new Exception (Module.mx<string>(3546142637u));
 }
 else
 {
-return stepResult == 100;
+return stepResult == (int)SqliteResultCode.ROW;
 }
 }
 #endregion
@@ -191,7 +133,7 @@ return;
 isPrepared = true;
 }
 #endregion
-#region COMMAND EXECUTION - ORIGINAL INLINE REPLACEMENTS
+#region COMMAND EXECUTION
 public Int32 ExecuteNonQuery()
 {
 int changes;
@@ -227,7 +169,7 @@ private BribeRelDataReader ExecuteCommand (bool returnReader, out int changes)
 {
 if ( (connection == null) || (connection.State == ConnectionState.Broken) || (connection.State == ConnectionState.Closed) )
 {
-throw new System.Exception (Module.mx<string>(598965537u));
+throw new Exception (Module.mx<string>(598965537u));
 }
 PrepareCommand ();
 string currentSql = commandText.Trim();
@@ -242,7 +184,7 @@ NativeDatabase.Statement statement = null;
 currentSql = remainingSql;
 PrepareStatement (currentSql, ref remainingSql, ref statement);
 if (statement == null)
-throw new System.Exception (Module.mz<string>(3265881600u));
+throw new Exception (Module.mz<string>(3265881600u));
 bool isLast = (remainingSql.Length == 0);
 try
 {
@@ -339,7 +281,7 @@ resultSet.ProcessingTime = stopwatch.ElapsedMilliseconds;
 continue;
 }
 if (statement == null)
-throw new System.Exception(Module.my<string>(1721200888u));
+throw new Exception(Module.my<string>(1721200888u));
 statement.InResultSets = true;
 try
 {
@@ -379,7 +321,7 @@ try
 {
 // Each step result of 100 means a row is ready; any other code ends the loop and is judged below
 // as done or failed.
-while ((int)(resultCode = (SqliteResultCode)NativeDatabase.Step(statement)) == 100)
+while ((resultCode = (SqliteResultCode)NativeDatabase.Step(statement)) == SqliteResultCode.ROW)
 {
 // A non-query statement still yields its first row here, but the row is never read; the code is
 // forced to DONE so the change count and the schema and table lists are still filled in.
@@ -390,9 +332,8 @@ break;
 }
 int columnCount = NativeDatabase.ColumnCount(statement);
 var values = new object[columnCount];
-int[] columnKinds = null;
 string[] declaredTypes = new string[columnCount];
-columnKinds = new int[columnCount];
+int[] columnKinds = new int[columnCount];
 for(int index = 0; index < columnCount; index++ )
 {
 var declaredType = NativeDatabase.ColumnDeclType(statement, index);
@@ -401,11 +342,11 @@ if (declaredType != null)
 declaredTypes[index] = declaredType.ToLower();
 if ((declaredTypes[index] == Module.my<string>(3684024462u)) || (declaredTypes[index] == Module.my<string>(3330754859u)))
 {
-columnKinds[index] = 1;
+columnKinds[index] = BribeRelDataReader.BooleanColumn;
 }
 else if ((declaredTypes[index] == Module.mz<string>(3062369816u)) || (declaredTypes[index] == Module.mw<string>(255406455u)))
 {
-columnKinds[index] = 2;
+columnKinds[index] = BribeRelDataReader.DateTimeColumn;
 }
 }
 }
@@ -428,17 +369,17 @@ resultSet.ColumnCount++;
 columnType = NativeDatabase.ColumnType(statement, column);
 switch (columnType)
 {
-case 1:
+case BribeRelDataReader.IntegerType:
 var integerValue = NativeDatabase.ColumnInt64(statement, column);
-// An integer is narrowed to int only when its column kind is 1 and it fits. For example,
+// An integer is narrowed to int only when its column is a boolean one and it fits. For example,
 // 5000000000 stays a long, because narrowing it would overflow.
-if (columnKinds[column] == 1 && integerValue >= Int32.MinValue && integerValue <= Int32.MaxValue)
+if (columnKinds[column] == BribeRelDataReader.BooleanColumn && integerValue >= Int32.MinValue && integerValue <= Int32.MaxValue)
 {
 values[column] = (int)integerValue;
 }
-else if (columnKinds[column] == 2)
+else if (columnKinds[column] == BribeRelDataReader.DateTimeColumn)
 {
-// An integer stored in a kind-2 column is read as a Windows file time. The value 0 becomes
+// An integer stored in a date column is read as a Windows file time. The value 0 becomes
 // 1601-01-01 in local time.
 values[column] = DateTime.FromFileTime(integerValue);
 }
@@ -447,12 +388,12 @@ else
 values[column] = integerValue;
 }
 break;
-case 2:
+case BribeRelDataReader.FloatType:
 values[column] = NativeDatabase.ColumnDouble(statement, column);
 break;
-case 3:
+case BribeRelDataReader.TextType:
 values[column] = NativeDatabase.ColumnText(statement, column);
-if (columnKinds[column] == 2)
+if (columnKinds[column] == BribeRelDataReader.DateTimeColumn)
 {
 if (values[column] == null)
 {
@@ -461,7 +402,7 @@ values[column] = null;
 else
 {
 DateTime parsedDate = new DateTime();
-// If kind-2 text does not parse as a date, the raw string stays in the row rather than failing the
+// If date-column text does not parse as a date, the raw string stays in the row rather than failing the
 // result set.
 if (DateTime.TryParse(values[column].ToString(), out parsedDate))
 {
@@ -470,13 +411,13 @@ values[column] = parsedDate;
 }
 }
 break;
-case 4:
+case BribeRelDataReader.BlobType:
 // The return value of this call is ignored here. The blob bytes come from the next call.
 NativeDatabase.ColumnBytes(statement, column);
 byte[] blob = NativeDatabase.ColumnBlob(statement, column);
 values[column] = blob;
 break;
-case 5:
+case BribeRelDataReader.NullType:
 values[column] = null;
 break;
 default:
@@ -514,7 +455,7 @@ resultSet.Tables = NativeDatabase.ReadTables(resultSet.SQLText);
 }
 // Codes from 1 to 99 are errors. They are reported on this result set only, and the remaining
 // statements still run.
-if ( (int)resultCode > 0 && (int)resultCode < 100)
+if (resultCode > SqliteResultCode.OK && resultCode < SqliteResultCode.ROW)
 {
 errorText = NativeDatabase.GetErrorMessage(statement.Connection);
 if (statement.ErrorMessage != null)
@@ -547,7 +488,7 @@ break;
 catch (Exception ex)
 {
 // Any escaping exception is re-thrown with only its message, so the original stack trace is lost.
-throw new System.Exception(ex.Message);
+throw new Exception(ex.Message);
 }
 finally
 {
@@ -688,14 +629,14 @@ throw new Exception (Module.mz<string>(3324001140u) + result.ToString ());
 /// </summary>
 public long LastSequenceNumber(string TableName)
 {
-var rv = -1L;
+var sequence = -1L;
 if (string.IsNullOrEmpty(TableName))
 {
-return rv;
+return sequence;
 }
 if (connection.State != ConnectionState.Open)
 {
-return rv;
+return sequence;
 }
 try
 {
@@ -705,22 +646,22 @@ return (long)ExecuteScalar();
 }
 catch (Exception)
 {
-rv = -1;
+sequence = -1;
 }
-return rv;
+return sequence;
 }
 #endregion
 public string GetLastError()
 {
-return NativeDatabase.GetErrorMessage(connection.Handle2);
+return NativeDatabase.GetErrorMessage(connection.Handle);
 }
 private string GetErrorMessage()
 {
-return NativeDatabase.GetErrorMessage(connection.Handle2);
+return NativeDatabase.GetErrorMessage(connection.Handle);
 }
 public int Changes()
 {
-return NativeDatabase.Changes(connection.Handle2);
+return NativeDatabase.Changes(connection.Handle);
 }
 }
 #endregion
