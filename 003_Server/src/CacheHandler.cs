@@ -17,11 +17,11 @@ class CacheHandler
     {
         // The lock makes each read-and-increment of the counter atomic, so generated keys are
         // never handed out twice.
-        lock (ServerHost.BatchLock)
+        lock (ServerHost.CacheKeyLock)
         {
-            long rVal = ServerHost.BatchSize;
-            ServerHost.BatchSize++;
-            return rVal;
+            long id = ServerHost.NextCacheKey;
+            ServerHost.NextCacheKey++;
+            return id;
         }
     }
     /// <summary>
@@ -70,63 +70,58 @@ class CacheHandler
     /// </summary>
     private int RemoveCacheCollection(string collectionname)
     {
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
             ServerHost.WriteLog("Seeking remove cache collection for CollectionName: " + collectionname);
         }
 
 
-        var CollectionID = GetCacheDatabaseIDByCollectionName(collectionname);
+        var collectionId = GetCacheDatabaseIDByCollectionName(collectionname);
         //get collection ID
-        if (CollectionID == -1)
+        if (collectionId == -1)
         {
             return 0;
         }
 
 
         {
-            string value;
-            if (ServerHost.IdToName.TryRemove(CollectionID, out value))
+            if (ServerHost.IdToName.TryRemove(collectionId, out _))
             {
-                ConcurrentDictionary<string, List<string>> value1;
-                ServerHost.IdToTagIndex.TryRemove(CollectionID, out value1);
-                value1 = null;
-
+                ServerHost.IdToTagIndex.TryRemove(collectionId, out _);
             }
-            value = null;
         }
         return 0;
     }
     public long GetOrAddId(string collectionname)
     {
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
             ServerHost.WriteLog("Seeking provision cache collection for CollectionName: " + collectionname);
         }
-        var CollectionID = GetCacheDatabaseIDByCollectionName(collectionname);
+        var collectionId = GetCacheDatabaseIDByCollectionName(collectionname);
 
-        if (CollectionID > -1)
+        if (collectionId > -1)
         {
-            return CollectionID;
+            return collectionId;
         }
 
         // The ID is the request-key hash of the name, which can be negative or collide; on a
         // collision TryAdd fails and the existing ID is returned without being linked to this
         // name.
-        long.TryParse(CacheRegistry.BuildKey(collectionname), out CollectionID);
+        long.TryParse(CacheRegistry.BuildKey(collectionname), out collectionId);
         // This check can never be true, because a long always renders at least one digit.
-        if (CollectionID.ToString().Length < 1)
+        if (collectionId.ToString().Length < 1)
         {
-            CollectionID = ServerHost.ComputeStringHash(collectionname);
+            collectionId = ServerHost.ComputeStringHash(collectionname);
         }
 
         try
         {
-            if (ServerHost.IdToName.TryAdd(CollectionID, collectionname))
+            if (ServerHost.IdToName.TryAdd(collectionId, collectionname))
             {
                 try
                 {
-                    ServerHost.IdToTagIndex.TryAdd(CollectionID, new ConcurrentDictionary<string, List<string>>());
+                    ServerHost.IdToTagIndex.TryAdd(collectionId, new ConcurrentDictionary<string, List<string>>());
                 }
                 catch
                 {
@@ -135,64 +130,64 @@ class CacheHandler
         }
         catch
         {
-            CollectionID = -1;
+            collectionId = -1;
         }
-        return CollectionID;
+        return collectionId;
     }
-    public int AddItem(ref CacheRequest nct)
+    public int AddItem(ref CacheRequest cacheRequest)
     {
         if (!ServerHost.IsInitialized)
         {
-            nct.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
+            cacheRequest.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
             return 1;
         }
 
-        if (nct.Value == null)
+        if (cacheRequest.Value == null)
         {
-            nct.ErrorMessage = ErrorMsg.CacheGenericNothingErrorMessage;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheGenericNothingErrorMessage;
             return 1;
         }
 
 
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking to add data to cache with key: " + nct.Key + " with collection key: " + nct.Collection);
+            ServerHost.WriteLog("Seeking to add data to cache with key: " + cacheRequest.Key + " with collection key: " + cacheRequest.Collection);
         }
 
-        string rVal = nct.Key;
+        string key = cacheRequest.Key;
 
          //provision collection if first request..
-        int ProvisionAttempts = 5;
-        var CollectionID = GetCacheDatabaseIDByCollectionName(nct.Collection);
-        while (CollectionID == -1)
+        int provisionAttempts = 5;
+        var collectionId = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection);
+        while (collectionId == -1)
         {
-            CollectionID = GetOrAddId(nct.Collection);
-            ProvisionAttempts -= 1;
-            if (ProvisionAttempts < 0)
+            collectionId = GetOrAddId(cacheRequest.Collection);
+            provisionAttempts -= 1;
+            if (provisionAttempts < 0)
             {
-                nct.ErrorMessage = "Failed to provision collection after 5 tries with collection key: " + nct.Collection;
+                cacheRequest.ErrorMessage = "Failed to provision collection after 5 tries with collection key: " + cacheRequest.Collection;
                 return 1;
             }
         }
 
-        if (String.IsNullOrWhiteSpace(nct.Key))
+        if (String.IsNullOrWhiteSpace(cacheRequest.Key))
         {
             // A blank key gets the next counter value, which is returned to the client as the new
             // key.
-            rVal = GetNextCacheCollectionID().ToString();
+            key = GetNextCacheCollectionID().ToString();
         }
-        rVal = CollectionID.ToString() + ServerHost.cacheidentitystringseparator + rVal;
+        key = collectionId.ToString() + ServerHost.CacheKeySeparator + key;
 
 
-        if (ServerHost.Cache.Contains(rVal))
+        if (ServerHost.Cache.Contains(key))
         {
             // Strips the collection prefix up to the first underscore, so replies show only the
             // client's key; this assumes the separator is an underscore.
-            if (rVal.IndexOf('_') > -1)
+            if (key.IndexOf('_') > -1)
             {
-                rVal = rVal.Substring(rVal.IndexOf('_') + 1);
+                key = key.Substring(key.IndexOf('_') + 1);
             }
-            nct.ErrorMessage = ErrorMsg.CacheDuplicateKeyError + rVal;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheDuplicateKeyError + key;
             return 1;
         }
         //else
@@ -200,22 +195,22 @@ class CacheHandler
 
         // A non-positive amount is possible here when callers other than BuildRequest set it; it
         // gives an expiration now or in the past.
-        switch (nct.ExpiryUnit)
+        switch (cacheRequest.ExpiryUnit)
         {
             case TimeUnit.Minutes:
-                policy.AbsoluteExpiration = DateTimeOffset.Now.AddMinutes(nct.ExpiryAmount);
+                policy.AbsoluteExpiration = DateTimeOffset.Now.AddMinutes(cacheRequest.ExpiryAmount);
                 break;
             case TimeUnit.Hour:
-                policy.AbsoluteExpiration = DateTimeOffset.Now.AddHours(nct.ExpiryAmount);
+                policy.AbsoluteExpiration = DateTimeOffset.Now.AddHours(cacheRequest.ExpiryAmount);
                 break;
             case TimeUnit.Day:
-                policy.AbsoluteExpiration = DateTimeOffset.Now.AddDays(nct.ExpiryAmount);
+                policy.AbsoluteExpiration = DateTimeOffset.Now.AddDays(cacheRequest.ExpiryAmount);
                 break;
             case TimeUnit.Month:
-                policy.AbsoluteExpiration = DateTimeOffset.Now.AddMonths(nct.ExpiryAmount);
+                policy.AbsoluteExpiration = DateTimeOffset.Now.AddMonths(cacheRequest.ExpiryAmount);
                 break;
             case TimeUnit.Year:
-                policy.AbsoluteExpiration = DateTimeOffset.Now.AddYears(nct.ExpiryAmount);
+                policy.AbsoluteExpiration = DateTimeOffset.Now.AddYears(cacheRequest.ExpiryAmount);
                 break;
             default:
                 policy.AbsoluteExpiration = DateTimeOffset.Now.AddYears(1);
@@ -224,14 +219,14 @@ class CacheHandler
 
         // If Add fails, the method still reports success and returns the key with no tag index
         // entry.
-        if (ServerHost.Cache.Add(rVal, nct.Value, policy))
+        if (ServerHost.Cache.Add(key, cacheRequest.Value, policy))
         {
             //add info about keys etc
             try
             {
-                var cannot_use = new List<string>();
+                var tags = new List<string>();
                 // Tags is null when the request had no tags field; the item is still indexed.
-                var split = (nct.Tags ?? String.Empty).Split(new char[] { Convert.ToChar(',') });
+                var split = (cacheRequest.Tags ?? String.Empty).Split(new char[] { Convert.ToChar(',') });
                 if (split != null)
                 {
                     foreach (var item in split)
@@ -239,7 +234,7 @@ class CacheHandler
                         try
                         {
 
-                            cannot_use.Add(item.Trim());
+                            tags.Add(item.Trim());
                         }
                         catch
                         {
@@ -249,7 +244,7 @@ class CacheHandler
 
                 // The index key is the full prefixed cache key; DropCollection and SearchItems
                 // pass it back to the cache directly. An update replaces the item's tags.
-                ServerHost.IdToTagIndex[CollectionID][rVal] = cannot_use;
+                ServerHost.IdToTagIndex[collectionId][key] = tags;
             }
             catch
             {
@@ -258,49 +253,49 @@ class CacheHandler
         }
 
 
-        if (rVal.IndexOf('_') > -1)
+        if (key.IndexOf('_') > -1)
         {
-            rVal = rVal.Substring(rVal.IndexOf('_') + 1);
+            key = key.Substring(key.IndexOf('_') + 1);
         }
 
 
 
-        nct.Results.Add(System.Text.Encoding.UTF8.GetBytes(rVal.Trim().ToString()));
+        cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes(key.Trim().ToString()));
         return 0;
 
         
 
     }
-    public int GetItem(ref CacheRequest nct)
+    public int GetItem(ref CacheRequest cacheRequest)
     {
         if (!ServerHost.IsInitialized)
         {
-            nct.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
+            cacheRequest.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
             return 1;
         }
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking to get cache data with key: " + nct.Key + " in collection: " + nct.Collection);
+            ServerHost.WriteLog("Seeking to get cache data with key: " + cacheRequest.Key + " in collection: " + cacheRequest.Collection);
         }
 
 
         string lookup = String.Empty;
-        lookup = GetCacheDatabaseIDByCollectionName(nct.Collection).ToString() + ServerHost.cacheidentitystringseparator + nct.Key;
+        lookup = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection).ToString() + ServerHost.CacheKeySeparator + cacheRequest.Key;
 
 
         if (!ServerHost.Cache.Contains(lookup))
         {
-            nct.ErrorMessage = ErrorMsg.CacheKeyNotFound + nct.Key;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheKeyNotFound + cacheRequest.Key;
             return 1;
         }
 
         try
         {
-            nct.Results.Add((byte[])ServerHost.Cache.Get(lookup));
+            cacheRequest.Results.Add((byte[])ServerHost.Cache.Get(lookup));
         }
         catch (Exception e)
         {
-            nct.ErrorMessage = ErrorMsg.CacheKeyNotFound + nct.Key;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheKeyNotFound + cacheRequest.Key;
             return 1;
         }
         return 0;
@@ -313,32 +308,32 @@ class CacheHandler
         return ServerHost.Cache.GetCount();
     }
 
-    public long GetCollectionCount(ref CacheRequest nct)
+    public long GetCollectionCount(ref CacheRequest cacheRequest)
     {
-        var CollectionID = GetCacheDatabaseIDByCollectionName(nct.Collection);
-        if (ServerHost.FaultCount > 0)
+        var collectionId = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection);
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking to get cache data with collection key: " + nct.Collection);
+            ServerHost.WriteLog("Seeking to get cache data with collection key: " + cacheRequest.Collection);
         }
 
-        if (ServerHost.IdToTagIndex.ContainsKey(CollectionID))
+        if (ServerHost.IdToTagIndex.ContainsKey(collectionId))
         {
             // Counts index entries, which include items that have expired from the cache.
-            var rVal = ServerHost.IdToTagIndex[CollectionID].Count;
-            nct.Results.Add(System.Text.Encoding.UTF8.GetBytes(rVal.ToString()));
+            var count = ServerHost.IdToTagIndex[collectionId].Count;
+            cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes(count.ToString()));
         }
         else
         {
-            nct.Results.Add(System.Text.Encoding.UTF8.GetBytes("0"));
+            cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes("0"));
         }
         
         return 0;
 
     }
     
-    public long ListCollections(ref CacheRequest nct)
+    public long ListCollections(ref CacheRequest cacheRequest)
     {
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
             ServerHost.WriteLog("Seeking to get cache collection names");
         }
@@ -349,26 +344,26 @@ class CacheHandler
         {
             // Every name is followed by the separator, including the last, so clients should
             // ignore the trailing empty field.
-            sb.Append(item.Value + ServerHost.cacheidentitystringseparator);
+            sb.Append(item.Value + ServerHost.CacheKeySeparator);
         }
 
-        nct.Results.Add(System.Text.Encoding.UTF8.GetBytes(sb.ToString()));
+        cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes(sb.ToString()));
         return 0;
 
     }
 
-    public long DropCollection(ref CacheRequest nct)
+    public long DropCollection(ref CacheRequest cacheRequest)
     {
-        var CollectionID = GetCacheDatabaseIDByCollectionName(nct.Collection);
-        if (ServerHost.FaultCount > 0)
+        var collectionId = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection);
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking drop cache collection with collection key: " + nct.Collection);
+            ServerHost.WriteLog("Seeking drop cache collection with collection key: " + cacheRequest.Collection);
         }
 
-        if (ServerHost.IdToTagIndex.ContainsKey(CollectionID))
+        if (ServerHost.IdToTagIndex.ContainsKey(collectionId))
         {
             //remove resultsets for matched sql cache entries
-            foreach (var item in ServerHost.IdToTagIndex[CollectionID])
+            foreach (var item in ServerHost.IdToTagIndex[collectionId])
             {
                 try
                 {
@@ -378,7 +373,7 @@ class CacheHandler
                 }
                 catch
                 {
-                    nct.ErrorMessage = ErrorMsg.CacheDropFailure;
+                    cacheRequest.ErrorMessage = ErrorMsg.CacheDropFailure;
                     return 1;
                 }
             }
@@ -386,25 +381,25 @@ class CacheHandler
             //remove the sql pairs location
             try
             {
-                ConcurrentDictionary<string, List<string>> cc_rVal;
-                ServerHost.IdToTagIndex.TryRemove(CollectionID, out cc_rVal);
+                ConcurrentDictionary<string, List<string>> tagIndex;
+                ServerHost.IdToTagIndex.TryRemove(collectionId, out tagIndex);
             }
             catch
             {
-                nct.ErrorMessage = ErrorMsg.CacheKeyIdDictionaryDropError;
+                cacheRequest.ErrorMessage = ErrorMsg.CacheKeyIdDictionaryDropError;
                 return 1;
             }
 
             //remove id name pair
             try
             {
-                string id_rVal;
-                ServerHost.IdToName.TryRemove(CollectionID, out id_rVal);
+                string name;
+                ServerHost.IdToName.TryRemove(collectionId, out name);
 
             }
             catch
             {
-                nct.ErrorMessage = ErrorMsg.CacheIdNameDictionaryDropError;
+                cacheRequest.ErrorMessage = ErrorMsg.CacheIdNameDictionaryDropError;
                 return 1;
             }
 
@@ -412,23 +407,23 @@ class CacheHandler
 
         }
         // Dropping a collection that does not exist still reports OK.
-        nct.Results.Add(System.Text.Encoding.UTF8.GetBytes(ServerCommandResponseTokens.CacheOK));
+        cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes(ServerCommandResponseTokens.CacheOK));
         return 0;
 
     }
 
-    public bool RemoveItem(ref CacheRequest nct)
+    public bool RemoveItem(ref CacheRequest cacheRequest)
     {
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking remove cache item with key: " + nct.Key + " for collection with name: " + nct.Collection);
+            ServerHost.WriteLog("Seeking remove cache item with key: " + cacheRequest.Key + " for collection with name: " + cacheRequest.Collection);
         }
 
-        var CollectionID = GetCacheDatabaseIDByCollectionName(nct.Collection);
-        var lookup = CollectionID.ToString() + ServerHost.cacheidentitystringseparator + nct.Key;
+        var collectionId = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection);
+        var lookup = collectionId.ToString() + ServerHost.CacheKeySeparator + cacheRequest.Key;
         if (ServerHost.Cache.Remove(lookup) != null)
         {
-            if (ServerHost.IdToTagIndex.TryGetValue(CollectionID, out var index)) { index.TryRemove(lookup, out _); }
+            if (ServerHost.IdToTagIndex.TryGetValue(collectionId, out var index)) { index.TryRemove(lookup, out _); }
             return true; 
         }
         else
@@ -442,136 +437,136 @@ class CacheHandler
     /// Implemented as remove then add, so the item briefly disappears and gets a fresh expiry; an
     /// update without a value is refused before the old item is removed.
     /// </summary>
-    public int UpdateItem(ref CacheRequest nct)
+    public int UpdateItem(ref CacheRequest cacheRequest)
     {
         if (!ServerHost.IsInitialized)
         {
-            nct.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
+            cacheRequest.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
             return 1;
         }
 
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking update cache item with key: " + nct.Key + " in collection with name: " + nct.Collection);
+            ServerHost.WriteLog("Seeking update cache item with key: " + cacheRequest.Key + " in collection with name: " + cacheRequest.Collection);
         }
 
-        var lookup = GetCacheDatabaseIDByCollectionName(nct.Collection).ToString() + ServerHost.cacheidentitystringseparator + nct.Key;
+        var lookup = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection).ToString() + ServerHost.CacheKeySeparator + cacheRequest.Key;
 
         if (!ServerHost.Cache.Contains(lookup))
         {
-            nct.ErrorMessage = ErrorMsg.CacheKeyNotFound + nct.Key;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheKeyNotFound + cacheRequest.Key;
             return 1;
         }
-        else if (nct.Value == null)
+        else if (cacheRequest.Value == null)
         {
-            nct.ErrorMessage = ErrorMsg.CacheGenericNothingErrorMessage;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheGenericNothingErrorMessage;
             return 1;
         }
-        else if (RemoveItem(ref nct))
+        else if (RemoveItem(ref cacheRequest))
         {
-            if (AddItem(ref nct) != 0)
+            if (AddItem(ref cacheRequest) != 0)
             {
-                nct.ErrorMessage = ErrorMsg.CacheUpdateAddFailure;
+                cacheRequest.ErrorMessage = ErrorMsg.CacheUpdateAddFailure;
                 return 1;
             }
         }
         else
         {
-            nct.ErrorMessage = ErrorMsg.CacheUpdateError;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheUpdateError;
             return 1;
         }
 
         return 0;
 
     }
-    public int AddOrUpdateItem(ref CacheRequest nct)
+    public int AddOrUpdateItem(ref CacheRequest cacheRequest)
     {
         if (!ServerHost.IsInitialized)
         {
-            nct.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
+            cacheRequest.ErrorMessage = ServerCommandResponseTokens.CacheInactive;
             return 1;
         }
 
-        if (String.IsNullOrWhiteSpace(nct.Key))
+        if (String.IsNullOrWhiteSpace(cacheRequest.Key))
         {
-            nct.ErrorMessage = ErrorMsg.CacheAddOrUpdateKeyFormatError;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheAddOrUpdateKeyFormatError;
             return 1;
         }
 
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking add or update cache item with key: " + nct.Key + " for collection with name: " + nct.Collection);
+            ServerHost.WriteLog("Seeking add or update cache item with key: " + cacheRequest.Key + " for collection with name: " + cacheRequest.Collection);
         }
         //equivalent to add or update in BribeRel itself
-        var lookup = GetCacheDatabaseIDByCollectionName(nct.Collection).ToString() + ServerHost.cacheidentitystringseparator + nct.Key;
+        var lookup = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection).ToString() + ServerHost.CacheKeySeparator + cacheRequest.Key;
 
 
         if (ServerHost.Cache.Contains(lookup))
         {
-            return UpdateItem(ref nct);
+            return UpdateItem(ref cacheRequest);
         }
-        return AddItem(ref nct);
+        return AddItem(ref cacheRequest);
 
     }
-    public int SearchItems(ref CacheRequest nct)
+    public int SearchItems(ref CacheRequest cacheRequest)
     {
-        nct.Results = new List<byte[]>();
-        var CollectionID = GetCacheDatabaseIDByCollectionName(nct.Collection);
-        if (ServerHost.FaultCount > 0)
+        cacheRequest.Results = new List<byte[]>();
+        var collectionId = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection);
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking search of cache collection by lookup key: " + nct.Tags + " in collection key: " + nct.Collection);
+            ServerHost.WriteLog("Seeking search of cache collection by lookup key: " + cacheRequest.Tags + " in collection key: " + cacheRequest.Collection);
         }
 
         // This check never fires, because a long always renders at least one digit; an unknown
         // collection is instead caught by the index lookup below.
-        if (CollectionID.ToString().Length < 1)
+        if (collectionId.ToString().Length < 1)
         {
-            nct.ErrorMessage = ErrorMsg.CacheCollectionIDDNE;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheCollectionIDDNE;
             return 1;
         }
 
-        if (!String.IsNullOrWhiteSpace(nct.Key))
+        if (!String.IsNullOrWhiteSpace(cacheRequest.Key))
         {
             try
             {
                 // Indexing a missing key yields null without throwing, so an absent key is
                 // returned as a null result rather than an error.
-                nct.Results.Add((byte[])ServerHost.Cache[CollectionID + ServerHost.cacheidentitystringseparator + nct.Key]);
+                cacheRequest.Results.Add((byte[])ServerHost.Cache[collectionId + ServerHost.CacheKeySeparator + cacheRequest.Key]);
             }
             catch
             {
-                nct.ErrorMessage = ErrorMsg.CacheKeyNotFound + nct.Key;
+                cacheRequest.ErrorMessage = ErrorMsg.CacheKeyNotFound + cacheRequest.Key;
                 return 1;
             }
         }
         else
         {
-            if (!ServerHost.IdToTagIndex.ContainsKey(CollectionID))
+            if (!ServerHost.IdToTagIndex.ContainsKey(collectionId))
             {
-                nct.ErrorMessage = ErrorMsg.CacheCollectionWithNameDNE + nct.Collection;
+                cacheRequest.ErrorMessage = ErrorMsg.CacheCollectionWithNameDNE + cacheRequest.Collection;
                 return 1;
             }
 
-            var list = ServerHost.IdToTagIndex[CollectionID];
+            var list = ServerHost.IdToTagIndex[collectionId];
 
             // "*" lists the whole collection; any other value, or none, must equal one stored tag
             // exactly, since comparison is case-sensitive after the tags were trimmed.
-            if (!"*".Equals(nct.Tags?.Trim()))
+            if (!"*".Equals(cacheRequest.Tags?.Trim()))
             {
-                var lookupval = nct.Tags;
+                var lookupval = cacheRequest.Tags;
 
                 // The rows are materialized first so the parallel query finishes before results
                 // are gathered; the output order is not defined.
-                var rVal = list.AsParallel().Where(x=>x.Value.Contains(lookupval)).ToList();
-                foreach (var item in rVal)
+                var matches = list.AsParallel().Where(x=>x.Value.Contains(lookupval)).ToList();
+                foreach (var item in matches)
                 {
                     try
                     {
-                        nct.Results.Add((byte[])ServerHost.Cache.Get(item.Key));
+                        cacheRequest.Results.Add((byte[])ServerHost.Cache.Get(item.Key));
                     }
                     catch
                     {
-                        nct.ErrorMessage = ErrorMsg.CacheKeyParallelLookupError;
+                        cacheRequest.ErrorMessage = ErrorMsg.CacheKeyParallelLookupError;
                         return 1;
                     }
                 }
@@ -583,11 +578,11 @@ class CacheHandler
                 {
                     try
                     {
-                        nct.Results.Add((byte[])ServerHost.Cache.Get(item.Key));
+                        cacheRequest.Results.Add((byte[])ServerHost.Cache.Get(item.Key));
                     }
                     catch
                     {
-                        nct.ErrorMessage = ErrorMsg.CacheKeySearchError;
+                        cacheRequest.ErrorMessage = ErrorMsg.CacheKeySearchError;
                         return 1;
                     }
                }
@@ -598,27 +593,27 @@ class CacheHandler
         return 0;
     }
 
-    public int ListCacheIds(ref CacheRequest nct)
+    public int ListCacheIds(ref CacheRequest cacheRequest)
     {
        
-        nct.Results = new List<byte[]>();
-        var CollectionID = GetCacheDatabaseIDByCollectionName(nct.Collection);
-        if (ServerHost.FaultCount > 0)
+        cacheRequest.Results = new List<byte[]>();
+        var collectionId = GetCacheDatabaseIDByCollectionName(cacheRequest.Collection);
+        if (ServerHost.LogLevel > 0)
         {
-            ServerHost.WriteLog("Seeking search of cache collection by lookup key: " + nct.Tags + " in collection key: " + nct.Collection);
+            ServerHost.WriteLog("Seeking search of cache collection by lookup key: " + cacheRequest.Tags + " in collection key: " + cacheRequest.Collection);
         }
 
-        if (CollectionID.ToString().Length < 1)
+        if (collectionId.ToString().Length < 1)
         {
-            nct.ErrorMessage = ErrorMsg.CacheCollectionIDDNE;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheCollectionIDDNE;
             return 1;
         }
-        if (!ServerHost.IdToTagIndex.ContainsKey(CollectionID))
+        if (!ServerHost.IdToTagIndex.ContainsKey(collectionId))
         {
-            nct.ErrorMessage = ErrorMsg.CacheCollectionWithNameDNE + nct.Collection;
+            cacheRequest.ErrorMessage = ErrorMsg.CacheCollectionWithNameDNE + cacheRequest.Collection;
             return 1;
         }
-        var list = ServerHost.IdToTagIndex[CollectionID];
+        var list = ServerHost.IdToTagIndex[collectionId];
 
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
@@ -630,19 +625,19 @@ class CacheHandler
             {
                 // Removes the collection prefix wherever it appears in the key, not only at the
                 // start.
-                var newkey = item.Key.Replace(CollectionID.ToString() + ServerHost.cacheidentitystringseparator, String.Empty).Trim();
+                var newkey = item.Key.Replace(collectionId.ToString() + ServerHost.CacheKeySeparator, String.Empty).Trim();
                 sb.Append(newkey);
                 sb.Append(ServerConstants.pingResponseAndSeparator);
             }
             catch
             {
-                nct.ErrorMessage = ErrorMsg.CacheCollectionSearchCachedIDError;
+                cacheRequest.ErrorMessage = ErrorMsg.CacheCollectionSearchCachedIDError;
                 return 1;
 
             }
         }
 
-        nct.Results.Add(System.Text.Encoding.UTF8.GetBytes(sb.ToString()));
+        cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes(sb.ToString()));
                     
         return 0;
 
@@ -697,7 +692,7 @@ class CacheHandler
             }
         }
 
-        if (ServerHost.FaultCount > 0)
+        if (ServerHost.LogLevel > 0)
         {
             ServerHost.WriteLog("" + expiry);
         }
@@ -708,41 +703,40 @@ class CacheHandler
     /// Parameter slots: 4 is the collection, 5 the key, 6 the tags and 7 the expiry; a short array
     /// throws and the error code from AppendLog is returned.
     /// </summary>
-    public int BuildRequest(ref CommandRequest request, out CacheRequest nct)
+    public int BuildRequest(ref CommandRequest request, out CacheRequest cacheRequest)
     {
-        CacheRequest rVal = new CacheRequest();
-        nct = rVal;
+        CacheRequest parsed = new CacheRequest();
+        cacheRequest = parsed;
         try
         {
             if (!String.IsNullOrWhiteSpace(request.Parameters[5]))
             {
-                rVal.Key = request.Parameters[5].Trim();
+                parsed.Key = request.Parameters[5].Trim();
             }
-            rVal.Command = request.Token;
+            parsed.Command = request.Token;
             if (!String.IsNullOrWhiteSpace(request.Parameters[4]))
             {
-                rVal.Collection = request.Parameters[4];
+                parsed.Collection = request.Parameters[4];
             }
             else
             {
-                rVal.Collection = "";
+                parsed.Collection = "";
             }
-            // Timeout is used here as the count of supplied fields that gates access to the
-            // optional slots.
-            if (request.Timeout > 6)
+            // The count of supplied fields gates access to the optional slots.
+            if (request.FieldCount > 6)
             {
-                rVal.Tags = request.Parameters[6];
+                parsed.Tags = request.Parameters[6];
             }
 
             if (request.Token == ServerCommandTokens.CacheAdd || request.Token == ServerCommandTokens.CacheUpdate || request.Token == ServerCommandTokens.CacheAddOrUpdate)
             {
-                if (request.Timeout > 7)
+                if (request.FieldCount > 7)
                 {
-                    rVal.ExpiryText = request.Parameters[7];
+                    parsed.ExpiryText = request.Parameters[7];
                 }
-                rVal.Value = request.Payload;
+                parsed.Value = request.Payload;
 
-                string[] parts = ParseExpiry(rVal.ExpiryText);
+                string[] parts = ParseExpiry(parsed.ExpiryText);
                 if (parts.Length == 2)
                 {
                     int amount = -1;
@@ -751,35 +745,34 @@ class CacheHandler
                     {
                         amount = 1;
                     }
-                    rVal.ExpiryAmount = amount;
+                    parsed.ExpiryAmount = amount;
 
                     parts[1] = parts[1].ToLower().Trim();
                     // These checks run in sequence, so when several match, the last one wins.
                     if (parts[1].IndexOf("") > -1)
                     {
-                        rVal.ExpiryUnit = TimeUnit.Minutes;
+                        parsed.ExpiryUnit = TimeUnit.Minutes;
                     }
                     if (parts[1].IndexOf("") > -1)
                     {
-                        rVal.ExpiryUnit = TimeUnit.Hour;
+                        parsed.ExpiryUnit = TimeUnit.Hour;
                     }
                     if (parts[1].IndexOf("") > -1)
                     {
-                        rVal.ExpiryUnit = TimeUnit.Day;
+                        parsed.ExpiryUnit = TimeUnit.Day;
                     }
                     if (parts[1].IndexOf("") > -1)
                     {
-                        rVal.ExpiryUnit = TimeUnit.Month;
+                        parsed.ExpiryUnit = TimeUnit.Month;
                     }
                     if (parts[1].IndexOf("") > -1)
                     {
-                        rVal.ExpiryUnit = TimeUnit.Year;
+                        parsed.ExpiryUnit = TimeUnit.Year;
                     }
                 }
-                parts = null;
             }
 
-            nct = rVal;
+            cacheRequest = parsed;
             return 0;
         }
         catch (Exception e)
@@ -790,63 +783,62 @@ class CacheHandler
 
     public CacheRequest Execute(ref CommandRequest request)
     {
-        CacheRequest nct = new CacheRequest();
-        int rVal = BuildRequest(ref request, out nct);
-        if (rVal == 0)
+        int result = BuildRequest(ref request, out CacheRequest cacheRequest);
+        if (result == 0)
         {
-            switch (nct.Command)
+            switch (cacheRequest.Command)
             {
                 case ServerCommandTokens.CacheAdd:
-                    AddItem(ref nct);
+                    AddItem(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheUpdate:
-                    UpdateItem(ref nct);
+                    UpdateItem(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheAddOrUpdate:
-                    AddOrUpdateItem(ref nct);
+                    AddOrUpdateItem(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheGet:
-                    GetItem(ref nct);
+                    GetItem(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheCollectionCount:
-                    GetCollectionCount(ref nct);
+                    GetCollectionCount(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheRemove:
                     // Both branches reply the same way, so the client cannot tell from the reply
                     // whether anything was removed.
-                    if (RemoveItem(ref nct))
+                    if (RemoveItem(ref cacheRequest))
                     {
-                        nct.Results.Add(System.Text.Encoding.UTF8.GetBytes(nct.Key + ""));
+                        cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes(cacheRequest.Key + ""));
                     }
                     else
                     {
-                        nct.Results.Add(System.Text.Encoding.UTF8.GetBytes(nct.Key + ""));
+                        cacheRequest.Results.Add(System.Text.Encoding.UTF8.GetBytes(cacheRequest.Key + ""));
                     }
                     break;
                 case ServerCommandTokens.CacheSearch:
-                    SearchItems(ref nct);
+                    SearchItems(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheCollectionList:
-                    ListCollections(ref nct);
+                    ListCollections(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheDropCollection:
-                    DropCollection(ref nct);
+                    DropCollection(ref cacheRequest);
                     break;
                 case ServerCommandTokens.CacheCollectionCacheIds:
-                    ListCacheIds(ref nct);
+                    ListCacheIds(ref cacheRequest);
                     break;
                 default:
                     break;
             }
         }
-        else if (rVal < 250)
+        else if (result < 250)
         {
-            nct.ErrorMessage = DbDiagnostics.ErrorName(rVal);
+            cacheRequest.ErrorMessage = DbDiagnostics.ErrorName(result);
         }
         else
         {
-            nct.ErrorMessage = DbDiagnostics.ErrorName(7);
+            cacheRequest.ErrorMessage = DbDiagnostics.ErrorName(7);
         }
-        return nct;
+        return cacheRequest;
     }
 }

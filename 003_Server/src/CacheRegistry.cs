@@ -14,20 +14,20 @@ static class CacheRegistry
     public static ConcurrentQueue<string> PendingKeys = new ConcurrentQueue<string>(); 
     public static ConcurrentDictionary<string, RuleSet> PendingRegistrations = new ConcurrentDictionary<string, RuleSet>();
 
-    public static void Log(string sql, string CR, string message, string source)
+    public static void Log(string sql, string clientRequest, string message, string source)
     {
     }
 
-    public static bool ContainsEntry(string sql, string CR)
+    public static bool ContainsEntry(string sql, string clientRequest)
     {
         // Same key as the other methods except sql is not trimmed here, so text with leading or
         // trailing spaces will not find an entry the others registered.
-        var hash = BuildKey(CR);
+        var hash = BuildKey(clientRequest);
         hash = sql + hash;
-        return ServerHost.RouteRegistry.ContainsKey(hash);
+        return ServerHost.QueryCacheRegistry.ContainsKey(hash);
     }
 
-    public static bool TryAcquire(string sql, string CR, List<object> Parameters)
+    public static bool TryAcquire(string sql, string clientRequest, List<object> parameters)
     {
         // An empty command is treated as already handled, so callers go on without registering
         // anything.
@@ -43,27 +43,26 @@ static class CacheRegistry
 
         // Registration stops once the registry holds as many entries as the configured limit;
         // existing entries are not evicted.
-        if (ServerHost.RouteRegistry.Count >= Settings.MaxRequestSize)
+        if (ServerHost.QueryCacheRegistry.Count >= Settings.MaxRequestSize)
         {
             return false;
         }
 
-        var hash = BuildKey(CR);
+        var hash = BuildKey(clientRequest);
         var key = sql.Trim() + hash;
 
-        if (ServerHost.RouteRegistry.ContainsKey(key))
+        if (ServerHost.QueryCacheRegistry.ContainsKey(key))
         {
             return true;
         }
 
         // A pending rule only counts when its stored command text and request hash both match,
         // which guards against two requests whose key strings collide.
-        if (PendingRegistrations.ContainsKey(key) && PendingRegistrations[key].Summary == sql && PendingRegistrations[key].Title == hash)
+        if (PendingRegistrations.ContainsKey(key) && PendingRegistrations[key].Sql == sql && PendingRegistrations[key].RequestHash == hash)
         {
-            RuleSet pending = new RuleSet();
             // The pending rule is consumed here, so a second call with the same key can no longer
             // register from it.
-            PendingRegistrations.TryRemove(key, out pending);
+            PendingRegistrations.TryRemove(key, out RuleSet pending);
             // A pending rule with zero priority, or one another caller took first, is dropped
             // without registering.
             if (pending == null || pending.Priority == 0)
@@ -72,15 +71,15 @@ static class CacheRegistry
             }
 
             DatabaseQueryState state = new DatabaseQueryState();
-            state.Title = CR;
-            state.Name = hash;
-            state.Path = sql;
-            state.Excluded = pending.Excluded;
-            state.Tags = pending.Tags;
+            state.ClientRequest = clientRequest;
+            state.RequestHash = hash;
+            state.Sql = sql;
+            state.RequiredTerms = pending.RequiredTerms;
+            state.ForbiddenTerms = pending.ForbiddenTerms;
             // The parameter list is stored by reference, and FindMatch later compares it item by
             // item against the caller's parameters.
-            state.Items = Parameters;
-            return ServerHost.RouteRegistry.TryAdd(key, state);
+            state.Parameters = parameters;
+            return ServerHost.QueryCacheRegistry.TryAdd(key, state);
         }
         return false;
     }
@@ -89,22 +88,22 @@ static class CacheRegistry
     /// Copies the pending rule's term lists onto the result set without consuming the rule; any
     /// exception is swallowed and leaves the result set partly filled.
     /// </summary>
-    public static void CopyPending(string sql, string CR, ref BribeRelResultSet resultSet)
+    public static void CopyPending(string sql, string clientRequest, ref BribeRelResultSet resultSet)
     {
-        var hash = BuildKey(CR);
+        var hash = BuildKey(clientRequest);
         var key = sql.Trim() + hash;
 
         try
         {
-            if (PendingRegistrations.ContainsKey(key) && PendingRegistrations[key].Summary == sql && PendingRegistrations[key].Title == hash)
+            if (PendingRegistrations.ContainsKey(key) && PendingRegistrations[key].Sql == sql && PendingRegistrations[key].RequestHash == hash)
             {
-                foreach (var like in PendingRegistrations[key].Excluded)
+                foreach (var term in PendingRegistrations[key].RequiredTerms)
                 {
-                    resultSet.RequiredTerms.Add(like);
+                    resultSet.RequiredTerms.Add(term);
                 }
-                foreach (var donot in PendingRegistrations[key].Tags)
+                foreach (var term in PendingRegistrations[key].ForbiddenTerms)
                 {
-                    resultSet.ForbiddenTerms.Add(donot);
+                    resultSet.ForbiddenTerms.Add(term);
                 }
             }
         }
@@ -114,8 +113,8 @@ static class CacheRegistry
     }
 
     /// <summary>
-    /// The key is built from the result set's own request text, so it must equal the CR that was
-    /// used when the entry was registered.
+    /// The key is built from the result set's own request text, so it must equal the client request that
+    /// was used when the entry was registered.
     /// </summary>
     public static bool AttachResultSet(string sql, BribeRelResultSet resultSet)
     {
@@ -127,9 +126,9 @@ static class CacheRegistry
         var hash = BuildKey(resultSet.SQLText);
         var key = sql.Trim() + hash;
 
-        if (ServerHost.RouteRegistry.ContainsKey(key))
+        if (ServerHost.QueryCacheRegistry.ContainsKey(key))
         {
-            ServerHost.RouteRegistry[key].Result = resultSet;
+            ServerHost.QueryCacheRegistry[key].Result = resultSet;
             return true;
         }
         return false;
@@ -139,23 +138,21 @@ static class CacheRegistry
     /// Removal also requires the stored path to equal the untrimmed sql, so the trimmed key alone
     /// is not enough.
     /// </summary>
-    public static bool RemoveEntry(string sql, string CR)
+    public static bool RemoveEntry(string sql, string clientRequest)
     {
         if (sql.Equals("", StringComparison.OrdinalIgnoreCase))
         {
             return true;
         }
 
-        var hash = BuildKey(CR);
+        var hash = BuildKey(clientRequest);
         var key = sql.Trim() + hash;
 
-        if (ServerHost.RouteRegistry.ContainsKey(key))
+        if (ServerHost.QueryCacheRegistry.ContainsKey(key))
         {
-            if (ServerHost.RouteRegistry[key].Path == sql)
+            if (ServerHost.QueryCacheRegistry[key].Sql == sql)
             {
-                DatabaseQueryState cc = new DatabaseQueryState();
-                ServerHost.RouteRegistry.TryRemove(key, out cc);
-                cc = null;
+                ServerHost.QueryCacheRegistry.TryRemove(key, out _);
 
                 return true;
             }
@@ -166,65 +163,65 @@ static class CacheRegistry
     /// returns the cached result set when the request, its terms and its parameters match a registered entry
     /// </summary>
     /// <param name="sql"></param>
-    /// <param name="CR"></param>
+    /// <param name="clientRequest"></param>
     /// <returns></returns>
-    public static BribeRelResultSet FindMatch(string sql, string CR, List<object> Parameters)
+    public static BribeRelResultSet FindMatch(string sql, string clientRequest, List<object> parameters)
     {
-        // All checks must pass: every Excluded term is found in CR, every Tags term is absent from
-        // CR or is null, and every parameter is equal by position.
+        // All checks must pass: every required term is found in the client request, every forbidden
+        // term is absent from it or is null, and every parameter is equal by position.
         if (sql.Equals("", StringComparison.OrdinalIgnoreCase))
         {
             return null;
         }
 
-        var hash = BuildKey(CR);
+        var hash = BuildKey(clientRequest);
         var key = sql.Trim() + hash;
 
-        if (ServerHost.RouteRegistry.ContainsKey(key) && ServerHost.RouteRegistry[key].Result != null && ServerHost.RouteRegistry[key].Path == sql)
+        if (ServerHost.QueryCacheRegistry.ContainsKey(key) && ServerHost.QueryCacheRegistry[key].Result != null && ServerHost.QueryCacheRegistry[key].Sql == sql)
         {
             var numMatches = 0;
-            foreach (var like in ServerHost.RouteRegistry[key].Excluded)
+            foreach (var term in ServerHost.QueryCacheRegistry[key].RequiredTerms)
             {
                 // IndexOf with a string argument is culture-sensitive and case-sensitive, so
                 // matching follows the current culture's rules.
-                if (CR.IndexOf(like) > -1)
+                if (clientRequest.IndexOf(term) > -1)
                 {
                     numMatches += 1;
                 }
             }
 
-            if (numMatches == ServerHost.RouteRegistry[key].Excluded.Count)
+            if (numMatches == ServerHost.QueryCacheRegistry[key].RequiredTerms.Count)
             {
                 //check donthavetheseones
                 numMatches = 0;
-                foreach (var donot in ServerHost.RouteRegistry[key].Tags)
+                foreach (var term in ServerHost.QueryCacheRegistry[key].ForbiddenTerms)
                 {
-                    // A null tag counts as matched, and so does a tag that CR does not contain;
+                    // A null tag counts as matched, and so does a tag that the request does not contain;
                     // an empty or whitespace tag never matches, so such an entry can never be
                     // returned.
-                    if (donot == null)
+                    if (term == null)
                     {
                         numMatches++;
                     }
-                    else if (!String.IsNullOrWhiteSpace(donot) && CR.IndexOf(donot) < 0)
+                    else if (!String.IsNullOrWhiteSpace(term) && clientRequest.IndexOf(term) < 0)
                     {
                         numMatches += 1;
                     }
                 }
 
-                if (numMatches == ServerHost.RouteRegistry[key].Tags.Count)
+                if (numMatches == ServerHost.QueryCacheRegistry[key].ForbiddenTerms.Count)
                 {
                     numMatches = 0;
 
                     var i = 0;
-                    // If the counts differ, numMatches stays 0, which only equals Items.Count when
+                    // If the counts differ, numMatches stays 0, which only equals Parameters.Count when
                     // the stored list is empty.
-                    if (ServerHost.RouteRegistry[key].Items.Count == Parameters.Count)
+                    if (ServerHost.QueryCacheRegistry[key].Parameters.Count == parameters.Count)
                     {
-                        while (i < Parameters.Count)
+                        while (i < parameters.Count)
                         {
                             // A null parameter matches only a null one.
-                            if (Equals(ServerHost.RouteRegistry[key].Items[i], Parameters[i]))
+                            if (Equals(ServerHost.QueryCacheRegistry[key].Parameters[i], parameters[i]))
                             {
                                 numMatches += 1;
                             }
@@ -232,13 +229,13 @@ static class CacheRegistry
                         }
                     }
 
-                    if (numMatches == ServerHost.RouteRegistry[key].Items.Count)
+                    if (numMatches == ServerHost.QueryCacheRegistry[key].Parameters.Count)
                     {
                         // The hit count and access time are updated without a lock, so concurrent
                         // hits can lose increments.
-                        ServerHost.RouteRegistry[key].Attempts += 1;
-                        ServerHost.RouteRegistry[key].LastAccess = DateTime.UtcNow;
-                        return ServerHost.RouteRegistry[key].Result;
+                        ServerHost.QueryCacheRegistry[key].Hits += 1;
+                        ServerHost.QueryCacheRegistry[key].LastAccess = DateTime.UtcNow;
+                        return ServerHost.QueryCacheRegistry[key].Result;
                     }
                 }
             }
@@ -250,17 +247,17 @@ static class CacheRegistry
         }
     }
 
-    public static string BuildKey(string CR)
+    public static string BuildKey(string clientRequest)
     {
         //can be same type of query in theory.. but we should mark the end of a query so that things like "select 2" are not generic enough to well get chopped up.
         //as in: select 2 ,, seelct 23  <- does both contain the purge key "select 2"?? Yes ><  
-        if (!CR.TrimEnd().EndsWith(";"))
+        if (!clientRequest.TrimEnd().EndsWith(";"))
         {
-            CR += ";";
+            clientRequest += ";";
         }
         // string.GetHashCode is not stable across processes or runtimes, so these keys and any IDs
         // derived from them hold only within the running server.
-        return CR.GetHashCode().ToString();
+        return clientRequest.GetHashCode().ToString();
     }
 
     public static bool RemoveAllEntries(string sql, string tag, string item)
@@ -271,15 +268,13 @@ static class CacheRegistry
         }
 
         // Matches entries for this path that carry the tag or have no tags at all, and whose
-        // Excluded list contains item; the loop below removes each one.
-        var matches = ServerHost.RouteRegistry.AsParallel().Where(x => x.Value.Path.Equals(sql) && (x.Value.Tags.Contains(tag) || x.Value.Tags.Count == 0) && x.Value.Excluded.Contains(item));
+        // RequiredTerms list contains item; the loop below removes each one.
+        var matches = ServerHost.QueryCacheRegistry.AsParallel().Where(x => x.Value.Sql.Equals(sql) && (x.Value.ForbiddenTerms.Contains(tag) || x.Value.ForbiddenTerms.Count == 0) && x.Value.RequiredTerms.Contains(item));
         foreach (var entry in matches)
         {
-            if (ServerHost.RouteRegistry.ContainsKey(entry.Key))
+            if (ServerHost.QueryCacheRegistry.ContainsKey(entry.Key))
             {
-                DatabaseQueryState cc = new DatabaseQueryState();
-                ServerHost.RouteRegistry.TryRemove(entry.Key, out cc);
-                cc = null;
+                ServerHost.QueryCacheRegistry.TryRemove(entry.Key, out _);
             }
         }
         return true;

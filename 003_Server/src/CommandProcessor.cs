@@ -17,49 +17,49 @@ internal class CommandProcessor
     #region database 
     #region main 
 
-    public static string RunCommand(string Sql)
+    public static string RunCommand(string command)
     {
         NativeDatabase.Database db = new NativeDatabase.Database();
-        int Rc = 196614;
-        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "main");
-        Stmt pStmt = null;
-        string pzErr = null;
-        DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
+        int rc = 196614;
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, rc, "", "", "main");
+        Stmt statement = null;
+        string tail = null;
+        DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
         string sql = string.Empty;
-        if (NativeDatabase.Prepare(db, Sql, -1, ref pStmt, ref pzErr) > 0) { sql = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(sql); NativeDatabase.CloseDatabase(db); return sql; }
-        do { Rc = NativeDatabase.Step(pStmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; } while (Rc == 100); // SQLITE_ROW
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { sql = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { sql += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(sql); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return sql; }
+        if (NativeDatabase.Prepare(db, command, -1, ref statement, ref tail) > 0) { sql = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(sql); NativeDatabase.CloseDatabase(db); return sql; }
+        do { rc = NativeDatabase.Step(statement); resultCode = (DbDiagnostics.SqliteResultCode)rc; } while (rc == (int)DbDiagnostics.SqliteResultCode.ROW);
+        if (resultCode == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(statement); }
+        else if (resultCode > DbDiagnostics.SqliteResultCode.Ok && resultCode < DbDiagnostics.SqliteResultCode.ROW) { sql = NativeDatabase.GetErrorMessage(db); if (statement.ErrorMessage != null) { sql += ":" + statement.ErrorMessage; } ServerHost.WriteLog(sql); NativeDatabase.FinalizeStatement(statement); NativeDatabase.CloseDatabase(db); return sql; }
         NativeDatabase.CloseDatabase(db);
         return null;
     }
 
     public static bool InitializeSchema()
     {
-        NativeDatabase.Database sqlite3 = new NativeDatabase.Database();
-        int Rc = 196614;
-        NativeDatabase.OpenV2(Settings.CacheDirectory, out sqlite3, Rc, "", "", "main");
-        Stmt sqlite3_stmt = null;
-        string pzErr = null;
-        DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
+        NativeDatabase.Database db = new NativeDatabase.Database();
+        int rc = 196614;
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, rc, "", "", "main");
+        Stmt statement = null;
+        string tail = null;
+        DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
         string sql = string.Empty;
-        string Err = string.Empty;
+        string error = string.Empty;
         RunCommand(EntityTableSql);
         RunCommand(EntityLinkTableSql);
         RunCommand(TaskTableSql);
         RunCommand(ExtraTableSql);
         RunCommand(BuildAttachSql());
 
-        NativeDatabase.Exec(sqlite3, EntitySeedSql, (NativeDatabase.RowCallback)null, null, ref Err);
-        NativeDatabase.GetErrorMessage(sqlite3);
-        int I = 0;
+        NativeDatabase.Exec(db, EntitySeedSql, (NativeDatabase.RowCallback)null, null, ref error);
+        NativeDatabase.GetErrorMessage(db);
+        int count = 0;
         sql = "select count(*) from main.entity;";
-        if (NativeDatabase.Prepare(sqlite3, sql, -1, ref sqlite3_stmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(sqlite3); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(sqlite3); return false; }
-        do { Rc = NativeDatabase.Step(sqlite3_stmt); RcNext = (DbDiagnostics.SqliteResultCode)Rc; if (Rc == 100) { I = (int)NativeDatabase.ColumnInt64(sqlite3_stmt, 0); } } while (Rc == 100); // SQLITE_ROW
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(sqlite3_stmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(sqlite3); if (sqlite3_stmt.ErrorMessage != null) { Err += ":" + sqlite3_stmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(sqlite3_stmt); NativeDatabase.CloseDatabase(sqlite3); return false; }
-        if (I < 4) { ServerHost.WriteLog("cannot found the first 4 classes: core.entity, core.entityRight, core.flag, core.project!"); return false; }
-        NativeDatabase.CloseDatabase(sqlite3);
+        if (NativeDatabase.Prepare(db, sql, -1, ref statement, ref tail) > 0) { error = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(error); NativeDatabase.CloseDatabase(db); return false; }
+        do { rc = NativeDatabase.Step(statement); resultCode = (DbDiagnostics.SqliteResultCode)rc; if (rc == (int)DbDiagnostics.SqliteResultCode.ROW) { count = (int)NativeDatabase.ColumnInt64(statement, 0); } } while (rc == (int)DbDiagnostics.SqliteResultCode.ROW);
+        if (resultCode == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(statement); }
+        else if (resultCode > DbDiagnostics.SqliteResultCode.Ok && resultCode < DbDiagnostics.SqliteResultCode.ROW) { error = NativeDatabase.GetErrorMessage(db); if (statement.ErrorMessage != null) { error += ":" + statement.ErrorMessage; } ServerHost.WriteLog(error); NativeDatabase.FinalizeStatement(statement); NativeDatabase.CloseDatabase(db); return false; }
+        if (count < 4) { ServerHost.WriteLog("cannot found the first 4 classes: core.entity, core.entityRight, core.flag, core.project!"); return false; }
+        NativeDatabase.CloseDatabase(db);
         return true;
     }
 
@@ -68,123 +68,123 @@ internal class CommandProcessor
     #region cachce 
     public static bool LoadPages()
     {
-        ServerHost.ServiceRegistry.Clear();
+        ServerHost.DatabaseRegistry.Clear();
 
         NativeDatabase.Database db = new NativeDatabase.Database();
-        int Rc = 196614;
-        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
-        Stmt pStmt = null;
-        string pzErr = null;
-        DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
-        string Err = string.Empty;
+        int rc = 196614;
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, rc, "", "", "sezam_core");
+        Stmt statement = null;
+        string tail = null;
+        DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
+        string error = string.Empty;
         string sql = string.Empty;
         sql = "Select * from entity where flags&0x1<>1 order by type asc, name asc limit 1000000;";
-        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref statement, ref tail) > 0) { error = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(error); NativeDatabase.CloseDatabase(db); return false; }
+        while ((rc = NativeDatabase.Step(statement)) == (int)DbDiagnostics.SqliteResultCode.ROW)
         {
-            ArchiveEntry cNd = new ArchiveEntry();
-            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
+            ArchiveEntry entry = new ArchiveEntry();
+            for (int i = 0; i < NativeDatabase.ColumnCount(statement); i++)
             {
-                string Name = NativeDatabase.ColumnName(pStmt, I);
-                object Value = NativeDatabase.ColumnText(pStmt, I);
-                switch (Fnv1aHasher.ComputeHash(Name))
+                string columnName = NativeDatabase.ColumnName(statement, i);
+                object columnValue = NativeDatabase.ColumnText(statement, i);
+                switch (Fnv1aHasher.ComputeHash(columnName))
                 {
                     case 1700157787U://{ "id", dr.intId },
-                        if (Name == "id") { cNd.FileName = Value.ToString(); }
+                        if (columnName == "id") { entry.FileName = columnValue.ToString(); }
                         break;
 
                     case 4201882325U://{ "name", dr.text },
-                        if (Name == "name") { cNd.Label = Value.ToString(); }
+                        if (columnName == "name") { entry.Label = columnValue.ToString(); }
                         break;
 
                     case 2485283368U://{ "type", dr.text },
-                        if (Name == "type") { cNd.SourceFolder = Value.ToString(); }
+                        if (columnName == "type") { entry.SourceFolder = columnValue.ToString(); }
                         break;
 
                     case 1610471560U://{ "value", dr.text },
-                        if (Name == "value") { cNd.SourceFile = Value.ToString(); }
+                        if (columnName == "value") { entry.SourceFile = columnValue.ToString(); }
                         break;
 
                     case 2391198667U://{ "project", dr.text },
-                        if (Name == "project") { cNd.Target = Value.ToString(); }
+                        if (columnName == "project") { entry.Target = columnValue.ToString(); }
                         break;
 
                     case 1202781175U://{ "isEnum", dr.intId },
-                        if (Name == "isEnum")
+                        if (columnName == "isEnum")
                         {
-                            int B = 0;
-                            Int32.TryParse(Value.ToString(), out B);
-                            if (B > 0 && !cNd.FileName.Equals("1", StringComparison.OrdinalIgnoreCase))
-                            { cNd.Overwrite = true; }
-                            else { cNd.Overwrite = false; }
+                            int number = 0;
+                            Int32.TryParse(columnValue.ToString(), out number);
+                            if (number > 0 && !entry.FileName.Equals("1", StringComparison.OrdinalIgnoreCase))
+                            { entry.Overwrite = true; }
+                            else { entry.Overwrite = false; }
                         }
                         break;
 
                     case 6222351U://{ "flags", dr.intId },
-                        if (Name == "flags")
+                        if (columnName == "flags")
                         {
-                            int B = 0;
-                            Int32.TryParse(Value.ToString(), out B);
-                            cNd.Status = B;
+                            int number = 0;
+                            Int32.TryParse(columnValue.ToString(), out number);
+                            entry.Status = number;
                         }
                         break;
                 }
             }
 
-            ServerHost.ServiceRegistry.TryAdd(cNd.FileName, cNd);
+            ServerHost.DatabaseRegistry.TryAdd(entry.FileName, entry);
 
         }
-        RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        resultCode = (DbDiagnostics.SqliteResultCode)rc;
+        if (resultCode == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(statement); }
+        else if (resultCode > DbDiagnostics.SqliteResultCode.Ok && resultCode < DbDiagnostics.SqliteResultCode.ROW) { error = NativeDatabase.GetErrorMessage(db); if (statement.ErrorMessage != null) { error += ":" + statement.ErrorMessage; } ServerHost.WriteLog(error); NativeDatabase.FinalizeStatement(statement); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
 
     }
 
     public static bool LoadItems()
     {
-        ServerHost.SubscriberRegistry.Clear();
+        ServerHost.AttachmentRegistry.Clear();
 
         NativeDatabase.Database db = new NativeDatabase.Database();
-        int Rc = 196614;
-        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "main", "");
-        Stmt pStmt = null;
-        string pzErr = null;
-        DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
-        string Err = string.Empty;
+        int rc = 196614;
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, rc, "", "main", "");
+        Stmt statement = null;
+        string tail = null;
+        DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
+        string error = string.Empty;
         string sql = string.Empty;
-        List<ExtractTarget> cneL = new List<ExtractTarget>();
+        List<ExtractTarget> targets = new List<ExtractTarget>();
         sql = "Select * from card where flags&0x1<>1 order by id limit 1000000;";
-        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref statement, ref tail) > 0) { error = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(error); NativeDatabase.CloseDatabase(db); return false; }
+        while ((rc = NativeDatabase.Step(statement)) == (int)DbDiagnostics.SqliteResultCode.ROW)
         {
-            ExtractTarget cNe = new ExtractTarget();
-            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
+            ExtractTarget target = new ExtractTarget();
+            for (int i = 0; i < NativeDatabase.ColumnCount(statement); i++)
             {
-                string Name = NativeDatabase.ColumnName(pStmt, I);
-                object Value = NativeDatabase.ColumnText(pStmt, I);
-                switch (Name)
+                string columnName = NativeDatabase.ColumnName(statement, i);
+                object columnValue = NativeDatabase.ColumnText(statement, i);
+                switch (columnName)
                 {
                     case "userKey":
-                        cNe.Id = Value.ToString().Trim();
+                        target.Id = columnValue.ToString().Trim();
                         break;
 
                     case "entityType":
-                        cNe.Name = Value.ToString();
+                        target.Name = columnValue.ToString();
                         break;
 
                     case "entityName":
-                        cNe.Path = Value.ToString();
+                        target.Path = columnValue.ToString();
                         break;
 
                     case "right":
-                        cNe.Argument = Value.ToString();
+                        target.Argument = columnValue.ToString();
                         break;
 
                     case "flags":
-                        Int32 B0 = 0;
-                        Int32.TryParse(Value.ToString(), out B0);
-                        cNe.Weight = B0;
+                        Int32 flags = 0;
+                        Int32.TryParse(columnValue.ToString(), out flags);
+                        target.Weight = flags;
                         break;
 
                     default:
@@ -192,71 +192,71 @@ internal class CommandProcessor
                 }
             }
 
-            cneL.Add(cNe);
+            targets.Add(target);
 
         }
-        RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE)
+        resultCode = (DbDiagnostics.SqliteResultCode)rc;
+        if (resultCode == DbDiagnostics.SqliteResultCode.DONE)
         {
-            foreach (EntityKeyValue cEkv in ServerHost.ServiceRegistry)
-            { ServerHost.SubscriberRegistry.TryAdd(cEkv.Key, cneL.Where(t => (t.Id.Equals(cEkv.Key))).ToList()); }
-            NativeDatabase.FinalizeStatement(pStmt);
+            foreach (EntityKeyValue database in ServerHost.DatabaseRegistry)
+            { ServerHost.AttachmentRegistry.TryAdd(database.Key, targets.Where(t => (t.Id.Equals(database.Key))).ToList()); }
+            NativeDatabase.FinalizeStatement(statement);
         }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        else if (resultCode > DbDiagnostics.SqliteResultCode.Ok && resultCode < DbDiagnostics.SqliteResultCode.ROW) { error = NativeDatabase.GetErrorMessage(db); if (statement.ErrorMessage != null) { error += ":" + statement.ErrorMessage; } ServerHost.WriteLog(error); NativeDatabase.FinalizeStatement(statement); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
     }
 
     public static bool LoadEntries()
     {
-        ServerHost.ProviderRegistry.Clear();
+        ServerHost.UserRegistry.Clear();
 
         NativeDatabase.Database db = new NativeDatabase.Database();
-        int Rc = 196614;
-        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
-        Stmt pStmt = null;
-        string pzErr = null;
-        DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
-        string Err = string.Empty;
+        int rc = 196614;
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, rc, "", "", "sezam_core");
+        Stmt statement = null;
+        string tail = null;
+        DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
+        string error = string.Empty;
         string sql = string.Empty;
         sql = "Select * from task order by id;";
-        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref statement, ref tail) > 0) { error = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(error); NativeDatabase.CloseDatabase(db); return false; }
+        while ((rc = NativeDatabase.Step(statement)) == (int)DbDiagnostics.SqliteResultCode.ROW)
         {
-            RetryPolicy cNf = new RetryPolicy();
-            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
+            RetryPolicy user = new RetryPolicy();
+            for (int i = 0; i < NativeDatabase.ColumnCount(statement); i++)
             {
-                string Name = NativeDatabase.ColumnName(pStmt, I);
-                object Value = NativeDatabase.ColumnText(pStmt, I);
-                switch (Name)
+                string columnName = NativeDatabase.ColumnName(statement, i);
+                object columnValue = NativeDatabase.ColumnText(statement, i);
+                switch (columnName)
                 {
                     case "category":
-                        cNf.PrimaryKey = Value.ToString();
+                        user.UserName = columnValue.ToString();
                         break;
 
                     case "clientKey":
-                        cNf.SecondaryKey = Value.ToString();
+                        user.KeyHash = columnValue.ToString();
                         break;
 
                     case "reqData":
-                        Int32 B0 = 0;
-                        Int32.TryParse(Value.ToString(), out B0);
-                        cNf.MaxAttempts = B0;
+                        Int32 level = 0;
+                        Int32.TryParse(columnValue.ToString(), out level);
+                        user.AuthorizationLevel = level;
                         break;
 
                     case "isDbNoBlocking":
-                        if (Value.ToString() == "1") { cNf.BackoffSeconds = 1; }
-                        else { cNf.BackoffSeconds = 0; }
+                        if (columnValue.ToString() == "1") { user.DbNoBlocking = 1; }
+                        else { user.DbNoBlocking = 0; }
                         break;
 
                     case "isProcessNoBlocking":
-                        if (Value.ToString() == "1") { cNf.Jitter = 1; }
-                        else { cNf.Jitter = 0; }
+                        if (columnValue.ToString() == "1") { user.ProcessNoBlocking = 1; }
+                        else { user.ProcessNoBlocking = 0; }
                         break;
 
                     case "flags":
-                        Int32 B1 = 0;
-                        Int32.TryParse(Value.ToString(), out B1);
-                        cNf.Timeout = B1;
+                        Int32 status = 0;
+                        Int32.TryParse(columnValue.ToString(), out status);
+                        user.Status = status;
                         break;
 
                     default:
@@ -264,175 +264,175 @@ internal class CommandProcessor
                 }
             }
 
-            ServerHost.ProviderRegistry.TryAdd(cNf.PrimaryKey, cNf);
+            ServerHost.UserRegistry.TryAdd(user.UserName, user);
         }
-        RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        resultCode = (DbDiagnostics.SqliteResultCode)rc;
+        if (resultCode == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(statement); }
+        else if (resultCode > DbDiagnostics.SqliteResultCode.Ok && resultCode < DbDiagnostics.SqliteResultCode.ROW) { error = NativeDatabase.GetErrorMessage(db); if (statement.ErrorMessage != null) { error += ":" + statement.ErrorMessage; } ServerHost.WriteLog(error); NativeDatabase.FinalizeStatement(statement); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db);
         return true;
     }
 
-    public static bool LoadListings(string xId = "")
+    public static bool LoadListings(string entityId = "")
     {
-        if (string.IsNullOrWhiteSpace(xId)) { ServerHost.ListenerRegistry.Clear(); }
+        if (string.IsNullOrWhiteSpace(entityId)) { ServerHost.GrantRegistry.Clear(); }
 
         // update Cache
-        if (!string.IsNullOrWhiteSpace(xId)) { List<Account> cNgLarb; ServerHost.ListenerRegistry.TryRemove(xId, out cNgLarb); }
+        if (!string.IsNullOrWhiteSpace(entityId)) { List<Account> removed; ServerHost.GrantRegistry.TryRemove(entityId, out removed); }
 
         NativeDatabase.Database db = new NativeDatabase.Database();
-        int Rc = 196614;
-        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, Rc, "", "", "sezam_core");
-        Stmt pStmt = null;
-        string pzErr = null;
-        DbDiagnostics.SqliteResultCode RcNext = DbDiagnostics.SqliteResultCode.Ok;
-        string Err = string.Empty;
+        int rc = 196614;
+        NativeDatabase.OpenV2(Settings.CacheDirectory, out db, rc, "", "", "sezam_core");
+        Stmt statement = null;
+        string tail = null;
+        DbDiagnostics.SqliteResultCode resultCode = DbDiagnostics.SqliteResultCode.Ok;
+        string error = string.Empty;
         string sql = string.Empty;
         sql = "Select * from col";
-        if (xId.Trim().Length > 0)
+        if (entityId.Trim().Length > 0)
         {
-            long EntityId;
-            if (!long.TryParse(xId.Trim(), out EntityId)) { ServerHost.WriteLog("invalid entity id"); return false; }
-            sql += " where entityId=" + EntityId + "";
+            long id;
+            if (!long.TryParse(entityId.Trim(), out id)) { ServerHost.WriteLog("invalid entity id"); return false; }
+            sql += " where entityId=" + id + "";
         }
         sql += " order by entityId,flags desc,name";
-        if (NativeDatabase.Prepare(db, sql, -1, ref pStmt, ref pzErr) > 0) { Err = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(Err); NativeDatabase.CloseDatabase(db); return false; }
-        while ((Rc = NativeDatabase.Step(pStmt)) == 100) // SQLITE_ROW
+        if (NativeDatabase.Prepare(db, sql, -1, ref statement, ref tail) > 0) { error = NativeDatabase.GetErrorMessage(db); ServerHost.WriteLog(error); NativeDatabase.CloseDatabase(db); return false; }
+        while ((rc = NativeDatabase.Step(statement)) == (int)DbDiagnostics.SqliteResultCode.ROW)
         {
-            Account Ng = new Account();
-            for (int I = 0; I < NativeDatabase.ColumnCount(pStmt); I++)
+            Account grant = new Account();
+            for (int i = 0; i < NativeDatabase.ColumnCount(statement); i++)
             {
-                string Name = NativeDatabase.ColumnName(pStmt, I);
-                object Value = NativeDatabase.ColumnText(pStmt, I);
-                Int32 B0 = -1;
-                switch (Fnv1aHasher.ComputeHash(Name))
+                string columnName = NativeDatabase.ColumnName(statement, i);
+                object columnValue = NativeDatabase.ColumnText(statement, i);
+                Int32 number = -1;
+                switch (Fnv1aHasher.ComputeHash(columnName))
                 {
                     case 470340825U:
-                        if (Name == Module.os<string>(2005014289u)) { Ng.DisplayName = Value.ToString(); }
+                        if (columnName == Module.os<string>(2005014289u)) { grant.DisplayName = columnValue.ToString(); }
                         break;
 
                     case 1700157787U:
-                        if (Name == Module.os<string>(1387064819u)) { Ng.UserName = Value.ToString(); }
+                        if (columnName == Module.os<string>(1387064819u)) { grant.UserName = columnValue.ToString(); }
                         break;
 
                     case 2602745460U:
-                        if (Name == Module.ov<string>(1029549262u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Level = B0; B0 = -1; }
+                        if (columnName == Module.ov<string>(1029549262u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Level = number; number = -1; }
                         break;
 
                     case 1549929917U:
-                        if (Name == Module.ov<string>(2824650211u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Tier = B0; B0 = -1; }
+                        if (columnName == Module.ov<string>(2824650211u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Tier = number; number = -1; }
                         break;
 
                     case 2612052972U:
-                        if (Name == Module.ot<string>(4217829399u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Quota = B0; B0 = -1; }
+                        if (columnName == Module.ot<string>(4217829399u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Quota = number; number = -1; }
                         break;
 
                     case 2972235851U:
-                        if (Name == Module.os<string>(1739252321u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Rank = B0; B0 = -1; }
+                        if (columnName == Module.os<string>(1739252321u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Rank = number; number = -1; }
                         break;
 
                     case 739821363U:
-                        if (Name == Module.os<string>(1677457374u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Weight = B0; B0 = -1; }
+                        if (columnName == Module.os<string>(1677457374u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Weight = number; number = -1; }
                         break;
 
                     case 3956430728U:
-                        if (Name == Module.ow<string>(1887854607u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Score = B0; B0 = -1; }
+                        if (columnName == Module.ow<string>(1887854607u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Score = number; number = -1; }
                         break;
 
                     case 3485154004U:
-                        if (Name == Module.ow<string>(2766205219u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Limit = B0; B0 = -1; }
+                        if (columnName == Module.ow<string>(2766205219u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Limit = number; number = -1; }
                         break;
 
                     case 2682479018U:
-                        if (Name == Module.ow<string>(3644555831u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Priority = B0; B0 = -1; }
+                        if (columnName == Module.ow<string>(3644555831u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Priority = number; number = -1; }
                         break;
 
                     case 2686539661U:
-                        if (Name == Module.ow<string>(227939147u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Slot = B0; B0 = -1; }
+                        if (columnName == Module.ow<string>(227939147u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Slot = number; number = -1; }
                         break;
 
                     case 1816677931U:
-                        if (Name == Module.ov<string>(2431472481u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Index = B0; B0 = -1; }
+                        if (columnName == Module.ov<string>(2431472481u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Index = number; number = -1; }
                         break;
 
                     case 1316470948U:
-                        if (Name == Module.ow<string>(1984640371u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Capacity = B0; B0 = -1; }
+                        if (columnName == Module.ow<string>(1984640371u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Capacity = number; number = -1; }
                         break;
 
                     case 1792066623U:
-                        if (Name == Module.os<string>(3253447002u)) { Int32.TryParse(Value.ToString(), out B0); Ng.Version = B0; B0 = -1; }
+                        if (columnName == Module.os<string>(3253447002u)) { Int32.TryParse(columnValue.ToString(), out number); grant.Version = number; number = -1; }
                         break;
                 }
             }
-            if (!ServerHost.ListenerRegistry.ContainsKey(Ng.DisplayName)) { ServerHost.ListenerRegistry.TryAdd(Ng.DisplayName, new List<Account>()); }
-            if (ServerHost.ListenerRegistry.ContainsKey(Ng.DisplayName)) { ServerHost.ListenerRegistry[Ng.DisplayName].Add(Ng); }
+            if (!ServerHost.GrantRegistry.ContainsKey(grant.DisplayName)) { ServerHost.GrantRegistry.TryAdd(grant.DisplayName, new List<Account>()); }
+            if (ServerHost.GrantRegistry.ContainsKey(grant.DisplayName)) { ServerHost.GrantRegistry[grant.DisplayName].Add(grant); }
         }
-        RcNext = (DbDiagnostics.SqliteResultCode)Rc;
-        if (RcNext == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(pStmt); }
-        else if (RcNext > DbDiagnostics.SqliteResultCode.Ok && RcNext < DbDiagnostics.SqliteResultCode.ROW) { Err = NativeDatabase.GetErrorMessage(db); if (pStmt.ErrorMessage != null) { Err += ":" + pStmt.ErrorMessage; } ServerHost.WriteLog(Err); NativeDatabase.FinalizeStatement(pStmt); NativeDatabase.CloseDatabase(db); return false; }
+        resultCode = (DbDiagnostics.SqliteResultCode)rc;
+        if (resultCode == DbDiagnostics.SqliteResultCode.DONE) { NativeDatabase.FinalizeStatement(statement); }
+        else if (resultCode > DbDiagnostics.SqliteResultCode.Ok && resultCode < DbDiagnostics.SqliteResultCode.ROW) { error = NativeDatabase.GetErrorMessage(db); if (statement.ErrorMessage != null) { error += ":" + statement.ErrorMessage; } ServerHost.WriteLog(error); NativeDatabase.FinalizeStatement(statement); NativeDatabase.CloseDatabase(db); return false; }
         NativeDatabase.CloseDatabase(db); return true;
     }
     #endregion
     #endregion
 
     #region command 
-    public static bool ParseCommand(ref ServerRequest Request)
+    public static bool ParseCommand(ref ServerRequest request)
     {
-        string Cmd = Request.Payload.Trim();
-        if (Cmd.EndsWith(Module.os<string>(1569896925u))) { Cmd = Cmd.Substring(0, Cmd.Length - 1); }
-        string[] Separators = { Module.ot<string>(2561264788u) };
-        string[] Parts = Cmd.Split(Separators, StringSplitOptions.RemoveEmptyEntries);
-        if (Parts.Length > 2 && Parts[0] != null && Parts[0].Trim().Equals(Module.os<string>(2837279758u), StringComparison.OrdinalIgnoreCase) && CommandKinds.Contains(Parts[1].ToLowerInvariant()))
+        string command = request.CommandText.Trim();
+        if (command.EndsWith(Module.os<string>(1569896925u))) { command = command.Substring(0, command.Length - 1); }
+        string[] separators = { Module.ot<string>(2561264788u) };
+        string[] parts = command.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length > 2 && parts[0] != null && parts[0].Trim().Equals(Module.os<string>(2837279758u), StringComparison.OrdinalIgnoreCase) && CommandKinds.Contains(parts[1].ToLowerInvariant()))
         {
-            string Kind = Parts[1].Trim().ToLowerInvariant();
-            if (Kind == Module.ov<string>(1048950986u))
+            string kind = parts[1].Trim().ToLowerInvariant();
+            if (kind == Module.ov<string>(1048950986u))
             {
-                if (Parts[2].Trim().Length > 1 && Parts[2].Trim().Length < 41 && NativeDatabase.IsValidFolderName(Parts[2].Trim()))
+                if (parts[2].Trim().Length > 1 && parts[2].Trim().Length < 41 && NativeDatabase.IsValidFolderName(parts[2].Trim()))
                 {
-                    string Ret = CreateDatabase(Parts[2]);
-                    if (Ret != null) { Request.Label = Ret; }
+                    string error = CreateDatabase(parts[2]);
+                    if (error != null) { request.Message = error; }
                     return true;
                 }
-                Request.Label = Module.ow<string>(3741341595u);
+                request.Message = Module.ow<string>(3741341595u);
                 return true;
             }
-            else if (Kind == Module.ot<string>(3469023628u))
+            else if (kind == Module.ot<string>(3469023628u))
             {
-                if (Parts.Length != 5 || string.IsNullOrWhiteSpace(Parts[3]) || Parts[3].Trim().ToLowerInvariant() != Module.ot<string>(4253765036u))
-                { Request.Label = Module.ou<string>(330534569u); return true; }
-                if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[4]) || Parts[2].Trim().Length < 2 || Parts[4].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[4].Trim().Length > 40 || !NativeDatabase.IsValidFolderName(Parts[2]))
-                { Request.Label = Module.ow<string>(1739036593u); return true; }
-                if (!PatternExists(Parts[4].Trim()))
-                { Request.Label = string.Format(Module.ot<string>(150270474u), Parts[4]); return true; }
-                if (Parts[2].Trim().Length > 1 && Parts[2].Trim().Length < 41 && NativeDatabase.IsValidFolderName(Parts[2].Trim()))
+                if (parts.Length != 5 || string.IsNullOrWhiteSpace(parts[3]) || parts[3].Trim().ToLowerInvariant() != Module.ot<string>(4253765036u))
+                { request.Message = Module.ou<string>(330534569u); return true; }
+                if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[4]) || parts[2].Trim().Length < 2 || parts[4].Trim().Length < 2 || parts[2].Trim().Length > 40 || parts[4].Trim().Length > 40 || !NativeDatabase.IsValidFolderName(parts[2]))
+                { request.Message = Module.ow<string>(1739036593u); return true; }
+                if (!PatternExists(parts[4].Trim()))
+                { request.Message = string.Format(Module.ot<string>(150270474u), parts[4]); return true; }
+                if (parts[2].Trim().Length > 1 && parts[2].Trim().Length < 41 && NativeDatabase.IsValidFolderName(parts[2].Trim()))
                 {
-                    string Ret = CreateEntity(Parts[2].Trim(), Parts[4].Trim());
-                    if (Ret != null) { Request.Label = Ret; }
+                    string error = CreateEntity(parts[2].Trim(), parts[4].Trim());
+                    if (error != null) { request.Message = error; }
                     return true;
                 }
-                Request.Label = Module.ov<string>(4162734381u);
+                request.Message = Module.ov<string>(4162734381u);
                 return true;
             }
-            else if (Kind == Module.os<string>(1440626564u))
+            else if (kind == Module.os<string>(1440626564u))
             {
-                if (Parts.Length != 6 || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || Parts[3].Trim().ToLowerInvariant() != Module.ot<string>(620740390u) || Parts[4].Trim().ToLowerInvariant() != Module.ov<string>(2027708741u))
-                { Request.Label = Module.ov<string>(3245722390u); return true; }
-                if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || string.IsNullOrWhiteSpace(Parts[5]) || Parts[2].Trim().Length < 2 || Parts[5].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(Parts[2]))
-                { Request.Label = Module.ou<string>(2056298698u); return true; }
-                string Ret = CreateEntityRecord(Parts[2].Trim(), Parts[5].Trim());
-                if (Ret != null) { Request.Label = Ret; }
+                if (parts.Length != 6 || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || parts[3].Trim().ToLowerInvariant() != Module.ot<string>(620740390u) || parts[4].Trim().ToLowerInvariant() != Module.ov<string>(2027708741u))
+                { request.Message = Module.ov<string>(3245722390u); return true; }
+                if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 2 || parts[5].Trim().Length < 2 || parts[2].Trim().Length > 40 || parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(parts[2]))
+                { request.Message = Module.ou<string>(2056298698u); return true; }
+                string error = CreateEntityRecord(parts[2].Trim(), parts[5].Trim());
+                if (error != null) { request.Message = error; }
                 return true;
             }
             return true;
         }
-        if (Parts.Length == 6 && Parts[0] != null && Parts[0].Trim().Equals(Module.ot<string>(4047300455u), StringComparison.OrdinalIgnoreCase) && Parts[1] != null && Parts[1].Trim().Equals(Module.os<string>(1440626564u), StringComparison.OrdinalIgnoreCase))
+        if (parts.Length == 6 && parts[0] != null && parts[0].Trim().Equals(Module.ot<string>(4047300455u), StringComparison.OrdinalIgnoreCase) && parts[1] != null && parts[1].Trim().Equals(Module.os<string>(1440626564u), StringComparison.OrdinalIgnoreCase))
         {
-            if (Parts.Length != 6 || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || Parts[3].Trim().ToLowerInvariant() != Module.ot<string>(620740390u) || Parts[4].Trim().ToLowerInvariant() != Module.ow<string>(1619333523u))
-            { Request.Label = Module.ou<string>(1983166113u); return true; }
-            if (string.IsNullOrWhiteSpace(Parts[2]) || string.IsNullOrWhiteSpace(Parts[3]) || string.IsNullOrWhiteSpace(Parts[4]) || string.IsNullOrWhiteSpace(Parts[5]) || Parts[2].Trim().Length < 2 || Parts[5].Trim().Length < 2 || Parts[2].Trim().Length > 40 || Parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(Parts[2]))
-            { Request.Label = Module.ow<string>(1808725134u); return true; }
-            string Ret = EditEntityComment(Parts[2].Trim(), Parts[5].Trim());
-            if (Ret != null) { Request.Label = Ret; }
+            if (parts.Length != 6 || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || parts[3].Trim().ToLowerInvariant() != Module.ot<string>(620740390u) || parts[4].Trim().ToLowerInvariant() != Module.ow<string>(1619333523u))
+            { request.Message = Module.ou<string>(1983166113u); return true; }
+            if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 2 || parts[5].Trim().Length < 2 || parts[2].Trim().Length > 40 || parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(parts[2]))
+            { request.Message = Module.ow<string>(1808725134u); return true; }
+            string error = EditEntityComment(parts[2].Trim(), parts[5].Trim());
+            if (error != null) { request.Message = error; }
             return true;
         }
         return false;
@@ -452,20 +452,20 @@ internal class CommandProcessor
 
     private static bool PatternExists(string pattern)
     {
-        if (ServerHost.ServiceRegistry.ContainsKey(pattern)) { return true; }
+        if (ServerHost.DatabaseRegistry.ContainsKey(pattern)) { return true; }
         return false;
     }
 
     private static bool EntityExists(string entity, string pattern)
     {
-        if (ServerHost.ServiceRegistry.ContainsKey(entity))
+        if (ServerHost.DatabaseRegistry.ContainsKey(entity))
         {
-            if (ServerHost.ServiceRegistry[entity].Label.Equals(pattern, StringComparison.OrdinalIgnoreCase)) { return true; }
-            if (ServerHost.SubscriberRegistry.ContainsKey(entity))
+            if (ServerHost.DatabaseRegistry[entity].Label.Equals(pattern, StringComparison.OrdinalIgnoreCase)) { return true; }
+            if (ServerHost.AttachmentRegistry.ContainsKey(entity))
             {
-                foreach (ExtractTarget cNe in ServerHost.SubscriberRegistry[entity])
+                foreach (ExtractTarget target in ServerHost.AttachmentRegistry[entity])
                 {
-                    if (cNe.Name.Equals(pattern, StringComparison.OrdinalIgnoreCase)) { return true; }
+                    if (target.Name.Equals(pattern, StringComparison.OrdinalIgnoreCase)) { return true; }
                 }
                 return false;
             }
@@ -476,7 +476,7 @@ internal class CommandProcessor
 
     private static bool TaskExists(string entity)
     {
-        if (ServerHost.ProviderRegistry.ContainsKey(entity.Trim())) { return true; }
+        if (ServerHost.UserRegistry.ContainsKey(entity.Trim())) { return true; }
         return false;
     }
     #endregion
@@ -499,7 +499,7 @@ internal class CommandProcessor
         {
             File.Create(Path.Combine(dataPath, pattern + ".sqlite"), 1, FileOptions.RandomAccess).Close();
         }
-        catch (Exception e2) { return e2.Message; }
+        catch (Exception e) { return e.Message; }
         string sql = "ATTACH DATABASE \"" + pattern + "\" AS head; ATTACH DATABASE \"" + dataPath + "\\" + pattern + ".sqlite\" AS data;";
         sql += "VACUUM head; VACUUM data; VACUUM;";
 
@@ -509,48 +509,48 @@ internal class CommandProcessor
         LoadPages(); return null;
     }
 
-    private static string CreateEntity(string Entity, string Pattern)
+    private static string CreateEntity(string entity, string pattern)
     {
-        if (!PatternExists(Pattern)) { return string.Format("ERROR: pattern '{0}' not found!", Pattern); }
-        else if (EntityExists(Pattern, Entity)) { return string.Format("ERROR: entity '{0}' already exist in pattern '{1}'!!", Entity, Pattern); }
+        if (!PatternExists(pattern)) { return string.Format("ERROR: pattern '{0}' not found!", pattern); }
+        else if (EntityExists(pattern, entity)) { return string.Format("ERROR: entity '{0}' already exist in pattern '{1}'!!", entity, pattern); }
 
-        string dataPath = Path.Combine(ServerHost.ServiceRegistry[Pattern].SourceFolder, Entity + @".sqlite");
-        try { if (!Directory.Exists(ServerHost.ServiceRegistry[Pattern].SourceFolder)) return "ERROR: pattern Path: " + ServerHost.ServiceRegistry[Pattern].SourceFolder; }
+        string dataPath = Path.Combine(ServerHost.DatabaseRegistry[pattern].SourceFolder, entity + @".sqlite");
+        try { if (!Directory.Exists(ServerHost.DatabaseRegistry[pattern].SourceFolder)) return "ERROR: pattern Path: " + ServerHost.DatabaseRegistry[pattern].SourceFolder; }
         catch (Exception e) { return e.Message; }
         try { if (File.Exists(dataPath)) { return string.Format("ERROR: data file for entity '{0}' already exist!", dataPath); } }
-        catch (Exception e2) { return e2.Message; }
-        string ret = RunCommand(string.Concat(Module.ot<string>(410969174u) + Pattern + Module.ow<string>(1250927856u) + Entity + Module.ow<string>(3536311414u) + dataPath + Module.os<string>(39304859u), Module.os<string>(831347255u)));
+        catch (Exception e) { return e.Message; }
+        string ret = RunCommand(string.Concat(Module.ot<string>(410969174u) + pattern + Module.ow<string>(1250927856u) + entity + Module.ow<string>(3536311414u) + dataPath + Module.os<string>(39304859u), Module.os<string>(831347255u)));
         if (ret != null) { return ret; }
         LoadItems(); return null;
     }
 
-    private static string CreateEntityRecord(string xEntity, string Comment)
+    private static string CreateEntityRecord(string entity, string comment)
     {
-        if (TaskExists(xEntity)) { return string.Format("ERROR: entity '{0}' already exist!", xEntity); }
-        Comment = ServerHost.ComputeSha256Hex(Comment);
-        string ret = RunCommand(@"SELECT head.createEntity('" + xEntity.Trim() + @"','" + Comment + @"');");
+        if (TaskExists(entity)) { return string.Format("ERROR: entity '{0}' already exist!", entity); }
+        comment = ServerHost.ComputeSha256Hex(comment);
+        string ret = RunCommand(@"SELECT head.createEntity('" + entity.Trim() + @"','" + comment + @"');");
         if (ret != null) { return ret; }
         LoadEntries(); return null;
     }
 
-    private static string EditEntityComment(string xEntity, string Comment)
+    private static string EditEntityComment(string entity, string comment)
     {
-        if (!TaskExists(xEntity)) { return string.Format("ERROR: entity '{0}' not exist!", xEntity); }
-        Comment = ServerHost.ComputeSha256Hex(Comment);
-        string ret = RunCommand("SELECT editEntityComment('" + Comment + "','" + xEntity + "');");
+        if (!TaskExists(entity)) { return string.Format("ERROR: entity '{0}' not exist!", entity); }
+        comment = ServerHost.ComputeSha256Hex(comment);
+        string ret = RunCommand("SELECT editEntityComment('" + comment + "','" + entity + "');");
         if (ret != null) { return ret; }
         LoadEntries(); return null;
     }
 
     private static string BuildAttachSql()
     {
-        string Folder = "";
-        string FileName = "";
-        try { Folder = Path.GetDirectoryName(Settings.CacheDirectory); }
-        catch { Folder = ""; }
-        try { FileName = Path.GetFileName(Settings.CacheDirectory); }
-        catch { FileName = ""; }
-        return Module.os<string>(1584983433u) + Folder + Module.os<string>(3875697043u) + FileName + Module.os<string>(1399598592u);
+        string folder = "";
+        string fileName = "";
+        try { folder = Path.GetDirectoryName(Settings.CacheDirectory); }
+        catch { folder = ""; }
+        try { fileName = Path.GetFileName(Settings.CacheDirectory); }
+        catch { fileName = ""; }
+        return Module.os<string>(1584983433u) + folder + Module.os<string>(3875697043u) + fileName + Module.os<string>(1399598592u);
     }
 
     #endregion

@@ -49,7 +49,7 @@ internal class DatabaseCommands
 						step = NativeDatabase.Step(statement);
 						resultCode = (DbDiagnostics.SqliteResultCode)step;
 					}
-					while (step == 100);
+					while (step == (int)DbDiagnostics.SqliteResultCode.ROW);
 					if (step > 0 && step < 100)
 					{
 						message = NativeDatabase.GetErrorMessage(handle);
@@ -123,7 +123,7 @@ internal class DatabaseCommands
 					{
 						step = NativeDatabase.Step(statement);
 						resultCode = (DbDiagnostics.SqliteResultCode)step;
-						if (step != 100)
+						if (step != (int)DbDiagnostics.SqliteResultCode.ROW)
 						{
 							break;
 						}
@@ -194,7 +194,7 @@ internal class DatabaseCommands
 	public static bool HandleRequest(ref ServerRequest request)
 	{
 		string result = string.Empty;
-		string payload = request.Payload.Trim();
+		string payload = request.CommandText.Trim();
 		if (payload.EndsWith(Module.ov<string>(3589953236u)))
 		{
 			payload = payload.Substring(0, payload.Length - 1);
@@ -212,9 +212,9 @@ internal class DatabaseCommands
 				string keyHash = string.Empty;
 				if ((parts.Length == 3 || parts.Length == 6) && parts[2].Trim().Length > 1 && parts[2].Trim().Length < 256 && NativeDatabase.IsValidFolderName(parts[2].Trim()))
 				{
-					if (!request.CommandName.Equals(Module.ot<string>(2810939603u), StringComparison.OrdinalIgnoreCase))
+					if (!request.DatabaseName.Equals(Module.ot<string>(2810939603u), StringComparison.OrdinalIgnoreCase))
 					{
-						request.Label = Module.ou<string>(2752037748u);
+						request.Message = Module.ou<string>(2752037748u);
 						return true;
 					}
 					if (parts.Length == 6 && parts[3].Trim().ToLowerInvariant() == Module.ov<string>(1008819816u) && parts[4].Trim().ToLowerInvariant() == Module.ov<string>(2780212886u) && parts[5].Trim().Length > 1 && parts[5].Trim().Length < 256)
@@ -224,34 +224,34 @@ internal class DatabaseCommands
 					result = CreateDatabase(parts[2], keyHash);
 					if (result != null)
 					{
-						request.Label = result;
+						request.Message = result;
 					}
 					return true;
 				}
-				request.Label = Module.ot<string>(4246599776u);
+				request.Message = Module.ot<string>(4246599776u);
 				return true;
 			}
 			if (action == Module.ow<string>(1555842620u))
 			{
 				if (parts.Length != 3 || string.IsNullOrWhiteSpace(parts[2]) || parts[2].Trim().Length < 1 || parts[2].Trim().Length > 255 || !NativeDatabase.IsValidFolderName(parts[2]))
 				{
-					request.Label = Module.os<string>(1687806352u);
+					request.Message = Module.os<string>(1687806352u);
 					return true;
 				}
-				if (request.CommandName.Equals(Module.os<string>(585846284u), StringComparison.OrdinalIgnoreCase))
+				if (request.DatabaseName.Equals(Module.os<string>(585846284u), StringComparison.OrdinalIgnoreCase))
 				{
-					request.Label = Module.ot<string>(3333107667u);
+					request.Message = Module.ot<string>(3333107667u);
 					return true;
 				}
-				if (!HasService(request.CommandName))
+				if (!HasService(request.DatabaseName))
 				{
-					request.Label = string.Format(Module.os<string>(2689059277u), request.CommandName);
+					request.Message = string.Format(Module.os<string>(2689059277u), request.DatabaseName);
 					return true;
 				}
-				result = AttachFile(parts[2].Trim(), request.CommandName);
+				result = AttachFile(parts[2].Trim(), request.DatabaseName);
 				if (result != null)
 				{
-					request.Label = result;
+					request.Message = result;
 				}
 				return true;
 			}
@@ -259,23 +259,23 @@ internal class DatabaseCommands
 			{
 				if (parts.Length != 6 || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || parts[3].Trim().ToLowerInvariant() != Module.os<string>(4153555825u) || parts[4].Trim().ToLowerInvariant() != Module.os<string>(2874444118u))
 				{
-					request.Label = Module.os<string>(285104751u);
+					request.Message = Module.os<string>(285104751u);
 					return true;
 				}
 				if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 1 || parts[5].Trim().Length < 1 || parts[2].Trim().Length > 255 || parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(parts[2]))
 				{
-					request.Label = Module.os<string>(532284539u);
+					request.Message = Module.os<string>(532284539u);
 					return true;
 				}
-				if (!request.CommandName.Equals(Module.ov<string>(1229882123u), StringComparison.OrdinalIgnoreCase))
+				if (!request.DatabaseName.Equals(Module.ov<string>(1229882123u), StringComparison.OrdinalIgnoreCase))
 				{
-					request.Label = Module.ow<string>(3331281233u);
+					request.Message = Module.ow<string>(3331281233u);
 					return true;
 				}
 				result = CreateUser(parts[2].Trim(), parts[5].Trim());
 				if (result != null)
 				{
-					request.Label = result;
+					request.Message = result;
 				}
 				return true;
 			}
@@ -289,71 +289,71 @@ internal class DatabaseCommands
 			{
 				if (!string.IsNullOrWhiteSpace(parts[2]) && HasService(parts[2]))
 				{
-					if (!request.CommandName.Trim().Equals(Module.ot<string>(2810939603u), StringComparison.OrdinalIgnoreCase))
+					if (!request.DatabaseName.Trim().Equals(Module.ot<string>(2810939603u), StringComparison.OrdinalIgnoreCase))
 					{
-						request.Label = Module.ov<string>(235143651u);
+						request.Message = Module.ov<string>(235143651u);
 						return true;
 					}
 					if (parts[2].Trim().Equals(Module.ow<string>(699183741u), StringComparison.OrdinalIgnoreCase))
 					{
-						request.Label = Module.ou<string>(3559795436u);
+						request.Message = Module.ou<string>(3559795436u);
 						return true;
 					}
 					result = DropDatabase(parts[2]);
 					if (result != null)
 					{
-						request.Label = result;
+						request.Message = result;
 					}
 					return true;
 				}
-				request.Label = Module.os<string>(897005814u);
+				request.Message = Module.os<string>(897005814u);
 				return true;
 			}
 			if (action == Module.ov<string>(3700203310u))
 			{
-				if (request.CommandName.Trim().Equals(Module.ow<string>(699183741u), StringComparison.OrdinalIgnoreCase))
+				if (request.DatabaseName.Trim().Equals(Module.ow<string>(699183741u), StringComparison.OrdinalIgnoreCase))
 				{
-					request.Label = Module.ou<string>(3103111976u);
+					request.Message = Module.ou<string>(3103111976u);
 					return true;
 				}
 				if (string.IsNullOrWhiteSpace(parts[2]))
 				{
-					request.Label = Module.ow<string>(2538257732u);
+					request.Message = Module.ow<string>(2538257732u);
 					return true;
 				}
-				if (HasEntry(request.CommandName.Trim(), parts[2].Trim()))
+				if (HasEntry(request.DatabaseName.Trim(), parts[2].Trim()))
 				{
-					result = DetachFile(request.CommandName.Trim(), parts[2].Trim());
+					result = DetachFile(request.DatabaseName.Trim(), parts[2].Trim());
 					if (result != null)
 					{
-						request.Label = result;
+						request.Message = result;
 					}
 					return true;
 				}
-				request.Label = string.Format(Module.ot<string>(2365381439u), parts[2], request.CommandName);
+				request.Message = string.Format(Module.ot<string>(2365381439u), parts[2], request.DatabaseName);
 				return true;
 			}
 			if (action == Module.os<string>(1440626564u))
 			{
-				if (!request.CommandName.Trim().Equals(Module.ou<string>(1555419530u), StringComparison.OrdinalIgnoreCase))
+				if (!request.DatabaseName.Trim().Equals(Module.ou<string>(1555419530u), StringComparison.OrdinalIgnoreCase))
 				{
-					request.Label = Module.ot<string>(2546382278u);
+					request.Message = Module.ot<string>(2546382278u);
 					return true;
 				}
 				if (string.IsNullOrWhiteSpace(parts[2]))
 				{
-					request.Label = Module.ow<string>(174825799u);
+					request.Message = Module.ow<string>(174825799u);
 					return true;
 				}
 				if (!HasUser(parts[2].Trim()))
 				{
-					request.Label = Module.ov<string>(2793777329u);
+					request.Message = Module.ov<string>(2793777329u);
 					return true;
 				}
 				result = DropUser(parts[2].Trim());
 				if (result != null)
 				{
-					request.Label = result;
+					request.Message = result;
 				}
 				return true;
 			}
@@ -363,31 +363,31 @@ internal class DatabaseCommands
 		{
 			if (parts.Length != 6 || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || parts[3].Trim().ToLowerInvariant() != Module.ow<string>(3848504914u) || parts[4].Trim().ToLowerInvariant() != Module.ov<string>(2027708741u))
 			{
-				request.Label = Module.ot<string>(367206950u);
+				request.Message = Module.ot<string>(367206950u);
 				return true;
 			}
 			if (string.IsNullOrWhiteSpace(parts[2]) || string.IsNullOrWhiteSpace(parts[3]) || string.IsNullOrWhiteSpace(parts[4]) || string.IsNullOrWhiteSpace(parts[5]) || parts[2].Trim().Length < 2 || parts[5].Trim().Length < 2 || parts[2].Trim().Length > 40 || parts[5].Trim().Length > 1024 || !NativeDatabase.IsValidFolderName(parts[2]))
 			{
-				request.Label = Module.ow<string>(1808725134u);
+				request.Message = Module.ow<string>(1808725134u);
 				return true;
 			}
-			if (!request.CommandName.Equals(Module.os<string>(585846284u), StringComparison.OrdinalIgnoreCase))
+			if (!request.DatabaseName.Equals(Module.os<string>(585846284u), StringComparison.OrdinalIgnoreCase))
 			{
-				request.Label = Module.ow<string>(1924248287u);
+				request.Message = Module.ow<string>(1924248287u);
 				return true;
 			}
 			result = ChangeUserKey(parts[2].Trim(), parts[5].Trim());
 			if (result != null)
 			{
-				request.Label = result;
+				request.Message = result;
 			}
 			return true;
 		}
 		if (parts.Length > 6 && parts.Length < 22 && parts[0] != null && parts[0].Trim().Equals(Module.ow<string>(483920480u), StringComparison.OrdinalIgnoreCase))
 		{
-			if (!request.CommandName.Equals(Module.ou<string>(1555419530u), StringComparison.OrdinalIgnoreCase))
+			if (!request.DatabaseName.Equals(Module.ou<string>(1555419530u), StringComparison.OrdinalIgnoreCase))
 			{
-				request.Label = Module.ou<string>(1048036406u);
+				request.Message = Module.ou<string>(1048036406u);
 				return true;
 			}
 			int index = 1;
@@ -397,26 +397,26 @@ internal class DatabaseCommands
 			}
 			if (index >= parts.Length - 4)
 			{
-				request.Label = Module.ov<string>(3107900856u);
+				request.Message = Module.ov<string>(3107900856u);
 				return true;
 			}
 			string database = string.Empty;
 			if (string.IsNullOrWhiteSpace(parts[index + 2]) || !HasService(parts[index + 2]))
 			{
-				request.Label = string.Format(Module.ot<string>(2139295722u), parts[index + 2]);
+				request.Message = string.Format(Module.ot<string>(2139295722u), parts[index + 2]);
 				return true;
 			}
 			database = parts[index + 2].Trim();
 			string user = string.Empty;
 			if (string.IsNullOrWhiteSpace(parts[index + 4]) || !HasUser(parts[index + 4]))
 			{
-				request.Label = string.Format(Module.ot<string>(1524421931u), parts[index + 4]);
+				request.Message = string.Format(Module.ot<string>(1524421931u), parts[index + 4]);
 				return true;
 			}
 			user = parts[index + 4].Trim();
 			if (string.IsNullOrWhiteSpace(parts[index]) || !parts[index].Trim().Equals(Module.ov<string>(3050784236u), StringComparison.OrdinalIgnoreCase) || string.IsNullOrWhiteSpace(parts[index + 1]) || !parts[index + 1].Trim().Equals(Module.ot<string>(3153981472u), StringComparison.OrdinalIgnoreCase) || string.IsNullOrWhiteSpace(parts[index + 3]) || !parts[index + 3].Trim().Equals(Module.ou<string>(995231790u), StringComparison.OrdinalIgnoreCase))
 			{
-				request.Label = Module.os<string>(2250446241u);
+				request.Message = Module.os<string>(2250446241u);
 				return true;
 			}
 			string joined = string.Empty;
@@ -434,7 +434,7 @@ internal class DatabaseCommands
 				matcher.Word = permission;
 				if (!KnownPermissions.Any(matcher.Matches))
 				{
-					request.Label = string.Format(Module.os<string>(2930190658u), matcher.Word);
+					request.Message = string.Format(Module.os<string>(2930190658u), matcher.Word);
 					return true;
 				}
 			}
@@ -442,7 +442,7 @@ internal class DatabaseCommands
 			string queryResult = Execute(sql);
 			if (queryResult != null)
 			{
-				request.Label = queryResult;
+				request.Message = queryResult;
 				return true;
 			}
 			foreach (string permission in permissions)
@@ -551,9 +551,9 @@ internal class DatabaseCommands
 		}
 		if (parts.Length > 6 && parts.Length < 22 && parts[0] != null && parts[0].Trim().Equals(Module.ov<string>(1302656471u), StringComparison.OrdinalIgnoreCase))
 		{
-			if (!request.CommandName.Equals(Module.os<string>(585846284u), StringComparison.OrdinalIgnoreCase))
+			if (!request.DatabaseName.Equals(Module.os<string>(585846284u), StringComparison.OrdinalIgnoreCase))
 			{
-				request.Label = Module.ow<string>(3819389970u);
+				request.Message = Module.ow<string>(3819389970u);
 				return true;
 			}
 			int index = 1;
@@ -563,26 +563,26 @@ internal class DatabaseCommands
 			}
 			if (index >= parts.Length - 4)
 			{
-				request.Label = Module.os<string>(3160973061u);
+				request.Message = Module.os<string>(3160973061u);
 				return true;
 			}
 			string database = string.Empty;
 			if (string.IsNullOrWhiteSpace(parts[index + 2]) || !HasService(parts[index + 2]))
 			{
-				request.Label = string.Format(Module.ow<string>(4213811762u), parts[index + 2]);
+				request.Message = string.Format(Module.ow<string>(4213811762u), parts[index + 2]);
 				return true;
 			}
 			database = parts[index + 2].Trim();
 			string user = string.Empty;
 			if (string.IsNullOrWhiteSpace(parts[index + 4]) || !HasUser(parts[index + 4]))
 			{
-				request.Label = string.Format(Module.ou<string>(683043615u), parts[index + 4]);
+				request.Message = string.Format(Module.ou<string>(683043615u), parts[index + 4]);
 				return true;
 			}
 			user = parts[index + 4].Trim();
 			if (string.IsNullOrWhiteSpace(parts[index]) || !parts[index].Trim().Equals(Module.ot<string>(232504306u), StringComparison.OrdinalIgnoreCase) || string.IsNullOrWhiteSpace(parts[index + 1]) || !parts[index + 1].Trim().Equals(Module.os<string>(803657955u), StringComparison.OrdinalIgnoreCase) || string.IsNullOrWhiteSpace(parts[index + 3]) || !parts[index + 3].Trim().Equals(Module.ot<string>(3742730194u), StringComparison.OrdinalIgnoreCase))
 			{
-				request.Label = Module.ot<string>(1305501474u);
+				request.Message = Module.ot<string>(1305501474u);
 				return true;
 			}
 			string joined = string.Empty;
@@ -600,13 +600,13 @@ internal class DatabaseCommands
 				matcher.Word = permission;
 				if (!KnownPermissions.Any(matcher.Matches))
 				{
-					request.Label = string.Format(Module.ov<string>(3805058677u), matcher.Word);
+					request.Message = string.Format(Module.ov<string>(3805058677u), matcher.Word);
 					return true;
 				}
 			}
 			if (!HasAccess(user, database))
 			{
-				request.Label = string.Format(Module.ot<string>(2372546699u), user, database);
+				request.Message = string.Format(Module.ot<string>(2372546699u), user, database);
 				return true;
 			}
 			string sql = string.Empty;
@@ -614,7 +614,7 @@ internal class DatabaseCommands
 			string queryResult = Execute(sql);
 			if (queryResult != null)
 			{
-				request.Label = queryResult;
+				request.Message = queryResult;
 				return true;
 			}
 			foreach (string permission in permissions)
@@ -738,7 +738,7 @@ internal class DatabaseCommands
 
 	private static bool HasService(string serviceName)
 	{
-		if (ServerHost.ServiceRegistry.ContainsKey(serviceName))
+		if (ServerHost.DatabaseRegistry.ContainsKey(serviceName))
 		{
 			return true;
 		}
@@ -747,15 +747,15 @@ internal class DatabaseCommands
 
 	private static bool HasEntry(string serviceName, string entryName)
 	{
-		if (ServerHost.ServiceRegistry.ContainsKey(serviceName))
+		if (ServerHost.DatabaseRegistry.ContainsKey(serviceName))
 		{
-			if (ServerHost.ServiceRegistry[serviceName].Label.Equals(entryName, StringComparison.OrdinalIgnoreCase))
+			if (ServerHost.DatabaseRegistry[serviceName].Label.Equals(entryName, StringComparison.OrdinalIgnoreCase))
 			{
 				return true;
 			}
-			if (ServerHost.SubscriberRegistry.ContainsKey(serviceName))
+			if (ServerHost.AttachmentRegistry.ContainsKey(serviceName))
 			{
-				foreach (ExtractTarget item in ServerHost.SubscriberRegistry[serviceName])
+				foreach (ExtractTarget item in ServerHost.AttachmentRegistry[serviceName])
 				{
 					if (item.Name.Equals(entryName, StringComparison.OrdinalIgnoreCase))
 					{
@@ -771,7 +771,7 @@ internal class DatabaseCommands
 
 	private static bool HasUser(string userName)
 	{
-		if (ServerHost.ProviderRegistry.ContainsKey(userName.Trim()))
+		if (ServerHost.UserRegistry.ContainsKey(userName.Trim()))
 		{
 			return true;
 		}
@@ -782,9 +782,9 @@ internal class DatabaseCommands
 	{
 		ColumnMatcher matcher = new ColumnMatcher();
 		matcher.ColumnName = databaseName;
-		if (ServerHost.ListenerRegistry.ContainsKey(userName.Trim()))
+		if (ServerHost.GrantRegistry.ContainsKey(userName.Trim()))
 		{
-			if (ServerHost.ListenerRegistry[userName.Trim()].Any(matcher.Matches))
+			if (ServerHost.GrantRegistry[userName.Trim()].Any(matcher.Matches))
 			{
 				return true;
 			}
@@ -825,9 +825,9 @@ internal class DatabaseCommands
 		{
 			File.Create(Path.Combine(folder, name + Module.os<string>(3117760294u)), 1, FileOptions.RandomAccess).Close();
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			return ex2.Message;
+			return ex.Message;
 		}
 		string sql = Module.os<string>(2234048856u) + name + Module.ou<string>(419020535u);
 		sql = sql + Module.ov<string>(1172442514u) + folder + Module.ow<string>(290348952u) + name + Module.ow<string>(2568453774u);
@@ -852,7 +852,7 @@ internal class DatabaseCommands
 			entry.Overwrite = false;
 			entry.Status = 1;
 			entry.Target = keyHash;
-			ServerHost.ServiceRegistry.TryAdd(name, entry);
+			ServerHost.DatabaseRegistry.TryAdd(name, entry);
 			if (!string.IsNullOrWhiteSpace(keyHash))
 			{
 				string keySql = Module.ow<string>(249775355u) + keyHash + Module.ot<string>(498384285u);
@@ -875,12 +875,12 @@ internal class DatabaseCommands
 		{
 			return string.Format(Module.os<string>(2802737152u), entryName, serviceName);
 		}
-		string filePath = Path.Combine(ServerHost.ServiceRegistry[serviceName].SourceFolder, entryName + Module.ov<string>(2518134261u));
+		string filePath = Path.Combine(ServerHost.DatabaseRegistry[serviceName].SourceFolder, entryName + Module.ov<string>(2518134261u));
 		try
 		{
-			if (!Directory.Exists(ServerHost.ServiceRegistry[serviceName].SourceFolder))
+			if (!Directory.Exists(ServerHost.DatabaseRegistry[serviceName].SourceFolder))
 			{
-				return Module.os<string>(1653263746u) + ServerHost.ServiceRegistry[serviceName].SourceFolder;
+				return Module.os<string>(1653263746u) + ServerHost.DatabaseRegistry[serviceName].SourceFolder;
 			}
 		}
 		catch (Exception ex)
@@ -894,9 +894,9 @@ internal class DatabaseCommands
 				return string.Format(Module.os<string>(4119013219u), filePath);
 			}
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			return ex2.Message;
+			return ex.Message;
 		}
 		string error = Execute(Module.ow<string>(1999197843u) + serviceName + Module.ov<string>(2832257788u) + entryName + Module.ow<string>(3536311414u) + filePath + Module.os<string>(39304859u) + Module.ov<string>(973317790u));
 		if (error != null)
@@ -907,9 +907,9 @@ internal class DatabaseCommands
 		{
 			File.Create(filePath, 1, FileOptions.None).Close();
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			return ex3.Message;
+			return ex.Message;
 		}
 		try
 		{
@@ -919,7 +919,7 @@ internal class DatabaseCommands
 			target.Path = filePath;
 			target.Argument = string.Empty;
 			target.Weight = 1;
-			ServerHost.SubscriberRegistry.GetOrAdd(serviceName, new List<ExtractTarget>()).Add(target);
+			ServerHost.AttachmentRegistry.GetOrAdd(serviceName, new List<ExtractTarget>()).Add(target);
 		}
 		catch
 		{
@@ -943,13 +943,13 @@ internal class DatabaseCommands
 		try
 		{
 			RetryPolicy policy = new RetryPolicy();
-			policy.PrimaryKey = userName;
-			policy.SecondaryKey = key;
-			policy.BackoffSeconds = 1;
-			policy.Jitter = 1;
-			policy.MaxAttempts = 0;
-			policy.Timeout = 1;
-			ServerHost.ProviderRegistry.TryAdd(userName, policy);
+			policy.UserName = userName;
+			policy.KeyHash = key;
+			policy.DbNoBlocking = 1;
+			policy.ProcessNoBlocking = 1;
+			policy.AuthorizationLevel = 0;
+			policy.Status = 1;
+			ServerHost.UserRegistry.TryAdd(userName, policy);
 		}
 		catch
 		{
@@ -969,18 +969,18 @@ internal class DatabaseCommands
 		{
 			return error;
 		}
-		if (ServerHost.ProviderRegistry.ContainsKey(userName))
+		if (ServerHost.UserRegistry.ContainsKey(userName))
 		{
-			ServerHost.ProviderRegistry[userName].SecondaryKey = key;
+			ServerHost.UserRegistry[userName].KeyHash = key;
 		}
 		return null;
 	}
 
 	private static string DropDatabase(string name)
 	{
-		if (ServerHost.ServiceRegistry.ContainsKey(name))
+		if (ServerHost.DatabaseRegistry.ContainsKey(name))
 		{
-			NativeDatabase.CloseDatabase(ServerHost.ServiceRegistry[name].Archive);
+			NativeDatabase.CloseDatabase(ServerHost.DatabaseRegistry[name].Archive);
 			string error = Execute(Module.ov<string>(838032115u) + Module.os<string>(1986432109u) + name + Module.ou<string>(3716774466u) + Module.ow<string>(2364504691u) + name + Module.ow<string>(1046978773u) + Module.ov<string>(3018703217u) + name + Module.os<string>(3055528388u) + Module.ov<string>(454997821u));
 			if (error != null)
 			{
@@ -988,7 +988,7 @@ internal class DatabaseCommands
 			}
 			try
 			{
-				List<ExtractTarget> targets = ServerHost.SubscriberRegistry[name];
+				List<ExtractTarget> targets = ServerHost.AttachmentRegistry[name];
 				foreach (ExtractTarget item in targets)
 				{
 					if (File.Exists(item.Path))
@@ -996,14 +996,14 @@ internal class DatabaseCommands
 						File.Delete(item.Path);
 					}
 				}
-				ServerHost.SubscriberRegistry.TryRemove(name, out targets);
+				ServerHost.AttachmentRegistry.TryRemove(name, out targets);
 			}
 			catch
 			{
 			}
 			try
 			{
-				ArchiveEntry entry = ServerHost.ServiceRegistry[name];
+				ArchiveEntry entry = ServerHost.DatabaseRegistry[name];
 				string path = Path.Combine(entry.SourceFolder, entry.SourceFile);
 				if (File.Exists(path))
 				{
@@ -1031,7 +1031,7 @@ internal class DatabaseCommands
 			try
 			{
 				ArchiveEntry removed;
-				ServerHost.ServiceRegistry.TryRemove(name, out removed);
+				ServerHost.DatabaseRegistry.TryRemove(name, out removed);
 			}
 			catch
 			{
@@ -1045,22 +1045,22 @@ internal class DatabaseCommands
 		EntryQuery query = new EntryQuery();
 		query.PageName = serviceName;
 		new List<ExtractTarget>();
-		if (!ServerHost.ServiceRegistry.ContainsKey(query.PageName))
+		if (!ServerHost.DatabaseRegistry.ContainsKey(query.PageName))
 		{
 			return string.Format(Module.ov<string>(1673011470u), query.PageName);
 		}
-		if (!ServerHost.SubscriberRegistry.ContainsKey(query.PageName))
+		if (!ServerHost.AttachmentRegistry.ContainsKey(query.PageName))
 		{
 			return string.Format(Module.ou<string>(2192949759u), query.PageName);
 		}
-		foreach (ExtractTarget item in ServerHost.SubscriberRegistry[query.PageName].Where(query.EntryFilter ?? (query.EntryFilter = query.IsOwnedBy)))
+		foreach (ExtractTarget item in ServerHost.AttachmentRegistry[query.PageName].Where(query.EntryFilter ?? (query.EntryFilter = query.IsOwnedBy)))
 		{
 			try
 			{
 				if (item.Id.Equals(query.PageName, StringComparison.OrdinalIgnoreCase) && item.Name.Equals(entryName, StringComparison.OrdinalIgnoreCase))
 				{
 					string sql = Module.ot<string>(684123750u) + entryName + Module.ou<string>(3716774466u);
-					NativeDatabase.Exec(ServerHost.ServiceRegistry[query.PageName].Archive, sql, 0, 0, 0);
+					NativeDatabase.Exec(ServerHost.DatabaseRegistry[query.PageName].Archive, sql, 0, 0, 0);
 					sql = Module.ot<string>(2834528701u) + query.PageName + Module.ot<string>(827204971u);
 					string error = Execute(sql);
 					if (error != null)
@@ -1071,7 +1071,7 @@ internal class DatabaseCommands
 					{
 						File.Delete(item.Path);
 					}
-					ServerHost.SubscriberRegistry[query.PageName].Remove(item);
+					ServerHost.AttachmentRegistry[query.PageName].Remove(item);
 					break;
 				}
 			}
@@ -1084,7 +1084,7 @@ internal class DatabaseCommands
 
 	private static string DropUser(string userName)
 	{
-		if (!ServerHost.ProviderRegistry.ContainsKey(userName))
+		if (!ServerHost.UserRegistry.ContainsKey(userName))
 		{
 			return string.Format(Module.ot<string>(1270227164u), userName);
 		}
@@ -1093,15 +1093,13 @@ internal class DatabaseCommands
 		{
 			return error;
 		}
-		if (ServerHost.ListenerRegistry.ContainsKey(userName))
+		if (ServerHost.GrantRegistry.ContainsKey(userName))
 		{
-			List<Account> accounts = new List<Account>();
-			ServerHost.ListenerRegistry.TryRemove(userName, out accounts);
+			ServerHost.GrantRegistry.TryRemove(userName, out _);
 		}
-		if (ServerHost.ProviderRegistry.ContainsKey(userName))
+		if (ServerHost.UserRegistry.ContainsKey(userName))
 		{
-			RetryPolicy policy = new RetryPolicy();
-			ServerHost.ProviderRegistry.TryRemove(userName, out policy);
+			ServerHost.UserRegistry.TryRemove(userName, out _);
 		}
 		return null;
 	}

@@ -37,9 +37,9 @@ internal class DbDiagnostics
     }
 
     #region Global
-    public static string ErrorName(int Err)
+    public static string ErrorName(int code)
     {
-        string[] Errors = {"OK", "ERROR", "INTERNAL", "PERM", "ABORT", "BUSY", /*  0, 1, 2, 3, 4, 5 */
+        string[] names = {"OK", "ERROR", "INTERNAL", "PERM", "ABORT", "BUSY", /*  0, 1, 2, 3, 4, 5 */
                             "LOCKED", "NOMEM", "READONLY", "INTERRUPT", "IOERR", "CORRUPT", /*  6, 7, 8, 9, 10, 11 */
                             "NOTFOUND", "FULL", "CANTOPEN", "PROTOCOL", "EMPTY", "SCHEMA", /* 12, 13, 14, 15, 16, 17 */
                             "TOOBIG", "CONSTRAINT", "MISMATCH", "MISUSE", "NOLFS", "AUTH",  /* 18, 19, 20, 21, 22, 23 */
@@ -47,10 +47,10 @@ internal class DbDiagnostics
                             Module.ow<string>(399385517u), Module.ou<string>(4149255120u), Module.os<string>(236349555u), /* 27, 28, 29 */
                             Module.os<string>(3072868710u), Module.ot<string>(2205767043u), Module.ot<string>(1310573416u), /* 30, 31, 32 */
                             Module.ov<string>(1654937468u) };  /* 33 */
-        Err &= 0xff;
-        if (Err == (int)SqliteResultCode.ROW || Err == (int)SqliteResultCode.DONE) { return ((SqliteResultCode)Err).ToString(); }
-        if (Err >= 0 && Err < Errors.Length && Errors[Err] != "")
-        { return Errors[Err]; }
+        code &= 0xff;
+        if (code == (int)SqliteResultCode.ROW || code == (int)SqliteResultCode.DONE) { return ((SqliteResultCode)code).ToString(); }
+        if (code >= 0 && code < names.Length && names[code] != "")
+        { return names[code]; }
         return "UNKNOWN";
     }
     #endregion
@@ -58,13 +58,13 @@ internal class DbDiagnostics
     #region Report
     static List<string> LogLines = new List<string>();
     static object LogLock = new object();
-    public static Int32 AppendLog(string Report, string Cmd = "", string Entity = "", Int32 Rows = 0)
+    public static Int32 AppendLog(string report, string command = "", string entity = "", Int32 rows = 0)
     {
-        Int32 Avg = 0;
-        StringBuilder cSb = new StringBuilder(); 
-        cSb.Append(DateTime.UtcNow.ToString() + "|" ); cSb.Append(Report + "|" ); cSb.Append(Cmd + "|" ); cSb.Append(Entity + "|"); cSb.Append(Rows + "\r\n");
-        lock (LogLock) { LogLines.Add(cSb.ToString()); Avg = LogLines.Count + 250; } cSb.Clear(); cSb = null;
-        return Avg;
+        Int32 code = 0;
+        StringBuilder line = new StringBuilder(); 
+        line.Append(DateTime.UtcNow.ToString() + "|" ); line.Append(report + "|" ); line.Append(command + "|" ); line.Append(entity + "|"); line.Append(rows + "\r\n");
+        lock (LogLock) { LogLines.Add(line.ToString()); code = LogLines.Count + 250; }
+        return code;
     }
     #endregion
 }

@@ -17,89 +17,88 @@ internal class PacketBuilder
     /// <returns>
     /// Success, or Internal Server error
     /// </returns>
-    public byte[] BuildBasicResponse(ref CommandRequest A)
+    public byte[] BuildBasicResponse(ref CommandRequest request)
     {
-        List<byte> _BytesTransport = new List<byte>();
-        if (String.IsNullOrWhiteSpace(A.Collection))
+        List<byte> packet = new List<byte>();
+        if (String.IsNullOrWhiteSpace(request.Collection))
         {
-            // A is passed by ref, so this default Collection is also seen by the caller after the
+            // The request is passed by ref, so this default Collection is also seen by the caller after the
             // call.
-            A.Collection = NameValuePair.GetNameValuePair(1,"Status");
+            request.Collection = NameValuePair.GetNameValuePair(1,"Status");
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Token.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
-        foreach (byte _Byte in Encoding.UTF8.GetBytes(A.Collection))
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Token.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+        foreach (byte value in Encoding.UTF8.GetBytes(request.Collection))
         {
             // Bytes are only added while the whole packet is under 110 bytes. The loop keeps
             // running but drops the rest, so the token, separator and text together take at most
             // 110 bytes.
-            if (_BytesTransport.Count < 110)
+            if (packet.Count < 110)
             {
-                _BytesTransport.Add(_Byte);
+                packet.Add(value);
             }
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Format.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Format.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
         // Pads the header with zero bytes up to 140. If the header is already 140 bytes or longer,
         // nothing is added and the header is not cut.
-        for (int _Index = _BytesTransport.Count; _Index < 140; _Index++)
+        for (int index = packet.Count; index < 140; index++)
         {
-            _BytesTransport.Add(Convert.ToByte((Char)0));
+            packet.Add(Convert.ToByte((Char)0));
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
         // The whole packet is decoded and searched. The end marker is only added when it does not
         // already appear anywhere in it.
-        if (Encoding.UTF8.GetString(_BytesTransport.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
+        if (Encoding.UTF8.GetString(packet.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
         {
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
         }
 
-        return _BytesTransport.ToArray();
+        return packet.ToArray();
     }
 
     /// <summary>
     /// Provide a text response byte array to a request
     /// </summary>
-    /// <param name="A">
+    /// <param name="request">
     /// The CommandRequest
     /// </param>
     /// <returns>
     /// Text Response Byte Array
     /// </returns>
-    public byte[] BuildTextResponse(ref CommandRequest A)
+    public byte[] BuildTextResponse(ref CommandRequest request)
     {
-        List<byte> _BytesTransport = new List<byte>();
-        AccessService _AccessService = new AccessService();
-        string _Result = _AccessService.BuildResponse(ref A);
-        if (String.IsNullOrWhiteSpace(_Result))
+        List<byte> packet = new List<byte>();
+        string text = new AccessService().BuildResponse(ref request);
+        if (String.IsNullOrWhiteSpace(text))
         {
             // An empty or whitespace result is replaced, so the text slot is never empty.
-            _Result = NameValuePair.GetNameValuePair(1,"OK");
+            text = NameValuePair.GetNameValuePair(1,"OK");
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Token.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
-        foreach (byte _Byte in Encoding.UTF8.GetBytes(_Result))
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Token.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+        foreach (byte value in Encoding.UTF8.GetBytes(text))
         {
-            if (_BytesTransport.Count < 110)
+            if (packet.Count < 110)
             {
-                _BytesTransport.Add(_Byte);
+                packet.Add(value);
             }
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Format.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
-        for (int _Index = _BytesTransport.Count; _Index < 140; _Index++)
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Format.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+        for (int index = packet.Count; index < 140; index++)
         {
-            _BytesTransport.Add(Convert.ToByte((Char)0));
+            packet.Add(Convert.ToByte((Char)0));
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
-        if (Encoding.UTF8.GetString(_BytesTransport.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
+        if (Encoding.UTF8.GetString(packet.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
         {
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
         }
 
-        return _BytesTransport.ToArray();
+        return packet.ToArray();
     }
 
     /// <summary>
@@ -108,161 +107,155 @@ internal class PacketBuilder
     /// <returns>
     /// The result sets response, or the basic response when there are none
     /// </returns>
-    public byte[] BuildResultSetResponse(ref CommandRequest A)
+    public byte[] BuildResultSetResponse(ref CommandRequest request)
     {
-        List<BribeRelResultSet> _ResultSets = new List<BribeRelResultSet>();
-        QueryHandler _QueryHandler = new QueryHandler();
-        _ResultSets = _QueryHandler.ExecuteCommand(ref A);
-        // Null result sets give the basic reply instead, which may set A.Collection to its default
-        // value.
-        if (_ResultSets == null)
+        List<BribeRelResultSet> resultSets = new QueryHandler().ExecuteCommand(ref request);
+        // Null result sets give the basic reply instead, which may set request.Collection to its
+        // default value.
+        if (resultSets == null)
         {
-            return BuildBasicResponse(ref A);
+            return BuildBasicResponse(ref request);
         }
 
-        List<byte> _BytesTransport = new List<byte>();
+        List<byte> packet = new List<byte>();
 
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Token.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Token.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
         // The header slot holds the collection name, or NonSpecific when there is none. Either way
         // it shares the 110-byte limit.
-        if (!String.IsNullOrWhiteSpace(A.Collection))
+        if (!String.IsNullOrWhiteSpace(request.Collection))
         {
-            foreach (byte _Byte in Encoding.UTF8.GetBytes(A.Collection))
+            foreach (byte value in Encoding.UTF8.GetBytes(request.Collection))
             {
-                if (_BytesTransport.Count < 110)
+                if (packet.Count < 110)
                 {
-                    _BytesTransport.Add(_Byte);
+                    packet.Add(value);
                 }
             }
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
         }
         else
         {
-            foreach (byte _Byte in Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.NonSpecific))
+            foreach (byte value in Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.NonSpecific))
             {
-                if (_BytesTransport.Count < 110)
+                if (packet.Count < 110)
                 {
-                    _BytesTransport.Add(_Byte);
+                    packet.Add(value);
                 }
             }
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Format.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
-        for (int _Index = _BytesTransport.Count; _Index < 140; _Index++)
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Format.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+        for (int index = packet.Count; index < 140; index++)
         {
-            _BytesTransport.Add(Convert.ToByte((Char)0));
+            packet.Add(Convert.ToByte((Char)0));
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
-        ResultSetExporter _Exporter = new ResultSetExporter();
-        switch (A.Format)
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
+        switch (request.Format)
         {
             // None is handled the same way as Binary.
             case ResponseFormats.None:
             case ResponseFormats.Binary:
-                byte[] _ResultSetBinary = ServerHost.Serialize(_ResultSets.ToArray());
-                _BytesTransport.AddRange(_ResultSetBinary);
+                packet.AddRange(ServerHost.Serialize(resultSets.ToArray()));
                 break;
             case ResponseFormats.XML:
-                _BytesTransport.AddRange(Encoding.UTF8.GetBytes(_Exporter.ExportXml(_ResultSets)));
+                packet.AddRange(Encoding.UTF8.GetBytes(new ResultSetExporter().ExportXml(resultSets)));
                 break;
             case ResponseFormats.JSON:
-                _BytesTransport.AddRange(Encoding.UTF8.GetBytes(_Exporter.ExportJson(_ResultSets)));
+                packet.AddRange(Encoding.UTF8.GetBytes(new ResultSetExporter().ExportJson(resultSets)));
                 break;
         }
         // A binary payload can happen to contain the end marker's bytes. In that case no marker is
         // added after it.
-        if (Encoding.UTF8.GetString(_BytesTransport.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
+        if (Encoding.UTF8.GetString(packet.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
         {
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
         }
 
-        return _BytesTransport.ToArray();
+        return packet.ToArray();
     }
 
     /// <summary>
     /// Transport the cached results
     /// </summary>
-    /// <param name="A">
+    /// <param name="request">
     /// The CommandRequest
     /// </param>
     /// <returns>
     /// The cached results response Byte Array
     /// </returns>
-    public byte[] BuildCacheResponse(ref CommandRequest A)
+    public byte[] BuildCacheResponse(ref CommandRequest request)
     {
-        List<byte> _BytesTransport = new List<byte>();
-        CacheRequest _CacheRequest = new CacheRequest();
-        CacheHandler _CacheHandler = new CacheHandler();
-        _CacheRequest = _CacheHandler.Execute(ref A);
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Token.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
-        if (!String.IsNullOrWhiteSpace(_CacheRequest.ErrorMessage))
+        List<byte> packet = new List<byte>();
+        CacheRequest cacheRequest = new CacheHandler().Execute(ref request);
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Token.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+        if (!String.IsNullOrWhiteSpace(cacheRequest.ErrorMessage))
         {
-            foreach (byte _Byte in Encoding.UTF8.GetBytes(_CacheRequest.ErrorMessage))
+            foreach (byte value in Encoding.UTF8.GetBytes(cacheRequest.ErrorMessage))
             {
-                if (_BytesTransport.Count < 110)
+                if (packet.Count < 110)
                 {
-                    _BytesTransport.Add(_Byte);
+                    packet.Add(value);
                 }
             }
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
         }
         else
         {
-            foreach (byte _Byte in Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.NonSpecific))
+            foreach (byte value in Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.NonSpecific))
             {
-                if (_BytesTransport.Count < 110)
+                if (packet.Count < 110)
                 {
-                    _BytesTransport.Add(_Byte);
+                    packet.Add(value);
                 }
             }
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(A.Format.ToString()));
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
-        for (int _Index = _BytesTransport.Count; _Index < 140; _Index++)
+        packet.AddRange(Encoding.UTF8.GetBytes(request.Format.ToString()));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndHeaderToken));
+        for (int index = packet.Count; index < 140; index++)
         {
-            _BytesTransport.Add(Convert.ToByte((Char)0));
+            packet.Add(Convert.ToByte((Char)0));
         }
-        _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
+        packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.ResponseMessageToken));
         // Null Results give a header-only reply.
-        if (_CacheRequest.Results != null)
+        if (cacheRequest.Results != null)
         {
-            if (_CacheRequest.Command == ServerCommandTokens.CacheSearch)
+            if (cacheRequest.Command == ServerCommandTokens.CacheSearch)
             {
                 // For a cache search, the payload is a list of entry lengths, then the table
                 // token, then the entries joined together with no separators. The client splits
                 // them using the lengths.
-                if (_CacheRequest.Results.Count > 0)
+                if (cacheRequest.Results.Count > 0)
                 {
-                    String _Suggest = String.Empty;
-                    foreach (byte[] _res in _CacheRequest.Results)
+                    String lengths = String.Empty;
+                    foreach (byte[] entry in cacheRequest.Results)
                     {
                         // Null entries are skipped both here and when the bytes are added, so each
                         // length matches one entry that is written.
-                        if (_res != null)
+                        if (entry != null)
                         {
-                            _Suggest += _res.Length + ServerCommandTokenHeaders.EndTableToken;
+                            lengths += entry.Length + ServerCommandTokenHeaders.EndTableToken;
                         }
                     }
 
-                    if (_Suggest.Length > 0)
+                    if (lengths.Length > 0)
                     {
                         // Drops the last character, which is the trailing separator when that
                         // token is one character long. For example, entries of 10 and 25 bytes
                         // give "10", token, "25" here.
-                        _Suggest = _Suggest.Substring(0, _Suggest.Length - 1);
+                        lengths = lengths.Substring(0, lengths.Length - 1);
                     }
-                    _BytesTransport.AddRange(Encoding.UTF8.GetBytes(_Suggest));
-                    _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+                    packet.AddRange(Encoding.UTF8.GetBytes(lengths));
+                    packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
 
-                    foreach (byte[] _res in _CacheRequest.Results)
+                    foreach (byte[] entry in cacheRequest.Results)
                     {
-                        if (_res != null)
+                        if (entry != null)
                         {
-                            _BytesTransport.AddRange(_res);
+                            packet.AddRange(entry);
                         }
                     }
                 }
@@ -270,27 +263,27 @@ internal class PacketBuilder
                 {
                     // An empty search still sends the table token, so the client sees an empty
                     // length list.
-                    _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
+                    packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTableToken));
                 }
             }
             else
             {
                 // Other cache commands write the entries joined with no length prefix.
-                foreach (byte[] _res in _CacheRequest.Results)
+                foreach (byte[] entry in cacheRequest.Results)
                 {
-                    if (_res != null)
+                    if (entry != null)
                     {
-                        _BytesTransport.AddRange(_res);
+                        packet.AddRange(entry);
                     }
                 }
             }
         }
 
-        if (Encoding.UTF8.GetString(_BytesTransport.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
+        if (Encoding.UTF8.GetString(packet.ToArray()).IndexOf(ServerCommandTokenHeaders.EndTransmitToken) == -1)
         {
-            _BytesTransport.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
+            packet.AddRange(Encoding.UTF8.GetBytes(ServerCommandTokenHeaders.EndTransmitToken));
         }
 
-        return _BytesTransport.ToArray();
+        return packet.ToArray();
     }
 }

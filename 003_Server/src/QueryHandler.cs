@@ -47,36 +47,36 @@ internal class QueryHandler
 
 		#endregion
 		#region Diagnostics Request
-		if (ServerHost.FaultCount > 0)
+		if (ServerHost.LogLevel > 0)
 		{
-			ServerHost.WriteLog(Module.ou<string>(623829593u) + request.CommandName.ToString());
+			ServerHost.WriteLog(Module.ou<string>(623829593u) + request.DatabaseName.ToString());
 		}
 		#endregion
 		#region Initalize Return Data Structure and Variables
 		string instructions = String.Empty;
-		BribeRelResultSet ret = new BribeRelResultSet();
-		instructions = request.Payload;
-		results.Add(ret);
-		ret.Position = results.Count;
-		ret.SQLText = instructions;
+		BribeRelResultSet resultSet = new BribeRelResultSet();
+		instructions = request.CommandText;
+		results.Add(resultSet);
+		resultSet.Position = results.Count;
+		resultSet.SQLText = instructions;
 		#endregion
 
 		#region  Retrieve requested connection string
-		NativeDatabase.Database con;
-		if (ServerHost.ServiceRegistry.ContainsKey(request.CommandName))
+		NativeDatabase.Database connection;
+		if (ServerHost.DatabaseRegistry.ContainsKey(request.DatabaseName))
 		{
-			con = ServerHost.ServiceRegistry[request.CommandName].gzi;
+			connection = ServerHost.DatabaseRegistry[request.DatabaseName].Archive;
 
-			if (con == null)
+			if (connection == null)
 			{
-				ret.ErrorMessage = Module.ou<string>(1106915361u) + request.CommandName;
+				resultSet.ErrorMessage = Module.ou<string>(1106915361u) + request.DatabaseName;
 				return 1;
 			}
-			con.Name = request.CommandName;
+			connection.Name = request.DatabaseName;
 		}
 		else
 		{
-			ret.ErrorMessage = Module.ot<string>(1508107430u) + request.CommandName;
+			resultSet.ErrorMessage = Module.ot<string>(1508107430u) + request.DatabaseName;
 			return 1;
 		}
 		#endregion
@@ -84,24 +84,24 @@ internal class QueryHandler
 		#region Check for test operations
 		if (DatabaseCommands.HandleRequest(ref request))
 		{
-			if (request.Label != null && !String.IsNullOrWhiteSpace(request.Label))
+			if (request.Message != null && !String.IsNullOrWhiteSpace(request.Message))
 			{
-				ret.ColumnCount = 1;
-				ret.RowCount = 1;
-				ret.Columns.Add(Module.ot<string>(2177215340u));
-				ret.DataTypes.Add(Module.ou<string>(39774114u));
-				ret.ErrorMessage = request.Label;
-				ret.Rows.Add(new object[]
+				resultSet.ColumnCount = 1;
+				resultSet.RowCount = 1;
+				resultSet.Columns.Add(Module.ot<string>(2177215340u));
+				resultSet.DataTypes.Add(Module.ou<string>(39774114u));
+				resultSet.ErrorMessage = request.Message;
+				resultSet.Rows.Add(new object[]
 				{
-					request.Label
+					request.Message
 				});
 				return 1;
 			}
-			ret.ColumnCount = 1;
-			ret.RowCount = 1;
-			ret.Columns.Add(Module.ow<string>(3336253298u));
-			ret.DataTypes.Add(Module.os<string>(483460324u));
-			ret.Rows.Add(new object[]
+			resultSet.ColumnCount = 1;
+			resultSet.RowCount = 1;
+			resultSet.Columns.Add(Module.ow<string>(3336253298u));
+			resultSet.DataTypes.Add(Module.os<string>(483460324u));
+			resultSet.Rows.Add(new object[]
 			{
 				Module.ou<string>(3829222721u)
 			});
@@ -135,13 +135,13 @@ internal class QueryHandler
 				execTimer.Restart();
 
 				//// Initialize new result set for each loop operation
-				ret = new BribeRelResultSet();
-				results.Add(ret);
-				ret.Position = results.Count;
+				resultSet = new BribeRelResultSet();
+				results.Add(resultSet);
+				resultSet.Position = results.Count;
 
 				//// Initalize new data structure for each loop operation
 				NativeDatabase.Statement statement = new NativeDatabase.Statement();
-				var account = AccessService.FindActiveGrant(request.CommandName, request.SessionId);
+				var account = AccessService.FindActiveGrant(request.DatabaseName, request.UserName);
 				if (account != null)
 				{
 					statement.Grant = account;
@@ -151,30 +151,30 @@ internal class QueryHandler
 				#region Retrieve Database Connection(s), Send SQL Command(s) and Execute Query
 				//// Retrieve the database connection, trim the received statement data on return
 				current = remaining;
-				if (this.PrepareStatement(ref con, current, ref remaining, ref statement) > 0)
+				if (this.PrepareStatement(ref connection, current, ref remaining, ref statement) > 0)
 				{
 					//// Format the database error information
-					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
-					ret.ErrorMessage = errorText.ToString();
+					errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				if (statement == null)
 				{
 					errorText = Module.ou<string>(1234287380u);
-					errorText += NativeDatabase.GetErrorMessage(con);
-					ret.ErrorMessage = errorText.ToString();
+					errorText += NativeDatabase.GetErrorMessage(connection);
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 
 				//// Find the number of parameters expected
 				parameterCount = NativeDatabase.BindParameterCount(statement);
 				statement.Attachments = attachmentsDict;
-				statement.SessionUser = request.SessionId; //// Adding the session user into the data structure
+				statement.SessionUser = request.UserName; //// Adding the session user into the data structure
 				if (statement.Sql != null && !String.IsNullOrWhiteSpace(statement.Sql))
 				{
-					ret.SQLText = statement.Sql;
+					resultSet.SQLText = statement.Sql;
 				}
-				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
+				CacheRegistry.CopyPending(request.DatabaseName, resultSet.SQLText, ref resultSet);
 
 				#endregion
 
@@ -191,7 +191,7 @@ internal class QueryHandler
 						int parameterEnd = parameterOffset + parameterCount;
 						if (request.Parameters.Count < parameterEnd)
 						{
-							ret.ErrorMessage = Module.ov<string>(970339357u) + parameterCount + Module.ov<string>(3919614906u);
+							resultSet.ErrorMessage = Module.ov<string>(970339357u) + parameterCount + Module.ov<string>(3919614906u);
 							return 1;
 						}
 						for (int index = parameterOffset; index < parameterEnd; index++)
@@ -199,7 +199,7 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
+								resultSet.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
 							}
 							catch
 							{
@@ -209,7 +209,7 @@ internal class QueryHandler
 						this.BindParameters(boundValues.ToArray(), statement, out bindError);
 						if (!String.IsNullOrWhiteSpace(bindError))
 						{
-							ret.ErrorMessage = bindError.ToString();
+							resultSet.ErrorMessage = bindError.ToString();
 							return 1;
 						}
 						parameterOffset += parameterCount;
@@ -222,19 +222,19 @@ internal class QueryHandler
 					{
 						stepResult = NativeDatabase.Step(statement);
 						sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
-					} while (stepResult == 100); //// Loop through all rows
+					} while (stepResult == (int)DbDiagnostics.SqliteResultCode.ROW); //// Loop through all rows
 
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.RowsAffected = statement.Connection.LastChanges;
-						ret.ColumnCount = 1;
+						resultSet.RowsAffected = statement.Connection.LastChanges;
+						resultSet.ColumnCount = 1;
 
 						//// Prepare the table preparation arrays
-						ret.RowCount = 1;
-						ret.Columns.Add(Module.ow<string>(3336253298u));
-						ret.DataTypes.Add(Module.ow<string>(1908609717u));
-						ret.Rows.Add(new object[]
+						resultSet.RowCount = 1;
+						resultSet.Columns.Add(Module.ow<string>(3336253298u));
+						resultSet.DataTypes.Add(Module.ow<string>(1908609717u));
+						resultSet.Rows.Add(new object[]
 						{
 							Module.ou<string>(3829222721u)
 						});
@@ -243,25 +243,25 @@ internal class QueryHandler
 					//// Report the database errors
 					if ((int)sqlReturnValue > 0 && (int)sqlReturnValue < 100)
 					{
-						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+						errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
 
 						//// Append the database provided error information
 						if (statement.ErrorMessage != null)
 						{
 							errorText = errorText + Module.ot<string>(554602385u) + statement.ErrorMessage;
 						}
-						ret.ErrorMessage = errorText.ToString();
+						resultSet.ErrorMessage = errorText.ToString();
 						return 1;
 					}
 				}
 				catch
 				{
-					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
 					if (statement.ErrorMessage != null)
 					{
 						errorText = errorText + Module.ou<string>(49817840u) + statement.ErrorMessage;
 					}
-					ret.ErrorMessage = errorText.ToString();
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				finally
@@ -271,14 +271,14 @@ internal class QueryHandler
 					NativeDatabase.FinalizeStatement(statement);
 
 					//// Report the execution time in the output.
-					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
+					resultSet.ProcessingTime = execTimer.ElapsedMilliseconds;
 				}
 				#endregion
 			} while (!lastStatement); //// Continue if there is more TSQL Statements
 		}
 		catch (Exception ex)
 		{
-			ret.ErrorMessage = ex.Message.ToString();
+			resultSet.ErrorMessage = ex.Message.ToString();
 			return 1;
 		}
 		finally
@@ -299,35 +299,35 @@ internal class QueryHandler
 
 		#endregion
 		#region Diagnostics Request
-		if (ServerHost.FaultCount > 0)
+		if (ServerHost.LogLevel > 0)
 		{
-			ServerHost.WriteLog(Module.ou<string>(513580840u) + request.CommandName.ToString());
+			ServerHost.WriteLog(Module.ou<string>(513580840u) + request.DatabaseName.ToString());
 		}
 		#endregion
 		#region Initalize Return Data Structure and Variables
 		string instructions = String.Empty;
-		BribeRelResultSet ret = new BribeRelResultSet();
-		instructions = request.Payload;
-		results.Add(ret);
-		ret.Position = results.Count;
-		ret.SQLText = instructions;
+		BribeRelResultSet resultSet = new BribeRelResultSet();
+		instructions = request.CommandText;
+		results.Add(resultSet);
+		resultSet.Position = results.Count;
+		resultSet.SQLText = instructions;
 		#endregion
 		#region Retrieve requested connection string
-		NativeDatabase.Database con;
-		if (ServerHost.ServiceRegistry.ContainsKey(request.CommandName))
+		NativeDatabase.Database connection;
+		if (ServerHost.DatabaseRegistry.ContainsKey(request.DatabaseName))
 		{
-			con = ServerHost.ServiceRegistry[request.CommandName].gzi;
+			connection = ServerHost.DatabaseRegistry[request.DatabaseName].Archive;
 
-			if (con == null)
+			if (connection == null)
 			{
-				ret.ErrorMessage = Module.ov<string>(1427356136u) + request.CommandName;
+				resultSet.ErrorMessage = Module.ov<string>(1427356136u) + request.DatabaseName;
 				return 1;
 			}
-			con.Name = request.CommandName;
+			connection.Name = request.DatabaseName;
 		}
 		else
 		{
-			ret.ErrorMessage = Module.ow<string>(371496146u) + request.CommandName;
+			resultSet.ErrorMessage = Module.ow<string>(371496146u) + request.DatabaseName;
 			return 1;
 		}
 		#endregion
@@ -357,40 +357,40 @@ internal class QueryHandler
 				//// Each execution restarts the windows performance counter
 				execTimer.Restart();
 				//// Initialize new result set for each loop operation
-				ret = new BribeRelResultSet();
-				results.Add(ret);
-				ret.Position = results.Count;
+				resultSet = new BribeRelResultSet();
+				results.Add(resultSet);
+				resultSet.Position = results.Count;
 				NativeDatabase.Statement statement = null;
 
 				#endregion
 				#region Retrieve Database Connection(s), Send SQL Command(s) and Execute Query
 				//// Retrieve the database connection, trim the received statement data on return
 				current = remaining;
-				int prepareResult = this.PrepareStatement(ref con, current, ref remaining, ref statement);
+				int prepareResult = this.PrepareStatement(ref connection, current, ref remaining, ref statement);
 				if (prepareResult > 0)
 				{
 					//// Format the database error information
-					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
-					ret.ErrorMessage = errorText.ToString();
+					errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				if (statement == null)
 				{
 					errorText = Module.ov<string>(81664389u);
-					errorText += NativeDatabase.GetErrorMessage(con);
-					ret.ErrorMessage = errorText.ToString();
+					errorText += NativeDatabase.GetErrorMessage(connection);
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 
 				//// Find the number of parameters expected
 				parameterCount = NativeDatabase.BindParameterCount(statement);
 				statement.Attachments = attachmentsDict;
-				statement.SessionUser = request.SessionId; //// Adding the session user into the data structure
+				statement.SessionUser = request.UserName; //// Adding the session user into the data structure
 				if (statement.Sql != null && !String.IsNullOrWhiteSpace(statement.Sql))
 				{
-					ret.SQLText = statement.Sql;
+					resultSet.SQLText = statement.Sql;
 				}
-				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
+				CacheRegistry.CopyPending(request.DatabaseName, resultSet.SQLText, ref resultSet);
 				#endregion
 
 				#region Bind Parameters
@@ -407,7 +407,7 @@ internal class QueryHandler
 						int parameterEnd = parameterOffset + parameterCount;
 						if (request.Parameters.Count < parameterEnd)
 						{
-							ret.ErrorMessage = Module.ot<string>(874935157u) + parameterCount + Module.ou<string>(3486662851u);
+							resultSet.ErrorMessage = Module.ot<string>(874935157u) + parameterCount + Module.ou<string>(3486662851u);
 							return 1;
 						}
 						for (int index = parameterOffset; index < parameterEnd; index++)
@@ -415,7 +415,7 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
+								resultSet.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
 							}
 							catch
 							{
@@ -425,7 +425,7 @@ internal class QueryHandler
 						this.BindParameters(boundValues.ToArray(), statement, out bindError);
 						if (!String.IsNullOrWhiteSpace(bindError))
 						{
-							ret.ErrorMessage = bindError.ToString();
+							resultSet.ErrorMessage = bindError.ToString();
 							return 1;
 						}
 						parameterOffset += parameterCount;
@@ -435,7 +435,7 @@ internal class QueryHandler
 					//// Execute the query and read the first column of the first returned row
 					int stepResult = NativeDatabase.Step(statement);
 					sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
-					if (stepResult == 100)
+					if (stepResult == (int)DbDiagnostics.SqliteResultCode.ROW)
 					{
 						int columnCount = NativeDatabase.ColumnCount(statement);
 						object[] row = new object[1];
@@ -459,11 +459,11 @@ internal class QueryHandler
 
 							long integerValue;
 							byte[] blobValue;
-							if (ret.ColumnCount < columnCount)
+							if (resultSet.ColumnCount < columnCount)
 							{
-								ret.Columns.Add(NativeDatabase.ColumnName(statement, 0));
-								ret.DataTypes.Add(NativeDatabase.ColumnDeclType(statement, 0));
-								ret.ColumnCount++;
+								resultSet.Columns.Add(NativeDatabase.ColumnName(statement, 0));
+								resultSet.DataTypes.Add(NativeDatabase.ColumnDeclType(statement, 0));
+								resultSet.ColumnCount++;
 							}
 
 							//// Reassociate the database provided value with its corresponding type
@@ -513,43 +513,43 @@ internal class QueryHandler
 									break;
 								default:
 									row[0] = null;
-									ret.ErrorMessage = Module.ou<string>(2546893623u) + ret.RowCount + Module.ov<string>(4241346010u) + 0;
+									resultSet.ErrorMessage = Module.ou<string>(2546893623u) + resultSet.RowCount + Module.ov<string>(4241346010u) + 0;
 									break;
 							}
 						}
 
-						ret.Rows.Add(row);
-						ret.RowCount++;
+						resultSet.Rows.Add(row);
+						resultSet.RowCount++;
 					}
 
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.RowsAffected = statement.Connection.LastChanges;
+						resultSet.RowsAffected = statement.Connection.LastChanges;
 					}
 
 					//// Report the database errors
 					if ((int)sqlReturnValue > 0 && (int)sqlReturnValue < 100)
 					{
-						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+						errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
 
 						//// Append the database provided error information
 						if (statement.ErrorMessage != null)
 						{
 							errorText = errorText + Module.ou<string>(49817840u) + statement.ErrorMessage;
 						}
-						ret.ErrorMessage = errorText.ToString();
+						resultSet.ErrorMessage = errorText.ToString();
 						return 1;
 					}
 				}
 				catch
 				{
-					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
 					if (statement.ErrorMessage != null)
 					{
 						errorText = errorText + Module.ov<string>(3699880321u) + statement.ErrorMessage;
 					}
-					ret.ErrorMessage = errorText.ToString();
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				finally
@@ -559,14 +559,14 @@ internal class QueryHandler
 					NativeDatabase.FinalizeStatement(statement);
 
 					//// Report the execution time in the output.
-					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
+					resultSet.ProcessingTime = execTimer.ElapsedMilliseconds;
 				}
 				#endregion
 			} while (!lastStatement); //// Continue if there is more TSQL Statements
 		}
 		catch (Exception ex)
 		{
-			ret.ErrorMessage = ex.Message.ToString();
+			resultSet.ErrorMessage = ex.Message.ToString();
 			return 1;
 		}
 		return 0;
@@ -583,36 +583,36 @@ internal class QueryHandler
 
 		#endregion
 		#region Diagnostics Request
-		if (ServerHost.FaultCount > 0)
+		if (ServerHost.LogLevel > 0)
 		{
-			ServerHost.WriteLog(Module.os<string>(4012257669u) + request.CommandName.ToString());
+			ServerHost.WriteLog(Module.os<string>(4012257669u) + request.DatabaseName.ToString());
 		}
 		#endregion
 		#region Initalize Return Data Structure and Variables
 		string instructions = String.Empty;
-		BribeRelResultSet ret = new BribeRelResultSet();
-		instructions = request.Payload;
-		results.Add(ret);
-		ret.Position = results.Count;
-		ret.SQLText = instructions;
+		BribeRelResultSet resultSet = new BribeRelResultSet();
+		instructions = request.CommandText;
+		results.Add(resultSet);
+		resultSet.Position = results.Count;
+		resultSet.SQLText = instructions;
 
 		#endregion
 		#region Retrieve requested connection string
-		NativeDatabase.Database con;
-		if (ServerHost.ServiceRegistry.ContainsKey(request.CommandName))
+		NativeDatabase.Database connection;
+		if (ServerHost.DatabaseRegistry.ContainsKey(request.DatabaseName))
 		{
-			con = (ServerHost.ServiceRegistry[request.CommandName]).gzi;
+			connection = (ServerHost.DatabaseRegistry[request.DatabaseName]).Archive;
 
-			if (con == null)
+			if (connection == null)
 			{
-				ret.ErrorMessage = Module.ou<string>(1106915361u) + request.CommandName;
+				resultSet.ErrorMessage = Module.ou<string>(1106915361u) + request.DatabaseName;
 				return 1;
 			}
-			con.Name = request.CommandName;
+			connection.Name = request.DatabaseName;
 		}
 		else
 		{
-			ret.ErrorMessage = Module.ow<string>(371496146u) + request.CommandName;
+			resultSet.ErrorMessage = Module.ow<string>(371496146u) + request.DatabaseName;
 			return 1;
 		}
 		#endregion
@@ -651,9 +651,9 @@ internal class QueryHandler
 				}
 
 				//// Initialize new result set for each loop operation
-				ret = new BribeRelResultSet();
-				results.Add(ret);
-				ret.Position = results.Count;
+				resultSet = new BribeRelResultSet();
+				results.Add(resultSet);
+				resultSet.Position = results.Count;
 
 				//// Initalize new data structure for each loop operation
 				NativeDatabase.Statement statement = null;
@@ -661,30 +661,30 @@ internal class QueryHandler
 
 				#region Retrieve Database Connection(s), Send SQL Command(s) and Execute Query
 				//// Retrieve the database connection, trim the received statement data on return
-				if (this.PrepareStatement(ref con, current, ref remaining, ref statement) > 0)
+				if (this.PrepareStatement(ref connection, current, ref remaining, ref statement) > 0)
 				{
 					//// Format the database error information
-					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
-					ret.ErrorMessage = errorText.ToString();
+					errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 				if (statement == null)
 				{
 					errorText = Module.os<string>(3894716182u);
-					errorText += NativeDatabase.GetErrorMessage(con);
-					ret.ErrorMessage = errorText.ToString();
+					errorText += NativeDatabase.GetErrorMessage(connection);
+					resultSet.ErrorMessage = errorText.ToString();
 					return 1;
 				}
 
 				//// Find the number of parameters expected
 				parameterCount = NativeDatabase.BindParameterCount(statement);
 				statement.Attachments = attachmentsDict;
-				statement.SessionUser = request.SessionId; //// Adding the session user into the data structure
+				statement.SessionUser = request.UserName; //// Adding the session user into the data structure
 				if (statement.Sql != null && !String.IsNullOrWhiteSpace(statement.Sql))
 				{
-					ret.SQLText = statement.Sql;
+					resultSet.SQLText = statement.Sql;
 				}
-				CacheRegistry.CopyPending(request.CommandName, ret.SQLText, ref ret);
+				CacheRegistry.CopyPending(request.DatabaseName, resultSet.SQLText, ref resultSet);
 				#endregion
 
 				#region Bind Parameters
@@ -702,7 +702,7 @@ internal class QueryHandler
 						int parameterEnd = parameterOffset + parameterCount;
 						if (request.Parameters.Count < parameterEnd)
 						{
-							ret.ErrorMessage = Module.ou<string>(970264300u) + parameterCount + Module.ov<string>(3919614906u);
+							resultSet.ErrorMessage = Module.ou<string>(970264300u) + parameterCount + Module.ov<string>(3919614906u);
 							return 1;
 						}
 						for (int index = parameterOffset; index < parameterEnd; index++)
@@ -710,7 +710,7 @@ internal class QueryHandler
 							boundValues.Add(request.Parameters[index]);
 							try
 							{
-								ret.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
+								resultSet.Parameters.Add(statement.ParameterNames[index - parameterOffset]);
 							}
 							catch
 							{
@@ -720,7 +720,7 @@ internal class QueryHandler
 						this.BindParameters(boundValues.ToArray(), statement, out bindError);
 						if (!String.IsNullOrWhiteSpace(bindError))
 						{
-							ret.ErrorMessage = bindError.ToString();
+							resultSet.ErrorMessage = bindError.ToString();
 							return 1;
 						}
 						parameterOffset += parameterCount;
@@ -729,18 +729,17 @@ internal class QueryHandler
 					//// Read from query cache
 					if (Settings.EnableEncryption)
 					{
-						if (!request.IsReadOnly)
+						if (!request.SkipQueryCache)
 						{
 							//// Locate the query cache for the SQL query
-							CacheRegistry.TryAcquire(request.CommandName, ret.SQLText, boundValues);
+							CacheRegistry.TryAcquire(request.DatabaseName, resultSet.SQLText, boundValues);
 						}
 
 						//// Try read from object cache
-						if (request.IsEncrypted)
+						if (request.UseObjectCache)
 						{
 							//// Query object exists from query cache
-							BribeRelResultSet cached = new BribeRelResultSet();
-							cached = CacheRegistry.FindMatch(con.Name, ret.SQLText, boundValues);
+							BribeRelResultSet cached = CacheRegistry.FindMatch(connection.Name, resultSet.SQLText, boundValues);
 							if (cached != null)
 							{
 								//// Set from cache and forward
@@ -755,7 +754,7 @@ internal class QueryHandler
 					//// Execute the query and read every returned row
 					int stepResult = NativeDatabase.Step(statement);
 					sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
-					while (stepResult == 100)
+					while (stepResult == (int)DbDiagnostics.SqliteResultCode.ROW)
 					{
 						int columnCount = NativeDatabase.ColumnCount(statement);
 						object[] row = new object[columnCount];
@@ -786,11 +785,11 @@ internal class QueryHandler
 						{
 							long integerValue;
 							byte[] blobValue;
-							if (ret.ColumnCount < columnCount)
+							if (resultSet.ColumnCount < columnCount)
 							{
-								ret.Columns.Add(NativeDatabase.ColumnName(statement, i));
-								ret.DataTypes.Add(NativeDatabase.ColumnDeclType(statement, i));
-								ret.ColumnCount++;
+								resultSet.Columns.Add(NativeDatabase.ColumnName(statement, i));
+								resultSet.DataTypes.Add(NativeDatabase.ColumnDeclType(statement, i));
+								resultSet.ColumnCount++;
 							}
 
 							//// Copy each column type, data and index locally
@@ -840,12 +839,12 @@ internal class QueryHandler
 									break;
 								default:
 									row[i] = null;
-									ret.ErrorMessage = Module.os<string>(353822023u) + ret.RowCount + Module.ow<string>(1897151064u) + i;
+									resultSet.ErrorMessage = Module.os<string>(353822023u) + resultSet.RowCount + Module.ow<string>(1897151064u) + i;
 									break;
 							}
 						}
-						ret.Rows.Add(row);
-						ret.RowCount++;
+						resultSet.Rows.Add(row);
+						resultSet.RowCount++;
 
 						stepResult = NativeDatabase.Step(statement);
 						sqlReturnValue = (DbDiagnostics.SqliteResultCode)stepResult;
@@ -854,31 +853,31 @@ internal class QueryHandler
 					//// Find out how far we were able to get with the expected result set
 					if (sqlReturnValue == DbDiagnostics.SqliteResultCode.DONE)
 					{
-						ret.RowsAffected = statement.Connection.LastChanges;
+						resultSet.RowsAffected = statement.Connection.LastChanges;
 
 						//// Write to query and object cache
-						if (Settings.EnableEncryption && !request.IsReadOnly)
+						if (Settings.EnableEncryption && !request.SkipQueryCache)
 						{
-							CacheRegistry.AttachResultSet(con.Name, ret);
+							CacheRegistry.AttachResultSet(connection.Name, resultSet);
 						}
 					}
 
 					//// Report the database errors
 					if ((int)sqlReturnValue > 0 && (int)sqlReturnValue < 100)
 					{
-						errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+						errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
 
 						//// Append the database provided error information
 						if (statement.ErrorMessage != null)
 						{
 							errorText = errorText + Module.ov<string>(3699880321u) + statement.ErrorMessage;
 						}
-						ret.ErrorMessage = errorText.ToString();
+						resultSet.ErrorMessage = errorText.ToString();
 
 						//// Properly handle cache errors to prevent overwriting valid object/query cache data
 						try
 						{
-							CacheRegistry.RemoveEntry(con.Name, ret.SQLText);
+							CacheRegistry.RemoveEntry(connection.Name, resultSet.SQLText);
 						}
 						catch
 						{
@@ -890,17 +889,17 @@ internal class QueryHandler
 				}
 				catch
 				{
-					errorText = NativeDatabase.GetErrorMessage(con); //// Initial Connection Handle
+					errorText = NativeDatabase.GetErrorMessage(connection); //// Initial Connection Handle
 					if (statement.ErrorMessage != null)
 					{
 						errorText = errorText + Module.ou<string>(49817840u) + statement.ErrorMessage;
 					}
-					ret.ErrorMessage = errorText.ToString();
+					resultSet.ErrorMessage = errorText.ToString();
 
 					//// Properly handle cache errors to prevent overwriting valid object/query cache data
 					try
 					{
-						CacheRegistry.RemoveEntry(con.Name, ret.SQLText);
+						CacheRegistry.RemoveEntry(connection.Name, resultSet.SQLText);
 					}
 					catch
 					{
@@ -916,7 +915,7 @@ internal class QueryHandler
 					NativeDatabase.FinalizeStatement(statement);
 
 					//// Report the execution time in the output.
-					ret.ProcessingTime = execTimer.ElapsedMilliseconds;
+					resultSet.ProcessingTime = execTimer.ElapsedMilliseconds;
 				}
 				#endregion
 			} while (!lastStatement); //// Continue if there is more TSQL Statements
@@ -924,7 +923,7 @@ internal class QueryHandler
 		}
 		catch (Exception ex)
 		{
-			ret.ErrorMessage = ex.Message.ToString();
+			resultSet.ErrorMessage = ex.Message.ToString();
 			return 1;
 		}
 		return 0;
@@ -1107,8 +1106,8 @@ internal class QueryHandler
 				}
 				else if (type.Equals(typeof(decimal)))
 				{
-					string text2 = ((decimal)obj).ToString(CultureInfo.InvariantCulture);
-					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindText(statement, i, text2, text2.Length, null);
+					string decimalText = ((decimal)obj).ToString(CultureInfo.InvariantCulture);
+					sqlReturnValue = (DbDiagnostics.SqliteResultCode)NativeDatabase.BindText(statement, i, decimalText, decimalText.Length, null);
 				}
 				else if (type.Equals(typeof(double)))
 				{
@@ -1149,7 +1148,7 @@ internal class QueryHandler
 	///<Summary>Method to format resultset returned back to client based on command parameters</Summary>
 	private List<BribeRelResultSet> FilterResultSets(ref ServerRequest request, ref List<BribeRelResultSet> results)
 	{
-		if (request.IsBatch && request.IsNotify)
+		if (request.ReturnAllResultSets && request.KeepStatements)
 		{
 			return results;
 		}
@@ -1158,7 +1157,7 @@ internal class QueryHandler
 
 		try
 		{
-			if (!request.IsBatch)
+			if (!request.ReturnAllResultSets)
 			{
 				//// Return only last resultset
 				list.Add(results[results.Count - 1]);
@@ -1172,7 +1171,7 @@ internal class QueryHandler
 				}
 			}
 
-			if (!request.IsNotify)
+			if (!request.KeepStatements)
 			{
 				for (int i = 0; i < list.Count; i++)
 				{
@@ -1195,10 +1194,9 @@ internal class QueryHandler
 	{
 		//// Transform the command structure into a server request
 		List<BribeRelResultSet> results = new List<BribeRelResultSet>();
-		ServerRequest request = new ServerRequest();
-		if (this.ParseRequest(ref command, out request) == 0)
+		if (this.ParseRequest(ref command, out ServerRequest request) == 0)
 		{
-			switch (request.Tokens)
+			switch (request.Token)
 			{
 				case ServerCommandTokens.ExecuteNonQuery:
 					this.RunNonQuery(ref request, out results);
@@ -1214,7 +1212,7 @@ internal class QueryHandler
 		}
 		else
 		{
-			command.Collection = request.Label; // Return the request parsing error to the caller
+			command.Collection = request.Message; // Return the request parsing error to the caller
 		}
 		return results;
 	}
@@ -1230,19 +1228,19 @@ internal class QueryHandler
 
 
 		#region Parse Data-Points into object
-		if (command.Timeout < 6) //// Check Data-Points Count
+		if (command.FieldCount < 6) //// Check Data-Points Count
 		{
-			request.Label = Module.ou<string>(2626100547u);
+			request.Message = Module.ou<string>(2626100547u);
 			return 1;
 		}
 		if (command.Token != ServerCommandTokens.None)
 		{
-			request.Tokens = command.Token;
+			request.Token = command.Token;
 		}
 		else
 		{
-			request.Tokens = ServerCommandTokens.None;
-			request.Label = Module.ow<string>(721164424u);
+			request.Token = ServerCommandTokens.None;
+			request.Message = Module.ow<string>(721164424u);
 			return 1;
 		}
 		try
@@ -1251,99 +1249,99 @@ internal class QueryHandler
 			if (!String.IsNullOrWhiteSpace(command.Parameters[4]))
 			{
 				//// Connection String consumed on this request
-				if (ServerHost.FaultCount > 0)
+				if (ServerHost.LogLevel > 0)
 				{
 					ServerHost.WriteLog(Module.ov<string>(1672568896u) + command.Parameters[4]);
 				}
 				ParseConnectionString(command.Parameters[4]);
 				if (!String.IsNullOrWhiteSpace(mappingError))
 				{
-					request.Label = mappingError;
+					request.Message = mappingError;
 					return 1;
 				}
 			}
 			else
 			{
-				request.Label = Module.os<string>(125224415u);
+				request.Message = Module.os<string>(125224415u);
 				return 1;
 			}
 			if (!String.IsNullOrWhiteSpace(command.Parameters[0]))
 			{
-				request.SessionId = command.Parameters[0].Trim();
+				request.UserName = command.Parameters[0].Trim();
 			}
 			if (connectionName != null && !String.IsNullOrWhiteSpace(connectionName))
 			{
 				//// Determine whether the request connection string compares to a recognised name
-				if (ServerHost.ServiceRegistry.ContainsKey(connectionName))
+				if (ServerHost.DatabaseRegistry.ContainsKey(connectionName))
 				{
-					request.CommandName = connectionName;
+					request.DatabaseName = connectionName;
 				}
 				else
 				{
-					request.Label = String.Format(Module.os<string>(2961743570u), connectionName);
+					request.Message = String.Format(Module.os<string>(2961743570u), connectionName);
 					return 1;
 				}
 			}
 			else
 			{
-				request.Label = mappingError;
+				request.Message = mappingError;
 				return 1;
 			}
 			if (resultSetOption != null && !String.IsNullOrWhiteSpace(resultSetOption))
 			{
 				if (resultSetOption.Trim().ToLowerInvariant().Equals(Module.os<string>(3436210089u), StringComparison.OrdinalIgnoreCase))
 				{
-					request.IsBatch = true;
+					request.ReturnAllResultSets = true;
 				}
 				else
 				{
-					request.IsBatch = false;
+					request.ReturnAllResultSets = false;
 				}
 			}
 			if (statementOption != null && !String.IsNullOrWhiteSpace(statementOption))
 			{
 				if (statementOption.Trim().ToLowerInvariant().Equals(Module.ou<string>(2321421529u), StringComparison.OrdinalIgnoreCase))
 				{
-					request.IsNotify = true;
+					request.KeepStatements = true;
 				}
 				else
 				{
-					request.IsNotify = false;
+					request.KeepStatements = false;
 				}
 			}
 			if (!String.IsNullOrWhiteSpace(command.UserName))
 			{
-				request.SessionId = command.UserName.Trim();
+				request.UserName = command.UserName.Trim();
 			}
 			if (!String.IsNullOrWhiteSpace(objectCacheOption) && objectCacheOption.Length > 3)
 			{
 				if (objectCacheOption.Trim().ToLowerInvariant().Equals(Module.ot<string>(1869447781u), StringComparison.Ordinal))
 				{
-					request.IsEncrypted = false;
+					request.UseObjectCache = false;
 				}
 				else
 				{
-					request.IsEncrypted = true;
+					request.UseObjectCache = true;
 				}
 			}
 			else
 			{
-				request.IsEncrypted = true; //// SelectQuery to fetch from object cache
+				request.UseObjectCache = true; //// SelectQuery to fetch from object cache
 			}
 			if (!String.IsNullOrWhiteSpace(queryCacheOption) && queryCacheOption.Length > 3)
 			{
 				if (queryCacheOption.Trim().ToLowerInvariant().Equals(Module.ow<string>(1871134939u), StringComparison.Ordinal))
 				{
-					request.IsReadOnly = false;
+					request.SkipQueryCache = false;
 				}
 				else
 				{
-					request.IsReadOnly = true;
+					request.SkipQueryCache = true;
 				}
 			}
 			else
 			{
-				request.IsReadOnly = false;
+				request.SkipQueryCache = false;
 			}
 
 			if (command.Format != ResponseFormats.None)
@@ -1353,16 +1351,16 @@ internal class QueryHandler
 			else
 			{
 				request.ResponseFormat = ResponseFormats.None;
-				request.Label = Module.ow<string>(1212371980u);
+				request.Message = Module.ow<string>(1212371980u);
 				return 1;
 			}
-			request.Payload = command.Parameters[5].Trim();
+			request.CommandText = command.Parameters[5].Trim();
 
 			//// Parameters, indexes 6 and greater
-			if (command.Timeout > 6)
+			if (command.FieldCount > 6)
 			{
 				request.Parameters = new List<object>();
-				for (int i = 6; i < command.Timeout; i++)
+				for (int i = 6; i < command.FieldCount; i++)
 				{
 					request.Parameters.Add(command.Parameters[i]);
 				}

@@ -21,15 +21,6 @@ public class ArchiveEntry
     public int Status { get; set; }
 
     internal NativeDatabase.Database Archive { get; set; }
-
-    /// <summary>
-    /// The same handle as Archive.
-    /// </summary>
-    internal NativeDatabase.Database gzi
-    {
-        get { return Archive; }
-        set { Archive = value; }
-    }
 }
 
 /// <summary>
@@ -49,36 +40,22 @@ public class ExtractTarget
 }
 
 /// <summary>
-/// A user record: PrimaryKey is the user name and SecondaryKey the SHA-256 hex of the key.
+/// A user record: the user name, the SHA-256 hex of the key, the authorization level and the
+/// status (1 for an active user).
 /// </summary>
 public class RetryPolicy
 {
-    public string PrimaryKey { get; set; } = string.Empty;
+    public string UserName { get; set; } = string.Empty;
 
-    public string SecondaryKey { get; set; } = string.Empty;
+    public string KeyHash { get; set; } = string.Empty;
 
-    public int MaxAttempts { get; set; }
+    public int AuthorizationLevel { get; set; }
 
-    public int BackoffSeconds { get; set; }
+    public int DbNoBlocking { get; set; }
 
-    public int Jitter { get; set; }
+    public int ProcessNoBlocking { get; set; }
 
-    public int Timeout { get; set; }
-
-    public string LoginPassword
-    {
-        get { return SecondaryKey; }
-    }
-
-    public int UserStatus
-    {
-        get { return Timeout; }
-    }
-
-    public int AuthorizationLevel
-    {
-        get { return MaxAttempts; }
-    }
+    public int Status { get; set; }
 }
 
 /// <summary>
@@ -86,15 +63,15 @@ public class RetryPolicy
 /// </summary>
 public class RuleSet
 {
-    public string Summary { get; set; } = string.Empty;
+    public string Sql { get; set; } = string.Empty;
 
-    public string Title { get; set; } = string.Empty;
+    public string RequestHash { get; set; } = string.Empty;
 
     public int Priority { get; set; }
 
-    public List<string> Excluded { get; set; } = new List<string>();
+    public List<string> RequiredTerms { get; set; } = new List<string>();
 
-    public List<string> Tags { get; set; } = new List<string>();
+    public List<string> ForbiddenTerms { get; set; } = new List<string>();
 }
 
 /// <summary>
@@ -102,21 +79,21 @@ public class RuleSet
 /// </summary>
 public class DatabaseQueryState
 {
-    public string Title { get; set; } = string.Empty;
+    public string ClientRequest { get; set; } = string.Empty;
 
-    public string Name { get; set; } = string.Empty;
+    public string RequestHash { get; set; } = string.Empty;
 
-    public string Path { get; set; } = string.Empty;
+    public string Sql { get; set; } = string.Empty;
 
-    public List<string> Excluded { get; set; } = new List<string>();
+    public List<string> RequiredTerms { get; set; } = new List<string>();
 
-    public List<string> Tags { get; set; } = new List<string>();
+    public List<string> ForbiddenTerms { get; set; } = new List<string>();
 
-    public List<object> Items { get; set; } = new List<object>();
+    public List<object> Parameters { get; set; } = new List<object>();
 
     public BribeRelResultSet Result { get; set; }
 
-    public int Attempts { get; set; }
+    public int Hits { get; set; }
 
     public DateTime LastAccess { get; set; }
 }

@@ -175,16 +175,16 @@ internal class CommandRequest
         }
     }
 
-    private Int32 _Timeout = 0;
-    public Int32 Timeout
+    private Int32 _FieldCount = 0;
+    public Int32 FieldCount
     {
         get
         {
-            return _Timeout;
+            return _FieldCount;
         }
         set
         {
-            _Timeout = value;
+            _FieldCount = value;
         }
     }
 
@@ -535,11 +535,11 @@ internal class AccessService
 {
     /// <summary>Processes the specified authentication server command</summary>
     /// <returns>Returns a message</returns>
-    public string BuildResponse(ref CommandRequest _ServerCommand)
+    public string BuildResponse(ref CommandRequest request)
     {
-        if (_ServerCommand.Token == ServerCommandTokens.Authenticate)
+        if (request.Token == ServerCommandTokens.Authenticate)
         {
-            if (this.ValidateCredentials(_ServerCommand.UserName, _ServerCommand.Password, _ServerCommand.ClientInfo))
+            if (this.ValidateCredentials(request.UserName, request.Password, request.ClientInfo))
             {
                 return "Authentication Success!";
             }
@@ -558,50 +558,50 @@ internal class AccessService
     {
         bool isAuthenticated = true;
 
-        AuditEntry newLogEntry = new AuditEntry();
+        AuditEntry entry = new AuditEntry();
 
-        newLogEntry.Detail = ip;
+        entry.Detail = ip;
 
-        newLogEntry.Target = userId;
+        entry.Target = userId;
 
         if ((String.IsNullOrWhiteSpace(userId)) || (String.IsNullOrWhiteSpace(password)))
         {
             isAuthenticated = false;
-            newLogEntry.Succeeded = false;
-            newLogEntry.Reason = "User Id or Password is Empty";
+            entry.Succeeded = false;
+            entry.Reason = "User Id or Password is Empty";
         }
 
-        if (ServerHost.ProviderRegistry.ContainsKey(userId ?? String.Empty))
+        if (ServerHost.UserRegistry.ContainsKey(userId ?? String.Empty))
         {
-            if (ServerHost.ProviderRegistry[userId].UserStatus != 1)
+            if (ServerHost.UserRegistry[userId].Status != 1)
             {
                 isAuthenticated = false;
-                newLogEntry.Succeeded = false;
-                newLogEntry.Reason = "User Account is Inactive";
+                entry.Succeeded = false;
+                entry.Reason = "User Account is Inactive";
             }
 
-            if (!ServerHost.ProviderRegistry[userId].LoginPassword.Equals(ServerHost.ComputeSha256Hex(password), StringComparison.Ordinal))
+            if (!ServerHost.UserRegistry[userId].KeyHash.Equals(ServerHost.ComputeSha256Hex(password), StringComparison.Ordinal))
             {
                 isAuthenticated = false;
-                newLogEntry.Succeeded = false;
-                newLogEntry.Reason = "Incorrect Password";
+                entry.Succeeded = false;
+                entry.Reason = "Incorrect Password";
             }
         }
         else
         {
             isAuthenticated = false;
-            newLogEntry.Succeeded = false;
-            newLogEntry.Reason = "User Account Id Invalid";
+            entry.Succeeded = false;
+            entry.Reason = "User Account Id Invalid";
         }
 
         try
         {
-            if (newLogEntry.Succeeded)
+            if (entry.Succeeded)
             {
-                newLogEntry.Reason = "";
+                entry.Reason = "";
             }
             
-            LogIt(ref newLogEntry);
+            LogIt(ref entry);
         }
         catch
         {
@@ -610,38 +610,38 @@ internal class AccessService
         return isAuthenticated;
     }
 
-    private static void LogIt(ref AuditEntry _LogEntry)
+    private static void LogIt(ref AuditEntry entry)
     {
-        StringBuilder lErrorLog = new StringBuilder();
+        StringBuilder line = new StringBuilder();
 
         try
         {
-            lErrorLog.Append(_LogEntry.Timestamp);
-            lErrorLog.Append(":: ");
-            lErrorLog.Append(_LogEntry.Target);
-            lErrorLog.Append(":: ");
-            lErrorLog.Append(_LogEntry.Detail);
-            lErrorLog.Append(" :: Authenticated=");
-            lErrorLog.Append(_LogEntry.Succeeded.ToString());
-            lErrorLog.Append("~");
-            lErrorLog.Append(_LogEntry.Reason);
-            lErrorLog.Append("~");
+            line.Append(entry.Timestamp);
+            line.Append(":: ");
+            line.Append(entry.Target);
+            line.Append(":: ");
+            line.Append(entry.Detail);
+            line.Append(" :: Authenticated=");
+            line.Append(entry.Succeeded.ToString());
+            line.Append("~");
+            line.Append(entry.Reason);
+            line.Append("~");
         }
         catch
         {
         }
 
-        lock (ServerHost.StateLock)
+        lock (ServerHost.FailureLogLock)
         {
             if ((!String.IsNullOrWhiteSpace(Settings.FailureLogPath)) && Settings.FailureLogPath.IndexOfAny(Path.GetInvalidPathChars()) < 0)
             {
-                if (_LogEntry.Succeeded == false)
+                if (entry.Succeeded == false)
                 {
                     try
                     {
                         using (StreamWriter writer = new StreamWriter(Settings.FailureLogPath, true))
                         {
-                            writer.WriteLine(lErrorLog.ToString());
+                            writer.WriteLine(line.ToString());
 
                             writer.Flush();
                         }
@@ -653,17 +653,17 @@ internal class AccessService
             }
         }
 
-        lock (ServerHost.TimerLock)
+        lock (ServerHost.SuccessLogLock)
         {
             if ((!String.IsNullOrWhiteSpace(Settings.SuccessLogPath)) && Settings.SuccessLogPath.IndexOfAny(Path.GetInvalidPathChars()) < 0)
             {
-                if (_LogEntry.Succeeded == true)
+                if (entry.Succeeded == true)
                 {
                     try
                     {
                         using (StreamWriter writer = new StreamWriter(Settings.SuccessLogPath, true))
                         {
-                            writer.WriteLine(lErrorLog.ToString());
+                            writer.WriteLine(line.ToString());
 
                             writer.Flush();
                         }
@@ -678,9 +678,9 @@ internal class AccessService
 
     public static bool IsSuperUser(string username)
     {
-        if (ServerHost.ProviderRegistry.ContainsKey(username))
+        if (ServerHost.UserRegistry.ContainsKey(username))
         {
-            if (ServerHost.ProviderRegistry[username].AuthorizationLevel > 0)
+            if (ServerHost.UserRegistry[username].AuthorizationLevel > 0)
             {
                 return true;
             }
@@ -693,7 +693,7 @@ internal class AccessService
 
     public static bool HasNamedGrant(string username, string collection)
     {
-        if (!ServerHost.ProviderRegistry.ContainsKey(username))
+        if (!ServerHost.UserRegistry.ContainsKey(username))
         {
             return false;
         }
@@ -703,9 +703,9 @@ internal class AccessService
             return true;
         }
 
-        if (ServerHost.ProviderRegistry.ContainsKey(username) && ServerHost.ListenerRegistry.ContainsKey(username))
+        if (ServerHost.UserRegistry.ContainsKey(username) && ServerHost.GrantRegistry.ContainsKey(username))
         {
-            if (ServerHost.ListenerRegistry[username].AsParallel().Any(x => x.UserName.Equals(collection, StringComparison.OrdinalIgnoreCase)))
+            if (ServerHost.GrantRegistry[username].AsParallel().Any(x => x.UserName.Equals(collection, StringComparison.OrdinalIgnoreCase)))
             {
                 return true;
             }
@@ -718,7 +718,7 @@ internal class AccessService
 
     public static bool HasActiveGrant(string username, string collection)
     {
-        if (!ServerHost.ProviderRegistry.ContainsKey(username))
+        if (!ServerHost.UserRegistry.ContainsKey(username))
         {
             return false;
         }
@@ -728,9 +728,9 @@ internal class AccessService
             return true;
         }
 
-        if (ServerHost.ProviderRegistry.ContainsKey(username) && ServerHost.ListenerRegistry.ContainsKey(username))
+        if (ServerHost.UserRegistry.ContainsKey(username) && ServerHost.GrantRegistry.ContainsKey(username))
         {
-            if (ServerHost.ListenerRegistry[username].AsParallel().Any(x => x.UserName.Equals(collection, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
+            if (ServerHost.GrantRegistry[username].AsParallel().Any(x => x.UserName.Equals(collection, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
             {
                 return true;
             }
@@ -743,7 +743,7 @@ internal class AccessService
 
     public static bool IsOwnedBy(string name, string username, string commandType = "owner")
     {
-        if (!ServerHost.ProviderRegistry.ContainsKey(username))
+        if (!ServerHost.UserRegistry.ContainsKey(username))
         {
             return false;
         }
@@ -753,9 +753,9 @@ internal class AccessService
             return true;
         }
 
-        if (ServerHost.ListenerRegistry.ContainsKey(username))
+        if (ServerHost.GrantRegistry.ContainsKey(username))
         {
-            if (ServerHost.ListenerRegistry[username].AsParallel().Any(x => x.UserName.Equals(name, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
+            if (ServerHost.GrantRegistry[username].AsParallel().Any(x => x.UserName.Equals(name, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
             {
                 return true;
             }
@@ -768,13 +768,13 @@ internal class AccessService
 
     public static Account FindActiveGrant(string username, string databaseFilter)
     {
-        if (ServerHost.ListenerRegistry.ContainsKey(databaseFilter))
+        if (ServerHost.GrantRegistry.ContainsKey(databaseFilter))
         {
-            if (ServerHost.ListenerRegistry[databaseFilter].AsParallel().Any(x => x.UserName.Equals(username, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
+            if (ServerHost.GrantRegistry[databaseFilter].AsParallel().Any(x => x.UserName.Equals(username, StringComparison.OrdinalIgnoreCase) && x.Level > 0))
             {
-                foreach (var acl in ServerHost.ListenerRegistry[databaseFilter].AsParallel().Where(x => x.UserName.Equals(username, StringComparison.OrdinalIgnoreCase)))
+                foreach (var grant in ServerHost.GrantRegistry[databaseFilter].AsParallel().Where(x => x.UserName.Equals(username, StringComparison.OrdinalIgnoreCase)))
                 {
-                    return acl;
+                    return grant;
                 }
                 return null;
             }
@@ -793,20 +793,20 @@ internal class AccessService
 
 internal sealed class Fnv1aHasher
 {
-    internal static uint ComputeHash(string str)
+    internal static uint ComputeHash(string text)
     {
         unchecked
         {
-            uint b = 0;
-            if (str != null)
+            uint hash = 0;
+            if (text != null)
             {
-                b = 2166136261;
-                for (int i = 0; i < str.Length; i++)
+                hash = 2166136261;
+                for (int i = 0; i < text.Length; i++)
                 {
-                    b = ((uint)str[i] ^ b) * 16777619;
+                    hash = ((uint)text[i] ^ hash) * 16777619;
                 }
             }
-            return b;
+            return hash;
         }
     }
 }

@@ -20,15 +20,15 @@ namespace BribeRel.Net.Server
     internal static class ServerHost
     {
         /// <summary>Databases by name.</summary>
-        public static ConcurrentDictionary<string, ArchiveEntry> ServiceRegistry = new ConcurrentDictionary<string, ArchiveEntry>();
+        public static ConcurrentDictionary<string, ArchiveEntry> DatabaseRegistry = new ConcurrentDictionary<string, ArchiveEntry>();
         /// <summary>Attached files by database name.</summary>
-        public static ConcurrentDictionary<string, List<ExtractTarget>> SubscriberRegistry = new ConcurrentDictionary<string, List<ExtractTarget>>();
+        public static ConcurrentDictionary<string, List<ExtractTarget>> AttachmentRegistry = new ConcurrentDictionary<string, List<ExtractTarget>>();
         /// <summary>Users by name.</summary>
-        public static ConcurrentDictionary<string, RetryPolicy> ProviderRegistry = new ConcurrentDictionary<string, RetryPolicy>();
+        public static ConcurrentDictionary<string, RetryPolicy> UserRegistry = new ConcurrentDictionary<string, RetryPolicy>();
         /// <summary>Grants by name.</summary>
-        public static ConcurrentDictionary<string, List<Account>> ListenerRegistry = new ConcurrentDictionary<string, List<Account>>();
+        public static ConcurrentDictionary<string, List<Account>> GrantRegistry = new ConcurrentDictionary<string, List<Account>>();
         /// <summary>Query-cache entries by key.</summary>
-        public static ConcurrentDictionary<string, DatabaseQueryState> RouteRegistry = new ConcurrentDictionary<string, DatabaseQueryState>();
+        public static ConcurrentDictionary<string, DatabaseQueryState> QueryCacheRegistry = new ConcurrentDictionary<string, DatabaseQueryState>();
         /// <summary>Cache collection names by id.</summary>
         public static ConcurrentDictionary<long, string> IdToName = new ConcurrentDictionary<long, string>();
         /// <summary>Each cache collection's tags by cache key.</summary>
@@ -37,14 +37,14 @@ namespace BribeRel.Net.Server
         public static MemoryCache Cache;
         public static bool IsInitialized;
         /// <summary>While above 0 (Settings.Verbose), the handlers log each request.</summary>
-        public static int FaultCount => Settings.Verbose ? 1 : 0;
+        public static int LogLevel => Settings.Verbose ? 1 : 0;
 
-        public static object BatchLock = new object();
+        public static object CacheKeyLock = new object();
         /// <summary>The next cache key handed out for an item added without one.</summary>
-        public static long BatchSize = 1;
-        public static object StateLock = new object();
-        public static object TimerLock = new object();
-        public static string cacheidentitystringseparator = "_";
+        public static long NextCacheKey = 1;
+        public static object FailureLogLock = new object();
+        public static object SuccessLogLock = new object();
+        public static string CacheKeySeparator = "_";
 
         private static readonly object LogLock = new object();
 
@@ -85,7 +85,7 @@ namespace BribeRel.Net.Server
             entry.SourceFolder = Path.GetDirectoryName(Path.GetFullPath(Settings.CacheDirectory));
             entry.SourceFile = Path.GetFileName(Settings.CacheDirectory);
             entry.Status = 1;
-            ServiceRegistry[name] = entry;
+            DatabaseRegistry[name] = entry;
 
             Cache = new MemoryCache(name);
             IsInitialized = true;
@@ -164,7 +164,7 @@ namespace BribeRel.Net.Server
             string[] fields = Encoding.UTF8.GetString(received, 0, start).Split(ServerCommandTokenHeaders.EndTableToken);
             CommandRequest request = new CommandRequest();
             request.Parameters = fields;
-            request.Timeout = fields.Length;
+            request.FieldCount = fields.Length;
             request.Payload = received.AsSpan(Math.Min(start + 1, received.Length)).ToArray();
             request.ClientInfo = clientInfo;
             PacketBuilder builder = new PacketBuilder();

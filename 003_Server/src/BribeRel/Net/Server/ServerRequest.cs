@@ -19,39 +19,39 @@ namespace BribeRel.Net.Server
             get { return sequence; }
             set { sequence = value; }
         }
-        private ServerCommandTokens tokens;
-        public ServerCommandTokens Tokens
+        private ServerCommandTokens token;
+        public ServerCommandTokens Token
         {
-            get { return tokens; }
-            set { tokens = value; }
+            get { return token; }
+            set { token = value; }
         }
 
-        private string commandName;
-        public string CommandName
+        private string databaseName;
+        public string DatabaseName
         {
-            get { return commandName; }
-            set { commandName = value; }
+            get { return databaseName; }
+            set { databaseName = value; }
         }
 
-        private string sessionId = "";
-        public string SessionId
+        private string userName = "";
+        public string UserName
         {
-            get { return sessionId; }
-            set { sessionId = value; }
+            get { return userName; }
+            set { userName = value; }
         }
 
-        private bool isEncrypted;
-        public bool IsEncrypted
+        private bool useObjectCache;
+        public bool UseObjectCache
         {
-            get { return isEncrypted; }
-            set { isEncrypted = value; }
+            get { return useObjectCache; }
+            set { useObjectCache = value; }
         }
 
-        private bool isReadOnly;
-        public bool IsReadOnly
+        private bool skipQueryCache;
+        public bool SkipQueryCache
         {
-            get { return isReadOnly; }
-            set { isReadOnly = value; }
+            get { return skipQueryCache; }
+            set { skipQueryCache = value; }
         }
 
         /// <summary>
@@ -64,11 +64,11 @@ namespace BribeRel.Net.Server
             set { responseFormat = value; }
         }
 
-        private string payload;
-        public string Payload
+        private string commandText;
+        public string CommandText
         {
-            get { return payload; }
-            set { payload = value; }
+            get { return commandText; }
+            set { commandText = value; }
         }
 
         private List<Object> parameters;
@@ -78,25 +78,25 @@ namespace BribeRel.Net.Server
             set { parameters = value; }
         }
 
-        private bool isBatch;
-        public bool IsBatch
+        private bool returnAllResultSets;
+        public bool ReturnAllResultSets
         {
-            get { return isBatch; }
-            set { isBatch = value; }
+            get { return returnAllResultSets; }
+            set { returnAllResultSets = value; }
         }
 
-        private bool isNotify;
-        public bool IsNotify
+        private bool keepStatements;
+        public bool KeepStatements
         {
-            get { return isNotify; }
-            set { isNotify = value; }
+            get { return keepStatements; }
+            set { keepStatements = value; }
         }
 
-        private string label;
-        public string Label
+        private string message;
+        public string Message
         {
-            get { return label; }
-            set { label = value; }
+            get { return message; }
+            set { message = value; }
         }
 	}
 
