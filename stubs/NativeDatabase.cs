@@ -198,7 +198,7 @@ internal partial class NativeDatabase
     {
         int rc = raw.sqlite3_step(statement.handle);
         statement.Connection.LastChanges = raw.sqlite3_changes(statement.Connection.handle);
-        if (rc != 100 && rc != 101)
+        if (rc != (int)SqliteResultCode.ROW && rc != (int)SqliteResultCode.DONE)
         {
             statement.ErrorMessage = GetErrorMessage(statement.Connection);
         }
