@@ -627,7 +627,7 @@ class CacheHandler
                 // start.
                 var newkey = item.Key.Replace(collectionId.ToString() + ServerHost.CacheKeySeparator, String.Empty).Trim();
                 sb.Append(newkey);
-                sb.Append(ServerConstants.pingResponseAndSeparator);
+                sb.Append(ServerConstants.ListSeparator);
             }
             catch
             {

@@ -65,7 +65,7 @@ internal class CommandProcessor
 
     #endregion
 
-    #region cachce 
+    #region cache 
     public static bool LoadPages()
     {
         ServerHost.DatabaseRegistry.Clear();

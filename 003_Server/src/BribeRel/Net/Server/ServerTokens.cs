@@ -20,7 +20,7 @@ namespace BribeRel.Net.Server
 
     internal static class ServerConstants
     {
-        public const string pingResponseAndSeparator = "|";
+        public const string ListSeparator = "|";
     }
 
     /// <summary>
